@@ -1,0 +1,17 @@
+namespace ZenbeFen.DtmAdapter.BrinoLin.Fdt12Host.ExecutionEngineComponents
+{
+    using System;
+
+    /// <summary>
+    /// Flags enum, but Executing is zero, so it cannot be tested with HasFlag; compare with
+    /// equality instead.
+    /// </summary>
+    [Flags]
+    internal enum ExecutionInterruptionReason
+    {
+        Executing = 0x00,
+        Finished = 0x01,
+        SynchronousNestedCall = 0x02,
+        FatalError = 0x04,
+    }
+}

@@ -1,0 +1,68 @@
+namespace ZenbeFen.DtmAdapter.BrinoLin.Fdt12Host.Filters.Simple
+{
+    using ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject;
+    using ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.Types;
+    using ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Logging;
+    using ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Threading.ExecutionEngine.Types;
+    using Dtm.CommonComponent.Infrastructure.DtmOperations;
+
+    #region Definition
+	/// <summary>
+	/// Filter for FDTSignals.OnApplicationClosed.
+	/// </summary>
+    internal sealed class OnApplicationClosed : SimpleFilterBase
+    {
+        #region Constructor
+        /// <summary>
+        /// OnApplicationClosed constructor.
+        /// </summary>
+        /// <param name="env">Environment.</param>
+        /// <param name="invariantFrameName">Invariant frame name.</param>
+        /// <param name="frameVersion">Frame version.</param>
+        public OnApplicationClosed(IDtmAdapterEnvironment env, string invariantFrameName, System.Version frameVersion)
+            : base(env, invariantFrameName, frameVersion, "FDTSignals.IDtmEvents.OnApplicationClosed.Request")
+        {
+        }
+        #endregion
+
+        #region Overrides
+        /// <summary>
+        /// ExecuteRequest.
+        /// </summary>
+        protected override CallRuntimeInformation ExecuteRequest(ManualDtmOperation<object> requestId, CallRuntimeInformation requestCall)
+        {
+            // Defaults to passing the call through unchanged; it is only replaced when the thread
+            // mode has to change.
+            var CallToInvoke = requestCall;
+
+            if (requestCall.DTMStateMachineSignal == DTMStateMachine.Signals.FDTSignals.IDtmEvents.OnApplicationClosed.Request)
+            {
+                // The rewrite below makes the call an asynchronous notification, which only fits
+                // if the incoming call is asynchronous too.
+                if (!requestCall.IsAsynchronous())
+                {
+                    BrinoLin.Infrastructure.DesignByContract.DbC.Fail(
+                        this,
+                        string.Format("Call '{0}' must be Asynchronous", Signal));
+                }
+
+                // A call that already runs in the thread pool keeps its original attributes.
+                if (requestCall.ThreadMode != ThreadModes.ThreadPool)
+                {
+                    // Unlike the ActiveX filter, no default return value is given, because a
+                    // notification returns nothing.
+                    var attributes = new System.Attribute[]
+                                         {
+                                             new FDTOutgoingAttribute(),
+                                             new AsynchronousAttribute(AsynchronousCallType.AsynchronousNotification, ThreadModes.ThreadPool)
+                                         };
+                    Log.Trace(this, string.Format("Filtering '{0}' ...", Signal));
+                    CallToInvoke = FilterCallRuntimeInfo.CreateWithChangedAttributes(requestCall, attributes);
+                }
+            }
+            return base.ExecuteRequest(requestId, CallToInvoke);
+        }
+        #endregion
+    }
+    #endregion
+}

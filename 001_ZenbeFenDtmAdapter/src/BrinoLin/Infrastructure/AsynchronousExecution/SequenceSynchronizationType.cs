@@ -1,0 +1,11 @@
+namespace ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.AsynchronousExecution
+{
+    /// <summary>
+    /// Tells whether a sequence must be synchronized before it runs.
+    /// </summary>
+    internal enum SequenceSynchronizationType
+    {
+        NotRequired,
+        Required
+    }
+}

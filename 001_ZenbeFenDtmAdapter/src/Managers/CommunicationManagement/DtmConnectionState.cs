@@ -1,0 +1,28 @@
+namespace ZenbeFen.DtmAdapter.Managers.CommunicationManagement
+{
+    using System.Runtime.Serialization;
+
+    /// <summary>
+    /// Serialized as a data contract, so renaming members changes the wire values.
+    /// </summary>
+    [DataContract]
+    public enum DtmConnectionState
+    {
+        [EnumMember]
+        Standby,
+        [EnumMember]
+        Connecting,
+        [EnumMember]
+        Connected,
+        [EnumMember]
+        Disconnecting,
+        [EnumMember]
+        Disconnected,
+        /// <summary>
+        /// Disturbed is a separate state from Disconnected.
+        /// </summary>
+        [EnumMember]
+        Disturbed
+
+    }
+}

@@ -1,0 +1,14 @@
+namespace ZenbeFen.DtmAdapter.Managers.FunctionManagement
+{
+    /// <summary>
+    /// Operation phases of the adapter.
+    /// </summary>
+    public enum OperationState
+    {
+        Undefined,
+        NotSupported,
+        Engineering,
+        Commissioning,
+        Runtime
+    }
+}

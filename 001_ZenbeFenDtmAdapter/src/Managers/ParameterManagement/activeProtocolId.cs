@@ -1,0 +1,9 @@
+namespace ZenbeFen.DtmAdapter.Managers.ParameterManagement
+{
+  /// <summary>
+  /// Has no members.
+  /// </summary>
+  internal class activeProtocolId
+  {
+  }
+}

@@ -1,0 +1,10 @@
+namespace ZenbeFen.DtmManager.Environment.Interfaces
+{
+	public interface IModule
+	{
+		/// <summary>
+		/// Takes no arguments and returns nothing.
+		/// </summary>
+		void Initialize();
+	}
+}

@@ -1,0 +1,14 @@
+namespace ZenbeFen.DtmManager.Interfaces.DataObjects
+{
+    /// <summary>
+    /// Matches the int stored in DocumentType.Action. NotVisible is 0.
+    /// </summary>
+    public enum DocumentTypeAction
+    {
+        NotVisible,
+        IconOnly,
+        ShowImage,
+        ShowText,
+        Execute
+    }
+}

@@ -1,0 +1,18 @@
+namespace ZenbeFen.DtmManager.Interfaces.DataObjects
+{
+    /// <summary>
+    /// Unknown is 0, so a default-initialised state reads as Unknown.
+    /// </summary>
+    public enum PackageState
+    {
+        Unknown,
+
+        Valid,
+
+        Invalid,
+
+        Broken,
+
+        InvalidStructure
+    }
+}

@@ -1,0 +1,20 @@
+namespace ZenbeFen.DtmManager.Interfaces.Services
+{
+    /// <summary>
+    /// Conflict kinds that FixConflict can fix.
+    /// </summary>
+    public enum FixableConflictType
+    {
+        UnequalBinaries,
+
+        MismatchUipLocation,
+
+        SignatureIsInvalid,
+
+        UnknownPackageSource,
+
+        RegistrationCertMissing,
+
+        SignatureAndRegistrationCertInvalid
+    }
+}

@@ -1,0 +1,20 @@
+namespace ZenbeFen.DtmManager.Interfaces.Services
+{
+    using ZenbeFen.DtmManager.Interfaces.DataObjects;
+    using ZenbeFen.DtmManager.Interfaces.DataObjects.DataContainer.DeviceTypeSet;
+
+    /// <summary>
+    /// Finds conflicts between a package and installed content.
+    /// </summary>
+    public interface IPackageConflictsService
+    {
+        Conflicts FindConflicts(PackageInfo packageInfo, FindConflictsOptions options);
+
+        Conflicts FindDeploymentConflicts(PackageInfo packageInfo, DeviceType packageDevice);
+
+        /// <summary>
+        /// Fixes only conflicts of a FixableConflictType.
+        /// </summary>
+        void FixConflict(Conflict conflict);
+    }
+}

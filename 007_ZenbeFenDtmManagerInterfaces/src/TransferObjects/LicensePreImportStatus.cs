@@ -1,0 +1,16 @@
+namespace ZenbeFen.DtmManager.Interfaces.TransferObjects
+{
+    /// <summary>
+    /// Unknown is zero and is the default before the pre-import check.
+    /// </summary>
+    public enum LicensePreImportStatus
+    {
+        Unknown = 0,
+
+        ReadyForImport,
+
+        Invalid,
+
+        NewerVersionAlreadyExists
+    }
+}

@@ -1,0 +1,11 @@
+namespace ZenbeFen.DtmManager.View.Events
+{
+    /// <summary>
+    /// Packages is the default value for an unset display mode.
+    /// </summary>
+    public enum DisplayContentType
+    {
+        Packages,
+        Licenses,
+    }
+}

@@ -1,0 +1,11 @@
+namespace ZenbeFen.DtmManager.View.ViewModels.Import
+{
+    /// <summary>
+    /// Uncomplete is the default value, so a new step starts as not complete.
+    /// </summary>
+    public enum StepState
+    {
+        Uncomplete,
+        Complete,
+    }
+}

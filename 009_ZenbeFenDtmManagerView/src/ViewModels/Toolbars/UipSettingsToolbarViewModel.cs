@@ -1,0 +1,32 @@
+namespace ZenbeFen.DtmManager.View.ViewModels.Toolbars
+{
+    using Environment.Interfaces;
+    using Interfaces.Services;
+
+
+    internal class UipSettingsToolbarViewModel : BaseAuthorizedToolbarViewModel
+    {
+
+        #region ctor
+
+        public UipSettingsToolbarViewModel(IAuthorizationService authorizationService,
+            ILoggerFacade loggerFacade, IEventAggregator eventAggregator)
+            : base(authorizationService, loggerFacade, eventAggregator)
+        {
+        }
+
+        #endregion // ctor
+
+
+        #region private methods
+
+        protected override void OnShowCommand()
+        {
+            // The view is found by this exact string, so a change here must also be made where it
+            // is subscribed; a mismatch still compiles.
+            EventAggregator.Publish("ShowUipSettingsView", this);
+        }
+
+        #endregion // private methods
+    }
+}

@@ -1,0 +1,31 @@
+#pragma warning disable 1591
+
+namespace ZenbeFen.FdiDtm.FdiLayer.ActionManagement {
+    
+    
+    /// <remarks/>
+    [global::System.SerializableAttribute()]
+    [global::System.Xml.Serialization.XmlTypeAttribute(Namespace="http://fdi.org/2010/client")]
+    [global::System.Diagnostics.DebuggerStepThroughAttribute()]
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.1")]
+    [global::System.ComponentModel.DesignerCategoryAttribute("code")]
+    public partial class AcknowledgementRequestT {
+        
+        /// <summary>
+        /// A null message omits the element from the XML.
+        /// </summary>
+        private string messageField;
+        
+        /// <remarks/>
+        public string Message {
+            get {
+                return this.messageField;
+            }
+            set {
+                this.messageField = value;
+            }
+        }
+    }
+}
+
+#pragma warning restore 1591

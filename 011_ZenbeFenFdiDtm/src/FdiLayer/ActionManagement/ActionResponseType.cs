@@ -1,0 +1,35 @@
+#pragma warning disable 1591
+
+namespace ZenbeFen.FdiDtm.FdiLayer.ActionManagement {
+    
+    
+    /// <remarks/>
+    [global::System.Xml.Serialization.XmlTypeAttribute(Namespace="http://fdi.org/2010/client", IncludeInSchema=false)]
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.1")]
+    [global::System.SerializableAttribute()]
+    public enum ActionResponseType {
+        
+        /// <remarks/>
+        AbortResponse,
+        
+        /// <remarks/>
+        AcknowledgementResponse,
+        
+        /// <remarks/>
+        DelayMessageResponse,
+        
+        /// <remarks/>
+        InfoResponse,
+        
+        /// <remarks/>
+        InputResponse,
+        
+        /// <remarks/>
+        SelectionResponse,
+        
+        /// <remarks/>
+        UidResponse,
+    }
+}
+
+#pragma warning restore 1591

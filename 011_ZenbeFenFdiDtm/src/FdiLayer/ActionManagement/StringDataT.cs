@@ -1,0 +1,35 @@
+#pragma warning disable 1591
+
+namespace ZenbeFen.FdiDtm.FdiLayer.ActionManagement {
+    
+    
+    /// <remarks/>
+    [global::System.Xml.Serialization.XmlTypeAttribute(Namespace="http://fdi.org/2010/client")]
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.1")]
+    [global::System.SerializableAttribute()]
+    public enum StringDataT {
+        
+        /// <remarks/>
+        ASCII,
+        
+        /// <remarks/>
+        BITSTRING,
+        
+        /// <remarks/>
+        EUC,
+        
+        /// <remarks/>
+        PACKED_ASCII,
+        
+        /// <remarks/>
+        PASSWORD,
+        
+        /// <remarks/>
+        VISIBLE,
+        
+        /// <remarks/>
+        OCTET,
+    }
+}
+
+#pragma warning restore 1591

@@ -1,0 +1,3 @@
+namespace ZenbeFen.FdiDtm.FdiLayer 
+{    
+}

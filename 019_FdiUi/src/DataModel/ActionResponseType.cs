@@ -1,0 +1,38 @@
+namespace Fdi.Ui.DataModel {
+    using System.Xml.Serialization;
+    
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.1055.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://fdi.org/2010/client", IncludeInSchema=false)]
+    public enum ActionResponseType {
+        
+        /// <remarks/>
+        AbortResponse,
+        
+        /// <remarks/>
+        AbortingNotificationConfirmation,
+        
+        /// <remarks/>
+        AcknowledgementResponse,
+        
+        /// <remarks/>
+        DelayMessageResponse,
+        
+        /// <remarks/>
+        InfoResponse,
+        
+        /// <remarks/>
+        InputResponse,
+        
+        /// <remarks/>
+        ParameterInputResponse,
+        
+        /// <remarks/>
+        SelectionResponse,
+        
+        /// <remarks/>
+        UidResponse,
+    }
+}

@@ -1,0 +1,29 @@
+namespace Fdi.Ui.DataModel {
+    using System.Xml.Serialization;
+    
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.1055.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://fdi.org/2010/client")]
+    public enum ChartTypeT {
+        
+        /// <remarks/>
+        Gauge,
+        
+        /// <remarks/>
+        HorizontalBar,
+        
+        /// <remarks/>
+        Scope,
+        
+        /// <remarks/>
+        Strip,
+        
+        /// <remarks/>
+        Sweep,
+        
+        /// <remarks/>
+        VerticalBar,
+    }
+}

@@ -1,0 +1,20 @@
+namespace Fdi.Ui.DataModel {
+    using System.Xml.Serialization;
+    
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.1055.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://fdi.org/2010/client")]
+    public enum HandlingT {
+        
+        /// <remarks/>
+        rw,
+        
+        /// <remarks/>
+        wo,
+        
+        /// <remarks/>
+        ro,
+    }
+}

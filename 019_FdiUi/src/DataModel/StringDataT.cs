@@ -1,0 +1,32 @@
+namespace Fdi.Ui.DataModel {
+    using System.Xml.Serialization;
+    
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.6.1055.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://fdi.org/2010/client")]
+    public enum StringDataT {
+        
+        /// <remarks/>
+        ASCII,
+        
+        /// <remarks/>
+        BITSTRING,
+        
+        /// <remarks/>
+        EUC,
+        
+        /// <remarks/>
+        PACKED_ASCII,
+        
+        /// <remarks/>
+        PASSWORD,
+        
+        /// <remarks/>
+        VISIBLE,
+        
+        /// <remarks/>
+        OCTET,
+    }
+}

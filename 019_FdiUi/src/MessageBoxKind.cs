@@ -1,0 +1,19 @@
+namespace Fdi.Ui
+{
+	/// <summary>
+	/// Kinds of message boxes; each value names the failure or prompt that is shown.
+	/// </summary>
+	public enum MessageBoxKind
+	{
+		FailedToAcquireLock = 0,
+		UipCouldNotCloseProperly = 1,
+		FailedToModifyParameter = 2,
+		PreEditActionOfParameterFailed = 3,
+		PostEditActionOfParameterFailed = 4,
+		FailedToModifyWaveform = 5,
+		FailedToWriteZoomingValues = 6,
+		FailedToInitializeMenu = 7,
+		FailedToCreateEddWindow = 8,
+		FileOverwirtePrompt = 9,
+	}
+}

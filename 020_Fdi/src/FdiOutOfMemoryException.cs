@@ -1,0 +1,56 @@
+using System;
+using System.Runtime.Serialization;
+
+using Fdi.Frame;
+using Fdi.Dtm;
+using Fdi.Dtm.Ui;
+
+namespace Fdi
+{
+    /// <summary>
+    /// The exception that is thrown when there are insufficient memory resources to continue
+    /// program execution.
+    /// </summary>
+    [Serializable]
+    public class FdiOutOfMemoryException : FdiException
+    {
+        #region ctor
+        
+        /// <summary>
+        /// Initializes a new instance of the <see cref="FdiOutOfMemoryException"/> class.
+        /// </summary>
+        public FdiOutOfMemoryException() : base()
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="FdiOutOfMemoryException"/> class with a specified error message.
+        /// </summary>
+        /// <param name="message">The error message that explains the reason for the exception.</param>
+        public FdiOutOfMemoryException(string message) : base(message)
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="FdiOutOfMemoryException"/> class with a specified error message and 
+        /// a reference to the inner exception that represents the root cause of the exception.
+        /// </summary>
+        /// <param name="message">The error message that explains the reason for the exception.</param>
+        /// <param name="innerException">The exception that is the root cause of the current exception.</param>
+        public FdiOutOfMemoryException(string message, Exception innerException)
+            : base(message, innerException)
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="FdiOutOfMemoryException"/> class with serialized data.
+        /// </summary>
+        /// <param name="info">The object that holds the serialized object data.</param> 
+        /// <param name="context">The contextual information about the source or destination.</param>
+        protected FdiOutOfMemoryException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,94 @@
+using System;
+using Fdi.Frame;
+using Fdi.Dtm;
+using Fdi.Dtm.Ui;
+
+namespace Fdi.Frame.ImportExport
+{
+    /// <summary>
+    /// The interface may be used by a DTM to perform a file import into device. For example, the extensibility interface Import Command may call these operations.
+    /// The DTM may use its own (background) thread to raise this request to the Host. If the operation is cancelled, Host shall close the import operation ignoring all imported data. 
+    /// </summary>
+    public interface IFileImport
+    {
+        /// <summary>
+        /// Inits import of a file by presenting a dialog like Windows "Open...". The operation is cancellable.
+        /// </summary>
+        /// <param name="suggestedFileName">May be null or the file name presented in the open dialog.</param>
+        /// <param name="filter">The filter which the Host shall propose for the selection of a file. May be null.</param>
+        /// <param name="suggestedFilterIndex">The index of the suggested file format. It has a value between 1 and the number of filters.</param>
+        /// <param name="callback">Reference to a callback method to be called when the operation is completed.
+        /// May be null if this operation is synchronous.
+        /// </param>
+        /// <param name="asyncState">User defined object to be passed to the callback. May be null.</param>
+        /// <returns>If this is an asynchronous operation, then this method shall return a non- null object that implements the System.IAsyncResult interface.
+        /// If this is a synchronous operation, then this method shall return null.
+        /// </returns>
+        /// <exception cref="FdiCommunicationException">Thrown if there was a hardware communication error.</exception>
+        /// <exception cref="FdiOutOfMemoryException">Thrown if there was not enough memory resources on the device submitted with the DTM to perform the requested operation.</exception>
+        /// <exception cref="FdiRequestCancelledException">Thrown if the request was cancelled by the Host.</exception>
+        /// <exception cref="FdiException">Thrown if any other exception occurs.</exception>
+        IAsyncResult BeginInitImport( string suggestedFileName, string filter, int suggestedFilterIndex, AsyncCallback callback, object asyncState );
+
+        /// <summary>
+        /// Completes the initialization of import operation.
+        /// </summary>
+        /// <param name="asyncResult">The IAsyncResult object returned by corresponding Begin method.</param>
+        /// <returns>A structure containing the file handle, a virtually unique device and task specific handle, and the file name to be imported.</returns>
+        /// <exception cref="FdiRequestCancelledException">Thrown if the request was cancelled by the Host.</exception>
+        /// <exception cref="FdiException">Thrown if any other exception occurs.</exception>
+        InitImportResponse EndInitImport( IAsyncResult asyncResult );
+
+        /// <summary>
+        /// Reads the data from file.
+        /// </summary>
+        /// <param name="fileHandle">A unique device and task specific handle for the file to be accessed.</param>
+        /// <param name="maxLength">The maximum length of the data to be read in bytes. It shall be limited to a maximum of 64 kilo bytes.</param>
+        /// <param name="callback">Reference to a callback method to be called when the operation is completed.
+        /// May be null if this operation is synchronous.
+        /// </param>
+        /// <param name="asyncState">User defined object to be passed to the callback. May be null.</param>
+        /// <returns>If this is an asynchronous operation, then this method shall return a non- null object that implements the System.IAsyncResult interface.
+        /// If this is a synchronous operation, then this method shall return null.
+        /// </returns>
+        /// <exception cref="FdiCommunicationException">Thrown if there was a hardware communication error.</exception>
+        /// <exception cref="FdiOutOfMemoryException">Thrown if there was not enough memory resources on the device submitted with the DTM to perform the requested operation.</exception>
+        /// <exception cref="FdiRequestCancelledException">Thrown if the request was cancelled by the Host.</exception>
+        /// <exception cref="FdiException">Thrown if any other exception occurs.</exception>
+        IAsyncResult BeginReadImport( uint fileHandle, int maxLength, AsyncCallback callback, object asyncState );
+
+        /// <summary>
+        /// Completes the import of a chunk file.
+        /// </summary>
+        /// <param name="asyncResult">The IAsyncResult object returned by corresponding Begin method.</param>
+        /// <returns>The data read from the file. If it is null, the import operation has been completed.</returns>
+        /// <exception cref="FdiRequestCancelledException">Thrown if the request was cancelled by the Host.</exception>
+        /// <exception cref="FdiException">Thrown if any other exception occurs.</exception>
+        byte[] EndReadImport( IAsyncResult asyncResult );
+
+        /// <summary>
+        /// Finishes the read of data from the file. The Host shall process the results.
+        /// </summary>
+        /// <param name="fileHandle">A unique device and task specific handle for the file to be accessed.</param>
+        /// <param name="callback">Reference to a callback method to be called when the operation is completed.
+        /// May be null if this operation is synchronous.
+        /// </param>
+        /// <param name="asyncState">User defined object to be passed to the callback. May be null.</param>
+        /// <returns>If this is an asynchronous operation, then this method shall return a non- null object that implements the System.IAsyncResult interface.
+        /// If this is a synchronous operation, then this method shall return null.
+        /// </returns>
+        /// <exception cref="FdiCommunicationException">Thrown if there was a hardware communication error.</exception>
+        /// <exception cref="FdiOutOfMemoryException">Thrown if there was not enough memory resources on the device submitted with the DTM to perform the requested operation.</exception>
+        /// <exception cref="FdiRequestCancelledException">Thrown if the request was cancelled by the Host.</exception>
+        /// <exception cref="FdiException">Thrown if any other exception occurs.</exception>
+        IAsyncResult BeginFinishImport( uint fileHandle, AsyncCallback callback, object asyncState );
+
+        /// <summary>
+        /// Completes the finishing of import operation.
+        /// </summary>
+        /// <param name="asyncResult">The IAsyncResult object returned by corresponding Begin method.</param>
+        /// <exception cref="FdiRequestCancelledException">Thrown if the request was cancelled by the Host.</exception>
+        /// <exception cref="FdiException">Thrown if any other exception occurs.</exception>
+        void EndFinishImport( IAsyncResult asyncResult );
+    }
+}

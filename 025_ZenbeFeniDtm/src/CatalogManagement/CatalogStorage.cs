@@ -1,0 +1,10 @@
+namespace ZenbeFen.iDtm.CatalogManagement
+{
+    internal class CatalogStorage : BaseStorage
+    {
+        public CatalogStorage(string location)
+            : base(location)
+        {
+        }
+    }
+}

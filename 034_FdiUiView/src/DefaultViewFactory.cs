@@ -1,0 +1,316 @@
+using System;
+using System.Resources;
+using System.Text;
+using System.Windows;
+using System.Windows.Media.Imaging;
+using Fdi.Ui.View.LayoutViews;
+using Fdi.Ui.View.ContentViews;
+using Fdi.Ui.ViewModel;
+using Fdi.Ui.View.LayoutViews.Table;
+using Fdi.Ui.View.PendingAction;
+using System.Reflection;
+using Fdi.Ui.View.ContentViews.Grid;
+
+namespace Fdi.Ui.View
+{
+  /// <summary>
+  /// Default view factory: maps each view model interface to its WPF view. Chart and graph views
+  /// come from the Fdi.Ui.View.SyncFusion assembly, loaded by name at run time, so this assembly
+  /// needs no compile-time reference to it.
+  /// </summary>
+  public class DefaultViewFactory : ViewsFactory
+  {
+    /// <summary>
+    /// Fills the shared resource table with the icons and the texts translated for currentCulture.
+    /// Each entry is written by key, so calling this again for another culture overwrites the
+    /// earlier texts.
+    /// </summary>
+    public override void SetLocalizedResources(LocalizedResources localizedResources, System.Globalization.CultureInfo currentCulture)
+    {
+      // Icons are pack URIs into this assembly's Resources folder; renaming or moving a PNG
+      // without changing its URI throws when the image is loaded, not at build time.
+      localizedResources[ResourceKey.Modified] = new BitmapImage(new Uri("pack://application:,,,/Fdi.Ui.View;component/Resources/Modified.png"));
+      localizedResources[ResourceKey.WarningImage] = new BitmapImage(new Uri("pack://application:,,,/Fdi.Ui.View;component/Resources/Warning.png"));
+      localizedResources[ResourceKey.ErrorImage] = new BitmapImage(new Uri("pack://application:,,,/Fdi.Ui.View;component/Resources/Error.png"));
+      localizedResources[ResourceKey.InfoImage] = new BitmapImage(new Uri("pack://application:,,,/Fdi.Ui.View;component/Resources/Information.png"));
+
+      localizedResources[ResourceKey.ActionMethodImage] = new BitmapImage(new Uri("pack://application:,,,/Fdi.Ui.View;component/Resources/Method.png"));
+      localizedResources[ResourceKey.ActionInterpreterImage] = new BitmapImage(new Uri("pack://application:,,,/Fdi.Ui.View;component/Resources/Plugin.png"));
+      localizedResources[ResourceKey.ActionHelpInfoImage] = new BitmapImage(new Uri("pack://application:,,,/Fdi.Ui.View;component/Resources/PendingActionHelp.png"));
+
+      localizedResources[ResourceKey.DependenciesImage] = new BitmapImage(new Uri("pack://application:,,,/Fdi.Ui.View;component/Resources/Dependencies.png"));
+
+      // The base name must match the namespace and folder of the embedded Resources.resx; if it
+      // does not, every GetString below throws MissingManifestResourceException.
+      var resx = new ResourceManager("Fdi.Ui.View.Resources.Resources", typeof(DefaultViewFactory).Assembly);
+
+      // GetString falls back through parent cultures to the neutral resources and returns null for
+      // a name missing from all of them, so a misspelt name leaves a null entry rather than
+      // throwing.
+      localizedResources[ResourceKey.RES_OK]= resx.GetString("RES_OK", currentCulture);
+      localizedResources[ResourceKey.RES_APPLY] = resx.GetString("RES_APPLY", currentCulture);
+      localizedResources[ResourceKey.RES_CANCEL] = resx.GetString("RES_CANCEL", currentCulture);
+      localizedResources[ResourceKey.RES_HELP] = resx.GetString("RES_HELP", currentCulture);
+      localizedResources[ResourceKey.RES_ABORT] = resx.GetString("RES_ABORT", currentCulture);
+      localizedResources[ResourceKey.RES_NEXT] = resx.GetString("RES_NEXT", currentCulture);
+
+      localizedResources[ResourceKey.RES_TABLE_HEADER_LABEL] = resx.GetString("RES_TABLE_HEADER_LABEL", currentCulture);
+      localizedResources[ResourceKey.RES_TABLE_HEADER_VALUE] = resx.GetString("RES_TABLE_HEADER_VALUE", currentCulture);
+      localizedResources[ResourceKey.RES_TABLE_HEADER_UNITS] = resx.GetString("RES_TABLE_HEADER_UNITS", currentCulture);
+      localizedResources[ResourceKey.RES_TABLE_HEADER_STATUS] = resx.GetString("RES_TABLE_HEADER_STATUS", currentCulture);
+
+      localizedResources[ResourceKey.RES_BITENUMERATION_ON] = resx.GetString("RES_BITENUMERATION_ON", currentCulture);
+      localizedResources[ResourceKey.RES_BITENUMERATION_OFF] = resx.GetString("RES_BITENUMERATION_OFF", currentCulture);
+
+      localizedResources[ResourceKey.RES_VALID_RANGES] = resx.GetString("RES_VALID_RANGES", currentCulture);
+
+      localizedResources[ResourceKey.RES_EDITFORMAT] = resx.GetString("RES_EDITFORMAT", currentCulture);
+
+      localizedResources[ResourceKey.RES_UNKOWN_ENUMERATION_HELP] = resx.GetString("RES_UNKOWN_ENUMERATION_HELP", currentCulture);
+
+      localizedResources[ResourceKey.RES_INVALID_CHARACTER] = resx.GetString("RES_INVALID_CHARACTER", currentCulture);
+      localizedResources[ResourceKey.RES_MAXIMUM_LENGTH] = resx.GetString("RES_MAXIMUM_LENGTH", currentCulture);
+
+      localizedResources[ResourceKey.RES_ERROR] = resx.GetString("RES_ERROR", currentCulture);
+      localizedResources[ResourceKey.RES_WARNING] = resx.GetString("RES_WARNING", currentCulture);
+
+
+      // Status code texts, including the combined codes that pair several states (edited, out of
+      // range, dominant or dependent value changed). Each resource name must match the resx entry
+      // exactly, misspellings included.
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_GOOD] = resx.GetString("RES_FDISTATUSCODE_GOOD", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_GOOD_LOCALOVERRIDE] = resx.GetString("RES_FDISTATUSCODE_GOOD_LOCALOVERRIDE", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_GOOD_EDITED] = resx.GetString("RES_FDISTATUSCODE_GOOD_EDITED", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_GOOD_POSTACTIONFAILED] = resx.GetString("RES_FDISTATUSCODE_GOOD_POSTACTIONFAILED", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_GOOD_DEPENDENTVALUECHANGED] = resx.GetString("RES_FDISTATUSCODE_GOOD_DEPENDENTVALUECHANGED", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD] = resx.GetString("RES_FDISTATUSCODE_BAD", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_ALREADYLOCKED] = resx.GetString("RES_FDISTATUSCODE_BAD_ALREADYLOCKED", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_ATTRIBUTEINVALID] = resx.GetString("RES_FDISTATUSCODE_BAD_ATTRIBUTEINVALID", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_CONFIGURATIONERROR] = resx.GetString("RES_FDISTATUSCODE_BAD_CONFIGURATIONERROR", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_DEVICEFAILURE] = resx.GetString("RES_FDISTATUSCODE_BAD_DEVICEFAILURE", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_INDEXRANGEINVALID] = resx.GetString("RES_FDISTATUSCODE_BAD_INDEXRANGEINVALID", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_INVALIDSTATE] = resx.GetString("RES_FDISTATUSCODE_BAD_INVALIDSTATE", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_MAXAGEINVALID] = resx.GetString("RES_FDISTATUSCODE_BAD_MAXAGEINVALID", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_NODEINVALID] = resx.GetString("RES_FDISTATUSCODE_BAD_NODEINVALID", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_NOTCONNECTED] = resx.GetString("RES_FDISTATUSCODE_BAD_NOTCONNECTED", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_NOTHINGTODO] = resx.GetString("RES_FDISTATUSCODE_BAD_NOTHINGTODO", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_NOTREADABLE] = resx.GetString("RES_FDISTATUSCODE_BAD_NOTREADABLE", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_NOTSUPPORTED] = resx.GetString("RES_FDISTATUSCODE_BAD_NOTSUPPORTED", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_REQUESTCANCELLED] = resx.GetString("RES_FDISTATUSCODE_BAD_REQUESTCANCELLED", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_NOTWRITABLE] = resx.GetString("RES_FDISTATUSCODE_BAD_NOTWRITABLE", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_OUTOFRANGE] = resx.GetString("RES_FDISTATUSCODE_BAD_OUTOFRANGE", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_OUTOFSERVICE] = resx.GetString("RES_FDISTATUSCODE_BAD_OUTOFSERVICE", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_SENSORFAILURE] = resx.GetString("RES_FDISTATUSCODE_BAD_SENSORFAILURE", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_SUBSCRIPTIONIDINVALID] = resx.GetString("RES_FDISTATUSCODE_BAD_SUBSCRIPTIONIDINVALID", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_TIMEOUT] = resx.GetString("RES_FDISTATUSCODE_BAD_TIMEOUT", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_TOOMANYOPERATIONS] = resx.GetString("RES_FDISTATUSCODE_BAD_TOOMANYOPERATIONS", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_TOOMANYSUBSCRIPTIONS] = resx.GetString("RES_FDISTATUSCODE_BAD_TOOMANYSUBSCRIPTIONS", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_TYPEMISMATCH] = resx.GetString("RES_FDISTATUSCODE_BAD_TYPEMISMATCH", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_UIPHANDLEINVALID] = resx.GetString("RES_FDISTATUSCODE_BAD_UIPHANDLEINVALID", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_UNEXPECTEDERROR] = resx.GetString("RES_FDISTATUSCODE_BAD_UNEXPECTEDERROR", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_USERACCESSDENIED] = resx.GetString("RES_FDISTATUSCODE_BAD_USERACCESSDENIED", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_WAITINGFORINITIALDATA] = resx.GetString("RES_FDISTATUSCODE_BAD_WAITINGFORINITIALDATA", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_DOMINANTVALUECHANGED] = resx.GetString("RES_FDISTATUSCODE_BAD_DOMINANTVALUECHANGED", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_DEPENDENTVALUECHANGED] = resx.GetString("RES_FDISTATUSCODE_BAD_DEPENDENTVALUECHANGED", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_UNCERTAIN] = resx.GetString("RES_FDISTATUSCODE_UNCERTAIN", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_UNCERTAIN_NOCOMMUNICATIONLASTVALUE] = resx.GetString("RES_FDISTATUSCODE_UNCERTAIN_NOCOMMUNICATIONLASTVALUE", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_UNCERTAIN_LASTUSABLEVALUE] = resx.GetString("RES_FDISTATUSCODE_UNCERTAIN_LASTUSABLEVALUE", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_UNCERTAIN_SUBSTITUTEVALUE] = resx.GetString("RES_FDISTATUSCODE_UNCERTAIN_SUBSTITUTEVALUE", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_UNCERTAIN_INITIALVALUE] = resx.GetString("RES_FDISTATUSCODE_UNCERTAIN_INITIALVALUE", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_UNCERTAIN_SENSORNOTACCURATE] = resx.GetString("RES_FDISTATUSCODE_UNCERTAIN_SENSORNOTACCURATE", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_UNCERTAIN_ENGINEERINGUNITSEXCEEDED] = resx.GetString("RES_FDISTATUSCODE_UNCERTAIN_ENGINEERINGUNITSEXCEEDED", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_UNCERTAIN_SUBNORMAL] = resx.GetString("RES_FDISTATUSCODE_UNCERTAIN_SUBNORMAL", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_UNCERTAIN_DOMINANTVALUECHANGED] = resx.GetString("RES_FDISTATUSCODE_UNCERTAIN_DOMINANTVALUECHANGED", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_UNCERTAIN_DEPENDENTVALUECHANGED] = resx.GetString("RES_FDISTATUSCODE_UNCERTAIN_DEPENDENTVALUECHANGED", currentCulture);
+      // The offline variants get their own texts, separate from the matching online status codes.
+      localizedResources[ResourceKey.RES_FDI_OFFLINE_STATUSCODE_GOOD_DEPENDENTVALUECHANGED] = resx.GetString("RES_FDI_OFFLINE_STATUSCODE_GOOD_DEPENDENTVALUECHANGED", currentCulture);
+      localizedResources[ResourceKey.RES_FDI_OFFLINE_STATUSCODE_GOOD_EDITED] = resx.GetString("RES_FDI_OFFLINE_STATUSCODE_GOOD_EDITED", currentCulture);
+      localizedResources[ResourceKey.RES_FDI_OFFLINE_STATUSCODE_BAD_DOMINANTVALUECHANGED] = resx.GetString("RES_FDI_OFFLINE_STATUSCODE_BAD_DOMINANTVALUECHANGED", currentCulture);
+      localizedResources[ResourceKey.RES_FDI_OFFLINE_STATUSCODE_BAD_DEPENDENTVALUECHANGED] = resx.GetString("RES_FDI_OFFLINE_STATUSCODE_BAD_DEPENDENTVALUECHANGED", currentCulture);
+      localizedResources[ResourceKey.RES_FDI_OFFLINE_STATUSCODE_UNCERTAIN_DEPENDENTVALUECHANGED] = resx.GetString("RES_FDI_OFFLINE_STATUSCODE_UNCERTAIN_DEPENDENTVALUECHANGED", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_GOOD_EDITED_DEPENDENTVALUECHANGED] = resx.GetString("RES_FDISTATUSCODE_GOOD_EDITED_DEPENDENTVALUECHANGED", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_GOOD_EDITED_DOMINANTVALUECHANGED] = resx.GetString("RES_FDISTATUSCODE_GOOD_EDITED_DOMINANTVALUECHANGED", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_GOOD_EDITED_DOMINANTVALUECHANGED_DEPENDENTVALUECHANGED] = resx.GetString("RES_FDISTATUSCODE_GOOD_EDITED_DOMINANTVALUECHANGED_DEPENDENTVALUECHANGED", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_EDITED_OUTOFRANGE] = resx.GetString("RES_FDISTATUSCODE_BAD_EDITED_OUTOFRANGE", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_INITIALVALUE_OUTOFRANGE] = resx.GetString("RES_FDISTATUSCODE_BAD_INITIALVALUE_OUTOFRANGE", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_OUTOFRANGE_DOMINANTVALUECHANGED] = resx.GetString("RES_FDISTATUSCODE_BAD_OUTOFRANGE_DOMINANTVALUECHANGED", currentCulture);
+      // The resource name is spelt DEPENDENVALUECHANGED here and in the key; both must stay in
+      // step with the resx entry.
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_OUTOFRANGE_DOMINANTVALUECHANGED_DEPENDENVALUECHANGED] = resx.GetString("RES_FDISTATUSCODE_BAD_OUTOFRANGE_DOMINANTVALUECHANGED_DEPENDENVALUECHANGED", currentCulture);
+      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_EDITED_OUTOFRANGE_DOMINANTVALUECHANGED_DEPENDENVALUECHANGED] = resx.GetString("RES_FDISTATUSCODE_BAD_EDITED_OUTOFRANGE_DOMINANTVALUECHANGED_DEPENDENVALUECHANGED", currentCulture);
+
+
+      // Texts for the chart and graph views, whose classes come from the SyncFusion assembly.
+      localizedResources[ResourceKey.RES_ZOOM_IN_TEXT] = resx.GetString("RES_ZOOM_IN_TEXT", currentCulture);
+      localizedResources[ResourceKey.RES_ZOOM_OUT_TEXT] = resx.GetString("RES_ZOOM_OUT_TEXT", currentCulture);
+      localizedResources[ResourceKey.RES_ZOOM_RESET] = resx.GetString("RES_ZOOM_RESET", currentCulture);
+      localizedResources[ResourceKey.RES_TIME]= resx.GetString("RES_TIME", currentCulture);
+      localizedResources[ResourceKey.RES_X]= resx.GetString("RES_X", currentCulture);
+      localizedResources[ResourceKey.RES_Y]= resx.GetString("RES_Y", currentCulture);
+      localizedResources[ResourceKey.RES_KEYPOINT_X]= resx.GetString("RES_KEYPOINT_X", currentCulture);
+      localizedResources[ResourceKey.RES_KEYPOINT_Y]= resx.GetString("RES_KEYPOINT_Y", currentCulture);
+      localizedResources[ResourceKey.RES_KEYPOINTS_TEXT]= resx.GetString("RES_KEYPOINTS_TEXT", currentCulture);
+      localizedResources[ResourceKey.RES_SELECT_WAVEFORM]= resx.GetString("RES_SELECT_WAVEFORM", currentCulture);
+      localizedResources[ResourceKey.RES_EDIT_GRAPH_TEXT]= resx.GetString("RES_EDIT_GRAPH_TEXT", currentCulture);
+    }
+
+    public override FrameworkElement CreateRootMenuView(IRootMenuViewModel viewModel)
+    {
+      var navItemView = new RootMenuView(viewModel);
+      return navItemView;
+    }
+
+    public override FrameworkElement CreateRootMenuItemView(IMenuItemViewModel viewModel)
+    {
+      return new RootMenuItemView(viewModel);
+    }
+
+    public override FrameworkElement CreateUidLayoutView(IMenuLayoutViewModel viewModel)
+    {
+      var layoutView = new UidLayoutView(viewModel);
+      return layoutView;
+    }
+
+    public override FrameworkElement CreateInLayoutMenuView(IInLayoutMenuViewModel viewModel)
+    {
+      var navItemView = new InLayoutMenuView(viewModel);
+      return navItemView;
+    }
+
+    public override FrameworkElement CreateInLayoutMenuItemView(IMenuItemViewModel viewModel)
+    {
+      return new InLayoutMenuItemView(viewModel);
+    }
+
+    public override FrameworkElement CreateUidPluginView(IPluginViewModel viewModel)
+    {
+      var view = new PluginView(viewModel);
+      return view;
+    }
+
+    public override FrameworkElement CreateUidImageView(IImageViewModel viewModel)
+    {
+      var navImageView = new ImageView(viewModel);
+      return navImageView;
+    }
+
+    public override FrameworkElement CreateUidTextView(ITextViewModel viewModel)
+    {
+      var textView = new TextView(viewModel);
+      return textView;
+    }
+
+    /// <summary>
+    /// Unlike the other factory methods, a tab view is built from layout settings alone and is
+    /// returned as ITabView.
+    /// </summary>
+    public override ITabView CreateUidTabView(UidLayoutSettings layoutSettings)
+    {
+      return new TabView(layoutSettings);
+    }
+
+    public override FrameworkElement CreateUidPageView(IPageViewModel viewModel)
+    {
+      var pageView = new PageView(viewModel);
+      return pageView;
+    }
+
+    public override FrameworkElement CreateUidGroupView(IMenuLayoutViewModel viewModel)
+    {
+      var groupView = new GroupView(viewModel);
+      return groupView;
+    }
+
+    /// <summary>
+    /// Picks the chart view class by chart type. Returns null for a chart type not listed, so
+    /// callers must handle a missing view.
+    /// </summary>
+    public override FrameworkElement CreateUidChartView(IChartViewModel viewModel)
+    {
+      // Assembly.Load throws FileNotFoundException if Fdi.Ui.View.SyncFusion cannot be found
+      // beside the application, even for a chart type that returns null.
+      var executingAssembly = Assembly.Load("Fdi.Ui.View.SyncFusion");
+
+      switch (viewModel.Type)
+      {
+        case Fdi.Ui.DataModel.ChartTypeT.Line2d:
+        case Fdi.Ui.DataModel.ChartTypeT.Area2d:
+        case Fdi.Ui.DataModel.ChartTypeT.Scatter2d:
+          // The type name is a string; if the class is renamed, GetType returns null and
+          // CreateInstance throws ArgumentNullException. The view needs a public constructor that
+          // takes this view model.
+          return Activator.CreateInstance(executingAssembly.GetType("Fdi.Ui.View.SyncFusion.Chart.ChartView"), viewModel) as FrameworkElement;
+        case Fdi.Ui.DataModel.ChartTypeT.Dial:
+          return Activator.CreateInstance(executingAssembly.GetType("Fdi.Ui.View.SyncFusion.Chart.GaugeView"), viewModel) as FrameworkElement;
+        case Fdi.Ui.DataModel.ChartTypeT.Bar2d:
+        case Fdi.Ui.DataModel.ChartTypeT.Bar3d:
+          return Activator.CreateInstance(executingAssembly.GetType("Fdi.Ui.View.SyncFusion.Chart.BarChartView"), viewModel) as FrameworkElement;
+        default:
+          return null;
+      }
+    }
+
+    /// <summary>
+    /// Every graph uses the same view; this has the same load and type-name rules as the chart
+    /// views.
+    /// </summary>
+    public override FrameworkElement CreateUidGraphView(IGraphViewModel viewModel)
+    {
+      var executingAssembly = Assembly.Load("Fdi.Ui.View.SyncFusion");
+      return Activator.CreateInstance(executingAssembly.GetType("Fdi.Ui.View.SyncFusion.Graph.GraphView"), viewModel) as FrameworkElement;
+    }
+
+    public override FrameworkElement CreateUidParameterView(IParameterViewModelBase viewModel)
+    {
+      var parameterView = new ParameterView(viewModel);
+      return parameterView;
+    }
+
+    public override FrameworkElement CreateUidTableView(ITableViewModel viewModel)
+    {
+      var tableView = new TableView(viewModel);
+      return tableView;
+    }
+    public override FrameworkElement CreateUidTableItemView(IViewModelBase viewModel)
+    {
+      var tableItemView = new TableItemView(viewModel);
+      return tableItemView;
+    }
+
+    public override FrameworkElement CreateUidGridView(IGridViewModel viewModel)
+    {
+      var gridView = new GridView(viewModel);
+      return gridView;
+    }
+
+    public override FrameworkElement CreateUidActionView(IActionViewModel viewModel)
+    {
+      var actionView = new ActionButtonView(viewModel);
+      return actionView;
+    }
+
+    public override FrameworkElement CreateUidWindowButtonView(IWindowButtonViewModel viewModel)
+    {
+      var windowButtonView = new WindowButtonView(viewModel);
+      return windowButtonView;
+    }
+
+    public override FrameworkElement CreateUidActionAreaView(IUipActionAreaViewModel viewModel)
+    {
+      var actionAreaView = new UipActionAreaView(viewModel);
+      return actionAreaView;
+    }
+
+    public override FrameworkElement CreatePendingActionView(IPendingActionViewModel viewModel)
+    {
+      var pendingActionView = new PendingActionView(viewModel);
+      return pendingActionView;
+    }
+
+    public override FrameworkElement CreateSingleLayoutItemWindowView(ISingleLayoutItemWindowViewModel viewModel)
+    {
+      var singleLayoutItemWindowView = new SingleLayoutItemWindowView(viewModel);
+      return singleLayoutItemWindowView;
+    }
+  }
+}
