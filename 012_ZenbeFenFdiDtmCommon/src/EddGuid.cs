@@ -101,6 +101,12 @@ namespace ZenbeFen.FdiDtm.Common
             _IdentifierBytes = bytes.ToArray();
         }
 
+        /// <summary> Creates an EasyIdentifier without core and package version (used for licence checks)</summary>
+        public EddGuid(int manufacturer, int deviceType, int eddGuidVersion, EddGuidType eddGuidType, CommunicationProtocol protocol)
+            : this(manufacturer, deviceType, eddGuidVersion, eddGuidType, protocol, 0, 0)
+        {
+        }
+
         /// <summary>
         ///     Creates a device type EDD GUID for a given device type and EDD GUID type.
         /// </summary>

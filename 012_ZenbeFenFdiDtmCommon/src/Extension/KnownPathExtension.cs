@@ -27,7 +27,7 @@ namespace ZenbeFen.FdiDtm.Common.Extension
       {
         string dtmSpecificPart = dtmRootPath.Substring(dtmSpecificPartStart, dtmRootPath.Length - dtmSpecificPartStart);
 
-        dtmDataPath = Path.Combine(KnownPath.DefaultDtmDataPath, dtmSpecificPart);
+        dtmDataPath = Path.Combine(KnownPath.DtmDataPathCommonPart, dtmSpecificPart);
       }
       return dtmDataPath;
     }
