@@ -80,7 +80,7 @@ namespace ZenbeFen.iDtm.Commands
                 var deviceType = packageInfo.Catalog.DeviceTypes[0];
                 var communicationProtocol = PackageParser.FindSupportedCommunicationProtocol(deviceType.Interfaces);
 
-                if (communicationProtocol == CommunicationProtocol.None)
+                if (communicationProtocol == CommunicationProtocol.Unknown)
                 {
                     SetResultAsFailed(package, IDtmError.CommunicationProtocolNotFound);
                 }

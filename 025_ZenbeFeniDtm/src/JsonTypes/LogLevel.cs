@@ -9,6 +9,7 @@ namespace ZenbeFen.iDtm.JsonTypes
         Error = 0,
         Warn,
         Info,
-        Debug
+        Debug,
+        Release
     }
 }

@@ -1,7 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
 using ZenbeFen.FdiDtm.Common;
-using ZenbeFen.iDtm.CatalogManagement.DeviceTypeSet;
+using static ZenbeFen.iDtm.CatalogManagement.DeviceTypeSet;
+using DeviceType = ZenbeFen.iDtm.CatalogManagement.DeviceTypeSet.DeviceType;
 
 namespace ZenbeFen.iDtm.PackageManagement
 {

@@ -5,7 +5,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using ZenbeFen.FdiDtm.Common;
 using ZenbeFen.iDtm.CatalogManagement;
-using ZenbeFen.iDtm.CatalogManagement.DeviceTypeSet;
+using static ZenbeFen.iDtm.CatalogManagement.DeviceTypeSet;
 using Uip = ZenbeFen.iDtm.CatalogManagement.DeviceTypeSet.Uip;
 using UipVariant = ZenbeFen.iDtm.CatalogManagement.DeviceTypeSet.UipVariant;
 

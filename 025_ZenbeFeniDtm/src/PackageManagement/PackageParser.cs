@@ -6,15 +6,15 @@ using System.IO.Packaging;
 using System.Linq;
 using ZenbeFen.FdiDtm.Common;
 using ZenbeFen.FdiDtm.Common.Extensions;
-using ZenbeFen.idtm.CatalogManagement;
-using ZenbeFen.idtm.CatalogManagement.DeviceTypeSet;
+using ZenbeFen.iDtm.CatalogManagement;
+using static ZenbeFen.iDtm.CatalogManagement.DeviceTypeSet;
 using DeviceTypes = ZenbeFen.FdiDtm.Common;
-using DeviceType = ZenbeFen.idtm.CatalogManagement.DeviceTypeSet.DeviceType;
-using CommunicationInterface = ZenbeFen.idtm.CatalogManagement.DeviceTypeSet.CommunicationInterface;
-using Document = ZenbeFen.idtm.CatalogManagement.DeviceTypeSet.Document;
-using DocumentType = ZenbeFen.idtm.CatalogManagement.DocumentType;
+using DeviceType = ZenbeFen.iDtm.CatalogManagement.DeviceTypeSet.DeviceType;
+using CommunicationInterface = ZenbeFen.iDtm.CatalogManagement.DeviceTypeSet.CommunicationInterface;
+using Document = ZenbeFen.iDtm.CatalogManagement.DeviceTypeSet.Document;
+using DocumentType = ZenbeFen.iDtm.CatalogManagement.DocumentType;
 
-namespace ZenbeFen.idtm.PackageManagement
+namespace ZenbeFen.iDtm.PackageManagement
 {
     /// <summary>
     /// Opens a device package read-only, resolves the relationship IDs in its catalog to part
@@ -28,7 +28,7 @@ namespace ZenbeFen.idtm.PackageManagement
         /// Passed unchanged into every EddGuid built for a device type.
         /// </summary>
         private readonly int _EddGuidVersion;
-        private readonly ILoggerFacade _Logger;
+        private readonly ParserLogger _Logger;
         private PackageInfo _PackageInfo;
         private List<PackageRelationship> _CatalogImages;
         private List<PackageRelationship> _CatalogEdds;
@@ -36,7 +36,7 @@ namespace ZenbeFen.idtm.PackageManagement
         private List<PackageRelationship> _CatalogProtocolSupportedFiles;
         private List<PackageRelationship> _PackageUips;
 
-        public PackageParser(string packagePath, int eddGuidVersion, ILoggerFacade logger)
+        public PackageParser(string packagePath, int eddGuidVersion, ParserLogger logger)
         {
             _PackagePath = packagePath;
             _EddGuidVersion = eddGuidVersion;
@@ -426,6 +426,10 @@ namespace ZenbeFen.idtm.PackageManagement
             deviceType.DeviceRevisionOrigins = deviceTypeXml.SupportedDeviceRevisions;
             deviceType.DeviceRevisions = packageDeviceRevisions.Select(x => x.Revision).ToList();
             deviceType.DeviceRevisionVersions = packageDeviceRevisions.Select(x => x.Version).ToList();
+            // CommandAdd stores these rows; a catalog without ListOfSupportedUips gives an empty list.
+            deviceType.SupportedUips = (deviceTypeXml.SupportedUips ?? new List<DeviceTypes.SupportedUip>())
+                .Select(x => new DeviceTypeSet.SupportedUip { UipGuid = x.UipGuid, Name = x.Name, Optional = x.Optional, Version = x.Version })
+                .ToList();
 
             ParseImages(deviceTypeXml, deviceType);
             ParseDocuments(deviceTypeXml, deviceType);
