@@ -15,6 +15,14 @@ namespace ZenbeFen.DtmManager.Interfaces
 
         ReadOnly = 1,
 
-        UsePassword = 2
+        UsePassword = 2,
+
+        /// <summary>
+        /// The catalog database is encrypted, so every way of opening it uses the password. ReadOnlyCache holds no
+        /// ReadOnly bit: the data access service starts with it and falls back to read-only.
+        /// </summary>
+        Defaults = UsePassword,
+        ReadOnlyCache = UsePassword,
+        WithoutCache = UsePassword
     }
 }

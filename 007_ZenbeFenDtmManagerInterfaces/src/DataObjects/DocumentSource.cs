@@ -9,6 +9,19 @@ namespace ZenbeFen.DtmManager.Interfaces.DataObjects
         Documents,
         CommunicationProfileSupportFiles,
         Images,
-        ManufacturerImage
+        ManufacturerImage,
+
+        // Names the package parser and the migration give the sources.
+        CatalogRelationshipImages = Images,
+        CatalogRelationshipDocumentation = Documents,
+        CatalogRelationshipProtocolSupportFiles = CommunicationProfileSupportFiles,
+        CatalogElementManufacturerImage = ManufacturerImage,
+        FovImage,
+        WellKnownPath,
+        InPackage,
+        FileSystem,
+        Project,
+        Device,
+        Library
     }
 }

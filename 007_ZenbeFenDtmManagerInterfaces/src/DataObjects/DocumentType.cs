@@ -10,6 +10,16 @@ namespace ZenbeFen.DtmManager.Interfaces.DataObjects
         PDF,
         TXT,
         GSD,
-        XML
+        XML,
+
+        /// <summary>
+        /// A file of another type.
+        /// </summary>
+        Other,
+
+        /// <summary>
+        /// A protocol support file.
+        /// </summary>
+        Support
     }
 }

@@ -9,6 +9,11 @@ namespace ZenbeFen.DtmManager.Interfaces.DataObjects
         IconOnly,
         ShowImage,
         ShowText,
-        Execute
+        Execute,
+
+        // Names the attachments view uses for the stored actions.
+        EXECUTABLE = Execute,
+        TEXT = ShowText,
+        HANDLED_BY_WINDOWS
     }
 }

@@ -13,6 +13,15 @@ namespace ZenbeFen.DtmManager.Interfaces.DataObjects
 
         Broken,
 
-        InvalidStructure
+        InvalidStructure,
+
+        // Results of reading a package.
+        ValidNotImported = Valid,
+        InvalidPackage = Invalid,
+        NotAnEddPackage = InvalidStructure,
+        ParseError = Broken,
+        UnknownArchiveError,
+        Success,
+        WithErrors
     }
 }

@@ -9,6 +9,9 @@ namespace ZenbeFen.DtmManager.Interfaces.Services
     public enum FindConflictsOptions
     {
         Default = 0,
-        SkipSignatureAndCertificate = 1
+        SkipSignatureAndCertificate = 1,
+
+        None = Default,
+        OnlyCriticalConflicts = SkipSignatureAndCertificate
     }
 }

@@ -15,6 +15,15 @@ namespace ZenbeFen.DtmManager.Interfaces.Services
 
         RegistrationCertMissing,
 
-        SignatureAndRegistrationCertInvalid
+        SignatureAndRegistrationCertInvalid,
+
+        // What fixing a conflict does.
+        Update,
+        RemoveUip,
+        RemoveOldPackageVersion,
+        RemoveEntireContainer,
+        RemoveIfNotCertified,
+        RemoveUnsignedUncertifiedContainer,
+        SaveChangesConflict
     }
 }

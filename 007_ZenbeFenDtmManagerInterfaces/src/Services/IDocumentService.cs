@@ -1,6 +1,6 @@
 namespace ZenbeFen.DtmManager.Interfaces.Services
 {
-    using ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
+    using static ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
     using ZenbeFen.DtmManager.Interfaces.TransferObjects;
     using System.Collections.Generic;
 

@@ -1,7 +1,7 @@
 namespace ZenbeFen.DtmManager.Interfaces.Services
 {
     using ZenbeFen.DtmManager.Interfaces.DataObjects;
-    using ZenbeFen.DtmManager.Interfaces.DataObjects.DataContainer.DeviceTypeSet;
+    using static ZenbeFen.DtmManager.Interfaces.DataObjects.DataContainer.DeviceTypeSet;
 
     /// <summary>
     /// Finds conflicts between a package and installed content.

@@ -24,6 +24,16 @@ namespace ZenbeFen.DtmManager.Interfaces.Services
 
         MissingSchemaVersion = 128,
 
-        MissingVersion = 256
+        MissingVersion = 256,
+
+        // Names the licence reader and service use.
+        LicenseFileValid = ParsedOk,
+        LicenseFileInvalid = FileIsBroken,
+        LicenseFileInvalidVersionMissing = MissingVersion,
+        LicenseFileInvalidSchemaVersionMissing = MissingSchemaVersion,
+        LicenseFileInvalidSchemaVersionNotSupported = UnsupportedSchemaVersion,
+        LicenseFileContainsInvalidManufacturer = SomeManufacturersAreInvalid,
+        LicenseFileContainsInvalidDeviceType = SomeDeviceTypesAreInvalid,
+        LicenseFileContainsDeviceTypesWithInvalidSignature = DeviceTypeSignatureIsInvalid
     }
 }

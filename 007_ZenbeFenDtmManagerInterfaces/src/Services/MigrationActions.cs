@@ -9,6 +9,9 @@ namespace ZenbeFen.DtmManager.Interfaces.Services
     public enum MigrationActions
     {
         UpgradeDatabase = 1,
-        ImportPackagesAndLicenses = 2
+        ImportPackagesAndLicenses = 2,
+
+        CopyResources = ImportPackagesAndLicenses,
+        Migrate = UpgradeDatabase | ImportPackagesAndLicenses
     }
 }

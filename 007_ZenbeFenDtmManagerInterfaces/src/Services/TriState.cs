@@ -7,6 +7,15 @@ namespace ZenbeFen.DtmManager.Interfaces.Services
     {
         Unknown = 0,
         Allow,
-        Deny
+        Deny,
+
+        // Names the conflict questions and the import view use: unanswered, yes, no.
+        Empty = Unknown,
+        None = Unknown,
+        NotSelected = Unknown,
+        True = Allow,
+        Selected = Allow,
+        False = Deny,
+        Neither = Deny
     }
 }

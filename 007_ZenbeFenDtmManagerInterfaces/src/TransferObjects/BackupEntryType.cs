@@ -15,6 +15,17 @@ namespace ZenbeFen.DtmManager.Interfaces.TransferObjects
 
         BralaTias,
 
-        Licenses
+        Licenses,
+
+        // Entries of a session file.
+        DataBase = Database,
+        UipStorage = UipsStorage,
+        CatalogStorage = BralaTiasStorage,
+        CatalogPath,
+        UipRepositoryPath,
+        DevicePkgs = BralaTias,
+        Package = Uips,
+        LicenseInfo = Licenses,
+        LicenseDeviceTypeStorage
     }
 }

@@ -28,6 +28,23 @@ namespace ZenbeFen.DtmManager.Interfaces.TransferObjects
 
         UpgradeError = 512,
 
-        HasErrorDetails = 1024
+        HasErrorDetails = 1024,
+
+        // Names the backup service and the session views use.
+        Success = Ok,
+        Failure = Error,
+        Cancel = Canceled,
+        Message = HasErrorDetails,
+        ErrorDetails = HasErrorDetails,
+        Error_FilesInUse = Locked,
+        FileIsLocked = Locked,
+        RestoreFileIsLocked = Locked,
+        Error_NotEnoughUipSettings = InvalidUipsSettings,
+        ConfigurationIsInvalid = InvalidUipsSettings,
+        Fail_DbError = DatabaseError,
+        Fail_PackageInvalid = InvalidBackupStructure,
+        Fail_PackageWrong = InvalidBackupVersion,
+        Fail_Upgrade = UpgradeError,
+        ImportFailed = 2048
     }
 }

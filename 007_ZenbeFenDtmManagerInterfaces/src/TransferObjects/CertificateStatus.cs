@@ -9,6 +9,15 @@ namespace ZenbeFen.DtmManager.Interfaces.TransferObjects
 
         Invalid,
 
-        Valid
+        Valid,
+
+        // Results of the registration certificate check.
+        Ok = Valid,
+        Verified = Valid,
+        Error = Invalid,
+        NotPresent,
+        Missing = NotPresent,
+        MissingCertificate = NotPresent,
+        CertificateExists
     }
 }

@@ -11,6 +11,14 @@ namespace ZenbeFen.DtmManager.Interfaces.TransferObjects
 
         Invalid,
 
-        NewerVersionAlreadyExists
+        NewerVersionAlreadyExists,
+
+        // Results of reading a licence file before its import.
+        New = ReadyForImport,
+        Valid = ReadyForImport,
+        Newer = ReadyForImport,
+        ImportOlderVersion,
+        LicenseFileBroken = Invalid,
+        NewerLicenseVersionAlreadyPresent = NewerVersionAlreadyExists
     }
 }

@@ -9,6 +9,11 @@ namespace ZenbeFen.DtmManager.Interfaces.TransferObjects
 
         Invalid,
 
-        Valid
+        Valid,
+
+        // Results of the package signature check.
+        Verified = Valid,
+        Error = Invalid,
+        UnknownSigner
     }
 }

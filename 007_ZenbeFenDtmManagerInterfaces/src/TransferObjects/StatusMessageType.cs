@@ -31,6 +31,17 @@ namespace ZenbeFen.DtmManager.Interfaces.TransferObjects
 
         SessionImported,
 
-        CompatibilityWithFdiIsNotGuaranteed
+        CompatibilityWithFdiIsNotGuaranteed,
+
+        // Severities and messages of the status bar.
+        Success,
+        Warning,
+        Error,
+        FatalError,
+        LicenseImported = LicensesImported,
+        NoRegistrationCert,
+        UIPNotAvailable,
+        ImportUpdateDeviceCatalog,
+        ImportedListedOnBralaTia
     }
 }
