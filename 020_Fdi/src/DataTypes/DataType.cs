@@ -141,5 +141,16 @@ namespace Fdi.DataTypes
         /// </summary>
         [EnumMember]
         LocalizedText = 21,
+
+        // Names the web backend (Fdi.Ui.Web.Backend) uses for the types above. They carry no
+        // [EnumMember], so data contracts keep the names above.
+        None = Null,
+        Integer = Int,
+        UInteger = UInt,
+        ByteString = Binary,
+        Enum = Enumerator,
+        AccessRightsValue = AccessRights,
+        EuInfo = EngineeringUnit,
+        LocalizedTextValue = LocalizedText,
     }
 }

@@ -111,5 +111,10 @@ namespace Fdi.DeviceAccess
         /// </summary>
         [EnumMember]
         OptionNames = 122,
+
+        /// <summary>
+        /// The name the web backend (Fdi.Ui.Web.Backend) uses for <see cref="None"/>.
+        /// </summary>
+        NONE = None,
     }
 }

@@ -156,5 +156,35 @@ namespace Fdi.DeviceAccess
 
         [EnumMember]
         Bad_DependentValueChanged = 0x80E30000,
+
+        // Names the web backend (Fdi.Ui.Web.Backend) uses for the codes above. They carry no
+        // [EnumMember], so data contracts keep the names above.
+        Ok = Good,
+        BadFailure = Bad,
+        BadUnexpectedError = Bad_UnexpectedError,
+        BadUserAccessDenied = Bad_UserAccessDenied,
+        BadTooManyOperations = Bad_TooManyOperations,
+        BadInvalidState = Bad_InvalidState,
+        BadOutOfRange = Bad_OutOfRange,
+        BadNodeIdInvalid = Bad_NodeInvalid,
+        BadSubscriptionIdInvalid = Bad_SubscriptionIdInvalid,
+        BadMaxAgeInvalid = Bad_MaxAgeInvalid,
+        BadNothingToDo = Bad_NothingToDo,
+        BadNotSupported = Bad_NotSupported,
+        BadRequestCancelledByRequest = Bad_RequestCancelled,
+        BadOutOfService = Bad_OutOfService,
+        BadRequestTimeout = Bad_Timeout,
+        BadTooManySubscriptions = Bad_TooManySubscriptions,
+        BadTypeMismatch = Bad_TypeMismatch,
+
+        /// <summary>
+        /// A request argument is invalid.
+        /// </summary>
+        [EnumMember]
+        BadInvalidArgument = 0x80AB0000,
+
+        // The web backend's general failure and bad-request codes.
+        E_FAIL = Bad_UnexpectedError,
+        E_BAD_PARAMETER = BadInvalidArgument,
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using Fdi.DataTypes;
 using Fdi.DeviceAccess;
+using Fdi.Ui.Web.Backend.Exceptions;
 using Fdi.Ui.Web.Backend.Extensions.Json;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
