@@ -13,6 +13,11 @@ namespace ZenbeFen.DtmManager.Infrastructure
     {
         Strong,
         Weak,
+
+        /// <summary>
+        /// Held like Strong.
+        /// </summary>
+        PassForward,
     }
 
 

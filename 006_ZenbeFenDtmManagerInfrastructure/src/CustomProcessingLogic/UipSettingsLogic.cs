@@ -102,14 +102,14 @@ namespace ZenbeFen.DtmManager.Infrastructure.CustomProcessingLogic
 
             // A plain name is treated as a local account; IsDomainAccountUsed keeps its previous
             // value on this path.
-            AccountSource = Environment.MachineName;
+            AccountSource = System.Environment.MachineName;
         }
 
         private bool IsAccountSourceAsMachineName()
         {
             // A source equal to the machine name, ignoring case, means a local account rather than
             // a domain account.
-            return AccountSource.Equals(Environment.MachineName, StringComparison.CurrentCultureIgnoreCase);
+            return AccountSource.Equals(System.Environment.MachineName, StringComparison.CurrentCultureIgnoreCase);
         }
     }
 }

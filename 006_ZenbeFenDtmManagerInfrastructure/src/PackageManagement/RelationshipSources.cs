@@ -23,5 +23,14 @@ namespace ZenbeFen.DtmManager.Infrastructure.PackageManagement
         /// Same URI as AttachmentProtocol, so the two cannot be told apart.
         /// </summary>
         public const string ProtocolSupportedFile = "http://fdi-cooperation.com/2010/relationships/attachment-protocol";
+
+        // The names the package parser uses.
+        public const string Catalog = PackageCatalog;
+
+        public const string AttachmentImage = AttachmentDeviceImage;
+
+        public const string AttachmentDocu = AttachmentDocumentation;
+
+        public const string AttachmentRegistrationCert = RegistrationCert;
     }
 }

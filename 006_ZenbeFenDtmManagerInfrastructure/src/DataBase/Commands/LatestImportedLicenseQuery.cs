@@ -5,7 +5,7 @@ using System.Dynamic;
 using Dapper;
 
 using ZenbeFen.DtmManager.Interfaces;
-using ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
+using static ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
 
 namespace ZenbeFen.DtmManager.Infrastructure.DataBase.Commands
 {

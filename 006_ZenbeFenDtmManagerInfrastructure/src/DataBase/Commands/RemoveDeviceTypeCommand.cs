@@ -4,7 +4,7 @@ using System.Linq;
 using Dapper;
 
 using ZenbeFen.DtmManager.Interfaces;
-using ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
+using static ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
 
 namespace ZenbeFen.DtmManager.Infrastructure.DataBase.Commands
 {
@@ -12,7 +12,7 @@ namespace ZenbeFen.DtmManager.Infrastructure.DataBase.Commands
     /// Removes one device type and its dependent rows, and removes the package and unused
     /// assemblies when nothing else refers to them.
     /// </summary>
-    public class RemoveDeviceTypeCommand : IDbCommand
+    public class RemoveDeviceTypeCommand : ZenbeFen.DtmManager.Interfaces.IDbCommand
     {
         private readonly DeviceType.Columns _DeviceType;
 

@@ -1,6 +1,6 @@
 using System;
 
-namespace ZenbeFen.idtm.PackageManagement
+namespace ZenbeFen.DtmManager.Infrastructure
 {
     /// <summary>
     /// The base of this tool's package errors. Catching it catches all the types below.
@@ -49,28 +49,5 @@ namespace ZenbeFen.idtm.PackageManagement
         { }
     }
 
-    public class BrokenCatalogException : DtmException
-    {
-        /// <summary>
-        /// The message is null, so the base supplies a default one and the real detail is only in
-        /// InnerException.
-        /// </summary>
-        public BrokenCatalogException(Exception exception)
-            : base(null, exception)
-        { }
-    }
-
-    public class PackageLockedException : DtmException
-    {
-        public readonly string Cause = null;
-
-        /// <summary>
-        /// Cause carries the reason. The message stays the default one.
-        /// </summary>
-        public PackageLockedException(string cause = null)
-            : base(null, null)
-        {
-            Cause = cause;
-        }
-    }
+    // BrokenCatalogException and PackageLockedException: the copies in this part (own files) are built.
 }
