@@ -3,7 +3,7 @@ using System.Data;
 using Dapper;
 
 using ZenbeFen.DtmManager.DataAccess.Repositories.BaseRepositories;
-using ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
+using static ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
 using System.Collections.Generic;
 using System.Linq;
 using ZenbeFen.DtmManager.Infrastructure.DataBase;

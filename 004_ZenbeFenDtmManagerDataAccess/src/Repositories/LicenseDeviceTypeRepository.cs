@@ -3,7 +3,7 @@ using System.Data;
 using System.Linq;
 using ZenbeFen.DtmManager.DataAccess.Repositories.BaseRepositories;
 using ZenbeFen.DtmManager.Infrastructure.DataBase;
-using ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
+using static ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
 using ZenbeFen.DtmManager.Interfaces.DataObjects.DataContainer;
 using ZenbeFen.DtmManager.Interfaces.Repositories;
 using Dapper;

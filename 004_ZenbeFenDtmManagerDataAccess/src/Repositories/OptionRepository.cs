@@ -1,7 +1,7 @@
 using System.Data;
 using ZenbeFen.DtmManager.DataAccess.Repositories.BaseRepositories;
 using ZenbeFen.DtmManager.Infrastructure.DataBase;
-using ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
+using static ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
 using ZenbeFen.DtmManager.Interfaces.Repositories;
 using Dapper;
 

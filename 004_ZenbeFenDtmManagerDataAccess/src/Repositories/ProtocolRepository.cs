@@ -1,7 +1,7 @@
 using System.Data;
 using System.Linq;
 using ZenbeFen.DtmManager.DataAccess.Repositories.BaseRepositories;
-using ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
+using static ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
 using ZenbeFen.DtmManager.Interfaces.Repositories;
 
 namespace ZenbeFen.DtmManager.DataAccess.Repositories

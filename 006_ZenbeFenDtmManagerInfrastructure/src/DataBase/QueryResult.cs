@@ -16,6 +16,6 @@ namespace ZenbeFen.DtmManager.Infrastructure.DataBase
         }
 
         public string Sql { get { return _Result.Item1; } }
-        public dynamic Param { get { return _Result.Item2; } }
+        public object Param { get { return _Result.Item2; } }
     }
 }
