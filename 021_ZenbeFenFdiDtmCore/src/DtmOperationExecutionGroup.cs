@@ -12,9 +12,9 @@ namespace ZenbeFen.FdiDtm.Core
         /// <inheritdoc cref="DtmOperationExecutionGroup"/>
         /// </summary>
         /// <param name="name">Name of the thread group, it should be unique and not equal to any existing group.</param>
-        /// <param name="executionType">Execution mode.</param>
+        /// <param name="executionType">Execution mode; by default <see cref="DtmOperationExecutionType.Synchronous"/>.</param>
         /// <param name="threadType">Asynchronous operation capabilities.</param>
-        public DtmOperationExecutionGroup(string name, DtmOperationExecutionType executionType, DtmOperationThreadType threadType = default(DtmOperationThreadType))
+        public DtmOperationExecutionGroup(string name, DtmOperationExecutionType executionType = default(DtmOperationExecutionType), DtmOperationThreadType threadType = default(DtmOperationThreadType))
         {
             // Name must be unique, since the controller looks groups up by name alone.
             Name = name;

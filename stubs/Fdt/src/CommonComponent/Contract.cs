@@ -1,0 +1,39 @@
+// Stands in for: FDT Common Components, Fdt.Dtm.CommonComponent.Contract: what the Common Components give a DTM
+// (its component, runtime information and custom settings).
+namespace Fdt.Dtm.CommonComponent.Contract
+{
+    using System;
+    using Fdt.Dtm.CommonComponent.Contract.Configuration;
+
+    /// <summary>The DTM instance as the Common Components host it.</summary>
+    public interface IDtmComponent
+    {
+        IDtmRuntimeInformation RuntimeInformation { get; }
+        IDtmLogger Logger { get; }
+        IDtmOperationController DtmOperation { get; }
+    }
+
+    /// <summary>Settings the frame gave the DTM.</summary>
+    public interface IDtmRuntimeInformation
+    {
+        Guid DtmSystemTag { get; }
+        string DtmRootPath { get; }
+        IDtmCustomSettings CustomSettings { get; }
+        Guid ActiveDeviceType { get; }
+        ITypeConfiguration GetDeviceType(Guid deviceTypeId);
+    }
+
+    /// <summary>DTM-specific settings, among them the init data (a JSON text).</summary>
+    public interface IDtmCustomSettings
+    {
+        string DtmInitData { get; }
+    }
+}
+
+namespace Fdt.Dtm.CommonComponent.Contract.Configuration
+{
+    /// <summary>A device type a DTM supports.</summary>
+    public interface ITypeConfiguration
+    {
+    }
+}

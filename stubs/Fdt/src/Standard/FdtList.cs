@@ -1,0 +1,47 @@
+// Stands in for: FDT 2 .NET standard, Fdt.FdtList<T> and Fdt.FdtDatatype<T> (the base of FDT data objects).
+namespace Fdt
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Runtime.Serialization;
+
+    /// <summary>List of FDT data objects.</summary>
+    [CollectionDataContract]
+    [Serializable]
+    public class FdtList<T> : List<T>
+    {
+        public FdtList()
+        {
+        }
+
+        public FdtList(IEnumerable<T> items)
+            : base(items)
+        {
+        }
+    }
+
+    /// <summary>Base of FDT data objects: a data contract that can copy itself.</summary>
+    [DataContract]
+    [Serializable]
+    public abstract class FdtDatatype<T> : ICloneable
+        where T : FdtDatatype<T>
+    {
+        /// <summary>A deep copy, made by a serialization round trip of the object's runtime type.</summary>
+        public virtual T Clone()
+        {
+            var serializer = new DataContractSerializer(GetType());
+            using (var stream = new MemoryStream())
+            {
+                serializer.WriteObject(stream, this);
+                stream.Position = 0;
+                return (T)serializer.ReadObject(stream);
+            }
+        }
+
+        object ICloneable.Clone()
+        {
+            return Clone();
+        }
+    }
+}
