@@ -9,6 +9,7 @@ using Fdi.Ui.Web.Backend.Services;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Cors.Infrastructure;
 using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Mvc.ModelBinding;
 using Microsoft.AspNetCore.StaticFiles;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
@@ -32,7 +33,10 @@ namespace Fdi.Ui.Web.Backend
 		}
 		public void ConfigureServices(IServiceCollection services)
 		{
-			services.AddMvc()
+			// The FDI data values carry no validation rules; under Mono, walking into them fails on
+			// DataValue<T>.Value hiding DataValue.Value (ambiguous property), so they are not walked.
+			services.AddMvc(options => options.ModelMetadataDetailsProviders.Add(
+					new SuppressChildValidationMetadataProvider(typeof(Fdi.DataTypes.DataValue))))
 				.AddJsonOptions(setup =>
 				{
 					// Each custom converter is added to MVC's JSON settings so request and

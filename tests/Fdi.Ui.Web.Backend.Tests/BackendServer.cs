@@ -1,0 +1,69 @@
+using System;
+using System.IO;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Fdi.Ui.Web.Backend.Configuration;
+using Fdi.Ui.Web.Backend.Services;
+using Newtonsoft.Json.Linq;
+
+namespace Fdi.Ui.Web.Backend.Tests
+{
+    /// <summary>
+    /// Test helper: starts the backend as the UI engine does (Server.StartOnBackgroundTaskAsync on
+    /// loopback, port 0 = a free one), with HOME in a temporary folder and a UIP page in it.
+    /// </summary>
+    internal sealed class BackendServer : IDisposable
+    {
+        public readonly FakeHost Host = new FakeHost();
+        public readonly JsonRpcService JsonRpc = new JsonRpcService();
+        public readonly WebRequestIdCollection RequestIds = new WebRequestIdCollection();
+        public readonly CancellationTokenSource Stop = new CancellationTokenSource();
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "uipweb-" + Guid.NewGuid().ToString("N"));
+        public readonly HttpClient Client = new HttpClient(new HttpClientHandler { UseProxy = false });
+        public string Address;
+
+        public static async Task<BackendServer> StartAsync(string environment = EnvironmentString.UnitTest)
+        {
+            var server = new BackendServer();
+            Directory.CreateDirectory(server.Folder);
+            Environment.SetEnvironmentVariable("HOME", server.Folder);
+            File.WriteAllText(Path.Combine(server.Folder, "uip.html"), "<html>uip page</html>");
+            var configuration = new UipWebConfiguration
+            {
+                Port = 0,
+                Environment = environment,
+                UipHtmlPath = Path.Combine(server.Folder, "uip.html"),
+            };
+            var h = server.Host;
+            server.Address = await new Server(h, h, server.JsonRpc, h, h, h, h, server.RequestIds)
+                .StartOnBackgroundTaskAsync(configuration, server.Stop.Token);
+            server.Client.BaseAddress = new Uri(server.Address);
+            return server;
+        }
+
+        public async Task<(int status, JToken body)> SendAsync(string verb, string route, object body = null,
+            string transactionId = "t1", string methodName = "test")
+        {
+            var request = new HttpRequestMessage(new HttpMethod(verb), route);
+            if (body != null)
+            {
+                var json = body as string ?? JToken.FromObject(body).ToString();
+                request.Content = new StringContent(json, Encoding.UTF8, "application/json");
+            }
+            if (transactionId != null) request.Headers.Add("transactionId", transactionId);
+            if (methodName != null) request.Headers.Add("methodName", methodName);
+            var response = await Client.SendAsync(request);
+            var text = await response.Content.ReadAsStringAsync();
+            return ((int)response.StatusCode, text.StartsWith("{") || text.StartsWith("[") ? JToken.Parse(text) : new JValue(text));
+        }
+
+        public void Dispose()
+        {
+            Stop.Cancel();
+            Client.Dispose();
+            try { Directory.Delete(Folder, true); } catch (IOException) { }
+        }
+    }
+}

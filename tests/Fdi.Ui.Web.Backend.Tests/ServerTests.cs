@@ -1,0 +1,26 @@
+using System.Net.Http;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace Fdi.Ui.Web.Backend.Tests
+{
+    public class ServerTests
+    {
+        [Fact]
+        public async Task StartsOnLoopbackWithTheHandedInServicesAndStopsOnCancellation()
+        {
+            using (var server = await BackendServer.StartAsync())
+            {
+                Assert.StartsWith("http://127.0.0.1:", server.Address);
+                var (status, body) = await server.SendAsync("GET", "uip/baseproperties/BasePropertyServices/getonlineaccessavailability");
+                Assert.Equal(200, status);
+                Assert.True(body.Value<bool>("available"));
+
+                server.Stop.Cancel();
+                await Task.Delay(1000);
+                await Assert.ThrowsAnyAsync<HttpRequestException>(() =>
+                    server.SendAsync("GET", "uip/baseproperties/BasePropertyServices/getonlineaccessavailability"));
+            }
+        }
+    }
+}
