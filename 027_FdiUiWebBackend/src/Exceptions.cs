@@ -8,14 +8,14 @@ using System;
 namespace Fdi.Ui.Web.Backend.Exceptions
 {
 	/// <summary>
-	/// Base for request errors, carrying both an FDI status and an HTTP status. errorJsonObject
-	/// must not be null, because the message calls ToString on it.
+	/// Base for request errors, carrying both an FDI status and an HTTP status. errorJsonObject is
+	/// null when the argument is absent; the message then shows an empty line for it.
 	/// </summary>
 	internal abstract class FdiWebExceptionBase : Exception
 	{
 		public FdiWebExceptionBase(StatusCode statusCode, int httpStatusCode, string message, JToken errorJsonObject, Exception innerException = null)
 		   : base(message + Environment.NewLine +
-			  $"See on next line the json object that caused the error:{Environment.NewLine}{errorJsonObject.ToString()}{Environment.NewLine}", innerException)
+			  $"See on next line the json object that caused the error:{Environment.NewLine}{errorJsonObject?.ToString()}{Environment.NewLine}", innerException)
 		{
 			StatusCode = statusCode;
 			HttpStatusCode = httpStatusCode;
