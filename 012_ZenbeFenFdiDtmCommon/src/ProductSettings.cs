@@ -7,20 +7,15 @@ namespace ZenbeFen.FdiDtm.Common
 {
     /// <summary>
     /// Loads the decrypted DtmConfiguration element of a product settings file into plain string
-    /// properties; all values stay unparsed strings.
+    /// properties; all values stay unparsed strings. The licence details common to the product settings
+    /// (vendor, name, id, header settings, languages, EDD GUID version, licence key, host application) are
+    /// those of IDtmLicenseV4.
     /// </summary>
-    public sealed class ProductSettings
+    public sealed class ProductSettings : IDtmLicenseV4
     {
         public const string FileName = "ProductSettings.idtml";
 
-        public string DtmVendor { get; set; }
-        public string DtmName { get; set; }
-        public string DtmId { get; set; }
-        public string DtmHeaderSettings { get; set; }
-        public string SupportedLanguages { get; set; }
         public string AllowAllSupportedLanguages { get; set; }
-        public string EddGuidVersion { get; set; }
-        public string HostApplication { get; set; }
         public string DeviceTypeLicense { get; set; }
 
         public static ProductSettings FromFolder(string folderName)
@@ -51,7 +46,9 @@ namespace ZenbeFen.FdiDtm.Common
                 AllowAllSupportedLanguages = GetOptionalAttributeValue(dtmConfig, "AllowAllSupportedLanguages", fileName),
                 EddGuidVersion = GetAttributeValue(dtmConfig, "EddGuidVersion", fileName),
                 HostApplication = GetOptionalAttributeValue(dtmConfig, "HostApplication", fileName),
-                DeviceTypeLicense = GetAttributeValue(dtmConfig, "DeviceTypeLicense", fileName)
+                DeviceTypeLicense = GetAttributeValue(dtmConfig, "DeviceTypeLicense", fileName),
+                // The optional licence public key is stored Base64-encoded and kept as the UTF-8 text it decodes to.
+                LicensePublicKey = DecodeOptional(GetOptionalAttributeValue(dtmConfig, "LicensePublicKey", fileName))
             };
         }
 
@@ -69,6 +66,11 @@ namespace ZenbeFen.FdiDtm.Common
             {
                 throw new InvalidOperationException($"The '{attributeName}' attribute is missing in file '{fileName}'.");
             }
+        }
+
+        private static string DecodeOptional(string base64)
+        {
+            return base64 == null ? null : System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(base64));
         }
 
         private static string GetOptionalAttributeValue(XElement xe, string attributeName, string fileName)

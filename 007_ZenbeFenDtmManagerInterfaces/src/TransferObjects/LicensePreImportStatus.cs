@@ -13,11 +13,11 @@ namespace ZenbeFen.DtmManager.Interfaces.TransferObjects
 
         NewerVersionAlreadyExists,
 
-        // Results of reading a licence file before its import.
+        // Results of reading a licence file before its import: every importable state is ReadyForImport.
         New = ReadyForImport,
         Valid = ReadyForImport,
         Newer = ReadyForImport,
-        ImportOlderVersion,
+        ImportOlderVersion = ReadyForImport,
         LicenseFileBroken = Invalid,
         NewerLicenseVersionAlreadyPresent = NewerVersionAlreadyExists
     }

@@ -1,4 +1,4 @@
-using ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
+using static ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
 using ZenbeFen.DtmManager.Interfaces.TransferObjects;
 
 namespace ZenbeFen.DtmManager.Solutions.MappingProviders

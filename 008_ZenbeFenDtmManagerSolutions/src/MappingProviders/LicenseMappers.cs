@@ -1,5 +1,5 @@
 using ZenbeFen.DtmManager.Environment.CommonExtensions;
-using ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
+using static ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
 using ZenbeFen.DtmManager.Interfaces.DataObjects.DataContainer;
 
 namespace ZenbeFen.DtmManager.Solutions.MappingProviders

@@ -1,5 +1,5 @@
 using System;
-using ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
+using static ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
 using ZenbeFen.DtmManager.Interfaces.TransferObjects;
 
 namespace ZenbeFen.DtmManager.Solutions.MappingProviders

@@ -1,5 +1,5 @@
 using System;
-using ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
+using static ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
 using ZenbeFen.DtmManager.Interfaces.TransferObjects;
 
 namespace ZenbeFen.DtmManager.Solutions.MappingProviders
@@ -25,7 +25,7 @@ namespace ZenbeFen.DtmManager.Solutions.MappingProviders
         {
             dto.Id = entity.Id;
             dto.IsRestricted = entity.Restricted != null;
-            dto.RestrictedValue = entity.Restricted ?? default(bool);
+            dto.RestrictedValue = entity.Restricted ?? default(DateTime);
             dto.Style = ParseUipStyle(entity.UipStyle);
             dto.Version = Version.Parse(entity.UipVersion);
             dto.UipGuid = entity.UipGuid;

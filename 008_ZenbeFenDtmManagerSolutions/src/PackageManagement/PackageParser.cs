@@ -1,7 +1,7 @@
 using ZenbeFen.DtmManager.Environment.Interfaces;
 using ZenbeFen.DtmManager.Infrastructure;
 using ZenbeFen.DtmManager.Interfaces.DataObjects;
-using ZenbeFen.DtmManager.Interfaces.DataObjects.DataContainer.DeviceTypeSet;
+using static ZenbeFen.DtmManager.Interfaces.DataObjects.DataContainer.DeviceTypeSet;
 using ZenbeFen.DtmManager.Interfaces.TransferObjects;
 using ZenbeFen.FdiDtm.Common;
 using ZenbeFen.FdiDtm.Common.Extensions;
@@ -17,6 +17,7 @@ using System.Linq;
 namespace ZenbeFen.DtmManager.Solutions.PackageManagement
 {
     using Common = ZenbeFen.FdiDtm.Common;
+    using RelationshipTypes = ZenbeFen.DtmManager.Infrastructure.PackageManagement.RelationshipSources;
     using DeviceType = ZenbeFen.DtmManager.Interfaces.DataObjects.DataContainer.DeviceTypeSet.DeviceType;
 
     /// <summary>
@@ -62,7 +63,7 @@ namespace ZenbeFen.DtmManager.Solutions.PackageManagement
             {
                 var packageRelationships = package.GetRelationships();
                 // Read catalog
-                var relationship = packageRelationships.FirstOrDefault(r => r.RelationshipType == Common.RelationshipTypes.Catalog);
+                var relationship = packageRelationships.FirstOrDefault(r => r.RelationshipType == RelationshipTypes.Catalog);
                 // A package without a catalog relationship is reported as NotAnEddPackage, not as
                 // a parse error.
                 if (relationship == null)
@@ -113,20 +114,20 @@ namespace ZenbeFen.DtmManager.Solutions.PackageManagement
 
                 // UIP relationships are taken from the package root, while EDDs, images, documents
                 // and protocol files come from the catalog part's own relationships.
-                _PackageUips = packageRelationships.Where(r => r.RelationshipType == Common.RelationshipTypes.Uip).ToList();
+                _PackageUips = packageRelationships.Where(r => r.RelationshipType == RelationshipTypes.Uip).ToList();
 
                 var catalogPartRelationships = catalogPart.GetRelationships();
                 _CatalogEdds =
-                    catalogPartRelationships.Where(r => r.RelationshipType == Common.RelationshipTypes.Edd).ToList();
+                    catalogPartRelationships.Where(r => r.RelationshipType == RelationshipTypes.Edd).ToList();
                 _CatalogImages =
-                    catalogPartRelationships.Where(r => r.RelationshipType == Common.RelationshipTypes.AttachmentImage)
+                    catalogPartRelationships.Where(r => r.RelationshipType == RelationshipTypes.AttachmentImage)
                         .ToList();
                 _CatalogDocuments =
                     catalogPartRelationships.Where(
-                        r => r.RelationshipType == Common.RelationshipTypes.AttachmentDocu).ToList();
+                        r => r.RelationshipType == RelationshipTypes.AttachmentDocu).ToList();
                 _CatalogProtocolSupportedFiles =
                     catalogPartRelationships.Where(
-                        r => r.RelationshipType == Common.RelationshipTypes.AttachmentProtocol).ToList();
+                        r => r.RelationshipType == RelationshipTypes.AttachmentProtocol).ToList();
 
                 // This must run before ParseDeviceTypes. It rewrites the relationship ids held in
                 // the catalog device types, in place, into part URIs or null, and ParseDeviceTypes
@@ -142,8 +143,8 @@ namespace ZenbeFen.DtmManager.Solutions.PackageManagement
                 // Certificate relationships are gathered from both the package root and the
                 // catalog part, and the first one found is used.
                 ParseRegistrationCert(package,
-                    packageRelationships.Where(r => r.RelationshipType == Common.RelationshipTypes.AttachmentRegistrationCert)
-                    .Union(catalogPartRelationships.Where(r => r.RelationshipType == Common.RelationshipTypes.AttachmentRegistrationCert))
+                    packageRelationships.Where(r => r.RelationshipType == RelationshipTypes.AttachmentRegistrationCert)
+                    .Union(catalogPartRelationships.Where(r => r.RelationshipType == RelationshipTypes.AttachmentRegistrationCert))
                     .ToList());
                 return _PackageInfo;
             }

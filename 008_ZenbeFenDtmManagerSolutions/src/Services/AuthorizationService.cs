@@ -6,7 +6,7 @@ using ZenbeFen.DtmManager.Environment.Interfaces;
 using ZenbeFen.DtmManager.Environment.Localization;
 using ZenbeFen.DtmManager.Infrastructure;
 using ZenbeFen.DtmManager.Interfaces;
-using ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables.Option;
+using Columns = ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables.Option.Columns;
 using ZenbeFen.DtmManager.Interfaces.Services;
 
 namespace ZenbeFen.DtmManager.Solutions.Services

@@ -7,7 +7,7 @@ using ZenbeFen.DtmManager.Environment.Localization;
 using ZenbeFen.DtmManager.Infrastructure.Notifications;
 using ZenbeFen.DtmManager.Infrastructure.Validators;
 using ZenbeFen.DtmManager.Interfaces;
-using ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables.Option;
+using Columns = ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables.Option.Columns;
 using ZenbeFen.DtmManager.Interfaces.Services;
 using ZenbeFen.DtmManager.Interfaces.TransferObjects;
 using Ionic.Zip;

@@ -3,7 +3,6 @@ using System.Data.SQLite;
 using ZenbeFen.DtmManager.Environment.Interfaces;
 using ZenbeFen.DtmManager.Interfaces;
 using ZenbeFen.DtmManager.Interfaces.Services;
-using ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Databases;
 
 namespace ZenbeFen.DtmManager.Solutions.Services
 {

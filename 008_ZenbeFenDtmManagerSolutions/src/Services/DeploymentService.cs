@@ -4,10 +4,11 @@ using System.IO;
 using System.Linq;
 using ZenbeFen.DtmManager.Interfaces;
 using ZenbeFen.DtmManager.Interfaces.DataObjects;
-using ZenbeFen.DtmManager.Interfaces.DataObjects.DataContainer.DeviceTypeSet;
+using static ZenbeFen.DtmManager.Interfaces.DataObjects.DataContainer.DeviceTypeSet;
 using ZenbeFen.DtmManager.Interfaces.Services;
 using ZenbeFen.DtmManager.Interfaces.TransferObjects;
 using ZenbeFen.DtmManager.Solutions.PackageManagement;
+using DeviceTypeSet = ZenbeFen.DtmManager.Interfaces.DataObjects.DataContainer.DeviceTypeSet;
 
 namespace ZenbeFen.DtmManager.Solutions.Services
 {

@@ -8,7 +8,7 @@ using ZenbeFen.DtmManager.Environment.CommonExtensions;
 using ZenbeFen.DtmManager.Environment.Interfaces;
 using ZenbeFen.DtmManager.Environment.Localization;
 using ZenbeFen.DtmManager.Interfaces;
-using ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
+using static ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
 using ZenbeFen.DtmManager.Interfaces.Services;
 using ZenbeFen.DtmManager.Interfaces.TransferObjects;
 using ZenbeFen.DtmManager.Infrastructure;
@@ -18,6 +18,7 @@ using ZenbeFen.DtmManager.Solutions.PackageManagement;
 using ZenbeFen.FdiDtm.Common;
 using System.Collections.Generic;
 using Columns = ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables.DeviceType.Columns;
+using CommunicationInterface = ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables.CommunicationInterface;
 
 namespace ZenbeFen.DtmManager.Solutions.Services
 {

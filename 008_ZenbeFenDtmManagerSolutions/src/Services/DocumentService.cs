@@ -1,6 +1,6 @@
 using ZenbeFen.DtmManager.Environment.CommonExtensions;
 using ZenbeFen.DtmManager.Interfaces;
-using ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
+using static ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
 using ZenbeFen.DtmManager.Interfaces.Services;
 using ZenbeFen.DtmManager.Solutions.MappingProviders;
 using System.Collections.Generic;

@@ -3,11 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using ZenbeFen.DtmManager.Environment.Localization;
 using ZenbeFen.DtmManager.Interfaces;
-using ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Columns;
-using ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables.PackageException;
+using Columns = ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables.PackageException.Columns;
 using ZenbeFen.DtmManager.Interfaces.DataObjects;
 using ZenbeFen.DtmManager.Interfaces.Repositories;
-using ZenbeFen.DtmManager.Interfaces.DataObjects.DataContainer.DeviceTypeSet;
+using static ZenbeFen.DtmManager.Interfaces.DataObjects.DataContainer.DeviceTypeSet;
 using ZenbeFen.DtmManager.Interfaces.Services;
 using ZenbeFen.DtmManager.Interfaces.TransferObjects;
 using ZenbeFen.FdiDtm.Common;
@@ -148,7 +147,7 @@ namespace ZenbeFen.DtmManager.Solutions.Services
         private void FindConflicts(Catalog catalog)
         {
             //Cross examination of catalog
-            if (catalog.PackageType != PackageType.FdiPackage)
+            if (catalog.PackageType != PackageType.Device)
             {
                 _Conflicts.Add(new CriticalConflict(LocalizationHelper.L("The package is not supported")));
                 return;
@@ -414,7 +413,7 @@ namespace ZenbeFen.DtmManager.Solutions.Services
                 var uipVariant = uip.UipVariants.FirstOrDefault();
                 if (uipVariant != null)
                 {
-                    if (uipVariant.PlatformId != Platform.X86)
+                    if (uipVariant.PlatformId != Platform.Workstation)
                     {
                         packageDevice.Uips[i] = null;
                         _Conflicts.Add(new WarningConflict(LocalizationHelper.L("The package contains a UIP which is not available for the workstation")));

@@ -299,7 +299,7 @@ namespace ZenbeFen.DtmManager.Solutions.Services
       var protocol = FindProtocol(deviceType.CommunicationInterfaces);
       // A device type without a recognised protocol is not stored, and null tells the caller
       // nothing was inserted.
-      if (protocol == CommunicationProtocol.Nonspecific)
+      if (protocol == CommunicationProtocol.Unknown)
       {
         return null;
       }
@@ -417,14 +417,14 @@ namespace ZenbeFen.DtmManager.Solutions.Services
       List<CommunicationInterface> communicationInterfacesList)
     {
       // The first interface whose profile maps to a specific protocol wins. An empty list, or
-      // profiles that do not parse, give Nonspecific.
-      var result = CommunicationProtocol.Nonspecific;
+      // profiles that do not parse, give Unknown.
+      var result = CommunicationProtocol.Unknown;
       foreach (var communicationInterface in communicationInterfacesList)
       {
         if (Enum.TryParse(communicationInterface.Profile, out CommunicationProfile communicationProfile))
         {
           result = communicationProfile.ToCommunicationProtocol();
-          if (result != CommunicationProtocol.Nonspecific)
+          if (result != CommunicationProtocol.Unknown)
             break;
         }
       }
@@ -747,7 +747,7 @@ namespace ZenbeFen.DtmManager.Solutions.Services
         if (Enum.TryParse(communicationProfileName, out CommunicationProfile communicationProfile))
         {
           var communicationProtocol = communicationProfile.ToCommunicationProtocol();
-          if (communicationProtocol != CommunicationProtocol.Nonspecific)
+          if (communicationProtocol != CommunicationProtocol.Unknown)
           {
             // The protocol row is looked up by the enum name, so the Protocol table must hold a
             // row with that exact name.

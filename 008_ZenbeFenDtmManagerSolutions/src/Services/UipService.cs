@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using ZenbeFen.DtmManager.Infrastructure.CustomProcessingLogic;
 using ZenbeFen.DtmManager.Infrastructure.Validators;
 using ZenbeFen.DtmManager.Interfaces;
-using ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables.Uip;
+using Columns = ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables.Uip.Columns;
 using ZenbeFen.DtmManager.Interfaces.Repositories;
 using ZenbeFen.DtmManager.Interfaces.Services;
 using ZenbeFen.DtmManager.Interfaces.TransferObjects;

@@ -3,7 +3,7 @@ using System.Linq;
 using ZenbeFen.DtmManager.Environment.Interfaces;
 using ZenbeFen.DtmManager.Environment.Localization;
 using ZenbeFen.DtmManager.Interfaces;
-using ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables.WildcardLicense;
+using Columns = ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables.WildcardLicense.Columns;
 using ZenbeFen.DtmManager.Interfaces.Services;
 using ZenbeFen.DtmManager.Interfaces.TransferObjects;
 using ZenbeFen.DtmManager.Solutions.MappingProviders;

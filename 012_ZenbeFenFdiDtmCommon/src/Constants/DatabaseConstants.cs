@@ -30,7 +30,10 @@ namespace ZenbeFen.FdiDtm.Common.Constants
 
         public const int MajorCoreVersion = 1;
 
-        public static readonly System.Version CurrentDbVersion = new System.Version(1, 5);
+        /// <summary>
+        /// The version the catalog migration chain ends at (0.0 → 1.0 → 1.2 → 1.3).
+        /// </summary>
+        public static readonly System.Version CurrentDbVersion = new System.Version(MajorCoreVersion, 3);
 
         #endregion Public constants
 

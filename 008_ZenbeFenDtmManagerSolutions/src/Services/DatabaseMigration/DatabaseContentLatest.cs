@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using ZenbeFen.DtmManager.Interfaces;
 using ZenbeFen.DtmManager.Interfaces.DataObjects;
 using ZenbeFen.DtmManager.Interfaces.DataObjects.DataContainer;
-using ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables.Option;
+using Columns = ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables.Option.Columns;
 
 namespace ZenbeFen.DtmManager.Solutions.Services.DatabaseMigration
 {

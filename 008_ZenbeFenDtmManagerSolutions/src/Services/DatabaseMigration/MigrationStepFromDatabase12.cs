@@ -1,7 +1,7 @@
 using ZenbeFen.DtmManager.Environment.Interfaces;
 using ZenbeFen.DtmManager.Interfaces;
 using ZenbeFen.DtmManager.Interfaces.DataObjects;
-using ZenbeFen.DtmManager.Interfaces.DataObjects.DataContainer.DeviceTypeSet;
+using static ZenbeFen.DtmManager.Interfaces.DataObjects.DataContainer.DeviceTypeSet;
 using ZenbeFen.DtmManager.Interfaces.Services;
 using ZenbeFen.DtmManager.Solutions.PackageManagement;
 using ZenbeFen.DtmManager.Solutions.Services.DatabaseMigration.FromVersion12;
@@ -12,6 +12,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using DeviceType = ZenbeFen.FdiDtm.Common.DeviceType;
+using Uip = ZenbeFen.DtmManager.Interfaces.DataObjects.DataContainer.DeviceTypeSet.Uip;
 
 namespace ZenbeFen.DtmManager.Solutions.Services.DatabaseMigration
 {

@@ -4,6 +4,7 @@ using ZenbeFen.DtmManager.Interfaces.Services;
 using ZenbeFen.DtmManager.Solutions.Services.DatabaseMigration.FromVersion13;
 using ZenbeFen.DtmManager.Solutions.Services.DatabaseMigration.FromVersion13.Mappers;
 using ZenbeFen.FdiDtm.Common;
+using ZenbeFen.FdiDtm.Common.Constants;
 using ZenbeFen.Infrastructure.LightInject;
 
 

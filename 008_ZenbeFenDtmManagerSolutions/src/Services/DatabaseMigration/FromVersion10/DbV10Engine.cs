@@ -162,9 +162,9 @@ namespace ZenbeFen.DtmManager.Solutions.Services.DatabaseMigration.FromVersion10
             {
                 // Profile names are compared as exact, case-sensitive strings against the enum
                 // member names.
-                if (communicationInterface.CommunicationProfileName == CommunicationProfile.ProfileDp.ToString()
+                if (communicationInterface.CommunicationProfileName == CommunicationProfile.profibus_dp.ToString()
                     ||
-                    communicationInterface.CommunicationProfileName == CommunicationProfile.ProfilePa.ToString())
+                    communicationInterface.CommunicationProfileName == CommunicationProfile.profibus_pa.ToString())
                 {
                     var communicationProtocol = (int)CommunicationProtocol.Profibus;
                     deviceTypeType.idProtocol = communicationProtocol;

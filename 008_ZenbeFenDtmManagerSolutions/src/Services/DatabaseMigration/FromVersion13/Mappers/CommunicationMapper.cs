@@ -1,9 +1,11 @@
-using ZenbeFen.DtmManager.Interfaces.DataObjects.DataContainer.DeviceTypeSet;
+using static ZenbeFen.DtmManager.Interfaces.DataObjects.DataContainer.DeviceTypeSet;
 using ZenbeFen.FdiDtm.Common;
 using ZenbeFen.DtmManager.Solutions.Services.DatabaseMigration.FromVersion13.Queries;
 using System;
 using System.Collections.Generic;
-using ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
+using static ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
+using CommunicationProfile = ZenbeFen.FdiDtm.Common.CommunicationProfile;
+using CommunicationInterface = ZenbeFen.DtmManager.Interfaces.DataObjects.DataContainer.DeviceTypeSet.CommunicationInterface;
 
 namespace ZenbeFen.DtmManager.Solutions.Services.DatabaseMigration.FromVersion13.Mappers
 {

@@ -1,4 +1,4 @@
-using ZenbeFen.DtmManager.Interfaces.DataObjects.DataContainer.DeviceTypeSet;
+using static ZenbeFen.DtmManager.Interfaces.DataObjects.DataContainer.DeviceTypeSet;
 using ZenbeFen.DtmManager.Solutions.Services.DatabaseMigration.FromVersion13.Queries;
 using System;
 using System.Collections.Generic;

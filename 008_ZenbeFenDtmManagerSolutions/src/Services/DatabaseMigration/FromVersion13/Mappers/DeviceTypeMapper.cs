@@ -5,11 +5,10 @@ using System.Linq;
 using ZenbeFen.FdiDtm.Common;
 
 using ZenbeFen.DtmManager.Interfaces;
-using ZenbeFen.DtmManager.Interfaces.DataObjects.DataContainer.DeviceTypeSet;
+using static ZenbeFen.DtmManager.Interfaces.DataObjects.DataContainer.DeviceTypeSet;
 using ZenbeFen.DtmManager.Solutions.Services.DatabaseMigration.FromVersion13.Queries;
-using ZenbeFen.DtmManager.Infrastructure.Converters;
-using ZenbeFen.DtmManager.Infrastructure.Entities.DataAccess.Tables;
-using ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
+using static ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
+using DeviceType = ZenbeFen.DtmManager.Interfaces.DataObjects.DataContainer.DeviceTypeSet.DeviceType;
 
 namespace ZenbeFen.DtmManager.Solutions.Services.DatabaseMigration.FromVersion13.Mappers
 {

@@ -1,7 +1,5 @@
-using ZenbeFen.DtmManager.Infrastructure.Extensions;
 using ZenbeFen.DtmManager.Interfaces.DataObjects;
-using ZenbeFen.DtmManager.Interfaces.DataObjects.DataContainer.DeviceTypeSet;
-using ZenbeFen.DtmManager.Interfaces.DataObjects.ExportedData;
+using static ZenbeFen.DtmManager.Interfaces.DataObjects.DataContainer.DeviceTypeSet;
 using ZenbeFen.DtmManager.Solutions.Services.DatabaseMigration.FromVersion13.Queries;
 using System.Collections.Generic;
 

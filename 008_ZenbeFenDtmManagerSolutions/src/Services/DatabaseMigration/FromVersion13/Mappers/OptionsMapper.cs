@@ -1,6 +1,6 @@
 using ZenbeFen.DtmManager.Solutions.Services.DatabaseMigration.FromVersion13.Queries;
 using System.Collections.Generic;
-using ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
+using static ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
 
 namespace ZenbeFen.DtmManager.Solutions.Services.DatabaseMigration.FromVersion13.Mappers
 {

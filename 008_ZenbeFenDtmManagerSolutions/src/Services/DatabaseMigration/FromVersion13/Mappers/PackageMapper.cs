@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using ZenbeFen.DtmManager.Interfaces;
-using ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
+using static ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
 
 namespace ZenbeFen.DtmManager.Solutions.Services.DatabaseMigration.FromVersion13.Mappers
 {
@@ -68,7 +68,7 @@ namespace ZenbeFen.DtmManager.Solutions.Services.DatabaseMigration.FromVersion13
             deviceTypeMapper.Map();
 
             // The package type is always DeviceType, whatever idPackageType holds.
-            var package = new PackageInfo(PackageType.DeviceType, _DbPackage.PackageFileName)
+            var package = new PackageInfo(ZenbeFen.FdiDtm.Common.PackageType.Device, _DbPackage.PackageFileName)
             {
                 Catalog = catalog,
                 SignatureStatus = _DbPackage.SignatureStatus,

@@ -1,4 +1,4 @@
-using ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
+using static ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
 using ZenbeFen.DtmManager.Solutions.Services.DatabaseMigration.FromVersion13.Mappers;
 using ZenbeFen.FdiDtm.Common;
 using System;
