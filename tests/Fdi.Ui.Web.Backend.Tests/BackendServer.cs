@@ -12,7 +12,7 @@ namespace Fdi.Ui.Web.Backend.Tests
 {
     /// <summary>
     /// Test helper: starts the backend as the UI engine does (Server.StartOnBackgroundTaskAsync on
-    /// loopback, port 0 = a free one), with HOME in a temporary folder and a UIP page in it.
+    /// loopback, port 0 = a free one), with HOME in a temporary folder and a UIP page in a folder of its own.
     /// </summary>
     internal sealed class BackendServer : IDisposable
     {
@@ -24,11 +24,24 @@ namespace Fdi.Ui.Web.Backend.Tests
         public readonly HttpClient Client = new HttpClient(new HttpClientHandler { UseProxy = false });
         public string Address;
 
+        /// <summary>
+        /// One HOME for the whole run (ASP.NET Core writes its data protection keys under
+        /// $HOME/.aspnet just after start, and HOME is the process's); removed when the run ends.
+        /// </summary>
+        private static readonly Lazy<string> Home = new Lazy<string>(() =>
+        {
+            var home = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "uipweb-home-" + Guid.NewGuid().ToString("N"))).FullName;
+            EventHandler remove = (s, e) => { try { Directory.Delete(home, true); } catch (IOException) { } };
+            AppDomain.CurrentDomain.DomainUnload += remove;
+            AppDomain.CurrentDomain.ProcessExit += remove;
+            return home;
+        });
+
         public static async Task<BackendServer> StartAsync(string environment = EnvironmentString.UnitTest)
         {
+            Environment.SetEnvironmentVariable("HOME", Home.Value);
             var server = new BackendServer();
             Directory.CreateDirectory(server.Folder);
-            Environment.SetEnvironmentVariable("HOME", server.Folder);
             File.WriteAllText(Path.Combine(server.Folder, "uip.html"), "<html>uip page</html>");
             var configuration = new UipWebConfiguration
             {
