@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using Fdt;
+using Fdt.Dtm.CommonComponent.Contract.DtmOperations;
+using Fdt.Dtm.CommonComponent.Core.Managers;
+using Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations;
+using Xunit;
+
+namespace ZenbeFen.FdiDtm.Core.Tests
+{
+    /// <summary>021's DTM service base starting its operations on the operation controller.</summary>
+    public sealed class DtmServiceOperationTests : IDisposable
+    {
+        private const int Timeout = 5000;
+        private static readonly DtmOperationExecutionGroup Comm = new DtmOperationExecutionGroup("Comm", DtmOperationExecutionType.Synchronous);
+        private static readonly DtmOperationExecutionGroup Exec = new DtmOperationExecutionGroup("Exec", DtmOperationExecutionType.Asynchronous);
+
+        private sealed class TestEnvironment : DtmServiceEnvironment
+        {
+            public TestEnvironment(IServiceContainer ioc) : base(ioc)
+            {
+                DtmSystemTag = Guid.NewGuid();
+            }
+        }
+
+        private sealed class ReadService : DtmService
+        {
+            public ReadService(IDtmServiceEnvironment env) : base(env)
+            {
+            }
+        }
+
+        private readonly TestEnvironment _Env;
+        private readonly ReadService _Service;
+
+        public DtmServiceOperationTests()
+        {
+            var ioc = new ServiceContainer();
+            ioc.Register<DtmInstanceId>(new PerContainerLifetime());
+            ioc.Register<ILocalizer, NullLocalizer>(new PerContainerLifetime());
+            _Env = new TestEnvironment(ioc) { Logger = new NullLogger(), AsyncOperation = new DtmOperationManager(new NullLogger(), null) };
+            _Service = new ReadService(_Env);
+        }
+
+        public void Dispose()
+        {
+            _Service.Release();
+            _Env.Release();
+        }
+
+        [Fact]
+        public void Start_OperationCompletesWithResultAndCallsBack()
+        {
+            object callbackState = null;
+            var called = new ManualResetEventSlim();
+
+            var operation = _Service.Start("Read", Comm, context => 42, result => { callbackState = result.AsyncState; called.Set(); }, "state");
+
+            Assert.Equal(42, operation.GetResult());
+            Assert.Equal(DtmOperationStatus.Completed, operation.Status);
+            Assert.True(called.Wait(Timeout));
+            Assert.Equal("state", callbackState);
+            Assert.StartsWith($"Read-1-ReadService-Comm-DTM[{_Env.InstanceId}]-SysTag[{_Env.DtmSystemTag}]", operation.Name);
+        }
+
+        [Fact]
+        public void Start_FailingActionEndsTheOperationWithItsException()
+        {
+            var operation = _Service.Start<int>("Read", Exec, context => throw new InvalidOperationException("device gone"));
+
+            Assert.Equal("device gone", Assert.Throws<InvalidOperationException>(() => operation.GetResult()).Message);
+            Assert.False(operation.TryGetResult(out int _, out var exception));
+            Assert.IsType<InvalidOperationException>(exception);
+            Assert.Equal(DtmOperationStatus.Failed, operation.Status);
+        }
+
+        [Fact]
+        public void StartManual_CancelReachesTheRunningOperation()
+        {
+            var started = new ManualResetEventSlim();
+            var operation = _Service.StartManual<int>("Scan", Exec, (context, token) =>
+            {
+                context.SetExecuting();
+                token.SetCancelNotificationAction(() => context.SetCancelled("scan stopped"));
+                started.Set();
+            });
+            Assert.True(started.Wait(Timeout));
+            Assert.False(operation.IsCompleted);
+
+            operation.Cancel();
+
+            Assert.False(operation.TryGetResult(out int _, out var exception));
+            Assert.Equal("scan stopped", Assert.IsType<FdtOperationCancelledException>(exception).Message);
+            Assert.Equal(DtmOperationStatus.Cancelled, operation.Status);
+        }
+
+        [Fact]
+        public void SequentialGroup_RunsInOrderAndSkipsOperationsCancelledWhileQueued()
+        {
+            var ran = new List<string>();
+            var first = _Service.StartManual("first", Comm, context => { lock (ran) ran.Add("first"); });
+            var second = _Service.Start("second", Comm, context => { lock (ran) ran.Add("second"); });
+            var third = _Service.Start("third", Comm, context => { lock (ran) ran.Add("third"); });
+
+            second.Cancel();
+            Assert.False(third.Wait(200));
+            first.SetCompleted();
+
+            Assert.True(third.Wait(Timeout));
+            Assert.Equal(new[] { "first", "third" }, ran);
+            Assert.Throws<FdtOperationCancelledException>(() => second.Wait());
+        }
+
+        [Fact]
+        public void EnqueueWaitExecutionGroupEmptyOperation_HoldsTheWaitingGroupUntilTheMonitoredGroupIsEmpty()
+        {
+            var waiting = new DtmOperationExecutionGroup("Waiting", DtmOperationExecutionType.Sequentially);
+            var monitored = new DtmOperationExecutionGroup("Monitored", DtmOperationExecutionType.Sequentially);
+            var busy = _Service.StartManual("busy", monitored, context => { });
+
+            _Service.EnqueueWaitExecutionGroupEmptyOperation(waiting, monitored);
+            var after = _Service.Start("after", waiting, context => { });
+
+            Assert.False(after.Wait(200));
+            busy.SetCompleted();
+            Assert.True(after.Wait(Timeout));
+        }
+
+        [Fact]
+        public void EnqueueWaitExecutionGroupEmptyOperation_RefusesAParallelMonitoredGroup()
+        {
+            Assert.Throws<ArgumentException>(() => _Service.EnqueueWaitExecutionGroupEmptyOperation(Comm, Comm, Exec));
+        }
+
+        [Fact]
+        public void StartManual_WithoutDeadlockDetectionIsRecognisedByTheDeadlockCheck()
+        {
+            var operation = _Service.StartManual("Wait", Exec, context => context.SetCompleted(), disableDeadlockDetection: true);
+            operation.Wait(Timeout);
+
+            Assert.IsType<DeadlocklessManualDtmOperation>(operation);
+            Assert.StartsWith(DeadlocklessManualDtmOperation.Prefix + "Wait-", operation.Name);
+        }
+    }
+}
