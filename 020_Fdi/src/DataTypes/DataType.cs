@@ -152,5 +152,9 @@ namespace Fdi.DataTypes
         AccessRightsValue = AccessRights,
         EuInfo = EngineeringUnit,
         LocalizedTextValue = LocalizedText,
+
+        // Names the UI host's copy of these types used (Fdi.Ui.Web.Extension).
+        Bool = Boolean,
+        EUInfo = EngineeringUnit,
     }
 }
