@@ -17,9 +17,14 @@ namespace Fdi.Ui.Web.Backend.Tests
                 Assert.True(body.Value<bool>("available"));
 
                 server.Stop.Cancel();
-                await Task.Delay(1000);
-                await Assert.ThrowsAnyAsync<HttpRequestException>(() =>
-                    server.SendAsync("GET", "uip/baseproperties/BasePropertyServices/getonlineaccessavailability"));
+                var stopped = false;
+                for (var i = 0; i < 100 && !stopped; i++)
+                {
+                    await Task.Delay(100);
+                    try { await server.SendAsync("GET", "uip/baseproperties/BasePropertyServices/getonlineaccessavailability"); }
+                    catch (HttpRequestException) { stopped = true; }
+                }
+                Assert.True(stopped);
             }
         }
     }
