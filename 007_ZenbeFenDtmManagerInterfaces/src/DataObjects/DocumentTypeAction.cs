@@ -14,6 +14,6 @@ namespace ZenbeFen.DtmManager.Interfaces.DataObjects
         // Names the attachments view uses for the stored actions.
         EXECUTABLE = Execute,
         TEXT = ShowText,
-        HANDLED_BY_WINDOWS
+        HANDLED_BY_WINDOWS = 5
     }
 }

@@ -20,7 +20,7 @@ namespace ZenbeFen.DtmManager.Interfaces.DataObjects
         InvalidPackage = Invalid,
         NotAnEddPackage = InvalidStructure,
         ParseError = Broken,
-        UnknownArchiveError,
+        UnknownArchiveError = 5,
         Success,
         WithErrors
     }

@@ -8,7 +8,7 @@ namespace ZenbeFen.DtmManager.Interfaces.Services
     /// </summary>
     public interface IPackageConflictsService
     {
-        Conflicts FindConflicts(PackageInfo packageInfo, FindConflictsOptions options);
+        Conflicts FindConflicts(PackageInfo packageInfo, FindConflictsOptions options = FindConflictsOptions.None);
 
         Conflicts FindDeploymentConflicts(PackageInfo packageInfo, DeviceType packageDevice);
 

@@ -21,11 +21,11 @@ namespace ZenbeFen.DtmManager.Interfaces.TransferObjects
         DataBase = Database,
         UipStorage = UipsStorage,
         CatalogStorage = BralaTiasStorage,
-        CatalogPath,
+        CatalogPath = 6,
         UipRepositoryPath,
         DevicePkgs = BralaTias,
         Package = Uips,
         LicenseInfo = Licenses,
-        LicenseDeviceTypeStorage
+        LicenseDeviceTypeStorage = 8
     }
 }

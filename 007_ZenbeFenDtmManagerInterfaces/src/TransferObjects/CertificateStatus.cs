@@ -15,7 +15,7 @@ namespace ZenbeFen.DtmManager.Interfaces.TransferObjects
         Ok = Valid,
         Verified = Valid,
         Error = Invalid,
-        NotPresent,
+        NotPresent = 3,
         Missing = NotPresent,
         MissingCertificate = NotPresent,
         CertificateExists

@@ -14,6 +14,6 @@ namespace ZenbeFen.DtmManager.Interfaces.TransferObjects
         // Results of the package signature check.
         Verified = Valid,
         Error = Invalid,
-        UnknownSigner
+        UnknownSigner = 3
     }
 }

@@ -39,7 +39,7 @@ namespace ZenbeFen.DtmManager.Interfaces.TransferObjects
         Error,
         FatalError,
         LicenseImported = LicensesImported,
-        NoRegistrationCert,
+        NoRegistrationCert = 18,
         UIPNotAvailable,
         ImportUpdateDeviceCatalog,
         ImportedListedOnBralaTia
