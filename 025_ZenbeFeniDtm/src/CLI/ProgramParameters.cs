@@ -25,6 +25,8 @@ public static class ProgramParameters
 
     public static void Reset()
     {
+        Quiet.IsSet = false;
+        Help.IsSet = false;
         var l = new ProgramParameter
         {
             Name = "list",
