@@ -39,7 +39,7 @@ namespace ZenbeFen.DtmManager.Infrastructure.DataBase
         {
             var attributeNames = ((string[])GetColumns(item)).Select(name => name + "=@" + name).ToList();
             // The key column is left out of SET and matched through the parameter named ID.
-            return "UPDATE " + tableName + " SET " + string.Join(",", attributeNames) + " WHERE " + ((Type)item.GetType()).GetIdColumnName() + "=@ID";
+            return "UPDATE " + tableName + " SET " + string.Join(",", attributeNames) + " WHERE " + ((Type)item.GetType()).GetIdColumnName() + "=@Id";
         }
 
         public static string GetSelectForReplaceQuery(string tableName, dynamic item, IEnumerable<string> ignoredFields)

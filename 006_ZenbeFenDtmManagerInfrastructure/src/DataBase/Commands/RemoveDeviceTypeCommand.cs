@@ -26,15 +26,15 @@ namespace ZenbeFen.DtmManager.Infrastructure.DataBase.Commands
             // Delete the device type record, the associated CIs, revisions, documents and wildcard licenses based on the idPackage and idDeviceType
 
             var sql = @"DELETE FROM " + DeviceType.TableName +
-                      " WHERE " + DeviceType.idDeviceType + "=@IdDeviceType;" +
+                      " WHERE " + DeviceType.idDeviceType + "=@idDeviceType;" +
                       "DELETE FROM " + CommunicationInterface.TableName +
-                      " WHERE " + CommunicationInterface.idDeviceType + "=@IdDeviceType;" +
+                      " WHERE " + CommunicationInterface.idDeviceType + "=@idDeviceType;" +
                       "DELETE FROM " + DeviceTypeRevision.TableName +
-                      " WHERE " + DeviceTypeRevision.idDeviceType + "=@IdDeviceType;" +
+                      " WHERE " + DeviceTypeRevision.idDeviceType + "=@idDeviceType;" +
                       "DELETE FROM " + Document.TableName +
-                      " WHERE " + Document.idPackage + "=@IdPackage;" +
+                      " WHERE " + Document.idPackage + "=@idPackage;" +
                       "DELETE FROM " + WildcardLicense.TableName +
-                      " WHERE " + WildcardLicense.idDeviceType + "=@IdDeviceType";
+                      " WHERE " + WildcardLicense.idDeviceType + "=@idDeviceType";
 
             // Documents are removed by package, not by device type, so this drops every document
             // of the package even if other device types remain in it.
@@ -42,14 +42,14 @@ namespace ZenbeFen.DtmManager.Infrastructure.DataBase.Commands
             
             // Check for other device types within the idPackage; if there aren't any then delete the package record
             sql = @"SELECT COUNT(*) FROM " + DeviceType.TableName +
-                  " WHERE " + DeviceType.idPackage + "=@IdPackage;";
+                  " WHERE " + DeviceType.idPackage + "=@idPackage;";
 
             // This count has to run after the device type delete above, otherwise the row being
             // removed would still be counted and the package would never be deleted.
             if ((connection.Query<int>(sql, new {_DeviceType.idDeviceType, _DeviceType.idPackage}, transaction)).Single() == 0)
             {
                 sql = @"DELETE FROM " + Package.TableName +
-                      " WHERE " + Package.idPackage + "=@IdPackage;";
+                      " WHERE " + Package.idPackage + "=@idPackage;";
 
                 connection.Execute(sql, new { _DeviceType.idDeviceType, _DeviceType.idPackage }, transaction);
             }
@@ -57,7 +57,7 @@ namespace ZenbeFen.DtmManager.Infrastructure.DataBase.Commands
             // Iterate the UIPs of the package, remove them and remove their assemblies when no other UIP references them
             sql = @"SELECT " + Uip.idUip + ", " + Uip.UipGuid + ", " + Uip.idAssembly +
                   " FROM " + Uip.TableName +
-                  " WHERE " + Uip.idPackage + "=@IdPackage;";
+                  " WHERE " + Uip.idPackage + "=@idPackage;";
 
             // UIPs are read by package and removed even when other device types of the package
             // remain.
@@ -74,7 +74,7 @@ namespace ZenbeFen.DtmManager.Infrastructure.DataBase.Commands
                 var result = (connection.Query<int>(sql2, new { uip.UipGuid }, transaction)).Single();
 
                 sql = @"DELETE FROM " + Uip.TableName +
-                      " WHERE " + Uip.idUip + "=@IdUip;";
+                      " WHERE " + Uip.idUip + "=@idUip;";
 
                 // The delete has to come after the count above; in the reverse order the threshold
                 // of 1 would be wrong.
@@ -84,7 +84,7 @@ namespace ZenbeFen.DtmManager.Infrastructure.DataBase.Commands
                 if (result == 1)
                 {
                     sql = @"DELETE FROM " + Assembly.TableName +
-                          " WHERE " + Assembly.idAssembly + "=@IdAssembly;";
+                          " WHERE " + Assembly.idAssembly + "=@idAssembly;";
                     connection.Execute(sql, new { uip.idAssembly }, transaction);
                 }
             }
