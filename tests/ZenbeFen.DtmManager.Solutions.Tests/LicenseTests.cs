@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Xml.Linq;
+using ZenbeFen.DtmManager.Interfaces.DataObjects.DataContainer;
+using ZenbeFen.DtmManager.Interfaces.Services;
+using ZenbeFen.DtmManager.Interfaces.TransferObjects;
+using Xunit;
+
+namespace ZenbeFen.DtmManager.Solutions.Tests
+{
+    /// <summary>
+    /// Device-type licences: the licence file and its signature check, the import, the licence list.
+    /// </summary>
+    public class LicenseTests
+    {
+        [Fact]
+        public void ALicenceFileIsRefusedAtTheSignatureCheck()
+        {
+            using (var catalog = new Catalog())
+            using (var key = new RSACryptoServiceProvider(1024))
+            {
+                var path = LicenseFile.Write(Path.Combine(catalog.DataPath, "devices.idtml"), key,
+                    new XElement("DtmLicense", new XAttribute("SchemaVersion", 1), new XAttribute("Version", 1), new XAttribute("Published", "2024-01-01")));
+
+                var details = catalog.Get<ILicenseService>().ExtractLicenseFromFileAsync(path).Result;
+
+                Assert.Equal(LicensePreImportStatus.LicenseFileBroken, details.PreImportStatus);
+                Assert.Empty(catalog.Get<ILicenseService>().ImportLicensesAsync(details).Result);
+            }
+        }
+
+        [Fact]
+        public void TheReaderChecksTheFileAndEachDeviceTypeSignature()
+        {
+            using (var catalog = new Catalog())
+            using (var key = new RSACryptoServiceProvider(1024))
+            using (var otherKey = new RSACryptoServiceProvider(1024))
+            {
+                var reader = catalog.Get<ILicenseReader>();
+                var license = new XElement("DtmLicense", new XAttribute("SchemaVersion", 1), new XAttribute("Version", 4), new XAttribute("Published", "2024-01-01"),
+                    new XElement("Manufacturers", new XAttribute("Protocol", 1), new XElement("Manufacturer", new XAttribute("ManufacturerId", 0x1A), new XAttribute("Name", "Test Manufacturer"))),
+                    new XElement("RegisteredDeviceTypes", LicenseFile.DeviceType(key, 0x1A, 0x2B, 1), LicenseFile.DeviceType(key, 0x1A, 0x2C, 1, signed: false)));
+                var path = LicenseFile.Write(Path.Combine(catalog.DataPath, "devices.idtml"), key, license);
+
+                var read = reader.Read(path, key.ToXmlString(false));
+                Assert.Equal(LicenseParseStatus.LicenseFileValid | LicenseParseStatus.LicenseFileContainsDeviceTypesWithInvalidSignature, read.Item2);
+                Assert.Equal(4, read.Item1.Version);
+                Assert.Equal(0x2B, read.Item1.RegisteredDeviceTypes.Single().DeviceTypeId);
+
+                Assert.Equal(LicenseParseStatus.LicenseFileInvalid, reader.Read(path, otherKey.ToXmlString(false)).Item2);
+
+                license.Attribute("SchemaVersion").Remove();
+                LicenseFile.Write(path, key, license);
+                Assert.Equal(LicenseParseStatus.LicenseFileInvalid | LicenseParseStatus.LicenseFileInvalidSchemaVersionMissing, reader.Read(path, key.ToXmlString(false)).Item2);
+            }
+        }
+
+        [Fact]
+        public void ImportsALicenceAndLinksTheLicensedDeviceType()
+        {
+            using (var catalog = new Catalog())
+            {
+                Assert.True(Packages.Import(catalog, FdiPackageFile.Write(Path.Combine(catalog.DataPath, "in"))).IsSuccess);
+                var license = new DtmLicenseV1
+                {
+                    Version = 2,
+                    Published = new DateTime(2024, 1, 1, 0, 0, 0, DateTimeKind.Utc),
+                    Manufacturers = new[] { new Manufacturers { Protocol = 1, Manufacturer = new[] { new Manufacturer { ManufacturerId = 0x1A, Name = "Test Manufacturer" } } } },
+                    RegisteredDeviceTypes = new[]
+                    {
+                        new RegisteredDeviceType { ManufacturerId = 0x1A, DeviceTypeId = 0x2B, Protocol = 1, DeviceTypeName = "Test Transmitter 2B",
+                            Classification = "SENSOR_PRESSURE", Published = new DateTime(2024, 1, 1, 0, 0, 0, DateTimeKind.Utc), Signature = "c2lnbmVk" }
+                    }
+                };
+                var details = new LicenseFileDetails("devices.idtml", license, LicensePreImportStatus.ImportOlderVersion, new List<StatusMessage>());
+
+                var imported = catalog.Get<ILicenseService>().ImportLicensesAsync(details).Result;
+
+                Assert.Single(imported);
+                var listed = catalog.Get<ILicenseDeviceTypeService>().GetLicenseDeviceTypes().Single();
+                Assert.Equal("Test Transmitter 2B", listed.DeviceTypeName);
+                Assert.Equal(2, catalog.Get<ILicenseService>().GetLastImportedLicense().Version);
+                Assert.Equal("c2lnbmVk", catalog.Get<IDeviceTypeService>().GetDeviceTypes().Single().LicenseDeviceType.Signature);
+            }
+        }
+    }
+}
