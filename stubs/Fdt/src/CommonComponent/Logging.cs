@@ -25,7 +25,6 @@ namespace Fdt.Dtm.CommonComponent.Contract
 namespace Fdt.Dtm.CommonComponent.Infrastructure.Logging
 {
     using System;
-    using System.Diagnostics;
     using System.Globalization;
     using Fdt.Dtm.CommonComponent.Contract;
     using Fdt.Frame;
@@ -39,7 +38,7 @@ namespace Fdt.Dtm.CommonComponent.Infrastructure.Logging
     }
 
     /// <summary>
-    /// Writes log lines to the frame's <see cref="ITrace"/> once initialized, and to <see cref="System.Diagnostics.Trace"/>.
+    /// Writes log lines to the frame's <see cref="ITrace"/> once initialized, and to System.Diagnostics.Trace.
     /// </summary>
     public class DtmLogger : IDtmLogger
     {
@@ -105,7 +104,6 @@ namespace Fdt.Dtm.CommonComponent.Infrastructure.Logging
 
 namespace Fdt.Frame
 {
-    using System.Diagnostics;
     using System.Runtime.Serialization;
 
     /// <summary>The frame's trace.</summary>

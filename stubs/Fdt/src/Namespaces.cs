@@ -1,0 +1,31 @@
+// Stands in for: namespaces of the FDT 2 .NET standard and the FDT Common Components that the DTM parts import
+// (using directives) without calling a type from them yet; each holds a marker so that the import resolves.
+namespace Fdt.Align { internal static class NamespaceMarker { } }
+namespace Fdt.Attributes { internal static class NamespaceMarker { } }
+namespace Fdt.Datatypes { internal static class NamespaceMarker { } }
+namespace Fdt.Datatypes.Profibus.DPV1 { internal static class NamespaceMarker { } }
+namespace Fdt.Datatypes.Profinet { internal static class NamespaceMarker { } }
+namespace Fdt.Dict { internal static class NamespaceMarker { } }
+namespace Fdt.Dtm.Channels { internal static class NamespaceMarker { } }
+namespace Fdt.Dtm.CommonComponent.Contract.Common { internal static class NamespaceMarker { } }
+namespace Fdt.Dtm.CommonComponent.Contract.DtmServices { internal static class NamespaceMarker { } }
+namespace Fdt.Dtm.CommonComponent.Contract.Internal { internal static class NamespaceMarker { } }
+namespace Fdt.Dtm.CommonComponent.Contract.Internal.Station { internal static class NamespaceMarker { } }
+namespace Fdt.Dtm.CommonComponent.Contract.Services { internal static class NamespaceMarker { } }
+namespace Fdt.Dtm.CommonComponent.Contract.Station { internal static class NamespaceMarker { } }
+namespace Fdt.Dtm.CommonComponent.Contract.Threading { internal static class NamespaceMarker { } }
+namespace Fdt.Dtm.CommonComponent.Contract.Ui { internal static class NamespaceMarker { } }
+namespace Fdt.Dtm.CommonComponent.Contract.UserInterface.Messages { internal static class NamespaceMarker { } }
+namespace Fdt.Dtm.CommonComponent.Infrastructure { internal static class NamespaceMarker { } }
+namespace Fdt.Dtm.CommonComponent.Infrastructure.Extensions { internal static class NamespaceMarker { } }
+namespace Fdt.Dtm.CommonComponent.Infrastructure.SystemTags { internal static class NamespaceMarker { } }
+namespace Fdt.Dtm.CommonComponent.UserInterface { internal static class NamespaceMarker { } }
+namespace Fdt.Dtm.DataAccess.Profibus { internal static class NamespaceMarker { } }
+namespace Fdt.Dtm.Hart { internal static class NamespaceMarker { } }
+namespace Fdt.Hart { internal static class NamespaceMarker { } }
+namespace Fdt.Ids { internal static class NamespaceMarker { } }
+namespace Fdt.Interfaces { internal static class NamespaceMarker { } }
+namespace Fdt.Interfaces.Log { internal static class NamespaceMarker { } }
+namespace Fdt.Profibus { internal static class NamespaceMarker { } }
+namespace Fdt.Profinet { internal static class NamespaceMarker { } }
+namespace Fdt.Trace { internal static class NamespaceMarker { } }

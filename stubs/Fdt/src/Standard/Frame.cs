@@ -1,0 +1,219 @@
+// Stands in for: FDT 2 .NET standard, Fdt.Frame(.Ui/.Storage/.AuditTrail): the services a frame application offers a DTM.
+// Plain declarations: only the types and members the DTM parts use.
+namespace Fdt.Frame
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Runtime.Serialization;
+    using Fdt;
+    using Fdt.Communication;
+    using Fdt.Dtm;
+    using Fdt.Dtm.Network;
+    using Fdt.Dtm.IO;
+    using Fdt.Dtm.DataAccess;
+    using Fdt.Dtm.Functions;
+    using Fdt.Dtm.Reporting;
+    using Fdt.Dtm.Ui;
+    using Fdt.Frame.Ui;
+    using Fdt.Frame.Storage;
+    using Fdt.Frame.AuditTrail;
+    using Fdt.Dtm.CommonComponent.Contract;
+    using Fdt.Dtm.CommonComponent.Contract.Configuration;
+    using Fdt.Dtm.CommonComponent.Contract.UserInterface;
+    using Fdt.Dtm.CommonComponent.Contract.Topology;
+
+    public interface IFrame
+    {
+        IAuditTrail AuditTrail { get; }
+        Fdt.Frame.Ui.IFrameUi FrameUi { get; }
+        IPhysicalTopology PhysicalTopology { get; }
+        IProcessImageValidation ProcessImageValidation { get; }
+        ITopology Topology { get; }
+        ITrace Trace { get; }
+        Version FdtVersion { get; }
+    }
+
+    public interface IAuditTrail
+    {
+        void Notify(FdtList<Fdt.Frame.AuditTrail.AuditTrailNotification> auditTrailNotifications, string description, bool isOnlineNotification);
+    }
+
+    public interface ITopology
+    {
+    }
+
+    public interface IPhysicalTopology
+    {
+    }
+
+    public interface IProcessImageValidation
+    {
+    }
+
+    public enum TraceEventType
+    {
+        Critical = 1,
+        Error = 2,
+        Warning = 4,
+        Information = 8,
+        Verbose = 16,
+    }
+}
+
+namespace Fdt.Frame.Ui
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Runtime.Serialization;
+    using Fdt;
+    using Fdt.Communication;
+    using Fdt.Dtm;
+    using Fdt.Dtm.Network;
+    using Fdt.Dtm.IO;
+    using Fdt.Dtm.DataAccess;
+    using Fdt.Dtm.Functions;
+    using Fdt.Dtm.Reporting;
+    using Fdt.Dtm.Ui;
+    using Fdt.Frame;
+    using Fdt.Frame.Storage;
+    using Fdt.Frame.AuditTrail;
+    using Fdt.Dtm.CommonComponent.Contract;
+    using Fdt.Dtm.CommonComponent.Contract.Configuration;
+    using Fdt.Dtm.CommonComponent.Contract.UserInterface;
+    using Fdt.Dtm.CommonComponent.Contract.Topology;
+
+    public interface IFrameUi
+    {
+        IAsyncResult BeginOpenDtmUi(Fdt.Dtm.Functions.UiFunction function, AsyncCallback callback, object asyncState);
+        void EndOpenDtmUi(IAsyncResult asyncResult);
+        IAsyncResult BeginOpenDtmUiModal(Fdt.Dtm.Functions.UiFunction function, AsyncCallback callback, object asyncState);
+        FunctionResult EndOpenDtmUiModal(IAsyncResult asyncResult);
+        IAsyncResult BeginCloseDtmUi(InvokeId invokeId, AsyncCallback callback, object asyncState);
+        void EndCloseDtmUi(IAsyncResult asyncResult);
+        IProgressUi ShowProgress(string message, System.ComponentModel.CancelEventHandler cancelCallback);
+        System.Windows.MessageBoxResult ShowMessageBox(string messageBoxText);
+        System.Windows.MessageBoxResult ShowMessageBox(string messageBoxText, string caption);
+        System.Windows.MessageBoxResult ShowMessageBox(string messageBoxText, string caption, System.Windows.MessageBoxButton button);
+        System.Windows.MessageBoxResult ShowMessageBox(string messageBoxText, string caption, System.Windows.MessageBoxButton button, System.Windows.MessageBoxImage icon);
+        System.Windows.MessageBoxResult ShowMessageBox(string messageBoxText, string caption, System.Windows.MessageBoxButton button, System.Windows.MessageBoxImage icon, System.Windows.MessageBoxResult defaultResult);
+    }
+
+    public interface IProgressUi
+    {
+        void UpdateProgress(ProgressInfo progressInfo);
+    }
+
+    [DataContract]
+    public class FunctionResult : FdtDatatype<FunctionResult>
+    {
+    }
+}
+
+namespace Fdt.Frame.Storage
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Runtime.Serialization;
+    using Fdt;
+    using Fdt.Communication;
+    using Fdt.Dtm;
+    using Fdt.Dtm.Network;
+    using Fdt.Dtm.IO;
+    using Fdt.Dtm.DataAccess;
+    using Fdt.Dtm.Functions;
+    using Fdt.Dtm.Reporting;
+    using Fdt.Dtm.Ui;
+    using Fdt.Frame;
+    using Fdt.Frame.Ui;
+    using Fdt.Frame.AuditTrail;
+    using Fdt.Dtm.CommonComponent.Contract;
+    using Fdt.Dtm.CommonComponent.Contract.Configuration;
+    using Fdt.Dtm.CommonComponent.Contract.UserInterface;
+    using Fdt.Dtm.CommonComponent.Contract.Topology;
+
+    public interface IDataset
+    {
+    }
+
+    public interface IDataSubset
+    {
+    }
+
+    public interface IDataSubsetDictionary
+    {
+    }
+
+    public enum LockResult
+    {
+        Locked,
+        NotLocked,
+    }
+
+    [DataContract]
+    public class DataSubsetInfo : FdtDatatype<DataSubsetInfo>
+    {
+    }
+
+    public delegate void TransactionStartedEventHandler(object sender, EventArgs e);
+
+    public delegate void TransactionCommittedEventHandler(object sender, EventArgs e);
+
+    public delegate void TransactionClosedEventHandler(object sender, EventArgs e);
+
+}
+
+namespace Fdt.Frame.AuditTrail
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Runtime.Serialization;
+    using Fdt;
+    using Fdt.Communication;
+    using Fdt.Dtm;
+    using Fdt.Dtm.Network;
+    using Fdt.Dtm.IO;
+    using Fdt.Dtm.DataAccess;
+    using Fdt.Dtm.Functions;
+    using Fdt.Dtm.Reporting;
+    using Fdt.Dtm.Ui;
+    using Fdt.Frame;
+    using Fdt.Frame.Ui;
+    using Fdt.Frame.Storage;
+    using Fdt.Dtm.CommonComponent.Contract;
+    using Fdt.Dtm.CommonComponent.Contract.Configuration;
+    using Fdt.Dtm.CommonComponent.Contract.UserInterface;
+    using Fdt.Dtm.CommonComponent.Contract.Topology;
+
+    [DataContract]
+    public class AuditTrailNotification : FdtDatatype<AuditTrailNotification>
+    {
+    }
+
+    [DataContract]
+    public class FunctionStartNotification : AuditTrailNotification
+    {
+    }
+
+    [DataContract]
+    public class FunctionEndNotification : AuditTrailNotification
+    {
+    }
+
+    [DataContract]
+    public class GeneralNotification : AuditTrailNotification
+    {
+    }
+
+    public enum FunctionExecutionResultState
+    {
+        Succeeded,
+        Cancelled,
+        Failed,
+    }
+
+    public enum ParameterFilter
+    {
+        IUpload,
+        IDownload,
+    }
+}

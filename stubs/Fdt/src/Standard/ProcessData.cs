@@ -1,0 +1,89 @@
+// Stands in for: FDT 2 .NET standard, Fdt.Dtm.IO(.Profibus): process data and IO signals.
+// Plain declarations: only the types and members the DTM parts use.
+namespace Fdt.Dtm.IO
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Runtime.Serialization;
+    using Fdt;
+    using Fdt.Communication;
+    using Fdt.Dtm;
+    using Fdt.Dtm.Network;
+    using Fdt.Dtm.DataAccess;
+    using Fdt.Dtm.Functions;
+    using Fdt.Dtm.Reporting;
+    using Fdt.Dtm.Ui;
+    using Fdt.Frame;
+    using Fdt.Frame.Ui;
+    using Fdt.Frame.Storage;
+    using Fdt.Frame.AuditTrail;
+    using Fdt.Dtm.CommonComponent.Contract;
+    using Fdt.Dtm.CommonComponent.Contract.Configuration;
+    using Fdt.Dtm.CommonComponent.Contract.UserInterface;
+    using Fdt.Dtm.CommonComponent.Contract.Topology;
+
+    public interface IProcessData
+    {
+        event ProcessDataChangedEventHandler ProcessDataChanged;
+        IAsyncResult BeginGetProcessData(Guid protocolId, AsyncCallback callback, object asyncState);
+        ProcessDataInfo EndGetProcessData(IAsyncResult asyncResult);
+        void SetIOSignalInfo(Guid protocolId, string id, string frameApplicationTag, bool isLocked);
+    }
+
+    public delegate void ProcessDataChangedEventHandler(Guid dtmSystemTag, Guid protocolId, FdtList<IdReference> changedIOSignalInfos);
+
+    [DataContract]
+    public class ProcessDataInfo : FdtDatatype<ProcessDataInfo>
+    {
+    }
+
+    [DataContract]
+    public class IOSignalInfo : FdtDatatype<IOSignalInfo>
+    {
+    }
+
+    [DataContract]
+    public class IOSignalInfo<T> : IOSignalInfo
+    {
+    }
+
+    public enum SignalType
+    {
+        Input,
+        Output,
+    }
+}
+
+namespace Fdt.Dtm.IO.Profibus
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Runtime.Serialization;
+    using Fdt;
+    using Fdt.Communication;
+    using Fdt.Dtm;
+    using Fdt.Dtm.Network;
+    using Fdt.Dtm.IO;
+    using Fdt.Dtm.DataAccess;
+    using Fdt.Dtm.Functions;
+    using Fdt.Dtm.Reporting;
+    using Fdt.Dtm.Ui;
+    using Fdt.Frame;
+    using Fdt.Frame.Ui;
+    using Fdt.Frame.Storage;
+    using Fdt.Frame.AuditTrail;
+    using Fdt.Dtm.CommonComponent.Contract;
+    using Fdt.Dtm.CommonComponent.Contract.Configuration;
+    using Fdt.Dtm.CommonComponent.Contract.UserInterface;
+    using Fdt.Dtm.CommonComponent.Contract.Topology;
+
+    [DataContract]
+    public class Dpv1IOSignalInfo : FdtDatatype<Dpv1IOSignalInfo>
+    {
+    }
+
+    [DataContract]
+    public class ProcessDataItem : FdtDatatype<ProcessDataItem>
+    {
+    }
+}
