@@ -80,7 +80,7 @@ namespace ZenbeFen.DtmManager.DataAccess.Repositories
             {
                 // Keeps en-US rows alongside the requested culture, so callers may receive two
                 // rows per key.
-                langCond = " AND (t.Culture = @Language OR t.Culture = \"en-US\")";
+                langCond = " AND (t.Culture = @Language OR t.Culture = 'en-US')";
                 param = new { Key = key, Language = language };
             }
 
@@ -116,7 +116,7 @@ namespace ZenbeFen.DtmManager.DataAccess.Repositories
                             t.Text
                         FROM TranslationKey AS k
                         LEFT JOIN TranslationText AS t ON t.idTranslationKey = k.idTranslationKey
-                        WHERE  (t.Culture = @Language OR t.Culture = ""en-US"")";
+                        WHERE  (t.Culture = @Language OR t.Culture = 'en-US')";
 
             return Connection.QueryEntitySafe<DbTranslation>(sql, param);
         }

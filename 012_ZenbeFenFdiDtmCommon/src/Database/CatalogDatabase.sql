@@ -40,7 +40,7 @@ CREATE TABLE LicenseDeviceType (idLicenseDeviceType INTEGER PRIMARY KEY AUTOINCR
     DeviceTypeCode INTEGER, Published DATETIME, NotMaintained DATETIME, DeviceTypeName TEXT, DeviceClassification TEXT,
     Signature TEXT);
 CREATE TABLE TranslationKey (idTranslationKey INTEGER PRIMARY KEY AUTOINCREMENT, Key TEXT, Tags TEXT);
-CREATE TABLE TranslationText (idTranslationKey INTEGER, Culture TEXT, Text TEXT, UNIQUE (idTranslationKey, Culture));
+CREATE TABLE TranslationText (idTranslationKey INTEGER NOT NULL, Culture TEXT, Text TEXT, UNIQUE (idTranslationKey, Culture));
 
 -- Protocol ids are the CommunicationProtocol values (the iDtm stores (int)protocol as idProtocol).
 INSERT INTO Protocol (idProtocol, ProtocolName) VALUES (1, 'HART'), (2, 'Profibus'), (3, 'Profinet');

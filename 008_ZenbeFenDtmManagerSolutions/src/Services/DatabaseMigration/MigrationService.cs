@@ -217,6 +217,7 @@ namespace ZenbeFen.DtmManager.Solutions.Services.DatabaseMigration
         ImportPackages(databaseContentConverter);
         ImportLicenses(databaseContentConverter);
         RestoreWildcardLicense(databaseContentConverter);
+        ImportOptions(databaseContentConverter);
       }
       catch (Exception e)
       {
@@ -231,6 +232,25 @@ namespace ZenbeFen.DtmManager.Solutions.Services.DatabaseMigration
         // check avoids a delete error.
         DeleteBackupDatabase(backupFile);
       }
+    }
+
+    /// <summary>
+    /// Carries the options of the old database (protection password, UIP settings, ...) into the new one; the new
+    /// database keeps its own rows (its VERSION).
+    /// </summary>
+    private void ImportOptions(DatabaseContentLatest databaseContentConverter)
+    {
+      if (databaseContentConverter.Options == null)
+        return;
+      _DataAccessService.DoInTransaction(() =>
+      {
+        var options = _DataAccessService.DataBaseFacade.OptionRepository;
+        foreach (var option in databaseContentConverter.Options)
+        {
+          if (!options.Find(x => x.OptionName == option.OptionName, 1).Any())
+            options.Add(option);
+        }
+      });
     }
 
     private void RestoreWildcardLicense(DatabaseContentLatest databaseContentConverter)
