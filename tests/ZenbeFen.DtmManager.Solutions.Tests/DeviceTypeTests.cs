@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using ZenbeFen.DtmManager.Infrastructure;
 using ZenbeFen.DtmManager.Interfaces;
-using ZenbeFen.DtmManager.Interfaces.DataBaseStructure;
 using ZenbeFen.DtmManager.Interfaces.Services;
 using Xunit;
 
@@ -42,17 +41,13 @@ namespace ZenbeFen.DtmManager.Solutions.Tests
         [Fact]
         public void RestrictsAndUnrestrictsAUip()
         {
-            using (var catalog = WithDeviceTypes(0x2B))
+            using (var catalog = new Catalog())
             {
-                var facade = catalog.Get<IDataAccessService>().DataBaseFacade;
-                var package = facade.PackageRepository.GetAll().Single();
-                var idAssembly = facade.AssemblyRepository.Add(new Tables.Assembly.Columns { AssemblyName = "Ui", AssemblyVersion = "1.0", AssemblyMajorVersion = "1", AssemblyFilePath = "ui\\Ui.dll" });
-                facade.UipRepository.Add(new Tables.Uip.Columns
-                {
-                    UipGuid = Guid.NewGuid().ToString(), UipVersion = "1.0.0", UipMajorVersion = 1, FdiTechVersion = "1.1.0", UipStyle = "Window",
-                    UipSystemLabel = "Ui", CpuArchitecture = "anyCPU", idRuntime = 1, idAssembly = idAssembly, idPackage = package.idPackage
-                });
+                var path = FdiPackageFile.Write(Path.Combine(catalog.DataPath, "in"), uipId: Guid.NewGuid().ToString());
+                Assert.True(Packages.Import(catalog, path).IsSuccess);
+                var package = catalog.Get<IDataAccessService>().DataBaseFacade.PackageRepository.GetAll().Single();
                 var uips = catalog.Get<IUipService>();
+                Assert.False(uips.GetByPackage(package).Single().IsRestricted);
 
                 uips.SetRestriction(uips.GetByPackage(package).Single(), true);
                 Assert.True(uips.GetByPackage(package).Single().IsRestricted);

@@ -14,7 +14,7 @@ namespace ZenbeFen.DtmManager.Solutions.Tests
         private const string Relationships = "http://fdi-cooperation.com/2010/relationships/";
 
         public static string Write(string folder, string name = "device", string packageId = null, string version = "1.0.0",
-            int manufacturer = 0x1A, int deviceModel = 0x2B, bool withManual = true)
+            int manufacturer = 0x1A, int deviceModel = 0x2B, bool withManual = true, string uipId = null)
         {
             Directory.CreateDirectory(folder);
             var path = Path.Combine(folder, name + ".fdix");
@@ -28,6 +28,14 @@ namespace ZenbeFen.DtmManager.Solutions.Tests
                 Write(edd, "tokenized EDD of " + name);
                 catalog.CreateRelationship(new Uri("edd/device.fm8", UriKind.Relative), TargetMode.Internal, Relationships + "edd", "edd1");
 
+                if (uipId != null)
+                {
+                    var uip = package.CreatePart(new Uri("/UIP/device.uip", UriKind.Relative), "application/octet-stream");
+                    using (var stream = uip.GetStream())
+                        WriteUip(stream, uipId);
+                    package.CreateRelationship(uip.Uri, TargetMode.Internal, Relationships + "uip");
+                }
+
                 if (withManual)
                 {
                     var manual = package.CreatePart(new Uri("/attachments/manual.pdf", UriKind.Relative), "application/pdf");
@@ -37,6 +45,33 @@ namespace ZenbeFen.DtmManager.Solutions.Tests
                 }
             }
             return path;
+        }
+
+        /// <summary>
+        /// A UIP (itself an OPC package): its UipCatalog and UIP/ui.zip holding the UIP assembly (a copy of this one).
+        /// </summary>
+        private static void WriteUip(Stream target, string uipId)
+        {
+            using (var uip = Package.Open(target, FileMode.Create))
+            {
+                Write(uip.CreatePart(new Uri("/UIP/UipCatalog.xml", UriKind.Relative), "application/vnd.fdi.package.uip.catalog+xml"), $@"<?xml version=""1.0"" encoding=""utf-8""?>
+<p:UipCatalog xmlns:p=""http://fdi-cooperation.com/2010/package"">
+  <UipId>{uipId}</UipId>
+  <Name>TestUi</Name>
+  <Version>1.0.0</Version>
+  <FdiVersionSupported>1.1.0</FdiVersionSupported>
+  <Style>WINDOW</Style>
+  <ListOfUipVariants>
+    <UipVariant><Variant>v1</Variant><Version>1.0.0</Version><PlatformId>Workstation</PlatformId><RuntimeId>.NET Framework CLR4</RuntimeId><StartElementName>TestUi.dll</StartElementName></UipVariant>
+  </ListOfUipVariants>
+</p:UipCatalog>");
+                using (var stream = uip.CreatePart(new Uri("/UIP/ui.zip", UriKind.Relative), "application/zip").GetStream())
+                using (var zip = new Ionic.Zip.ZipFile())
+                {
+                    zip.AddEntry("TestUi.dll", File.ReadAllBytes(typeof(FdiPackageFile).Assembly.Location));
+                    zip.Save(stream);
+                }
+            }
         }
 
         private static string Catalog(string packageId, string version, int manufacturer, int deviceModel, bool withManual)

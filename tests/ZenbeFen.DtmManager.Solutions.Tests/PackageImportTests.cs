@@ -36,7 +36,8 @@ namespace ZenbeFen.DtmManager.Solutions.Tests
         {
             using (var catalog = new Catalog())
             {
-                var path = FdiPackageFile.Write(Path.Combine(catalog.DataPath, "in"));
+                var uipId = Guid.NewGuid().ToString();
+                var path = FdiPackageFile.Write(Path.Combine(catalog.DataPath, "in"), uipId: uipId);
 
                 var package = Packages.Read(catalog, path);
                 Assert.Equal(PackageState.ValidNotImported, package.PackageState);
@@ -50,6 +51,9 @@ namespace ZenbeFen.DtmManager.Solutions.Tests
                 var deviceType = catalog.Get<IDeviceTypeService>().GetDeviceTypes().Single();
                 Assert.Equal("Test Transmitter 2B", deviceType.DeviceTypeName);
                 Assert.True(File.Exists(Path.Combine(catalog.DataPath, "Catalog", deviceType.DeploymentLocation, "edd", "device.fm8")));
+                var uip = deviceType.Package.Uips.Single();
+                Assert.Equal(uipId, uip.UipGuid, ignoreCase: true);
+                Assert.True(File.Exists(Path.Combine(catalog.DataPath, "UIPs", uipId, "TestUi.dll")));
             }
         }
 

@@ -45,7 +45,7 @@ namespace ZenbeFen.DtmManager.Solutions.PackageManagement
 						{
 							string extractFile = PackagePathUtility.Combine(fullPath, e.FileName);
 							if (fileNameCAPS.EndsWith(".uip".ToUpper()))
-								extractFile = PackagePathUtility.Combine(fullPath, fileNameCAPS.Replace("UIP/", ""));
+								extractFile = PackagePathUtility.Combine(fullPath, e.FileName.Substring(fileNameCAPS.LastIndexOf("UIP/") + 4));
 
 							if (!IsWithinFolder(fullPath, extractFile))
 								return false;
