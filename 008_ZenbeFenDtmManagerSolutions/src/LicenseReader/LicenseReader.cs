@@ -40,7 +40,7 @@ namespace ZenbeFen.DtmManager.Solutions.LicenseReader
             var schemaVersion = root.Attribute("SchemaVersion");
             if (schemaVersion == null)
                 status |= LicenseParseStatus.LicenseFileInvalid | LicenseParseStatus.LicenseFileInvalidSchemaVersionMissing;
-            else if ((int)schemaVersion != SupportedSchemaVersion)
+            else if (!int.TryParse(schemaVersion.Value, out var schema) || schema != SupportedSchemaVersion)
                 status |= LicenseParseStatus.LicenseFileInvalid | LicenseParseStatus.LicenseFileInvalidSchemaVersionNotSupported;
             if (status != 0)
                 return Result(null, status);
