@@ -12,7 +12,7 @@ namespace ZenbeFen.FdiDtm.Core
     {
         IDtmComponent DtmComponent { get; set; }
         DtmInitData DtmInitData { get; set; }
-        EddGuid ActiveDeviceType { get; set; }
-        ITypeConfiguration ActiveDeviceTypeInfo { get; set; }
+        EddGuid ActiveDeviceType { get; }
+        ITypeConfiguration ActiveDeviceTypeInfo { get; }
     }
 }

@@ -32,8 +32,12 @@ namespace Fdt.Dtm.CommonComponent.Contract
 
 namespace Fdt.Dtm.CommonComponent.Contract.Configuration
 {
+    using System.Collections.Generic;
     /// <summary>A device type a DTM supports.</summary>
     public interface ITypeConfiguration
     {
+        FdtList<BusCategory> BusCategories { get; }
+        DatasetFormatId DatasetFormatId { get; }
+        IEnumerable<Fdt.Dtm.DeviceIdentInfo> GetDeviceIdentInfos(BusCategory busCategory);
     }
 }

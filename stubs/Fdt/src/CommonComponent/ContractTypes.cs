@@ -115,6 +115,11 @@ namespace Fdt.Dtm.CommonComponent.Contract
     public sealed class DtmDeviceModelAttribute : Attribute
     {
     }
+
+    [DataContract]
+    public class LocaleId : FdtDatatype<LocaleId>
+    {
+    }
 }
 
 namespace Fdt.Dtm.CommonComponent.Contract.Configuration
@@ -139,19 +144,98 @@ namespace Fdt.Dtm.CommonComponent.Contract.Configuration
     using Fdt.Dtm.CommonComponent.Contract.UserInterface;
     using Fdt.Dtm.CommonComponent.Contract.Topology;
 
+    /// <summary>A device type a DTM supports: its identity, dataset format, protocols and identifications per protocol.</summary>
     [DataContract]
     public class TypeConfiguration : ITypeConfiguration
     {
+        [DataMember] private readonly Dictionary<Guid, List<Fdt.Dtm.DeviceIdentInfo>> _DeviceIdentInfos = new Dictionary<Guid, List<Fdt.Dtm.DeviceIdentInfo>>();
+
+        public TypeConfiguration(IdentityInfo identity, DatasetFormatId datasetFormatId, BusCategory busCategory)
+        {
+            Identity = identity;
+            DatasetFormatId = datasetFormatId;
+            BusCategories = new FdtList<BusCategory>();
+            if (busCategory != null)
+            {
+                BusCategories.Add(busCategory);
+            }
+        }
+
+        [DataMember] public IdentityInfo Identity { get; set; }
+        [DataMember] public DatasetFormatId DatasetFormatId { get; set; }
+        [DataMember] public FdtList<BusCategory> BusCategories { get; set; }
+        [DataMember] public string Date { get; set; }
+        [DataMember] public string Descriptor { get; set; }
+
+        public void AddBusCategory(BusCategory busCategory)
+        {
+            BusCategories.Add(busCategory);
+        }
+
+        /// <summary>Adds an identification the device type supports on <paramref name="busCategory"/>'s protocol.</summary>
+        public void AddDeviceIdentInfo(BusCategory busCategory, Fdt.Dtm.DeviceIdentInfo deviceIdentInfo)
+        {
+            if (!_DeviceIdentInfos.TryGetValue(busCategory.ProtocolId, out var list))
+            {
+                list = new List<Fdt.Dtm.DeviceIdentInfo>();
+                _DeviceIdentInfos.Add(busCategory.ProtocolId, list);
+            }
+            list.Add(deviceIdentInfo);
+        }
+
+        public IEnumerable<Fdt.Dtm.DeviceIdentInfo> GetDeviceIdentInfos(BusCategory busCategory)
+        {
+            return busCategory != null && _DeviceIdentInfos.TryGetValue(busCategory.ProtocolId, out var list) ? list.ToArray() : new Fdt.Dtm.DeviceIdentInfo[0];
+        }
     }
 
+    public enum DeviceTypeCategory
+    {
+        Device,
+        Module,
+        Gateway,
+    }
+
+    [Flags]
+    public enum CommunicationCapability
+    {
+        None = 0,
+        Online = 1,
+    }
+
+    /// <summary>A device type together with its category, communication capability and classification.</summary>
     [DataContract]
     public class DeviceTypeConfiguration : TypeConfiguration
     {
+        public DeviceTypeConfiguration(DeviceTypeCategory category, IdentityInfo identity, DatasetFormatId datasetFormatId, BusCategory busCategory,
+            CommunicationCapability communicationCapability, Fdt.Dtm.DeviceClassification deviceClassification)
+            : base(identity, datasetFormatId, busCategory)
+        {
+            Category = category;
+            CommunicationCapability = communicationCapability;
+            DeviceClassification = deviceClassification;
+        }
+
+        [DataMember] public DeviceTypeCategory Category { get; set; }
+        [DataMember] public CommunicationCapability CommunicationCapability { get; set; }
+        [DataMember] public Fdt.Dtm.DeviceClassification DeviceClassification { get; set; }
     }
 
     [DataContract]
     public class IdentityInfo : FdtDatatype<IdentityInfo>
     {
+        public IdentityInfo(Guid id, string name, string vendor, string version)
+        {
+            Id = id;
+            Name = name;
+            Vendor = vendor;
+            Version = version;
+        }
+
+        [DataMember] public Guid Id { get; set; }
+        [DataMember] public string Name { get; set; }
+        [DataMember] public string Vendor { get; set; }
+        [DataMember] public string Version { get; set; }
     }
 
     public interface IDtmConfiguration
@@ -174,16 +258,36 @@ namespace Fdt.Dtm.CommonComponent.Contract.Configuration
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class DtmConfigurationAttribute : Attribute
     {
+        public DtmConfigurationAttribute(string vendor, string name)
+        {
+            Vendor = vendor;
+            Name = name;
+        }
+
+        public string Vendor { get; }
+        public string Name { get; }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class DtmUserInterfaceFunctionAttribute : Attribute
     {
+        public DtmUserInterfaceFunctionAttribute(int functionId)
+        {
+            FunctionId = functionId;
+        }
+
+        public int FunctionId { get; }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class DtmUserInterfaceFunctionControlAttribute : Attribute
     {
+        public DtmUserInterfaceFunctionControlAttribute(Fdt.Deployment.UiControlType controlType)
+        {
+            ControlType = controlType;
+        }
+
+        public Fdt.Deployment.UiControlType ControlType { get; }
     }
 
     [DataContract]
@@ -213,6 +317,17 @@ namespace Fdt.Dtm.CommonComponent.Contract.Configuration
 
     public interface IInstanceCustomConfiguration
     {
+    }
+
+    [DataContract]
+    public class DatasetFormatId : FdtDatatype<DatasetFormatId>
+    {
+        public DatasetFormatId(Guid value)
+        {
+            Value = value;
+        }
+
+        [DataMember] public Guid Value { get; set; }
     }
 }
 

@@ -32,6 +32,7 @@ namespace Fdt.Communication
     [DataContract]
     public class ConnectRequest : FdtDatatype<ConnectRequest>
     {
+        [DataMember] public Guid ProtocolId { get; set; }
     }
 
     [DataContract]
@@ -42,6 +43,7 @@ namespace Fdt.Communication
     [DataContract]
     public class DisconnectRequest : FdtDatatype<DisconnectRequest>
     {
+        [DataMember] public Guid CommunicationReference { get; set; }
     }
 
     [DataContract]
@@ -52,16 +54,26 @@ namespace Fdt.Communication
     [DataContract]
     public class TransactionRequest : FdtDatatype<TransactionRequest>
     {
+        [DataMember] public string Id { get; set; }
+        [DataMember] public Guid CommunicationReference { get; set; }
     }
 
     [DataContract]
     public class TransactionResponse : FdtDatatype<TransactionResponse>
     {
+        [DataMember] public string Id { get; set; }
+        [DataMember] public Guid CommunicationReference { get; set; }
+        [DataMember] public CommunicationError ErrorInformation { get; set; }
     }
 
     [DataContract]
     public class CommunicationError : FdtDatatype<CommunicationError>
     {
+        public CommunicationError() { }
+        public CommunicationError(CommunicationErrors error, string errorCode, string errorDescriptor) { Error = error; ErrorCode = errorCode; ErrorDescriptor = errorDescriptor; }
+        [DataMember] public CommunicationErrors Error { get; set; }
+        [DataMember] public string ErrorCode { get; set; }
+        [DataMember] public string ErrorDescriptor { get; set; }
     }
 
     public interface ICommunication
@@ -71,108 +83,39 @@ namespace Fdt.Communication
     public enum DeviceTypeCheckResult
     {
         Continue,
+        ContinueWithDeviceTypeMismatch,
         Abort,
+        Match,
+        Yes,
+        YesMinorDifferences,
+        No,
+    }
+
+    public interface ISubscription
+    {
+    }
+
+    public interface IScanning
+    {
+    }
+
+    public enum CommunicationErrors
+    {
+        NoError,
+        NotSupported,
+        Rejected,
+        Incomplete,
+        Canceled,
+        Failed,
+        BadFrameFormat,
+        NoDevice,
+        DeviceBusy,
+        AccessLocked,
+        ReservedByDevice,
+        Aborted,
+        InvalidCommunicationReference,
     }
 }
 
-namespace Fdt.Communication.Hart
-{
-    using System;
-    using System.Collections.Generic;
-    using System.Runtime.Serialization;
-    using Fdt;
-    using Fdt.Communication;
-    using Fdt.Dtm;
-    using Fdt.Dtm.Network;
-    using Fdt.Dtm.IO;
-    using Fdt.Dtm.DataAccess;
-    using Fdt.Dtm.Functions;
-    using Fdt.Dtm.Reporting;
-    using Fdt.Dtm.Ui;
-    using Fdt.Frame;
-    using Fdt.Frame.Ui;
-    using Fdt.Frame.Storage;
-    using Fdt.Frame.AuditTrail;
-    using Fdt.Dtm.CommonComponent.Contract;
-    using Fdt.Dtm.CommonComponent.Contract.Configuration;
-    using Fdt.Dtm.CommonComponent.Contract.UserInterface;
-    using Fdt.Dtm.CommonComponent.Contract.Topology;
 
-    [DataContract]
-    public class HartConnectRequest : ConnectRequest
-    {
-    }
 
-    [DataContract]
-    public class HartTransactionResponse : TransactionResponse
-    {
-    }
-}
-
-namespace Fdt.Communication.Profibus
-{
-    using System;
-    using System.Collections.Generic;
-    using System.Runtime.Serialization;
-    using Fdt;
-    using Fdt.Communication;
-    using Fdt.Dtm;
-    using Fdt.Dtm.Network;
-    using Fdt.Dtm.IO;
-    using Fdt.Dtm.DataAccess;
-    using Fdt.Dtm.Functions;
-    using Fdt.Dtm.Reporting;
-    using Fdt.Dtm.Ui;
-    using Fdt.Frame;
-    using Fdt.Frame.Ui;
-    using Fdt.Frame.Storage;
-    using Fdt.Frame.AuditTrail;
-    using Fdt.Dtm.CommonComponent.Contract;
-    using Fdt.Dtm.CommonComponent.Contract.Configuration;
-    using Fdt.Dtm.CommonComponent.Contract.UserInterface;
-    using Fdt.Dtm.CommonComponent.Contract.Topology;
-
-    [DataContract]
-    public class Dpv1ConnectResponse : ConnectResponse
-    {
-    }
-
-    [DataContract]
-    public class Dpv1DisconnectRequest : DisconnectRequest
-    {
-    }
-
-    [DataContract]
-    public class Dpv1ReadResponse : TransactionResponse
-    {
-    }
-}
-
-namespace Fdt.Communication.Profinet
-{
-    using System;
-    using System.Collections.Generic;
-    using System.Runtime.Serialization;
-    using Fdt;
-    using Fdt.Communication;
-    using Fdt.Dtm;
-    using Fdt.Dtm.Network;
-    using Fdt.Dtm.IO;
-    using Fdt.Dtm.DataAccess;
-    using Fdt.Dtm.Functions;
-    using Fdt.Dtm.Reporting;
-    using Fdt.Dtm.Ui;
-    using Fdt.Frame;
-    using Fdt.Frame.Ui;
-    using Fdt.Frame.Storage;
-    using Fdt.Frame.AuditTrail;
-    using Fdt.Dtm.CommonComponent.Contract;
-    using Fdt.Dtm.CommonComponent.Contract.Configuration;
-    using Fdt.Dtm.CommonComponent.Contract.UserInterface;
-    using Fdt.Dtm.CommonComponent.Contract.Topology;
-
-    [DataContract]
-    public class PnResponseError : FdtDatatype<PnResponseError>
-    {
-    }
-}

@@ -154,34 +154,160 @@ namespace Fdt.Dtm
     {
     }
 
+    /// <summary>Identification a device type supports for one protocol; matched against scanned devices.</summary>
     [DataContract]
-    public class DeviceIdentInfo : FdtDatatype<DeviceIdentInfo>
+    public abstract class DeviceIdentInfo : FdtDatatype<DeviceIdentInfo>
     {
+        [DataMember] public DeviceSupportLevel SupportLevel { get; set; }
+
+        /// <summary>The manufacturer value of the protocol-specific identification.</summary>
+        public abstract DeviceIdentValue ManufacturerId { get; }
+
+        /// <summary>Compares the identification with what a hardware scan found.</summary>
+        public abstract DeviceIdentMatchResult Match(DeviceScanInfo deviceScanInfo);
     }
 
     [DataContract]
-    public class DeviceIdentValue<T> : FdtDatatype<DeviceIdentValue<T>>
+    public class DeviceIdentInfo<T> : DeviceIdentInfo
+        where T : ProtocolDeviceIdentInfo
     {
+        public DeviceIdentInfo(DeviceSupportLevel supportLevel, T protocolSpecificIdentInfo)
+        {
+            SupportLevel = supportLevel;
+            ProtocolSpecificIdentInfo = protocolSpecificIdentInfo;
+        }
+
+        [DataMember] public T ProtocolSpecificIdentInfo { get; set; }
+
+        public FdtList<DeviceIdentValue<string>> ProtocolSpecificProperties => ProtocolSpecificIdentInfo.ProtocolSpecificProperties;
+
+        public override DeviceIdentValue ManufacturerId => ProtocolSpecificIdentInfo.ManufacturerIdent;
+
+        public override DeviceIdentMatchResult Match(DeviceScanInfo deviceScanInfo)
+        {
+            var result = ProtocolSpecificIdentInfo.Match(deviceScanInfo);
+            result.SupportLevel = SupportLevel;
+            return result;
+        }
     }
 
-    [DataContract]
-    public class ProtocolDeviceIdentInfo : DeviceIdentInfo
+    public enum MatchErrorType
     {
+        ValueMismatch,
+        NoValue,
     }
 
+    /// <summary>Base of the identification values, whatever their type.</summary>
     [DataContract]
-    public class DeviceScanInfo : FdtDatatype<DeviceScanInfo>
+    public abstract class DeviceIdentValue : FdtDatatype<DeviceIdentValue>
     {
+        /// <summary>Name of a protocol-specific property this value stands for.</summary>
+        [DataMember] public string ProtocolSpecificName { get; set; }
+
+        /// <summary>True when <paramref name="scanned"/> fits this value; otherwise false with the kind of mismatch.</summary>
+        public abstract bool Match(object scanned, out MatchErrorType? error);
+    }
+
+    /// <summary>One identification value: a fixed value, or regular expressions its text must match.</summary>
+    [DataContract]
+    public class DeviceIdentValue<T> : DeviceIdentValue
+    {
+        public DeviceIdentValue()
+        {
+        }
+
+        public DeviceIdentValue(T value)
+        {
+            Value = value;
+        }
+
+        public DeviceIdentValue(FdtList<RegularExpression> regularExpressions)
+        {
+            RegularExpressions = regularExpressions;
+        }
+
+        [DataMember] public T Value { get; set; }
+        [DataMember] public FdtList<RegularExpression> RegularExpressions { get; set; }
+
+        public override bool Match(object scanned, out MatchErrorType? error)
+        {
+            error = null;
+            if (scanned == null)
+            {
+                error = MatchErrorType.NoValue;
+                return RegularExpressions != null && RegularExpressions.Count > 0 && RegularExpressions.Exists(e => e.Value == ".*");
+            }
+            var text = Convert.ToString(scanned, System.Globalization.CultureInfo.InvariantCulture);
+            bool matches = RegularExpressions != null && RegularExpressions.Count > 0
+                ? RegularExpressions.Exists(e => System.Text.RegularExpressions.Regex.IsMatch(text, e.Value))
+                : Value != null && Convert.ToString(Value, System.Globalization.CultureInfo.InvariantCulture) == text;
+            error = matches ? (MatchErrorType?)null : MatchErrorType.ValueMismatch;
+            return matches;
+        }
+    }
+
+    /// <summary>The protocol-specific part of a device identification.</summary>
+    [DataContract]
+    public abstract class ProtocolDeviceIdentInfo : FdtDatatype<ProtocolDeviceIdentInfo>
+    {
+        [DataMember] public Guid ProtocolId { get; set; }
+        [DataMember] public FdtList<DeviceIdentValue<string>> ProtocolSpecificProperties { get; set; } = new FdtList<DeviceIdentValue<string>>();
+
+        /// <summary>The value that identifies the manufacturer.</summary>
+        public abstract DeviceIdentValue ManufacturerIdent { get; }
+
+        /// <summary>Compares with the protocol-specific part of <paramref name="deviceScanInfo"/>.</summary>
+        public abstract DeviceIdentMatchResult Match(DeviceScanInfo deviceScanInfo);
+    }
+
+    /// <summary>What a hardware scan found for one device.</summary>
+    [DataContract]
+    public abstract class DeviceScanInfo : FdtDatatype<DeviceScanInfo>
+    {
+        [DataMember] public Guid ProtocolId { get; set; }
     }
 
     [DataContract]
     public class DeviceScanInfo<T> : DeviceScanInfo
     {
+        public DeviceScanInfo(T protocolSpecificScanInfo)
+        {
+            ProtocolSpecificScanInfo = protocolSpecificScanInfo;
+        }
+
+        [DataMember] public T ProtocolSpecificScanInfo { get; set; }
     }
 
+    public enum MatchLevel
+    {
+        NoMatch,
+        PartialMatch,
+        FullMatch,
+    }
+
+    /// <summary>Result of matching a device identification with a scanned device: the values that differ.</summary>
     [DataContract]
     public class DeviceIdentMatchResult : FdtDatatype<DeviceIdentMatchResult>
     {
+        [DataMember] public MatchLevel MatchLevel { get; set; }
+        [DataMember] public DeviceSupportLevel SupportLevel { get; set; }
+        [DataMember] public MatchErrorType? ManufacturerIdError { get; set; }
+        [DataMember] public MatchErrorType? DeviceTypeIdError { get; set; }
+        [DataMember] public FdtList<string> ProtocolSpecificPropertyErrors { get; set; } = new FdtList<string>();
+
+        /// <summary>No match when the manufacturer or device type differs, partial when only other values differ.</summary>
+        public static DeviceIdentMatchResult From(MatchErrorType? manufacturerIdError, MatchErrorType? deviceTypeIdError, FdtList<string> propertyErrors)
+        {
+            propertyErrors = propertyErrors ?? new FdtList<string>();
+            return new DeviceIdentMatchResult
+            {
+                ManufacturerIdError = manufacturerIdError,
+                DeviceTypeIdError = deviceTypeIdError,
+                ProtocolSpecificPropertyErrors = propertyErrors,
+                MatchLevel = manufacturerIdError != null || deviceTypeIdError != null ? MatchLevel.NoMatch
+                    : propertyErrors.Count > 0 ? MatchLevel.PartialMatch : MatchLevel.FullMatch,
+            };
+        }
     }
 
     public delegate void DeviceStatusChangedEventHandler(Guid dtmSystemTag, DeviceStatus deviceStatus);
@@ -323,6 +449,26 @@ namespace Fdt.Dtm
     public class SiblingFilter : FdtDatatype<SiblingFilter>
     {
     }
+
+    [DataContract]
+    public class RegularExpression : FdtDatatype<RegularExpression>
+    {
+        public RegularExpression(string value)
+        {
+            Value = value;
+        }
+        [DataMember] public string Value { get; set; }
+    }
+
+    [DataContract]
+    public class DatasetFormats : FdtDatatype<DatasetFormats>
+    {
+    }
+
+    [DataContract]
+    public class DatasetFormat : FdtDatatype<DatasetFormat>
+    {
+    }
 }
 
 namespace Fdt.Dtm.Functions
@@ -364,6 +510,16 @@ namespace Fdt.Dtm.Functions
     public interface ICommandFunction
     {
     }
+
+    [DataContract]
+    public class StandardActionItem : FdtDatatype<StandardActionItem>
+    {
+    }
+
+    [DataContract]
+    public class ApplicationSpecificActionItem : FdtDatatype<ApplicationSpecificActionItem>
+    {
+    }
 }
 
 namespace Fdt.Dtm.Ui
@@ -393,6 +549,22 @@ namespace Fdt.Dtm.Ui
         Edit,
         OnlineOnly,
         OfflineOnlyForDeviceConcern,
+    }
+
+    public interface IDtmUiControlFunction
+    {
+    }
+
+    public interface IDtmUiFunctionNonModal : IDtmUiControlFunction
+    {
+    }
+
+    public interface IStandardActions
+    {
+    }
+
+    public interface IApplicationSpecificActions
+    {
     }
 }
 

@@ -19,6 +19,23 @@ namespace Fdt
             : base(items)
         {
         }
+
+        public FdtList(params T[] items)
+            : base(items)
+        {
+        }
+
+        /// <summary>A deep copy of the list and its items, made by a serialization round trip.</summary>
+        public FdtList<T> Clone()
+        {
+            var serializer = new DataContractSerializer(GetType());
+            using (var stream = new MemoryStream())
+            {
+                serializer.WriteObject(stream, this);
+                stream.Position = 0;
+                return (FdtList<T>)serializer.ReadObject(stream);
+            }
+        }
     }
 
     /// <summary>Base of FDT data objects: a data contract that can copy itself.</summary>

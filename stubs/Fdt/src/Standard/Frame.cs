@@ -90,7 +90,7 @@ namespace Fdt.Frame.Ui
         FunctionResult EndOpenDtmUiModal(IAsyncResult asyncResult);
         IAsyncResult BeginCloseDtmUi(InvokeId invokeId, AsyncCallback callback, object asyncState);
         void EndCloseDtmUi(IAsyncResult asyncResult);
-        IProgressUi ShowProgress(string message, System.ComponentModel.CancelEventHandler cancelCallback);
+        IProgressUi ShowProgress(string message, CancelEventHandler cancelCallback);
         System.Windows.MessageBoxResult ShowMessageBox(string messageBoxText);
         System.Windows.MessageBoxResult ShowMessageBox(string messageBoxText, string caption);
         System.Windows.MessageBoxResult ShowMessageBox(string messageBoxText, string caption, System.Windows.MessageBoxButton button);
@@ -98,7 +98,10 @@ namespace Fdt.Frame.Ui
         System.Windows.MessageBoxResult ShowMessageBox(string messageBoxText, string caption, System.Windows.MessageBoxButton button, System.Windows.MessageBoxImage icon, System.Windows.MessageBoxResult defaultResult);
     }
 
-    public interface IProgressUi
+    /// <summary>Called when the user cancels the operation whose progress is shown.</summary>
+    public delegate void CancelEventHandler();
+
+    public interface IProgressUi : IDisposable
     {
         void UpdateProgress(ProgressInfo progressInfo);
     }

@@ -25,6 +25,8 @@ namespace Fdt.Dtm.Network
     [DataContract]
     public class AddressInfo : FdtDatatype<AddressInfo>
     {
+        [DataMember] public Guid ProtocolId { get; set; }
+        [DataMember] public FdtList<DeviceAddress> DeviceAddresses { get; set; }
     }
 
     public delegate void AddressInfoChangedEventHandler(Guid dtmSystemTag, Guid protocolId, FdtList<IdReference> changedAddresses);
@@ -32,11 +34,15 @@ namespace Fdt.Dtm.Network
     [DataContract]
     public class DeviceAddress : FdtDatatype<DeviceAddress>
     {
+        [DataMember] public string Address { get; set; }
+        [DataMember] public int Id { get; set; }
     }
 
     [DataContract]
     public class DeviceAddress<T> : DeviceAddress
     {
+        public DeviceAddress(int id, T protocolSpecificDeviceAddress) { Id = id; ProtocolSpecificDeviceAddress = protocolSpecificDeviceAddress; }
+        [DataMember] public T ProtocolSpecificDeviceAddress { get; set; }
     }
 
     public interface INetworkData
@@ -61,18 +67,24 @@ namespace Fdt.Dtm.Network
     }
 
     [DataContract]
-    public class NetworkData : FdtDatatype<NetworkData>
+    public class NetworkData : NetworkDataItem
     {
+        [DataMember] public int Id { get; set; }
     }
 
     [DataContract]
     public class NetworkData<T> : NetworkData
     {
+        [DataMember] public T ProtocolSpecificNetworkData { get; set; }
     }
 
     [DataContract]
     public class NetworkDataInfo : FdtDatatype<NetworkDataInfo>
     {
+        [DataMember] public Guid ProtocolId { get; set; }
+        [DataMember] public bool SupportsNetworkInfoValidation { get; set; }
+        [DataMember] public FdtList<NetworkDataItem> NetworkDataItems { get; set; }
+        [DataMember] public string Label { get; set; }
     }
 
     public delegate void NetworkDataInfoChangedEventHandler(Guid dtmSystemTag, Guid protocolId, FdtList<IdReference> changedNetworkDataItems);
@@ -82,110 +94,68 @@ namespace Fdt.Dtm.Network
     {
     }
 
+    /// <summary>A port of a device: its physical and data link layers.</summary>
+    [DataContract]
+    public class Port : FdtDatatype<Port>
+    {
+        public Port(string id, string name, string description, string label, bool isRedundant, int count, FdtList<PhysicalLayer> physicalLayers, FdtList<DataLinkLayer> dataLinkLayers)
+        {
+            Id = id;
+            Name = name;
+            Description = description;
+            Label = label;
+            IsRedundant = isRedundant;
+            Count = count;
+            PhysicalLayers = physicalLayers;
+            DataLinkLayers = dataLinkLayers;
+        }
+
+        [DataMember] public string Id { get; set; }
+        [DataMember] public string Name { get; set; }
+        [DataMember] public string Description { get; set; }
+        [DataMember] public string Label { get; set; }
+        [DataMember] public bool IsRedundant { get; set; }
+        [DataMember] public int Count { get; set; }
+        [DataMember] public FdtList<PhysicalLayer> PhysicalLayers { get; set; }
+        [DataMember] public FdtList<DataLinkLayer> DataLinkLayers { get; set; }
+    }
+
+    [DataContract]
+    public class PhysicalLayer : FdtDatatype<PhysicalLayer>
+    {
+        public PhysicalLayer(Guid id, string name)
+        {
+            Id = id;
+            Name = name;
+        }
+
+        [DataMember] public Guid Id { get; set; }
+        [DataMember] public string Name { get; set; }
+
+        /// <summary>The layer of a device whose physical layer a scan could not tell.</summary>
+        public static PhysicalLayer CreateUnknownPhysicalLayer() => new PhysicalLayer(Guid.Empty, "Unknown");
+    }
+
+    [DataContract]
+    public class DataLinkLayer : FdtDatatype<DataLinkLayer>
+    {
+        public DataLinkLayer(Guid id, string name)
+        {
+            Id = id;
+            Name = name;
+        }
+
+        [DataMember] public Guid Id { get; set; }
+        [DataMember] public string Name { get; set; }
+    }
+
     [DataContract]
     public class PortInfo : FdtDatatype<PortInfo>
     {
+        public PortInfo(FdtList<Port> ports) { Ports = ports; }
+        [DataMember] public FdtList<Port> Ports { get; set; }
     }
 }
 
-namespace Fdt.Dtm.Network.Hart
-{
-    using System;
-    using System.Collections.Generic;
-    using System.Runtime.Serialization;
-    using Fdt;
-    using Fdt.Communication;
-    using Fdt.Dtm;
-    using Fdt.Dtm.Network;
-    using Fdt.Dtm.IO;
-    using Fdt.Dtm.DataAccess;
-    using Fdt.Dtm.Functions;
-    using Fdt.Dtm.Reporting;
-    using Fdt.Dtm.Ui;
-    using Fdt.Frame;
-    using Fdt.Frame.Ui;
-    using Fdt.Frame.Storage;
-    using Fdt.Frame.AuditTrail;
-    using Fdt.Dtm.CommonComponent.Contract;
-    using Fdt.Dtm.CommonComponent.Contract.Configuration;
-    using Fdt.Dtm.CommonComponent.Contract.UserInterface;
-    using Fdt.Dtm.CommonComponent.Contract.Topology;
 
-    [DataContract]
-    public class HartDeviceAddress : FdtDatatype<HartDeviceAddress>
-    {
-    }
 
-    [DataContract]
-    public class HartDeviceWirelessAddress : FdtDatatype<HartDeviceWirelessAddress>
-    {
-    }
-
-    [DataContract]
-    public class HartNetworkData : FdtDatatype<HartNetworkData>
-    {
-    }
-}
-
-namespace Fdt.Dtm.Network.Profibus
-{
-    using System;
-    using System.Collections.Generic;
-    using System.Runtime.Serialization;
-    using Fdt;
-    using Fdt.Communication;
-    using Fdt.Dtm;
-    using Fdt.Dtm.Network;
-    using Fdt.Dtm.IO;
-    using Fdt.Dtm.DataAccess;
-    using Fdt.Dtm.Functions;
-    using Fdt.Dtm.Reporting;
-    using Fdt.Dtm.Ui;
-    using Fdt.Frame;
-    using Fdt.Frame.Ui;
-    using Fdt.Frame.Storage;
-    using Fdt.Frame.AuditTrail;
-    using Fdt.Dtm.CommonComponent.Contract;
-    using Fdt.Dtm.CommonComponent.Contract.Configuration;
-    using Fdt.Dtm.CommonComponent.Contract.UserInterface;
-    using Fdt.Dtm.CommonComponent.Contract.Topology;
-
-    [DataContract]
-    public class ProfibusNetworkData : FdtDatatype<ProfibusNetworkData>
-    {
-    }
-}
-
-namespace Fdt.Dtm.Network.Profinet
-{
-    using System;
-    using System.Collections.Generic;
-    using System.Runtime.Serialization;
-    using Fdt;
-    using Fdt.Communication;
-    using Fdt.Dtm;
-    using Fdt.Dtm.Network;
-    using Fdt.Dtm.IO;
-    using Fdt.Dtm.DataAccess;
-    using Fdt.Dtm.Functions;
-    using Fdt.Dtm.Reporting;
-    using Fdt.Dtm.Ui;
-    using Fdt.Frame;
-    using Fdt.Frame.Ui;
-    using Fdt.Frame.Storage;
-    using Fdt.Frame.AuditTrail;
-    using Fdt.Dtm.CommonComponent.Contract;
-    using Fdt.Dtm.CommonComponent.Contract.Configuration;
-    using Fdt.Dtm.CommonComponent.Contract.UserInterface;
-    using Fdt.Dtm.CommonComponent.Contract.Topology;
-
-    [DataContract]
-    public class PnDeviceAddress : FdtDatatype<PnDeviceAddress>
-    {
-    }
-
-    [DataContract]
-    public class PnDeviceNetworkData : FdtDatatype<PnDeviceNetworkData>
-    {
-    }
-}

@@ -54,36 +54,3 @@ namespace Fdt.Dtm.IO
     }
 }
 
-namespace Fdt.Dtm.IO.Profibus
-{
-    using System;
-    using System.Collections.Generic;
-    using System.Runtime.Serialization;
-    using Fdt;
-    using Fdt.Communication;
-    using Fdt.Dtm;
-    using Fdt.Dtm.Network;
-    using Fdt.Dtm.IO;
-    using Fdt.Dtm.DataAccess;
-    using Fdt.Dtm.Functions;
-    using Fdt.Dtm.Reporting;
-    using Fdt.Dtm.Ui;
-    using Fdt.Frame;
-    using Fdt.Frame.Ui;
-    using Fdt.Frame.Storage;
-    using Fdt.Frame.AuditTrail;
-    using Fdt.Dtm.CommonComponent.Contract;
-    using Fdt.Dtm.CommonComponent.Contract.Configuration;
-    using Fdt.Dtm.CommonComponent.Contract.UserInterface;
-    using Fdt.Dtm.CommonComponent.Contract.Topology;
-
-    [DataContract]
-    public class Dpv1IOSignalInfo : FdtDatatype<Dpv1IOSignalInfo>
-    {
-    }
-
-    [DataContract]
-    public class ProcessDataItem : FdtDatatype<ProcessDataItem>
-    {
-    }
-}

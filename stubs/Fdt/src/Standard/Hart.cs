@@ -1,0 +1,231 @@
+// Stands in for: FDT 2 .NET standard, the HART protocol annex (Fdt.Hart, Fdt.Dtm.Network.Hart, Fdt.Communication.Hart,
+// Fdt.Datatypes.Hart): protocol identifiers, addresses, network data, transactions, scan and identification data.
+// The protocol identifiers here are this stand-in's own values, made from the protocol names.
+namespace Fdt.Hart
+{
+    using System;
+    using System.Security.Cryptography;
+    using System.Text;
+    using Fdt.Dtm.Network;
+
+    internal static class ProtocolIds
+    {
+        /// <summary>A fixed identifier derived from <paramref name="name"/>.</summary>
+        internal static Guid FromName(string name)
+        {
+            using (var md5 = MD5.Create())
+            {
+                return new Guid(md5.ComputeHash(Encoding.UTF8.GetBytes("Fdt protocol " + name)));
+            }
+        }
+    }
+
+    public static class HartInfo
+    {
+        public static PhysicalLayer CreatePhysicalLayerFsk() => new PhysicalLayer(HartFskInfo.ProtocolId, "HART FSK");
+    }
+
+    public static class HartBasicInfo { public static readonly Guid ProtocolId = ProtocolIds.FromName("HART"); }
+    public static class HartFskInfo { public static readonly Guid ProtocolId = ProtocolIds.FromName("HART FSK"); }
+    public static class HartWirelessInfo { public static readonly Guid ProtocolId = ProtocolIds.FromName("HART Wireless"); }
+    public static class HartRs485Info { public static readonly Guid ProtocolId = ProtocolIds.FromName("HART RS485"); }
+    public static class HartInfraredInfo { public static readonly Guid ProtocolId = ProtocolIds.FromName("HART Infrared"); }
+    public static class HartIpInfo { public static readonly Guid ProtocolId = ProtocolIds.FromName("HART IP"); }
+}
+
+namespace Fdt.Dtm.Network.Hart
+{
+    using System.Runtime.Serialization;
+
+    public enum HartAddressingMode
+    {
+        PollingAddress,
+        ShortTag,
+        LongTag,
+    }
+
+    [DataContract]
+    [KnownType(typeof(HartDeviceWirelessAddress))]
+    public class HartDeviceAddress : FdtDatatype<HartDeviceAddress>
+    {
+        public HartDeviceAddress(int pollingAddress, string shortTag, string longTag)
+        {
+            PollingAddress = pollingAddress;
+            ShortTag = shortTag;
+            LongTag = longTag;
+        }
+
+        [DataMember] public int PollingAddress { get; set; }
+        [DataMember] public string ShortTag { get; set; }
+        [DataMember] public string LongTag { get; set; }
+        [DataMember] public HartAddressingMode AddressingMode { get; set; }
+    }
+
+    [DataContract]
+    public class HartDeviceWirelessAddress : HartDeviceAddress
+    {
+        public HartDeviceWirelessAddress(string shortTag, string longTag)
+            : base(0, shortTag, longTag)
+        {
+        }
+
+        [DataMember] public int NetworkID { get; set; }
+    }
+
+    [DataContract]
+    public class HartNetworkData : FdtDatatype<HartNetworkData>
+    {
+        public enum PollingAddressRangeSelection
+        {
+            Unique,
+            Range0To15,
+            Range0To63,
+        }
+
+        public HartNetworkData(int retries, PollingAddressRangeSelection pollingAddressRange)
+        {
+            Retries = retries;
+            PollingAddressRange = pollingAddressRange;
+        }
+
+        [DataMember] public int Retries { get; set; }
+        [DataMember] public PollingAddressRangeSelection PollingAddressRange { get; set; }
+        [DataMember] public int HartRevision { get; set; }
+    }
+}
+
+namespace Fdt.Communication.Hart
+{
+    using System;
+    using System.Runtime.Serialization;
+    using Fdt.Dtm.Network.Hart;
+
+    [DataContract]
+    public class HartConnectRequest : ConnectRequest
+    {
+        public HartConnectRequest(Guid protocolId, Guid busProtocolId, HartDeviceAddress address)
+        {
+            ProtocolId = protocolId;
+            BusProtocolId = busProtocolId;
+            Address = address;
+        }
+
+        [DataMember] public Guid BusProtocolId { get; set; }
+        [DataMember] public HartDeviceAddress Address { get; set; }
+    }
+
+    [DataContract]
+    public class HartDisconnectRequest : DisconnectRequest
+    {
+        public HartDisconnectRequest(Guid communicationReference)
+        {
+            CommunicationReference = communicationReference;
+        }
+    }
+
+    [DataContract]
+    public class HartTransactionRequest : TransactionRequest
+    {
+        public HartTransactionRequest()
+        {
+        }
+
+        public HartTransactionRequest(byte commandNumber)
+        {
+            CommandNumber = commandNumber;
+        }
+
+        [DataMember] public byte CommandNumber { get; set; }
+        [DataMember] public byte[] CommunicationData { get; set; }
+    }
+
+    /// <summary>Response code byte (command status) and field device status byte of a HART reply.</summary>
+    [DataContract]
+    public class HartStatus : FdtDatatype<HartStatus>
+    {
+        [DataMember] public int? CommandStatus { get; set; }
+        [DataMember] public byte DeviceStatus { get; set; }
+    }
+
+    [DataContract]
+    public class HartTransactionResponse : TransactionResponse
+    {
+        [DataMember] public int CommandNumber { get; set; }
+        [DataMember] public HartStatus Status { get; set; } = new HartStatus();
+        [DataMember] public byte[] CommunicationData { get; set; }
+    }
+}
+
+namespace Fdt.Datatypes.Hart
+{
+    using System;
+    using System.Runtime.Serialization;
+    using Fdt.Dtm;
+    using Fdt.Dtm.Network;
+    using Fdt.Dtm.Network.Hart;
+
+    /// <summary>What a HART scan read from a device (command 0 data and the address it answered on).</summary>
+    [DataContract]
+    public class HartDeviceScanInfo : FdtDatatype<HartDeviceScanInfo>
+    {
+        [DataMember] public int ManufacturerIdentificationCode { get; set; }
+        [DataMember] public int DeviceTypeCode { get; set; }
+        [DataMember] public int DeviceRevisionLevel { get; set; }
+        [DataMember] public int? DeviceProfile { get; set; }
+        [DataMember] public Guid BusProtocolId { get; set; }
+        [DataMember] public HartDeviceAddress Address { get; set; }
+        [DataMember] public PhysicalLayer ScannedPhysicalLayer { get; set; }
+    }
+
+    /// <summary>HART identification of a device type: each value is compared with the scanned one.</summary>
+    [DataContract]
+    public class HartDeviceIdentInfo : ProtocolDeviceIdentInfo
+    {
+        public HartDeviceIdentInfo(Guid protocolId, DeviceIdentValue<int?> manufacturerId, DeviceIdentValue<int?> deviceTypeId, DeviceIdentValue<int?> identValue3,
+            DeviceIdentValue<int?> identValue4, DeviceIdentValue<int?> identValue5, DeviceIdentValue<int?> deviceRevisionLevel, DeviceIdentValue<int?> identValue7,
+            DeviceIdentValue<int?> identValue8, DeviceIdentValue<int?> deviceIdentTag)
+        {
+            ProtocolId = protocolId;
+            ManufacturerId = manufacturerId;
+            DeviceTypeId = deviceTypeId;
+            IdentValue3 = identValue3;
+            IdentValue4 = identValue4;
+            IdentValue5 = identValue5;
+            DeviceRevisionLevel = deviceRevisionLevel;
+            IdentValue7 = identValue7;
+            IdentValue8 = identValue8;
+            DeviceIdentTag = deviceIdentTag;
+        }
+
+        [DataMember] public DeviceIdentValue<int?> ManufacturerId { get; set; }
+        [DataMember] public DeviceIdentValue<int?> DeviceTypeId { get; set; }
+        [DataMember] public DeviceIdentValue<int?> IdentValue3 { get; set; }
+        [DataMember] public DeviceIdentValue<int?> IdentValue4 { get; set; }
+        [DataMember] public DeviceIdentValue<int?> IdentValue5 { get; set; }
+        [DataMember] public DeviceIdentValue<int?> DeviceRevisionLevel { get; set; }
+        [DataMember] public DeviceIdentValue<int?> IdentValue7 { get; set; }
+        [DataMember] public DeviceIdentValue<int?> IdentValue8 { get; set; }
+        [DataMember] public DeviceIdentValue<int?> DeviceIdentTag { get; set; }
+
+        public override DeviceIdentValue ManufacturerIdent => ManufacturerId;
+
+        /// <summary>Compares manufacturer, device type and device revision with a HART scan result.</summary>
+        public override DeviceIdentMatchResult Match(DeviceScanInfo deviceScanInfo)
+        {
+            var scanned = (deviceScanInfo as DeviceScanInfo<HartDeviceScanInfo>)?.ProtocolSpecificScanInfo;
+            if (scanned == null)
+            {
+                return DeviceIdentMatchResult.From(MatchErrorType.ValueMismatch, MatchErrorType.ValueMismatch, null);
+            }
+            var errors = new FdtList<string>();
+            if (DeviceRevisionLevel != null && !DeviceRevisionLevel.Match(scanned.DeviceRevisionLevel, out _))
+            {
+                errors.Add(nameof(DeviceRevisionLevel));
+            }
+            MatchErrorType? manufacturerError = null, deviceTypeError = null;
+            ManufacturerId?.Match(scanned.ManufacturerIdentificationCode, out manufacturerError);
+            DeviceTypeId?.Match(scanned.DeviceTypeCode, out deviceTypeError);
+            return DeviceIdentMatchResult.From(manufacturerError, deviceTypeError, errors);
+        }
+    }
+}
