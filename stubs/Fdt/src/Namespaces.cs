@@ -2,9 +2,7 @@
 // (using directives) without calling a type from them yet; each holds a marker so that the import resolves.
 namespace Fdt.Align { internal static class NamespaceMarker { } }
 namespace Fdt.Attributes { internal static class NamespaceMarker { } }
-namespace Fdt.Datatypes { internal static class NamespaceMarker { } }
 namespace Fdt.Datatypes.Profibus.DPV1 { internal static class NamespaceMarker { } }
-namespace Fdt.Datatypes.Profinet { internal static class NamespaceMarker { } }
 namespace Fdt.Dict { internal static class NamespaceMarker { } }
 namespace Fdt.Dtm.Channels { internal static class NamespaceMarker { } }
 namespace Fdt.Dtm.CommonComponent.Contract.Common { internal static class NamespaceMarker { } }
@@ -29,3 +27,4 @@ namespace Fdt.Interfaces.Log { internal static class NamespaceMarker { } }
 namespace Fdt.Profibus { internal static class NamespaceMarker { } }
 namespace Fdt.Profinet { internal static class NamespaceMarker { } }
 namespace Fdt.Trace { internal static class NamespaceMarker { } }
+namespace Fdt.Datatypes { internal static class NamespaceMarker { } }

@@ -36,6 +36,7 @@ namespace Fdt.Dtm.CommonComponent.Contract.Configuration
     /// <summary>A device type a DTM supports.</summary>
     public interface ITypeConfiguration
     {
+        IdentityInfo Identity { get; }
         FdtList<BusCategory> BusCategories { get; }
         DatasetFormatId DatasetFormatId { get; }
         IEnumerable<Fdt.Dtm.DeviceIdentInfo> GetDeviceIdentInfos(BusCategory busCategory);

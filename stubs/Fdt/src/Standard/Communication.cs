@@ -89,6 +89,7 @@ namespace Fdt.Communication
         Yes,
         YesMinorDifferences,
         No,
+        Ok,
     }
 
     public interface ISubscription
@@ -114,6 +115,7 @@ namespace Fdt.Communication
         ReservedByDevice,
         Aborted,
         InvalidCommunicationReference,
+        Timeout,
     }
 }
 

@@ -460,6 +460,31 @@ namespace Fdt.Dtm
         [DataMember] public string Value { get; set; }
     }
 
+    /// <summary>A document that comes with a device type (manual, certificate, ...).</summary>
+    [DataContract]
+    public class Document : FdtDatatype<Document>
+    {
+        public enum DocumentClassification
+        {
+            UserManual,
+            Certificate,
+            Other,
+        }
+
+        public Document(Uri reference, string label, DocumentClassification classification, string description)
+        {
+            Reference = reference;
+            Label = label;
+            Classification = classification;
+            Description = description;
+        }
+
+        [DataMember] public Uri Reference { get; set; }
+        [DataMember] public string Label { get; set; }
+        [DataMember] public DocumentClassification Classification { get; set; }
+        [DataMember] public string Description { get; set; }
+    }
+
     [DataContract]
     public class DatasetFormats : FdtDatatype<DatasetFormats>
     {

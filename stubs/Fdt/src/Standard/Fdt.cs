@@ -121,3 +121,15 @@ namespace Fdt.Exceptions
     {
     }
 }
+
+namespace Fdt.Datatypes.Profinet
+{
+    using System.Runtime.Serialization;
+
+    /// <summary>One text of a list of texts.</summary>
+    [DataContract]
+    public class StringCollectionType : FdtDatatype<StringCollectionType>
+    {
+        [DataMember] public string Value { get; set; }
+    }
+}

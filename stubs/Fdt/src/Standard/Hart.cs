@@ -25,12 +25,42 @@ namespace Fdt.Hart
         public static PhysicalLayer CreatePhysicalLayerFsk() => new PhysicalLayer(HartFskInfo.ProtocolId, "HART FSK");
     }
 
-    public static class HartBasicInfo { public static readonly Guid ProtocolId = ProtocolIds.FromName("HART"); }
-    public static class HartFskInfo { public static readonly Guid ProtocolId = ProtocolIds.FromName("HART FSK"); }
-    public static class HartWirelessInfo { public static readonly Guid ProtocolId = ProtocolIds.FromName("HART Wireless"); }
-    public static class HartRs485Info { public static readonly Guid ProtocolId = ProtocolIds.FromName("HART RS485"); }
-    public static class HartInfraredInfo { public static readonly Guid ProtocolId = ProtocolIds.FromName("HART Infrared"); }
-    public static class HartIpInfo { public static readonly Guid ProtocolId = ProtocolIds.FromName("HART IP"); }
+    public static class HartBasicInfo
+    {
+        public static readonly Guid ProtocolId = ProtocolIds.FromName("HART");
+
+        public static BusCategory CreateBusCategory(BusCategory.CategoryType categoryType) => new BusCategory(ProtocolId, "HART", categoryType);
+    }
+    public static class HartFskInfo
+    {
+        public static readonly Guid ProtocolId = ProtocolIds.FromName("HART FSK");
+
+        public static BusCategory CreateBusCategory(BusCategory.CategoryType categoryType) => new BusCategory(ProtocolId, "HART FSK", categoryType);
+    }
+    public static class HartWirelessInfo
+    {
+        public static readonly Guid ProtocolId = ProtocolIds.FromName("HART Wireless");
+
+        public static BusCategory CreateBusCategory(BusCategory.CategoryType categoryType) => new BusCategory(ProtocolId, "HART Wireless", categoryType);
+    }
+    public static class HartRs485Info
+    {
+        public static readonly Guid ProtocolId = ProtocolIds.FromName("HART RS485");
+
+        public static BusCategory CreateBusCategory(BusCategory.CategoryType categoryType) => new BusCategory(ProtocolId, "HART RS485", categoryType);
+    }
+    public static class HartInfraredInfo
+    {
+        public static readonly Guid ProtocolId = ProtocolIds.FromName("HART Infrared");
+
+        public static BusCategory CreateBusCategory(BusCategory.CategoryType categoryType) => new BusCategory(ProtocolId, "HART Infrared", categoryType);
+    }
+    public static class HartIpInfo
+    {
+        public static readonly Guid ProtocolId = ProtocolIds.FromName("HART IP");
+
+        public static BusCategory CreateBusCategory(BusCategory.CategoryType categoryType) => new BusCategory(ProtocolId, "HART IP", categoryType);
+    }
 }
 
 namespace Fdt.Dtm.Network.Hart

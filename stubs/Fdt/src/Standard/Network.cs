@@ -75,6 +75,16 @@ namespace Fdt.Dtm.Network
     [DataContract]
     public class NetworkData<T> : NetworkData
     {
+        public NetworkData()
+        {
+        }
+
+        public NetworkData(int id, T protocolSpecificNetworkData)
+        {
+            Id = id;
+            ProtocolSpecificNetworkData = protocolSpecificNetworkData;
+        }
+
         [DataMember] public T ProtocolSpecificNetworkData { get; set; }
     }
 
@@ -92,6 +102,13 @@ namespace Fdt.Dtm.Network
     [DataContract]
     public class NetworkDataItem : FdtDatatype<NetworkDataItem>
     {
+    }
+
+    /// <summary>A group of network data items (for example the modules of a device).</summary>
+    [DataContract]
+    public class NetworkDataGroup : NetworkDataItem
+    {
+        [DataMember] public FdtList<NetworkDataItem> NetworkDataItems { get; set; }
     }
 
     /// <summary>A port of a device: its physical and data link layers.</summary>

@@ -15,15 +15,45 @@ namespace Fdt.Profinet
 namespace Fdt.Dtm.Network.Profinet
 {
     using System.Runtime.Serialization;
+    using Fdt.Dtm.Network;
 
     [DataContract]
     public class PnDeviceAddress : FdtDatatype<PnDeviceAddress>
     {
+        [DataMember] public string NameOfStation { get; set; }
+        [DataMember] public System.Net.IPAddress IPAddress { get; set; }
+        [DataMember] public System.Net.IPAddress IPDefaultGateway { get; set; }
+        [DataMember] public System.Net.IPAddress IPSubnetMask { get; set; }
+        [DataMember] public byte[] MacAddress { get; set; }
     }
 
     [DataContract]
     public class PnDeviceNetworkData : FdtDatatype<PnDeviceNetworkData>
     {
+        [DataMember] public NetworkDataGroup PnModules { get; set; }
+        [DataMember] public Document DeviceDescriptionReference { get; set; }
+        [DataMember] public ushort VendorID { get; set; }
+        [DataMember] public string VendorName { get; set; }
+        [DataMember] public ushort DeviceID { get; set; }
+        [DataMember] public string DeviceName { get; set; }
+    }
+
+    [DataContract]
+    public class PnModuleNetworkData : FdtDatatype<PnModuleNetworkData>
+    {
+    }
+
+    /// <summary>The device access point module.</summary>
+    [DataContract]
+    public class PnDapNetworkData : PnModuleNetworkData
+    {
+        [DataMember] public PnDeviceAddress PnDeviceAddress { get; set; }
+        [DataMember] public string PN_Version { get; set; }
+        [DataMember] public FdtList<Fdt.Datatypes.Profinet.StringCollectionType> AddressAssignment { get; set; }
+        [DataMember] public NetworkDataGroup PnSubmodules { get; set; }
+        [DataMember] public string Name { get; set; }
+        [DataMember] public uint ModuleIdentNumber { get; set; }
+        [DataMember] public uint ModuleProperties { get; set; }
     }
 
     [DataContract]
@@ -73,6 +103,43 @@ namespace Fdt.Communication.Profinet
     [DataContract]
     public class PnResponseError : FdtDatatype<PnResponseError>
     {
+        [DataMember] public byte ErrorCode1 { get; set; }
+        [DataMember] public byte ErrorCode2 { get; set; }
+        [DataMember] public byte ErrorDecode { get; set; }
+    }
+
+    /// <summary>Reads a record (API, slot, subslot, index) of a PROFINET device.</summary>
+    [DataContract]
+    public class PnReadRequest : TransactionRequest
+    {
+        [DataMember] public uint Api { get; set; }
+        [DataMember] public ushort Slot { get; set; }
+        [DataMember] public ushort Subslot { get; set; }
+        [DataMember] public ushort Index { get; set; }
+        [DataMember] public uint Length { get; set; }
+    }
+
+    [DataContract]
+    public class PnWriteRequest : TransactionRequest
+    {
+        [DataMember] public uint Api { get; set; }
+        [DataMember] public ushort Slot { get; set; }
+        [DataMember] public ushort Subslot { get; set; }
+        [DataMember] public ushort Index { get; set; }
+        [DataMember] public byte[] CommunicationData { get; set; }
+    }
+
+    [DataContract]
+    public class PnReadResponse : TransactionResponse
+    {
+        [DataMember] public byte[] CommunicationData { get; set; }
+        [DataMember] public PnResponseError ResponseError { get; set; }
+    }
+
+    [DataContract]
+    public class PnWriteResponse : TransactionResponse
+    {
+        [DataMember] public PnResponseError ResponseError { get; set; }
     }
 }
 
