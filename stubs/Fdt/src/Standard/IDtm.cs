@@ -1,0 +1,16 @@
+// Stands in for: FDT 2 .NET standard, Fdt.Dtm.IDtm (the interface of an FDT 2 DTM as a frame sees it) and Fdt.BusGuids.
+// Declared partial: the members come with the Common Components' DtmMain, which implements it (adapter issue).
+namespace Fdt.Dtm
+{
+    public partial interface IDtm
+    {
+    }
+}
+
+namespace Fdt
+{
+    /// <summary>Identifiers of the FDT bus protocols (the parts import it by an alias only).</summary>
+    public static class BusGuids
+    {
+    }
+}
