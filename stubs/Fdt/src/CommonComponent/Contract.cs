@@ -11,6 +11,10 @@ namespace Fdt.Dtm.CommonComponent.Contract
         IDtmRuntimeInformation RuntimeInformation { get; }
         IDtmLogger Logger { get; }
         IDtmOperationController DtmOperation { get; }
+        Fdt.Frame.Storage.IDataset Dataset { get; }
+        Fdt.Dtm.Functions.IFunctionController Functions { get; }
+        Fdt.Frame.IFrame FrameApplication { get; }
+        Fdt.Communication.ICommunicationChannel ParentCommunicationChannel { get; }
     }
 
     /// <summary>Settings the frame gave the DTM.</summary>
@@ -21,6 +25,9 @@ namespace Fdt.Dtm.CommonComponent.Contract
         IDtmCustomSettings CustomSettings { get; }
         Guid ActiveDeviceType { get; }
         ITypeConfiguration GetDeviceType(Guid deviceTypeId);
+        UserInfo UserInfo { get; }
+        DtmApplicationState DtmState { get; }
+        Fdt.Dtm.OnlineState DtmOnlineState { get; }
     }
 
     /// <summary>DTM-specific settings, among them the init data (a JSON text).</summary>

@@ -76,8 +76,28 @@ namespace Fdt.Communication
         [DataMember] public string ErrorDescriptor { get; set; }
     }
 
+    /// <summary>Communication through a parent channel: connect, transactions, disconnect.</summary>
     public interface ICommunication
     {
+        IAsyncResult BeginConnect(ConnectRequest request, AbortCallback abortCallback, ProgressCallback progress, AsyncCallback callback, object asyncState);
+        void CancelConnect(IAsyncResult asyncResult);
+        ConnectResponse EndConnect(IAsyncResult asyncResult);
+        IAsyncResult BeginCommunicationRequest(FdtList<TransactionRequest> request, Guid communicationReference, ProgressCallback<FdtList<TransactionResponse>> progress, AsyncCallback callback, object asyncState);
+        void CancelCommunicationRequest(IAsyncResult asyncResult);
+        FdtList<TransactionResponse> EndCommunicationRequest(IAsyncResult asyncResult);
+        IAsyncResult BeginDisconnect(DisconnectRequest request, ProgressCallback progress, AsyncCallback callback, object asyncState);
+        DisconnectResponse EndDisconnect(IAsyncResult asyncResult);
+        void SetDeviceTypeCheckResult(DeviceTypeCheckResult deviceTypeCheckResult);
+    }
+
+    /// <summary>The communication channel of the parent (communication or gateway) DTM.</summary>
+    public interface ICommunicationChannel
+    {
+        ICommunication Communication { get; }
+        ISubscription Subscription { get; }
+        IScanning Scanning { get; }
+        FdtList<BusCategory> SupportedProtocols { get; }
+        bool UseSequentialCommunication { get; set; }
     }
 
     public enum DeviceTypeCheckResult

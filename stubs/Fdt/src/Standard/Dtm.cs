@@ -23,9 +23,23 @@ namespace Fdt
     using Fdt.Dtm.CommonComponent.Contract.UserInterface;
     using Fdt.Dtm.CommonComponent.Contract.Topology;
 
+    /// <summary>Identifies one invocation of a user interface function.</summary>
     [DataContract]
     public class InvokeId : FdtDatatype<InvokeId>
     {
+        public InvokeId()
+            : this(Guid.NewGuid())
+        {
+        }
+
+        public InvokeId(Guid id)
+        {
+            Id = id;
+        }
+
+        [DataMember] public Guid Id { get; set; }
+
+        public override string ToString() => Id.ToString();
     }
 }
 
@@ -518,14 +532,37 @@ namespace Fdt.Dtm.Functions
     using Fdt.Dtm.CommonComponent.Contract.UserInterface;
     using Fdt.Dtm.CommonComponent.Contract.Topology;
 
+    /// <summary>The functions a DTM offers.</summary>
     [DataContract]
     public class FunctionInfo : FdtDatatype<FunctionInfo>
     {
+        [DataMember] public FdtList<FunctionItem> FunctionItems { get; set; }
     }
 
     [DataContract]
-    public class UiFunction : FdtDatatype<UiFunction>
+    [KnownType(typeof(UiFunction))]
+    public class FunctionItem : FdtDatatype<FunctionItem>
     {
+    }
+
+    /// <summary>A user interface function of a DTM.</summary>
+    [DataContract]
+    public class UiFunction : FunctionItem
+    {
+        public UiFunction(int functionId, string label, bool enabled, bool hidden)
+        {
+            FunctionId = functionId;
+            Label = label;
+            Enabled = enabled;
+            Hidden = hidden;
+        }
+
+        [DataMember] public int FunctionId { get; set; }
+        [DataMember] public string Label { get; set; }
+        [DataMember] public bool Enabled { get; set; }
+        [DataMember] public bool Hidden { get; set; }
+        [DataMember] public string Descriptor { get; set; }
+        [DataMember] public Fdt.ApplicationId? ApplicationId { get; set; }
     }
 
     public interface IFunctionController
@@ -536,14 +573,45 @@ namespace Fdt.Dtm.Functions
     {
     }
 
+    public enum StandardActionId
+    {
+        Ok,
+        Apply,
+        Cancel,
+        Close,
+        OnClose,
+    }
+
+    /// <summary>A standard action (OK, Apply, Close, ...) a DTM user interface offers the frame.</summary>
     [DataContract]
     public class StandardActionItem : FdtDatatype<StandardActionItem>
     {
+        public StandardActionItem(bool enabled, StandardActionId actionId)
+        {
+            Enabled = enabled;
+            ActionId = actionId;
+        }
+
+        [DataMember] public bool Enabled { get; set; }
+        [DataMember] public StandardActionId ActionId { get; set; }
     }
 
+    /// <summary>An action of the DTM's own a user interface offers the frame.</summary>
     [DataContract]
     public class ApplicationSpecificActionItem : FdtDatatype<ApplicationSpecificActionItem>
     {
+        public ApplicationSpecificActionItem(bool enabled, int actionId, string label, string descriptor)
+        {
+            Enabled = enabled;
+            ActionId = actionId;
+            Label = label;
+            Descriptor = descriptor;
+        }
+
+        [DataMember] public bool Enabled { get; set; }
+        [DataMember] public int ActionId { get; set; }
+        [DataMember] public string Label { get; set; }
+        [DataMember] public string Descriptor { get; set; }
     }
 }
 

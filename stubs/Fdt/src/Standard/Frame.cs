@@ -134,22 +134,48 @@ namespace Fdt.Frame.Storage
     using Fdt.Dtm.CommonComponent.Contract.UserInterface;
     using Fdt.Dtm.CommonComponent.Contract.Topology;
 
+    /// <summary>The DTM's persistent data as the frame stores it; changes are made inside transactions.</summary>
     public interface IDataset
     {
+        Guid FormatId { get; set; }
+        IDataSubsetDictionary InstanceData { get; }
+        IDataSubsetDictionary BulkData { get; }
+        event TransactionStartedEventHandler TransactionStarted;
+        event TransactionCommittedEventHandler TransactionCommitted;
+        event TransactionClosedEventHandler TransactionClosed;
+        LockResult StartTransaction();
+        void CommitTransaction();
+        void CloseTransaction(bool commitData);
     }
 
     public interface IDataSubset
     {
+        string Key { get; }
+        string Descriptor { get; set; }
+        byte[] ReadData();
+        void WriteData(byte[] data);
     }
 
-    public interface IDataSubsetDictionary
+    public interface IDataSubsetDictionary : IEnumerable<KeyValuePair<string, IDataSubset>>
     {
+        IDataSubset Add(string key, byte[] data);
+        IDataSubset Add(string key, byte[] data, string descriptor);
+        bool Remove(string key);
+        void Clear();
+        bool ContainsKey(string key);
+        bool TryGetValue(string key, out IDataSubset dataSubset);
     }
 
-    public enum LockResult
+    /// <summary>Whether the frame granted the lock a transaction asked for.</summary>
+    [DataContract]
+    public class LockResult : FdtDatatype<LockResult>
     {
-        Locked,
-        NotLocked,
+        public LockResult(bool isLocked)
+        {
+            IsLocked = isLocked;
+        }
+
+        [DataMember] public bool IsLocked { get; set; }
     }
 
     [DataContract]
@@ -157,11 +183,11 @@ namespace Fdt.Frame.Storage
     {
     }
 
-    public delegate void TransactionStartedEventHandler(object sender, EventArgs e);
+    public delegate void TransactionStartedEventHandler();
 
-    public delegate void TransactionCommittedEventHandler(object sender, EventArgs e);
+    public delegate void TransactionCommittedEventHandler();
 
-    public delegate void TransactionClosedEventHandler(object sender, EventArgs e);
+    public delegate void TransactionClosedEventHandler();
 
 }
 
