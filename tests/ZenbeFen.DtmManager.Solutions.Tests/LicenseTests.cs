@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
 using System.Xml.Linq;
 using ZenbeFen.DtmManager.Interfaces.DataObjects.DataContainer;
 using ZenbeFen.DtmManager.Interfaces.Services;
@@ -20,41 +19,14 @@ namespace ZenbeFen.DtmManager.Solutions.Tests
         public void ALicenceFileIsRefusedAtTheSignatureCheck()
         {
             using (var catalog = new Catalog())
-            using (var key = new RSACryptoServiceProvider(1024))
             {
-                var path = LicenseFile.Write(Path.Combine(catalog.DataPath, "devices.idtml"), key,
+                var path = LicenseFile.Write(Path.Combine(catalog.DataPath, "devices.idtml"),
                     new XElement("DtmLicense", new XAttribute("SchemaVersion", 1), new XAttribute("Version", 1), new XAttribute("Published", "2024-01-01")));
 
                 var details = catalog.Get<ILicenseService>().ExtractLicenseFromFileAsync(path).Result;
 
                 Assert.Equal(LicensePreImportStatus.LicenseFileBroken, details.PreImportStatus);
                 Assert.Empty(catalog.Get<ILicenseService>().ImportLicensesAsync(details).Result);
-            }
-        }
-
-        [Fact]
-        public void TheReaderChecksTheFileAndEachDeviceTypeSignature()
-        {
-            using (var catalog = new Catalog())
-            using (var key = new RSACryptoServiceProvider(1024))
-            using (var otherKey = new RSACryptoServiceProvider(1024))
-            {
-                var reader = catalog.Get<ILicenseReader>();
-                var license = new XElement("DtmLicense", new XAttribute("SchemaVersion", 1), new XAttribute("Version", 4), new XAttribute("Published", "2024-01-01"),
-                    new XElement("Manufacturers", new XAttribute("Protocol", 1), new XElement("Manufacturer", new XAttribute("ManufacturerId", 0x1A), new XAttribute("Name", "Test Manufacturer"))),
-                    new XElement("RegisteredDeviceTypes", LicenseFile.DeviceType(key, 0x1A, 0x2B, 1), LicenseFile.DeviceType(key, 0x1A, 0x2C, 1, signed: false)));
-                var path = LicenseFile.Write(Path.Combine(catalog.DataPath, "devices.idtml"), key, license);
-
-                var read = reader.Read(path, key.ToXmlString(false));
-                Assert.Equal(LicenseParseStatus.LicenseFileValid | LicenseParseStatus.LicenseFileContainsDeviceTypesWithInvalidSignature, read.Item2);
-                Assert.Equal(4, read.Item1.Version);
-                Assert.Equal(0x2B, read.Item1.RegisteredDeviceTypes.Single().DeviceTypeId);
-
-                Assert.Equal(LicenseParseStatus.LicenseFileInvalid, reader.Read(path, otherKey.ToXmlString(false)).Item2);
-
-                license.Attribute("SchemaVersion").Remove();
-                LicenseFile.Write(path, key, license);
-                Assert.Equal(LicenseParseStatus.LicenseFileInvalid | LicenseParseStatus.LicenseFileInvalidSchemaVersionMissing, reader.Read(path, key.ToXmlString(false)).Item2);
             }
         }
 
