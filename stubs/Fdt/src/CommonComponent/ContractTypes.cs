@@ -1,27 +1,28 @@
 // Stands in for: FDT Common Components, Fdt.Dtm.CommonComponent.Contract(.Configuration/.Topology/.UserInterface) and Infrastructure types other than the operation machinery.
 // Plain declarations: only the types and members the DTM parts use.
+using System;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+using Fdt;
+using Fdt.Communication;
+using Fdt.Dtm;
+using Fdt.Dtm.Network;
+using Fdt.Dtm.IO;
+using Fdt.Dtm.DataAccess;
+using Fdt.Dtm.Functions;
+using Fdt.Dtm.Reporting;
+using Fdt.Dtm.Ui;
+using Fdt.Frame;
+using Fdt.Frame.Ui;
+using Fdt.Frame.Storage;
+using Fdt.Frame.AuditTrail;
+using Fdt.Dtm.CommonComponent.Contract.Configuration;
+using Fdt.Dtm.CommonComponent.Contract.UserInterface;
+using Fdt.Dtm.CommonComponent.Contract.Topology;
+using Fdt.Dtm.CommonComponent.Contract;
+
 namespace Fdt.Dtm.CommonComponent.Contract
 {
-    using System;
-    using System.Collections.Generic;
-    using System.Runtime.Serialization;
-    using Fdt;
-    using Fdt.Communication;
-    using Fdt.Dtm;
-    using Fdt.Dtm.Network;
-    using Fdt.Dtm.IO;
-    using Fdt.Dtm.DataAccess;
-    using Fdt.Dtm.Functions;
-    using Fdt.Dtm.Reporting;
-    using Fdt.Dtm.Ui;
-    using Fdt.Frame;
-    using Fdt.Frame.Ui;
-    using Fdt.Frame.Storage;
-    using Fdt.Frame.AuditTrail;
-    using Fdt.Dtm.CommonComponent.Contract.Configuration;
-    using Fdt.Dtm.CommonComponent.Contract.UserInterface;
-    using Fdt.Dtm.CommonComponent.Contract.Topology;
-
     public interface IDeviceModel
     {
         void Initialize(IDtmComponent dtmComponent, DatasetState datasetState, FdtList<Fdt.Dtm.CommonComponent.Contract.Topology.ChangedTopologyNodes> newChildTopology, ProgressCallback progressCallback);
@@ -124,26 +125,6 @@ namespace Fdt.Dtm.CommonComponent.Contract
 
 namespace Fdt.Dtm.CommonComponent.Contract.Configuration
 {
-    using System;
-    using System.Collections.Generic;
-    using System.Runtime.Serialization;
-    using Fdt;
-    using Fdt.Communication;
-    using Fdt.Dtm;
-    using Fdt.Dtm.Network;
-    using Fdt.Dtm.IO;
-    using Fdt.Dtm.DataAccess;
-    using Fdt.Dtm.Functions;
-    using Fdt.Dtm.Reporting;
-    using Fdt.Dtm.Ui;
-    using Fdt.Frame;
-    using Fdt.Frame.Ui;
-    using Fdt.Frame.Storage;
-    using Fdt.Frame.AuditTrail;
-    using Fdt.Dtm.CommonComponent.Contract;
-    using Fdt.Dtm.CommonComponent.Contract.UserInterface;
-    using Fdt.Dtm.CommonComponent.Contract.Topology;
-
     /// <summary>A device type a DTM supports: its identity, dataset format, protocols and identifications per protocol.</summary>
     [DataContract]
     public class TypeConfiguration : ITypeConfiguration
@@ -333,26 +314,6 @@ namespace Fdt.Dtm.CommonComponent.Contract.Configuration
 
 namespace Fdt.Dtm.CommonComponent.Contract.Topology
 {
-    using System;
-    using System.Collections.Generic;
-    using System.Runtime.Serialization;
-    using Fdt;
-    using Fdt.Communication;
-    using Fdt.Dtm;
-    using Fdt.Dtm.Network;
-    using Fdt.Dtm.IO;
-    using Fdt.Dtm.DataAccess;
-    using Fdt.Dtm.Functions;
-    using Fdt.Dtm.Reporting;
-    using Fdt.Dtm.Ui;
-    using Fdt.Frame;
-    using Fdt.Frame.Ui;
-    using Fdt.Frame.Storage;
-    using Fdt.Frame.AuditTrail;
-    using Fdt.Dtm.CommonComponent.Contract;
-    using Fdt.Dtm.CommonComponent.Contract.Configuration;
-    using Fdt.Dtm.CommonComponent.Contract.UserInterface;
-
     [DataContract]
     public class ChildCommunicationChannel : FdtDatatype<ChildCommunicationChannel>
     {
@@ -370,26 +331,6 @@ namespace Fdt.Dtm.CommonComponent.Contract.Topology
 
 namespace Fdt.Dtm.CommonComponent.Contract.UserInterface
 {
-    using System;
-    using System.Collections.Generic;
-    using System.Runtime.Serialization;
-    using Fdt;
-    using Fdt.Communication;
-    using Fdt.Dtm;
-    using Fdt.Dtm.Network;
-    using Fdt.Dtm.IO;
-    using Fdt.Dtm.DataAccess;
-    using Fdt.Dtm.Functions;
-    using Fdt.Dtm.Reporting;
-    using Fdt.Dtm.Ui;
-    using Fdt.Frame;
-    using Fdt.Frame.Ui;
-    using Fdt.Frame.Storage;
-    using Fdt.Frame.AuditTrail;
-    using Fdt.Dtm.CommonComponent.Contract;
-    using Fdt.Dtm.CommonComponent.Contract.Configuration;
-    using Fdt.Dtm.CommonComponent.Contract.Topology;
-
     public interface IUserInterfaceConnector
     {
         IEnumerable<Type> KnownMessageTypes { get; }

@@ -1,28 +1,28 @@
 // Stands in for: FDT 2 .NET standard, Fdt.Dtm and neighbours: the DTM-side interfaces and data objects.
 // Plain declarations: only the types and members the DTM parts use.
+using System;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+using Fdt;
+using Fdt.Communication;
+using Fdt.Dtm;
+using Fdt.Dtm.Network;
+using Fdt.Dtm.IO;
+using Fdt.Dtm.DataAccess;
+using Fdt.Dtm.Functions;
+using Fdt.Dtm.Reporting;
+using Fdt.Dtm.Ui;
+using Fdt.Frame;
+using Fdt.Frame.Ui;
+using Fdt.Frame.Storage;
+using Fdt.Frame.AuditTrail;
+using Fdt.Dtm.CommonComponent.Contract;
+using Fdt.Dtm.CommonComponent.Contract.Configuration;
+using Fdt.Dtm.CommonComponent.Contract.UserInterface;
+using Fdt.Dtm.CommonComponent.Contract.Topology;
+
 namespace Fdt
 {
-    using System;
-    using System.Collections.Generic;
-    using System.Runtime.Serialization;
-    using Fdt;
-    using Fdt.Communication;
-    using Fdt.Dtm;
-    using Fdt.Dtm.Network;
-    using Fdt.Dtm.IO;
-    using Fdt.Dtm.DataAccess;
-    using Fdt.Dtm.Functions;
-    using Fdt.Dtm.Reporting;
-    using Fdt.Dtm.Ui;
-    using Fdt.Frame;
-    using Fdt.Frame.Ui;
-    using Fdt.Frame.Storage;
-    using Fdt.Frame.AuditTrail;
-    using Fdt.Dtm.CommonComponent.Contract;
-    using Fdt.Dtm.CommonComponent.Contract.Configuration;
-    using Fdt.Dtm.CommonComponent.Contract.UserInterface;
-    using Fdt.Dtm.CommonComponent.Contract.Topology;
-
     /// <summary>Identifies one invocation of a user interface function.</summary>
     [DataContract]
     public class InvokeId : FdtDatatype<InvokeId>
@@ -45,27 +45,6 @@ namespace Fdt
 
 namespace Fdt.Deployment
 {
-    using System;
-    using System.Collections.Generic;
-    using System.Runtime.Serialization;
-    using Fdt;
-    using Fdt.Communication;
-    using Fdt.Dtm;
-    using Fdt.Dtm.Network;
-    using Fdt.Dtm.IO;
-    using Fdt.Dtm.DataAccess;
-    using Fdt.Dtm.Functions;
-    using Fdt.Dtm.Reporting;
-    using Fdt.Dtm.Ui;
-    using Fdt.Frame;
-    using Fdt.Frame.Ui;
-    using Fdt.Frame.Storage;
-    using Fdt.Frame.AuditTrail;
-    using Fdt.Dtm.CommonComponent.Contract;
-    using Fdt.Dtm.CommonComponent.Contract.Configuration;
-    using Fdt.Dtm.CommonComponent.Contract.UserInterface;
-    using Fdt.Dtm.CommonComponent.Contract.Topology;
-
     public enum UiControlType
     {
         Dialog,
@@ -77,27 +56,6 @@ namespace Fdt.Deployment
 
 namespace Fdt.Dtm.AccessControl
 {
-    using System;
-    using System.Collections.Generic;
-    using System.Runtime.Serialization;
-    using Fdt;
-    using Fdt.Communication;
-    using Fdt.Dtm;
-    using Fdt.Dtm.Network;
-    using Fdt.Dtm.IO;
-    using Fdt.Dtm.DataAccess;
-    using Fdt.Dtm.Functions;
-    using Fdt.Dtm.Reporting;
-    using Fdt.Dtm.Ui;
-    using Fdt.Frame;
-    using Fdt.Frame.Ui;
-    using Fdt.Frame.Storage;
-    using Fdt.Frame.AuditTrail;
-    using Fdt.Dtm.CommonComponent.Contract;
-    using Fdt.Dtm.CommonComponent.Contract.Configuration;
-    using Fdt.Dtm.CommonComponent.Contract.UserInterface;
-    using Fdt.Dtm.CommonComponent.Contract.Topology;
-
     public interface IDeviceModelRoleAccess
     {
     }
@@ -105,27 +63,6 @@ namespace Fdt.Dtm.AccessControl
 
 namespace Fdt.ProcessImage
 {
-    using System;
-    using System.Collections.Generic;
-    using System.Runtime.Serialization;
-    using Fdt;
-    using Fdt.Communication;
-    using Fdt.Dtm;
-    using Fdt.Dtm.Network;
-    using Fdt.Dtm.IO;
-    using Fdt.Dtm.DataAccess;
-    using Fdt.Dtm.Functions;
-    using Fdt.Dtm.Reporting;
-    using Fdt.Dtm.Ui;
-    using Fdt.Frame;
-    using Fdt.Frame.Ui;
-    using Fdt.Frame.Storage;
-    using Fdt.Frame.AuditTrail;
-    using Fdt.Dtm.CommonComponent.Contract;
-    using Fdt.Dtm.CommonComponent.Contract.Configuration;
-    using Fdt.Dtm.CommonComponent.Contract.UserInterface;
-    using Fdt.Dtm.CommonComponent.Contract.Topology;
-
     public interface IProcessImage
     {
     }
@@ -133,26 +70,6 @@ namespace Fdt.ProcessImage
 
 namespace Fdt.Dtm
 {
-    using System;
-    using System.Collections.Generic;
-    using System.Runtime.Serialization;
-    using Fdt;
-    using Fdt.Communication;
-    using Fdt.Dtm.Network;
-    using Fdt.Dtm.IO;
-    using Fdt.Dtm.DataAccess;
-    using Fdt.Dtm.Functions;
-    using Fdt.Dtm.Reporting;
-    using Fdt.Dtm.Ui;
-    using Fdt.Frame;
-    using Fdt.Frame.Ui;
-    using Fdt.Frame.Storage;
-    using Fdt.Frame.AuditTrail;
-    using Fdt.Dtm.CommonComponent.Contract;
-    using Fdt.Dtm.CommonComponent.Contract.Configuration;
-    using Fdt.Dtm.CommonComponent.Contract.UserInterface;
-    using Fdt.Dtm.CommonComponent.Contract.Topology;
-
     [DataContract]
     public class DtmRequestMessage : FdtDatatype<DtmRequestMessage>
     {
@@ -512,26 +429,6 @@ namespace Fdt.Dtm
 
 namespace Fdt.Dtm.Functions
 {
-    using System;
-    using System.Collections.Generic;
-    using System.Runtime.Serialization;
-    using Fdt;
-    using Fdt.Communication;
-    using Fdt.Dtm;
-    using Fdt.Dtm.Network;
-    using Fdt.Dtm.IO;
-    using Fdt.Dtm.DataAccess;
-    using Fdt.Dtm.Reporting;
-    using Fdt.Dtm.Ui;
-    using Fdt.Frame;
-    using Fdt.Frame.Ui;
-    using Fdt.Frame.Storage;
-    using Fdt.Frame.AuditTrail;
-    using Fdt.Dtm.CommonComponent.Contract;
-    using Fdt.Dtm.CommonComponent.Contract.Configuration;
-    using Fdt.Dtm.CommonComponent.Contract.UserInterface;
-    using Fdt.Dtm.CommonComponent.Contract.Topology;
-
     /// <summary>The functions a DTM offers.</summary>
     [DataContract]
     public class FunctionInfo : FdtDatatype<FunctionInfo>
@@ -617,26 +514,6 @@ namespace Fdt.Dtm.Functions
 
 namespace Fdt.Dtm.Ui
 {
-    using System;
-    using System.Collections.Generic;
-    using System.Runtime.Serialization;
-    using Fdt;
-    using Fdt.Communication;
-    using Fdt.Dtm;
-    using Fdt.Dtm.Network;
-    using Fdt.Dtm.IO;
-    using Fdt.Dtm.DataAccess;
-    using Fdt.Dtm.Functions;
-    using Fdt.Dtm.Reporting;
-    using Fdt.Frame;
-    using Fdt.Frame.Ui;
-    using Fdt.Frame.Storage;
-    using Fdt.Frame.AuditTrail;
-    using Fdt.Dtm.CommonComponent.Contract;
-    using Fdt.Dtm.CommonComponent.Contract.Configuration;
-    using Fdt.Dtm.CommonComponent.Contract.UserInterface;
-    using Fdt.Dtm.CommonComponent.Contract.Topology;
-
     public enum UiOperationMode
     {
         Edit,
@@ -663,26 +540,6 @@ namespace Fdt.Dtm.Ui
 
 namespace Fdt.Dtm.Reporting
 {
-    using System;
-    using System.Collections.Generic;
-    using System.Runtime.Serialization;
-    using Fdt;
-    using Fdt.Communication;
-    using Fdt.Dtm;
-    using Fdt.Dtm.Network;
-    using Fdt.Dtm.IO;
-    using Fdt.Dtm.DataAccess;
-    using Fdt.Dtm.Functions;
-    using Fdt.Dtm.Ui;
-    using Fdt.Frame;
-    using Fdt.Frame.Ui;
-    using Fdt.Frame.Storage;
-    using Fdt.Frame.AuditTrail;
-    using Fdt.Dtm.CommonComponent.Contract;
-    using Fdt.Dtm.CommonComponent.Contract.Configuration;
-    using Fdt.Dtm.CommonComponent.Contract.UserInterface;
-    using Fdt.Dtm.CommonComponent.Contract.Topology;
-
     [DataContract]
     public class ReportInfo : FdtDatatype<ReportInfo>
     {

@@ -1,27 +1,28 @@
 // Stands in for: FDT 2 .NET standard, Fdt.Frame(.Ui/.Storage/.AuditTrail): the services a frame application offers a DTM.
 // Plain declarations: only the types and members the DTM parts use.
+using System;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+using Fdt;
+using Fdt.Communication;
+using Fdt.Dtm;
+using Fdt.Dtm.Network;
+using Fdt.Dtm.IO;
+using Fdt.Dtm.DataAccess;
+using Fdt.Dtm.Functions;
+using Fdt.Dtm.Reporting;
+using Fdt.Dtm.Ui;
+using Fdt.Frame.Ui;
+using Fdt.Frame.Storage;
+using Fdt.Frame.AuditTrail;
+using Fdt.Dtm.CommonComponent.Contract;
+using Fdt.Dtm.CommonComponent.Contract.Configuration;
+using Fdt.Dtm.CommonComponent.Contract.UserInterface;
+using Fdt.Dtm.CommonComponent.Contract.Topology;
+using Fdt.Frame;
+
 namespace Fdt.Frame
 {
-    using System;
-    using System.Collections.Generic;
-    using System.Runtime.Serialization;
-    using Fdt;
-    using Fdt.Communication;
-    using Fdt.Dtm;
-    using Fdt.Dtm.Network;
-    using Fdt.Dtm.IO;
-    using Fdt.Dtm.DataAccess;
-    using Fdt.Dtm.Functions;
-    using Fdt.Dtm.Reporting;
-    using Fdt.Dtm.Ui;
-    using Fdt.Frame.Ui;
-    using Fdt.Frame.Storage;
-    using Fdt.Frame.AuditTrail;
-    using Fdt.Dtm.CommonComponent.Contract;
-    using Fdt.Dtm.CommonComponent.Contract.Configuration;
-    using Fdt.Dtm.CommonComponent.Contract.UserInterface;
-    using Fdt.Dtm.CommonComponent.Contract.Topology;
-
     public interface IFrame
     {
         IAuditTrail AuditTrail { get; }
@@ -62,26 +63,6 @@ namespace Fdt.Frame
 
 namespace Fdt.Frame.Ui
 {
-    using System;
-    using System.Collections.Generic;
-    using System.Runtime.Serialization;
-    using Fdt;
-    using Fdt.Communication;
-    using Fdt.Dtm;
-    using Fdt.Dtm.Network;
-    using Fdt.Dtm.IO;
-    using Fdt.Dtm.DataAccess;
-    using Fdt.Dtm.Functions;
-    using Fdt.Dtm.Reporting;
-    using Fdt.Dtm.Ui;
-    using Fdt.Frame;
-    using Fdt.Frame.Storage;
-    using Fdt.Frame.AuditTrail;
-    using Fdt.Dtm.CommonComponent.Contract;
-    using Fdt.Dtm.CommonComponent.Contract.Configuration;
-    using Fdt.Dtm.CommonComponent.Contract.UserInterface;
-    using Fdt.Dtm.CommonComponent.Contract.Topology;
-
     public interface IFrameUi
     {
         IAsyncResult BeginOpenDtmUi(Fdt.Dtm.Functions.UiFunction function, AsyncCallback callback, object asyncState);
@@ -114,26 +95,6 @@ namespace Fdt.Frame.Ui
 
 namespace Fdt.Frame.Storage
 {
-    using System;
-    using System.Collections.Generic;
-    using System.Runtime.Serialization;
-    using Fdt;
-    using Fdt.Communication;
-    using Fdt.Dtm;
-    using Fdt.Dtm.Network;
-    using Fdt.Dtm.IO;
-    using Fdt.Dtm.DataAccess;
-    using Fdt.Dtm.Functions;
-    using Fdt.Dtm.Reporting;
-    using Fdt.Dtm.Ui;
-    using Fdt.Frame;
-    using Fdt.Frame.Ui;
-    using Fdt.Frame.AuditTrail;
-    using Fdt.Dtm.CommonComponent.Contract;
-    using Fdt.Dtm.CommonComponent.Contract.Configuration;
-    using Fdt.Dtm.CommonComponent.Contract.UserInterface;
-    using Fdt.Dtm.CommonComponent.Contract.Topology;
-
     /// <summary>The DTM's persistent data as the frame stores it; changes are made inside transactions.</summary>
     public interface IDataset
     {
@@ -193,26 +154,6 @@ namespace Fdt.Frame.Storage
 
 namespace Fdt.Frame.AuditTrail
 {
-    using System;
-    using System.Collections.Generic;
-    using System.Runtime.Serialization;
-    using Fdt;
-    using Fdt.Communication;
-    using Fdt.Dtm;
-    using Fdt.Dtm.Network;
-    using Fdt.Dtm.IO;
-    using Fdt.Dtm.DataAccess;
-    using Fdt.Dtm.Functions;
-    using Fdt.Dtm.Reporting;
-    using Fdt.Dtm.Ui;
-    using Fdt.Frame;
-    using Fdt.Frame.Ui;
-    using Fdt.Frame.Storage;
-    using Fdt.Dtm.CommonComponent.Contract;
-    using Fdt.Dtm.CommonComponent.Contract.Configuration;
-    using Fdt.Dtm.CommonComponent.Contract.UserInterface;
-    using Fdt.Dtm.CommonComponent.Contract.Topology;
-
     [DataContract]
     public class AuditTrailNotification : FdtDatatype<AuditTrailNotification>
     {
