@@ -2,11 +2,11 @@ using System;
 using System.IO;
 using System.Security.Permissions;
 
-using Fenvaza.Ui.Web.Backend.Configuration;
+using Fdi.Ui.Web.Backend.Configuration;
 
-namespace Fenvaza.Ui.UipHost.MSIL
+namespace Fdi.Ui.UipHost.MSIL
 {
-    using Fenvaza.Ui.DefaultUipManager.Web;
+    using Fdi.Ui.DefaultUipManager.Web;
 
     internal class Program
     {
@@ -33,7 +33,7 @@ namespace Fenvaza.Ui.UipHost.MSIL
 
             // Without the validation argument, or after a validation failure that does not exit,
             // startup falls through to the main host with null factory and configuration.
-            Fenvaza.Ui.UipHost.Program.Main(args, (IWebBrowserControlFactory)null, (UipWebConfiguration)null);
+            Fdi.Ui.UipHost.Program.Main(args, (IWebBrowserControlFactory)null, (UipWebConfiguration)null);
         }
 
         private static bool ValidationArgumentSpecified(string[] args)

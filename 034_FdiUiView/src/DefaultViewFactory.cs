@@ -29,16 +29,16 @@ namespace Fdi.Ui.View
     {
       // Icons are pack URIs into this assembly's Resources folder; renaming or moving a PNG
       // without changing its URI throws when the image is loaded, not at build time.
-      localizedResources[ResourceKey.Modified] = new BitmapImage(new Uri("pack://application:,,,/Fdi.Ui.View;component/Resources/Modified.png"));
-      localizedResources[ResourceKey.WarningImage] = new BitmapImage(new Uri("pack://application:,,,/Fdi.Ui.View;component/Resources/Warning.png"));
-      localizedResources[ResourceKey.ErrorImage] = new BitmapImage(new Uri("pack://application:,,,/Fdi.Ui.View;component/Resources/Error.png"));
-      localizedResources[ResourceKey.InfoImage] = new BitmapImage(new Uri("pack://application:,,,/Fdi.Ui.View;component/Resources/Information.png"));
+      localizedResources[ResourceKey.ModifiedIconKey] = new BitmapImage(new Uri("pack://application:,,,/Fdi.Ui.View;component/Resources/Modified.png"));
+      localizedResources[ResourceKey.WarningIconKey] = new BitmapImage(new Uri("pack://application:,,,/Fdi.Ui.View;component/Resources/Warning.png"));
+      localizedResources[ResourceKey.ErrorIconKey] = new BitmapImage(new Uri("pack://application:,,,/Fdi.Ui.View;component/Resources/Error.png"));
+      localizedResources[ResourceKey.InformationIconKey] = new BitmapImage(new Uri("pack://application:,,,/Fdi.Ui.View;component/Resources/Information.png"));
 
-      localizedResources[ResourceKey.ActionMethodImage] = new BitmapImage(new Uri("pack://application:,,,/Fdi.Ui.View;component/Resources/Method.png"));
-      localizedResources[ResourceKey.ActionInterpreterImage] = new BitmapImage(new Uri("pack://application:,,,/Fdi.Ui.View;component/Resources/Plugin.png"));
-      localizedResources[ResourceKey.ActionHelpInfoImage] = new BitmapImage(new Uri("pack://application:,,,/Fdi.Ui.View;component/Resources/PendingActionHelp.png"));
+      localizedResources[ResourceKey.MethodIconKey] = new BitmapImage(new Uri("pack://application:,,,/Fdi.Ui.View;component/Resources/Method.png"));
+      localizedResources[ResourceKey.PluginIconKey] = new BitmapImage(new Uri("pack://application:,,,/Fdi.Ui.View;component/Resources/Plugin.png"));
+      localizedResources[ResourceKey.PendingActionHelpIconKey] = new BitmapImage(new Uri("pack://application:,,,/Fdi.Ui.View;component/Resources/PendingActionHelp.png"));
 
-      localizedResources[ResourceKey.DependenciesImage] = new BitmapImage(new Uri("pack://application:,,,/Fdi.Ui.View;component/Resources/Dependencies.png"));
+      localizedResources[ResourceKey.DependenciesIconKey] = new BitmapImage(new Uri("pack://application:,,,/Fdi.Ui.View;component/Resources/Dependencies.png"));
 
       // The base name must match the namespace and folder of the embedded Resources.resx; if it
       // does not, every GetString below throws MissingManifestResourceException.
@@ -47,111 +47,111 @@ namespace Fdi.Ui.View
       // GetString falls back through parent cultures to the neutral resources and returns null for
       // a name missing from all of them, so a misspelt name leaves a null entry rather than
       // throwing.
-      localizedResources[ResourceKey.RES_OK]= resx.GetString("RES_OK", currentCulture);
-      localizedResources[ResourceKey.RES_APPLY] = resx.GetString("RES_APPLY", currentCulture);
-      localizedResources[ResourceKey.RES_CANCEL] = resx.GetString("RES_CANCEL", currentCulture);
-      localizedResources[ResourceKey.RES_HELP] = resx.GetString("RES_HELP", currentCulture);
-      localizedResources[ResourceKey.RES_ABORT] = resx.GetString("RES_ABORT", currentCulture);
-      localizedResources[ResourceKey.RES_NEXT] = resx.GetString("RES_NEXT", currentCulture);
+      localizedResources[ResourceKey.OkTextKey]= resx.GetString("RES_OK", currentCulture);
+      localizedResources[ResourceKey.ApplyTextKey] = resx.GetString("RES_APPLY", currentCulture);
+      localizedResources[ResourceKey.CancelTextKey] = resx.GetString("RES_CANCEL", currentCulture);
+      localizedResources[ResourceKey.HelpTextKey] = resx.GetString("RES_HELP", currentCulture);
+      localizedResources[ResourceKey.AbortTextKey] = resx.GetString("RES_ABORT", currentCulture);
+      localizedResources[ResourceKey.NextTextKey] = resx.GetString("RES_NEXT", currentCulture);
 
-      localizedResources[ResourceKey.RES_TABLE_HEADER_LABEL] = resx.GetString("RES_TABLE_HEADER_LABEL", currentCulture);
-      localizedResources[ResourceKey.RES_TABLE_HEADER_VALUE] = resx.GetString("RES_TABLE_HEADER_VALUE", currentCulture);
-      localizedResources[ResourceKey.RES_TABLE_HEADER_UNITS] = resx.GetString("RES_TABLE_HEADER_UNITS", currentCulture);
-      localizedResources[ResourceKey.RES_TABLE_HEADER_STATUS] = resx.GetString("RES_TABLE_HEADER_STATUS", currentCulture);
+      localizedResources[ResourceKey.LabelTextKey] = resx.GetString("RES_TABLE_HEADER_LABEL", currentCulture);
+      localizedResources[ResourceKey.ValueTextKey] = resx.GetString("RES_TABLE_HEADER_VALUE", currentCulture);
+      localizedResources[ResourceKey.UnitTextKey] = resx.GetString("RES_TABLE_HEADER_UNITS", currentCulture);
+      localizedResources[ResourceKey.StatusTextKey] = resx.GetString("RES_TABLE_HEADER_STATUS", currentCulture);
 
-      localizedResources[ResourceKey.RES_BITENUMERATION_ON] = resx.GetString("RES_BITENUMERATION_ON", currentCulture);
-      localizedResources[ResourceKey.RES_BITENUMERATION_OFF] = resx.GetString("RES_BITENUMERATION_OFF", currentCulture);
+      localizedResources[ResourceKey.BitEnumerationOnTextKey] = resx.GetString("RES_BITENUMERATION_ON", currentCulture);
+      localizedResources[ResourceKey.BitEnumerationOffTextKey] = resx.GetString("RES_BITENUMERATION_OFF", currentCulture);
 
-      localizedResources[ResourceKey.RES_VALID_RANGES] = resx.GetString("RES_VALID_RANGES", currentCulture);
+      localizedResources[ResourceKey.ValidRangesTextKey] = resx.GetString("RES_VALID_RANGES", currentCulture);
 
-      localizedResources[ResourceKey.RES_EDITFORMAT] = resx.GetString("RES_EDITFORMAT", currentCulture);
+      localizedResources[ResourceKey.EditFormatTextKey] = resx.GetString("RES_EDITFORMAT", currentCulture);
 
-      localizedResources[ResourceKey.RES_UNKOWN_ENUMERATION_HELP] = resx.GetString("RES_UNKOWN_ENUMERATION_HELP", currentCulture);
+      localizedResources[ResourceKey.UnknownEnumerationTextKey] = resx.GetString("RES_UNKOWN_ENUMERATION_HELP", currentCulture);
 
-      localizedResources[ResourceKey.RES_INVALID_CHARACTER] = resx.GetString("RES_INVALID_CHARACTER", currentCulture);
-      localizedResources[ResourceKey.RES_MAXIMUM_LENGTH] = resx.GetString("RES_MAXIMUM_LENGTH", currentCulture);
+      localizedResources[ResourceKey.InvalidCharacterTextKey] = resx.GetString("RES_INVALID_CHARACTER", currentCulture);
+      localizedResources[ResourceKey.MaximumLengthTextKey] = resx.GetString("RES_MAXIMUM_LENGTH", currentCulture);
 
-      localizedResources[ResourceKey.RES_ERROR] = resx.GetString("RES_ERROR", currentCulture);
-      localizedResources[ResourceKey.RES_WARNING] = resx.GetString("RES_WARNING", currentCulture);
+      localizedResources[ResourceKey.ChangeStateText_ErrorKey] = resx.GetString("RES_ERROR", currentCulture);
+      localizedResources[ResourceKey.ChangeStateText_WarningKey] = resx.GetString("RES_WARNING", currentCulture);
 
 
       // Status code texts, including the combined codes that pair several states (edited, out of
       // range, dominant or dependent value changed). Each resource name must match the resx entry
       // exactly, misspellings included.
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_GOOD] = resx.GetString("RES_FDISTATUSCODE_GOOD", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_GOOD_LOCALOVERRIDE] = resx.GetString("RES_FDISTATUSCODE_GOOD_LOCALOVERRIDE", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_GOOD_EDITED] = resx.GetString("RES_FDISTATUSCODE_GOOD_EDITED", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_GOOD_POSTACTIONFAILED] = resx.GetString("RES_FDISTATUSCODE_GOOD_POSTACTIONFAILED", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_GOOD_DEPENDENTVALUECHANGED] = resx.GetString("RES_FDISTATUSCODE_GOOD_DEPENDENTVALUECHANGED", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD] = resx.GetString("RES_FDISTATUSCODE_BAD", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_ALREADYLOCKED] = resx.GetString("RES_FDISTATUSCODE_BAD_ALREADYLOCKED", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_ATTRIBUTEINVALID] = resx.GetString("RES_FDISTATUSCODE_BAD_ATTRIBUTEINVALID", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_CONFIGURATIONERROR] = resx.GetString("RES_FDISTATUSCODE_BAD_CONFIGURATIONERROR", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_DEVICEFAILURE] = resx.GetString("RES_FDISTATUSCODE_BAD_DEVICEFAILURE", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_INDEXRANGEINVALID] = resx.GetString("RES_FDISTATUSCODE_BAD_INDEXRANGEINVALID", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_INVALIDSTATE] = resx.GetString("RES_FDISTATUSCODE_BAD_INVALIDSTATE", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_MAXAGEINVALID] = resx.GetString("RES_FDISTATUSCODE_BAD_MAXAGEINVALID", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_NODEINVALID] = resx.GetString("RES_FDISTATUSCODE_BAD_NODEINVALID", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_NOTCONNECTED] = resx.GetString("RES_FDISTATUSCODE_BAD_NOTCONNECTED", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_NOTHINGTODO] = resx.GetString("RES_FDISTATUSCODE_BAD_NOTHINGTODO", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_NOTREADABLE] = resx.GetString("RES_FDISTATUSCODE_BAD_NOTREADABLE", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_NOTSUPPORTED] = resx.GetString("RES_FDISTATUSCODE_BAD_NOTSUPPORTED", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_REQUESTCANCELLED] = resx.GetString("RES_FDISTATUSCODE_BAD_REQUESTCANCELLED", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_NOTWRITABLE] = resx.GetString("RES_FDISTATUSCODE_BAD_NOTWRITABLE", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_OUTOFRANGE] = resx.GetString("RES_FDISTATUSCODE_BAD_OUTOFRANGE", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_OUTOFSERVICE] = resx.GetString("RES_FDISTATUSCODE_BAD_OUTOFSERVICE", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_SENSORFAILURE] = resx.GetString("RES_FDISTATUSCODE_BAD_SENSORFAILURE", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_SUBSCRIPTIONIDINVALID] = resx.GetString("RES_FDISTATUSCODE_BAD_SUBSCRIPTIONIDINVALID", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_TIMEOUT] = resx.GetString("RES_FDISTATUSCODE_BAD_TIMEOUT", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_TOOMANYOPERATIONS] = resx.GetString("RES_FDISTATUSCODE_BAD_TOOMANYOPERATIONS", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_TOOMANYSUBSCRIPTIONS] = resx.GetString("RES_FDISTATUSCODE_BAD_TOOMANYSUBSCRIPTIONS", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_TYPEMISMATCH] = resx.GetString("RES_FDISTATUSCODE_BAD_TYPEMISMATCH", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_UIPHANDLEINVALID] = resx.GetString("RES_FDISTATUSCODE_BAD_UIPHANDLEINVALID", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_UNEXPECTEDERROR] = resx.GetString("RES_FDISTATUSCODE_BAD_UNEXPECTEDERROR", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_USERACCESSDENIED] = resx.GetString("RES_FDISTATUSCODE_BAD_USERACCESSDENIED", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_WAITINGFORINITIALDATA] = resx.GetString("RES_FDISTATUSCODE_BAD_WAITINGFORINITIALDATA", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_DOMINANTVALUECHANGED] = resx.GetString("RES_FDISTATUSCODE_BAD_DOMINANTVALUECHANGED", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_DEPENDENTVALUECHANGED] = resx.GetString("RES_FDISTATUSCODE_BAD_DEPENDENTVALUECHANGED", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_UNCERTAIN] = resx.GetString("RES_FDISTATUSCODE_UNCERTAIN", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_UNCERTAIN_NOCOMMUNICATIONLASTVALUE] = resx.GetString("RES_FDISTATUSCODE_UNCERTAIN_NOCOMMUNICATIONLASTVALUE", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_UNCERTAIN_LASTUSABLEVALUE] = resx.GetString("RES_FDISTATUSCODE_UNCERTAIN_LASTUSABLEVALUE", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_UNCERTAIN_SUBSTITUTEVALUE] = resx.GetString("RES_FDISTATUSCODE_UNCERTAIN_SUBSTITUTEVALUE", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_UNCERTAIN_INITIALVALUE] = resx.GetString("RES_FDISTATUSCODE_UNCERTAIN_INITIALVALUE", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_UNCERTAIN_SENSORNOTACCURATE] = resx.GetString("RES_FDISTATUSCODE_UNCERTAIN_SENSORNOTACCURATE", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_UNCERTAIN_ENGINEERINGUNITSEXCEEDED] = resx.GetString("RES_FDISTATUSCODE_UNCERTAIN_ENGINEERINGUNITSEXCEEDED", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_UNCERTAIN_SUBNORMAL] = resx.GetString("RES_FDISTATUSCODE_UNCERTAIN_SUBNORMAL", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_UNCERTAIN_DOMINANTVALUECHANGED] = resx.GetString("RES_FDISTATUSCODE_UNCERTAIN_DOMINANTVALUECHANGED", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_UNCERTAIN_DEPENDENTVALUECHANGED] = resx.GetString("RES_FDISTATUSCODE_UNCERTAIN_DEPENDENTVALUECHANGED", currentCulture);
+      localizedResources[ResourceKey.StatusText_GoodKey] = resx.GetString("RES_FDISTATUSCODE_GOOD", currentCulture);
+      localizedResources[ResourceKey.StatusText_Good_LocalOverrideKey] = resx.GetString("RES_FDISTATUSCODE_GOOD_LOCALOVERRIDE", currentCulture);
+      localizedResources[ResourceKey.StatusText_Good_EditedKey] = resx.GetString("RES_FDISTATUSCODE_GOOD_EDITED", currentCulture);
+      localizedResources[ResourceKey.StatusText_Good_PostActionFailedKey] = resx.GetString("RES_FDISTATUSCODE_GOOD_POSTACTIONFAILED", currentCulture);
+      localizedResources[ResourceKey.StatusText_Good_DependentValueChangedKey] = resx.GetString("RES_FDISTATUSCODE_GOOD_DEPENDENTVALUECHANGED", currentCulture);
+      localizedResources[ResourceKey.StatusText_BadKey] = resx.GetString("RES_FDISTATUSCODE_BAD", currentCulture);
+      localizedResources[ResourceKey.StatusText_Bad_AlreadyLockedKey] = resx.GetString("RES_FDISTATUSCODE_BAD_ALREADYLOCKED", currentCulture);
+      localizedResources[ResourceKey.StatusText_Bad_AttributeInvalidKey] = resx.GetString("RES_FDISTATUSCODE_BAD_ATTRIBUTEINVALID", currentCulture);
+      localizedResources[ResourceKey.StatusText_Bad_ConfigurationErrorKey] = resx.GetString("RES_FDISTATUSCODE_BAD_CONFIGURATIONERROR", currentCulture);
+      localizedResources[ResourceKey.StatusText_Bad_DeviceFailureKey] = resx.GetString("RES_FDISTATUSCODE_BAD_DEVICEFAILURE", currentCulture);
+      localizedResources[ResourceKey.StatusText_Bad_IndexRangeInvalidKey] = resx.GetString("RES_FDISTATUSCODE_BAD_INDEXRANGEINVALID", currentCulture);
+      localizedResources[ResourceKey.StatusText_Bad_InvalidStateKey] = resx.GetString("RES_FDISTATUSCODE_BAD_INVALIDSTATE", currentCulture);
+      localizedResources[ResourceKey.StatusText_Bad_MaxAgeInvalidKey] = resx.GetString("RES_FDISTATUSCODE_BAD_MAXAGEINVALID", currentCulture);
+      localizedResources[ResourceKey.StatusText_Bad_NodeInvalidKey] = resx.GetString("RES_FDISTATUSCODE_BAD_NODEINVALID", currentCulture);
+      localizedResources[ResourceKey.StatusText_Bad_NotConnectedKey] = resx.GetString("RES_FDISTATUSCODE_BAD_NOTCONNECTED", currentCulture);
+      localizedResources[ResourceKey.StatusText_Bad_NothingToDoKey] = resx.GetString("RES_FDISTATUSCODE_BAD_NOTHINGTODO", currentCulture);
+      localizedResources[ResourceKey.StatusText_Bad_NotReadableKey] = resx.GetString("RES_FDISTATUSCODE_BAD_NOTREADABLE", currentCulture);
+      localizedResources[ResourceKey.StatusText_Bad_NotSupportedKey] = resx.GetString("RES_FDISTATUSCODE_BAD_NOTSUPPORTED", currentCulture);
+      localizedResources[ResourceKey.StatusText_Bad_RequestCancelledKey] = resx.GetString("RES_FDISTATUSCODE_BAD_REQUESTCANCELLED", currentCulture);
+      localizedResources[ResourceKey.StatusText_Bad_NotWritableKey] = resx.GetString("RES_FDISTATUSCODE_BAD_NOTWRITABLE", currentCulture);
+      localizedResources[ResourceKey.StatusText_Bad_OutOfRangeKey] = resx.GetString("RES_FDISTATUSCODE_BAD_OUTOFRANGE", currentCulture);
+      localizedResources[ResourceKey.StatusText_Bad_OutOfServiceKey] = resx.GetString("RES_FDISTATUSCODE_BAD_OUTOFSERVICE", currentCulture);
+      localizedResources[ResourceKey.StatusText_Bad_SensorFailureKey] = resx.GetString("RES_FDISTATUSCODE_BAD_SENSORFAILURE", currentCulture);
+      localizedResources[ResourceKey.StatusText_Bad_SubscriptionIdInvalidKey] = resx.GetString("RES_FDISTATUSCODE_BAD_SUBSCRIPTIONIDINVALID", currentCulture);
+      localizedResources[ResourceKey.StatusText_Bad_TimeoutKey] = resx.GetString("RES_FDISTATUSCODE_BAD_TIMEOUT", currentCulture);
+      localizedResources[ResourceKey.StatusText_Bad_TooManyOperationsKey] = resx.GetString("RES_FDISTATUSCODE_BAD_TOOMANYOPERATIONS", currentCulture);
+      localizedResources[ResourceKey.StatusText_Bad_TooManySubscriptionsKey] = resx.GetString("RES_FDISTATUSCODE_BAD_TOOMANYSUBSCRIPTIONS", currentCulture);
+      localizedResources[ResourceKey.StatusText_Bad_TypeMismatchKey] = resx.GetString("RES_FDISTATUSCODE_BAD_TYPEMISMATCH", currentCulture);
+      localizedResources[ResourceKey.StatusText_Bad_UIPHandleInvalidKey] = resx.GetString("RES_FDISTATUSCODE_BAD_UIPHANDLEINVALID", currentCulture);
+      localizedResources[ResourceKey.StatusText_Bad_UnexpectedErrorKey] = resx.GetString("RES_FDISTATUSCODE_BAD_UNEXPECTEDERROR", currentCulture);
+      localizedResources[ResourceKey.StatusText_Bad_UserAccessDeniedKey] = resx.GetString("RES_FDISTATUSCODE_BAD_USERACCESSDENIED", currentCulture);
+      localizedResources[ResourceKey.StatusText_Bad_WaitingForInitialDataKey] = resx.GetString("RES_FDISTATUSCODE_BAD_WAITINGFORINITIALDATA", currentCulture);
+      localizedResources[ResourceKey.StatusText_Bad_DominantValueChangedKey] = resx.GetString("RES_FDISTATUSCODE_BAD_DOMINANTVALUECHANGED", currentCulture);
+      localizedResources[ResourceKey.StatusText_Bad_DependentValueChangedKey] = resx.GetString("RES_FDISTATUSCODE_BAD_DEPENDENTVALUECHANGED", currentCulture);
+      localizedResources[ResourceKey.StatusText_UncertainKey] = resx.GetString("RES_FDISTATUSCODE_UNCERTAIN", currentCulture);
+      localizedResources[ResourceKey.StatusText_Uncertain_NoCommunicationLastValueKey] = resx.GetString("RES_FDISTATUSCODE_UNCERTAIN_NOCOMMUNICATIONLASTVALUE", currentCulture);
+      localizedResources[ResourceKey.StatusText_Uncertain_LastUsableValueKey] = resx.GetString("RES_FDISTATUSCODE_UNCERTAIN_LASTUSABLEVALUE", currentCulture);
+      localizedResources[ResourceKey.StatusText_Uncertain_SubstituteValueKey] = resx.GetString("RES_FDISTATUSCODE_UNCERTAIN_SUBSTITUTEVALUE", currentCulture);
+      localizedResources[ResourceKey.StatusText_Uncertain_InitialValueKey] = resx.GetString("RES_FDISTATUSCODE_UNCERTAIN_INITIALVALUE", currentCulture);
+      localizedResources[ResourceKey.StatusText_Uncertain_SensorNotAccurateKey] = resx.GetString("RES_FDISTATUSCODE_UNCERTAIN_SENSORNOTACCURATE", currentCulture);
+      localizedResources[ResourceKey.StatusText_Uncertain_EngineeringUnitsExceededKey] = resx.GetString("RES_FDISTATUSCODE_UNCERTAIN_ENGINEERINGUNITSEXCEEDED", currentCulture);
+      localizedResources[ResourceKey.StatusText_Uncertain_SubnormalKey] = resx.GetString("RES_FDISTATUSCODE_UNCERTAIN_SUBNORMAL", currentCulture);
+      localizedResources[ResourceKey.StatusText_Uncertain_DominantValueChangedKey] = resx.GetString("RES_FDISTATUSCODE_UNCERTAIN_DOMINANTVALUECHANGED", currentCulture);
+      localizedResources[ResourceKey.StatusText_Uncertain_DependentValueChangedKey] = resx.GetString("RES_FDISTATUSCODE_UNCERTAIN_DEPENDENTVALUECHANGED", currentCulture);
       // The offline variants get their own texts, separate from the matching online status codes.
-      localizedResources[ResourceKey.RES_FDI_OFFLINE_STATUSCODE_GOOD_DEPENDENTVALUECHANGED] = resx.GetString("RES_FDI_OFFLINE_STATUSCODE_GOOD_DEPENDENTVALUECHANGED", currentCulture);
-      localizedResources[ResourceKey.RES_FDI_OFFLINE_STATUSCODE_GOOD_EDITED] = resx.GetString("RES_FDI_OFFLINE_STATUSCODE_GOOD_EDITED", currentCulture);
-      localizedResources[ResourceKey.RES_FDI_OFFLINE_STATUSCODE_BAD_DOMINANTVALUECHANGED] = resx.GetString("RES_FDI_OFFLINE_STATUSCODE_BAD_DOMINANTVALUECHANGED", currentCulture);
-      localizedResources[ResourceKey.RES_FDI_OFFLINE_STATUSCODE_BAD_DEPENDENTVALUECHANGED] = resx.GetString("RES_FDI_OFFLINE_STATUSCODE_BAD_DEPENDENTVALUECHANGED", currentCulture);
-      localizedResources[ResourceKey.RES_FDI_OFFLINE_STATUSCODE_UNCERTAIN_DEPENDENTVALUECHANGED] = resx.GetString("RES_FDI_OFFLINE_STATUSCODE_UNCERTAIN_DEPENDENTVALUECHANGED", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_GOOD_EDITED_DEPENDENTVALUECHANGED] = resx.GetString("RES_FDISTATUSCODE_GOOD_EDITED_DEPENDENTVALUECHANGED", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_GOOD_EDITED_DOMINANTVALUECHANGED] = resx.GetString("RES_FDISTATUSCODE_GOOD_EDITED_DOMINANTVALUECHANGED", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_GOOD_EDITED_DOMINANTVALUECHANGED_DEPENDENTVALUECHANGED] = resx.GetString("RES_FDISTATUSCODE_GOOD_EDITED_DOMINANTVALUECHANGED_DEPENDENTVALUECHANGED", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_EDITED_OUTOFRANGE] = resx.GetString("RES_FDISTATUSCODE_BAD_EDITED_OUTOFRANGE", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_INITIALVALUE_OUTOFRANGE] = resx.GetString("RES_FDISTATUSCODE_BAD_INITIALVALUE_OUTOFRANGE", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_OUTOFRANGE_DOMINANTVALUECHANGED] = resx.GetString("RES_FDISTATUSCODE_BAD_OUTOFRANGE_DOMINANTVALUECHANGED", currentCulture);
+      localizedResources[ResourceKey.StatusText_Offline_Good_DependentValueChangedKey] = resx.GetString("RES_FDI_OFFLINE_STATUSCODE_GOOD_DEPENDENTVALUECHANGED", currentCulture);
+      localizedResources[ResourceKey.StatusText_Offline_Good_EditedKey] = resx.GetString("RES_FDI_OFFLINE_STATUSCODE_GOOD_EDITED", currentCulture);
+      localizedResources[ResourceKey.StatusText_Offline_Bad_DominantValueChangedKey] = resx.GetString("RES_FDI_OFFLINE_STATUSCODE_BAD_DOMINANTVALUECHANGED", currentCulture);
+      localizedResources[ResourceKey.StatusText_Offline_Bad_DependentValueChangedKey] = resx.GetString("RES_FDI_OFFLINE_STATUSCODE_BAD_DEPENDENTVALUECHANGED", currentCulture);
+      localizedResources[ResourceKey.StatusText_Offline_Uncertain_DependentValueChangedKey] = resx.GetString("RES_FDI_OFFLINE_STATUSCODE_UNCERTAIN_DEPENDENTVALUECHANGED", currentCulture);
+      localizedResources[ResourceKey.StatusText_Good_Edited_DependentValueChanged] = resx.GetString("RES_FDISTATUSCODE_GOOD_EDITED_DEPENDENTVALUECHANGED", currentCulture);
+      localizedResources[ResourceKey.StatusText_Good_Edited_DominantValueChanged] = resx.GetString("RES_FDISTATUSCODE_GOOD_EDITED_DOMINANTVALUECHANGED", currentCulture);
+      localizedResources[ResourceKey.StatusText_Good_Edited_DominantValueChanged_DependentValueChanged] = resx.GetString("RES_FDISTATUSCODE_GOOD_EDITED_DOMINANTVALUECHANGED_DEPENDENTVALUECHANGED", currentCulture);
+      localizedResources[ResourceKey.StatusText_Bad_Edited_OutOfRange] = resx.GetString("RES_FDISTATUSCODE_BAD_EDITED_OUTOFRANGE", currentCulture);
+      localizedResources[ResourceKey.StatusText_Bad_InitialValue_OutOfRange] = resx.GetString("RES_FDISTATUSCODE_BAD_INITIALVALUE_OUTOFRANGE", currentCulture);
+      localizedResources[ResourceKey.StatusText_Bad_OutOfRange_DominantValueChanged] = resx.GetString("RES_FDISTATUSCODE_BAD_OUTOFRANGE_DOMINANTVALUECHANGED", currentCulture);
       // The resource name is spelt DEPENDENVALUECHANGED here and in the key; both must stay in
       // step with the resx entry.
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_OUTOFRANGE_DOMINANTVALUECHANGED_DEPENDENVALUECHANGED] = resx.GetString("RES_FDISTATUSCODE_BAD_OUTOFRANGE_DOMINANTVALUECHANGED_DEPENDENVALUECHANGED", currentCulture);
-      localizedResources[ResourceKey.RES_FDISTATUSCODE_BAD_EDITED_OUTOFRANGE_DOMINANTVALUECHANGED_DEPENDENVALUECHANGED] = resx.GetString("RES_FDISTATUSCODE_BAD_EDITED_OUTOFRANGE_DOMINANTVALUECHANGED_DEPENDENVALUECHANGED", currentCulture);
+      localizedResources[ResourceKey.StatusText_Bad_OutOfRange_DominantValueChanged_DependenValueChanged] = resx.GetString("RES_FDISTATUSCODE_BAD_OUTOFRANGE_DOMINANTVALUECHANGED_DEPENDENVALUECHANGED", currentCulture);
+      localizedResources[ResourceKey.StatusText_Bad_Edited_OutOfRange_DominantValueChanged_DependenValueChanged] = resx.GetString("RES_FDISTATUSCODE_BAD_EDITED_OUTOFRANGE_DOMINANTVALUECHANGED_DEPENDENVALUECHANGED", currentCulture);
 
 
       // Texts for the chart and graph views, whose classes come from the SyncFusion assembly.
-      localizedResources[ResourceKey.RES_ZOOM_IN_TEXT] = resx.GetString("RES_ZOOM_IN_TEXT", currentCulture);
-      localizedResources[ResourceKey.RES_ZOOM_OUT_TEXT] = resx.GetString("RES_ZOOM_OUT_TEXT", currentCulture);
-      localizedResources[ResourceKey.RES_ZOOM_RESET] = resx.GetString("RES_ZOOM_RESET", currentCulture);
-      localizedResources[ResourceKey.RES_TIME]= resx.GetString("RES_TIME", currentCulture);
-      localizedResources[ResourceKey.RES_X]= resx.GetString("RES_X", currentCulture);
-      localizedResources[ResourceKey.RES_Y]= resx.GetString("RES_Y", currentCulture);
-      localizedResources[ResourceKey.RES_KEYPOINT_X]= resx.GetString("RES_KEYPOINT_X", currentCulture);
-      localizedResources[ResourceKey.RES_KEYPOINT_Y]= resx.GetString("RES_KEYPOINT_Y", currentCulture);
-      localizedResources[ResourceKey.RES_KEYPOINTS_TEXT]= resx.GetString("RES_KEYPOINTS_TEXT", currentCulture);
-      localizedResources[ResourceKey.RES_SELECT_WAVEFORM]= resx.GetString("RES_SELECT_WAVEFORM", currentCulture);
-      localizedResources[ResourceKey.RES_EDIT_GRAPH_TEXT]= resx.GetString("RES_EDIT_GRAPH_TEXT", currentCulture);
+      localizedResources[ResourceKey.ZoomInTextkey] = resx.GetString("RES_ZOOM_IN_TEXT", currentCulture);
+      localizedResources[ResourceKey.ZoomOutTextKey] = resx.GetString("RES_ZOOM_OUT_TEXT", currentCulture);
+      localizedResources[ResourceKey.ResetZoomTextKey] = resx.GetString("RES_ZOOM_RESET", currentCulture);
+      localizedResources[ResourceKey.TimeTextKey]= resx.GetString("RES_TIME", currentCulture);
+      localizedResources[ResourceKey.XTextKey]= resx.GetString("RES_X", currentCulture);
+      localizedResources[ResourceKey.YTextKey]= resx.GetString("RES_Y", currentCulture);
+      localizedResources[ResourceKey.KeyPointXTextKey]= resx.GetString("RES_KEYPOINT_X", currentCulture);
+      localizedResources[ResourceKey.KeyPointYTextKey]= resx.GetString("RES_KEYPOINT_Y", currentCulture);
+      localizedResources[ResourceKey.KeyPointsTextKey]= resx.GetString("RES_KEYPOINTS_TEXT", currentCulture);
+      localizedResources[ResourceKey.SelectWaveformTextKey]= resx.GetString("RES_SELECT_WAVEFORM", currentCulture);
+      localizedResources[ResourceKey.EditGraphTextKey]= resx.GetString("RES_EDIT_GRAPH_TEXT", currentCulture);
     }
 
     public override FrameworkElement CreateRootMenuView(IRootMenuViewModel viewModel)

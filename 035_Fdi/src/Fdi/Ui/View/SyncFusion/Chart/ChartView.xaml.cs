@@ -208,9 +208,9 @@ namespace Fdi.Ui.View.SyncFusion.Chart
 
         private void InitializeLocalizedText(IChartViewModel viewModel)
         {
-            this.ZoomInText = Common.Localizer.GetLocalizedString(viewModel, ResourceKey.ZoomIn);
-            this.ZoomOutText = Common.Localizer.GetLocalizedString(viewModel, ResourceKey.ZoomOut);
-            this.ResetZoomText = Common.Localizer.GetLocalizedString(viewModel, ResourceKey.ResetZoom);
+            this.ZoomInText = Common.Localizer.GetLocalizedString(viewModel, ResourceKey.ZoomInTextkey);
+            this.ZoomOutText = Common.Localizer.GetLocalizedString(viewModel, ResourceKey.ZoomOutTextKey);
+            this.ResetZoomText = Common.Localizer.GetLocalizedString(viewModel, ResourceKey.ResetZoomTextKey);
         }
 
         private void HideDefaultXAxis()
@@ -279,7 +279,7 @@ namespace Fdi.Ui.View.SyncFusion.Chart
         /// </summary>
         private void InitializePrimaryAxis()
         {
-            string header = Common.Localizer.GetLocalizedString(this._viewModel, ResourceKey.XAxis);
+            string header = Common.Localizer.GetLocalizedString(this._viewModel, ResourceKey.TimeTextKey);
             ChartAxisBase2D axis = null;
             switch (this._viewModel.Type)
             {

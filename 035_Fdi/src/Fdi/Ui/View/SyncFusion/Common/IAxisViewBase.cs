@@ -9,6 +9,14 @@ using System.Windows.Data;
 namespace Fdi.Ui.View.SyncFusion.Common;
 
 /// <summary>
+/// An axis of a chart or graph as the views hold it: the chart axis it puts in the chart.
+/// </summary>
+internal interface IAxisViewBase
+{
+    RangeAxisBase Axis { get; }
+}
+
+/// <summary>
 /// Base class without the ViewModel to be used as the base class for:
 /// 1. AxisViewWithViewModel
 /// 2. AutoAxisView

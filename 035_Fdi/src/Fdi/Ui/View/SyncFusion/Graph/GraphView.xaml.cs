@@ -132,16 +132,16 @@ namespace Fdi.Ui.View.SyncFusion.Graph
 
         private void InitializeLocalizedText(IGraphViewModel viewModel)
         {
-            this.SelectWaveformText = Localizer.GetLocalizedString(viewModel, ResourceKey.SelectWaveformText);
-            this.XText = Localizer.GetLocalizedString(viewModel, ResourceKey.XText);
-            this.YText = Localizer.GetLocalizedString(viewModel, ResourceKey.YText);
-            this.KeyPointXText = Localizer.GetLocalizedString(viewModel, ResourceKey.KeyPointXText);
-            this.KeyPointYText = Localizer.GetLocalizedString(viewModel, ResourceKey.KeyPointYText);
-            this.EditGraphText = Localizer.GetLocalizedString(viewModel, ResourceKey.EditGraphText);
-            this.KeyPointsText = Localizer.GetLocalizedString(viewModel, ResourceKey.KeyPointsText);
-            this.ZoomInText = Localizer.GetLocalizedString(viewModel, ResourceKey.ZoomInText);
-            this.ZoomOutText = Localizer.GetLocalizedString(viewModel, ResourceKey.ZoomOutText);
-            this.ResetZoomText = Localizer.GetLocalizedString(viewModel, ResourceKey.ResetZoomText);
+            this.SelectWaveformText = Localizer.GetLocalizedString(viewModel, ResourceKey.SelectWaveformTextKey);
+            this.XText = Localizer.GetLocalizedString(viewModel, ResourceKey.XTextKey);
+            this.YText = Localizer.GetLocalizedString(viewModel, ResourceKey.YTextKey);
+            this.KeyPointXText = Localizer.GetLocalizedString(viewModel, ResourceKey.KeyPointXTextKey);
+            this.KeyPointYText = Localizer.GetLocalizedString(viewModel, ResourceKey.KeyPointYTextKey);
+            this.EditGraphText = Localizer.GetLocalizedString(viewModel, ResourceKey.EditGraphTextKey);
+            this.KeyPointsText = Localizer.GetLocalizedString(viewModel, ResourceKey.KeyPointsTextKey);
+            this.ZoomInText = Localizer.GetLocalizedString(viewModel, ResourceKey.ZoomInTextkey);
+            this.ZoomOutText = Localizer.GetLocalizedString(viewModel, ResourceKey.ZoomOutTextKey);
+            this.ResetZoomText = Localizer.GetLocalizedString(viewModel, ResourceKey.ResetZoomTextKey);
         }
 
         /// <summary>

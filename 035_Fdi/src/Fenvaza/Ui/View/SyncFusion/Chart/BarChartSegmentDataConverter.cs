@@ -6,7 +6,7 @@ using System.Windows;
 using System.Windows.Data;
 using Syncfusion.Windows.Chart;
 
-namespace Fenvaza.Ui.View.SyncFusion.Chart
+namespace Fdi.Ui.View.SyncFusion.Chart
 {
     /// <summary>
     /// Maps a bar-axis label to the data item at the same position in the first series of the first

@@ -6,7 +6,7 @@ using System.Windows;
 using System.Windows.Data;
 using Syncfusion.Windows.Chart;
 
-namespace Fenvaza.Ui.View.SyncFusion.Chart
+namespace Fdi.Ui.View.SyncFusion.Chart
 {
     /// <summary>
     /// ToolTip data convertor

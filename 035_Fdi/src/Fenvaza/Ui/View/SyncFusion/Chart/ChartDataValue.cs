@@ -1,6 +1,6 @@
 using System;
 
-namespace Fenvaza.Ui.View.SyncFusion.Chart {
+namespace Fdi.Ui.View.SyncFusion.Chart {
     /// <summary>
     /// ChartDataValue is a class which stores the chart value using Date-time and double notations.
     /// </summary>

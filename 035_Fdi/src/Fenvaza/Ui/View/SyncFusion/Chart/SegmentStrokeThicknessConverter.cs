@@ -6,7 +6,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Data;
 
-namespace Fenvaza.Ui.View.SyncFusion.Chart
+namespace Fdi.Ui.View.SyncFusion.Chart
 {
     /// <summary>
     /// Converter for stroke thickness.
