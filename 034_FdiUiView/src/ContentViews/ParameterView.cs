@@ -16,7 +16,7 @@ namespace Fdi.Ui.View.ContentViews
     /// a bit enumeration shows its value as text. Editing runs the view model's modification steps:
     /// prepare on entering, complete with the parsed value on Enter or on leaving, cancel on Escape.
     /// </summary>
-    internal sealed class ParameterView : Grid, IDisposable
+    internal sealed class ParameterView : System.Windows.Controls.Grid, IDisposable
     {
         private readonly IParameterViewModelBase _viewModel;
         private readonly ColumnDefinition _labelColumn = new ColumnDefinition { Width = GridLength.Auto };

@@ -227,6 +227,10 @@ namespace Syncfusion.UI.Xaml.Charts
         public DateTime? Minimum { get; set; }
 
         public DateTime? Maximum { get; set; }
+
+        public bool EnableScrollBar { get; set; }
+
+        public bool EnableScrollBarResizing { get; set; }
     }
 
     public class CategoryAxis : ChartAxisBase2D

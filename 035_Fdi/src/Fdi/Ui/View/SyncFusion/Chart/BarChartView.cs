@@ -82,7 +82,7 @@ namespace Fdi.Ui.View.SyncFusion.Chart
 					chart.AddSource(source);
 					// Limit lines become strip lines on the axis and legend entries, not bars.
 					// This range check is the same as the one in IsLimitLine.
-					if (source.LineType.HasValue && source.LineType.Value >= LineTypeT.LimitMaximumLine && source.LineType.Value <= LineTypeT.LimitMinimaxLine)
+					if (source.LineType.HasValue && source.LineType.Value >= LineTypeT.LowLimit && source.LineType.Value <= LineTypeT.HighHighLimit)
 					{
 						this.AddLimitLine(chart, source);
 					}
@@ -218,7 +218,7 @@ namespace Fdi.Ui.View.SyncFusion.Chart
 				ValueType = ChartValueType.Double,
 				IsAutoSetRange = false
 			};
-			if (this._viewModel.Type == ChartTypeT.BarChart)
+			if (this._viewModel.Type == ChartTypeT.HorizontalBar)
 			{
 				axis.EdgeLabelsDrawingMode = EdgeLabelsDrawingMode.Shift;
 			}
@@ -303,7 +303,7 @@ namespace Fdi.Ui.View.SyncFusion.Chart
 				HeaderAlignment = ChartAlignment.Center,
 				IsAutoSetRange = false
 			};
-			if (this._viewModel.Type == ChartTypeT.BarChart)
+			if (this._viewModel.Type == ChartTypeT.HorizontalBar)
 			{
 				axis.EdgeLabelsDrawingMode = EdgeLabelsDrawingMode.Shift;
 			}
@@ -316,8 +316,8 @@ namespace Fdi.Ui.View.SyncFusion.Chart
 		/// </summary>
 		private static bool IsLimitLine(IChartSourceViewModel source)
 		{
-			return source.LineType >= LineTypeT.LimitMaximumLine
-				   && source.LineType <= LineTypeT.LimitMinimaxLine;
+			return source.LineType >= LineTypeT.LowLimit
+				   && source.LineType <= LineTypeT.HighHighLimit;
 		}
 
 		/// <summary>
@@ -332,7 +332,7 @@ namespace Fdi.Ui.View.SyncFusion.Chart
 				IsAutoSetRange = false,
 				AxisVisibility = Visibility.Hidden
 			};
-			if (this._viewModel.Type == ChartTypeT.BarChart)
+			if (this._viewModel.Type == ChartTypeT.HorizontalBar)
 			{
 				chart.Areas[0].SecondaryAxis = secondaryAxis;
 				chart.Areas[0].PrimaryAxis = verticalAxis;
@@ -358,13 +358,13 @@ namespace Fdi.Ui.View.SyncFusion.Chart
 
 		private BarSegmentItemToRender CreateBarSegmentItem(IChartSourceViewModel source, IChartParameterViewModel parameter)
 		{
-			var fontSize = this._viewModel.Height == SizeT.Small ? 10 : this.FontSize;
+			var fontSize = this._viewModel.Height == SizeT.SMALL ? 10 : this.FontSize;
 			// Each call advances the shared default color index, so every segment without its own
 			// color takes the next color.
 			var lineColor = Palette.GetLineColor(source.LineColor, ref this._defaultLineColorIndex);
 			// Value lines are drawn as outlines only. The stroke keeps the color and the fill
 			// stays transparent.
-			var fillColor = source.LineType == LineTypeT.ValueLine ? Brushes.Transparent : lineColor;
+			var fillColor = source.LineType == LineTypeT.Transparent ? Brushes.Transparent : lineColor;
 			return new BarSegmentItemToRender(new ChartSeriesDataItem(source, parameter, lineColor, false, fontSize), lineColor, fillColor);
 		}
 
@@ -375,7 +375,7 @@ namespace Fdi.Ui.View.SyncFusion.Chart
 			{
 				return;
 			}
-			var fontSize = this._viewModel.Height == SizeT.Small ? 10 : this.FontSize;
+			var fontSize = this._viewModel.Height == SizeT.SMALL ? 10 : this.FontSize;
 			var colorBrush = Palette.GetLineColor(source.LineColor, ref this._defaultLineColorIndex);
 			var dataItem = new ChartSeriesDataItem(source, source.Parameters[0], colorBrush, true, fontSize);
 			// The width is 1.5 device-independent pixels. The line starts at the parameter value
@@ -431,7 +431,7 @@ namespace Fdi.Ui.View.SyncFusion.Chart
 					var lineColor = barSegments.Select(segment => segment.LineColor);
 					// For horizontal bars the items are reversed. Both palettes are reversed the
 					// same way, so each item keeps its own fill and stroke color.
-					if (this._viewModel.Type == ChartTypeT.BarChart)
+					if (this._viewModel.Type == ChartTypeT.HorizontalBar)
 					{
 						chartSeries.DataSource = new ObservableCollection<ChartSeriesDataItem>(dataItems.Reverse());
 						chartSeries.CustomPalette = fillColor.Reverse().ToArray();
@@ -481,14 +481,14 @@ namespace Fdi.Ui.View.SyncFusion.Chart
 		{
 			if (chart.Areas[0].Series.Count == 0)
 			{
-				DataTemplate dataTemplate = this._viewModel.Type == ChartTypeT.BarChart
+				DataTemplate dataTemplate = this._viewModel.Type == ChartTypeT.HorizontalBar
 					? this.FindResource("BarTemplate") as DataTemplate
 					: this.FindResource("ColumnTemplate") as DataTemplate;
 				ChartSeries chartSeries = new ChartSeries
 				{
 					BindingPathX = "Label",
 					BindingPathsY = new string[] { "Value" },
-					Type = this._viewModel.Type == ChartTypeT.BarChart ? ChartTypes.Bar : ChartTypes.Column,
+					Type = this._viewModel.Type == ChartTypeT.HorizontalBar ? ChartTypes.Bar : ChartTypes.Column,
 					Template = dataTemplate,
 					DataSource = new ObservableCollection<ChartSeriesDataItem>(),
 					StrokePalette = ChartColorPalette.Custom,
@@ -498,11 +498,11 @@ namespace Fdi.Ui.View.SyncFusion.Chart
 				};
 				chart.Areas[0].Series.Add(chartSeries);
 				// Column charts trim axis labels that would overlap.
-				if (this._viewModel.Type == ChartTypeT.ColumnChart)
+				if (this._viewModel.Type == ChartTypeT.VerticalBar)
 				{
 					chartSeries.XAxis.IntersectAction = ChartLabelIntersectAction.Trim;
 				}
-				chartSeries.XAxis.LabelTemplate = this._viewModel.Type == ChartTypeT.BarChart
+				chartSeries.XAxis.LabelTemplate = this._viewModel.Type == ChartTypeT.HorizontalBar
 					? this.FindResource("HorizontalBarChartAxisLabelTemplate") as DataTemplate
 					: this.FindResource("VerticalBarChartAxisLabelTemplate") as DataTemplate;
 			}
@@ -510,7 +510,7 @@ namespace Fdi.Ui.View.SyncFusion.Chart
 
 		private void AdjustBarSegmentLabelWidths()
 		{
-			if (this._viewModel.Type == ChartTypeT.BarChart)
+			if (this._viewModel.Type == ChartTypeT.HorizontalBar)
 			{
 				this.AdjustLabelWidthOfHorizontalBarCharts();
 			}
@@ -596,21 +596,16 @@ namespace Fdi.Ui.View.SyncFusion.Chart
 			// Unknown widths fall back to one column, the same as Medium and Small.
 			switch (width)
 			{
-				case SizeT.Large:
+				case SizeT.LARGE:
 					return 1;
 				default:
-				case SizeT.Medium: // Fall Through is intended
-				case SizeT.Small:  // Fall Through is intended
+				case SizeT.MEDIUM: // Fall Through is intended
+				case SizeT.SMALL:  // Fall Through is intended
 					return 1;
-				case SizeT.ExtraLarge:
+				case SizeT.X_LARGE:
 					return 2;
-				case SizeT.XXLarge:
+				case SizeT.XX_LARGE:
 					return 3;
-				case SizeT.GridColumn4:
-					return 4;
-				case SizeT.GridColumn6: // Fall Through is intended
-				case SizeT.FullGrid: // Fall Through is intended
-					return 5;
 			}
 		}
 

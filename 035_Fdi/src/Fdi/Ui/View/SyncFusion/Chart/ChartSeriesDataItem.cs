@@ -112,7 +112,7 @@ namespace Fdi.Ui.View.SyncFusion.Chart
             {
                 // The image is hidden only for NoChange with a status code other than 0xE00000.
                 // Any other change state shows it.
-                if ((_parameterViewModel.ChangeState == ChangeState.NoChange) && (int)_parameterViewModel.StatusCode != 0xE00000)
+                if ((_parameterViewModel.ChangeState == ChangeState.NotModified) && (int)_parameterViewModel.StatusCode != 0xE00000)
                 {
                     return Visibility.Collapsed;
                 }
@@ -136,7 +136,7 @@ namespace Fdi.Ui.View.SyncFusion.Chart
             {
                 // Shown only for NoChange or ParseError with a finite value. Otherwise it is
                 // collapsed whatever the parameter's own Visibility is.
-                if (ChangeState == ChangeState.NoChange || ChangeState == ChangeState.ParseError)
+                if (ChangeState == ChangeState.NotModified || ChangeState == ChangeState.Warning)
                 {
                     if (!Double.IsNaN(Value) && !Double.IsInfinity(Value))
                     {
@@ -153,7 +153,7 @@ namespace Fdi.Ui.View.SyncFusion.Chart
             {
                 // Same rule as ValueVisibility; returns PositiveInfinity when no finite value is
                 // shown.
-                if (ChangeState == ChangeState.NoChange || ChangeState == ChangeState.ParseError)
+                if (ChangeState == ChangeState.NotModified || ChangeState == ChangeState.Warning)
                 {
                     if (!Double.IsNaN(Value) && !Double.IsInfinity(Value))
                     {
@@ -170,7 +170,7 @@ namespace Fdi.Ui.View.SyncFusion.Chart
             {
                 // Other change states yield NaN, which collapses ValueVisibility and makes
                 // GaugeValue infinite.
-                if (ChangeState == ChangeState.NoChange || ChangeState == ChangeState.ParseError)
+                if (ChangeState == ChangeState.NotModified || ChangeState == ChangeState.Warning)
                 {
                     return _parameterViewModel.Value;
                 }

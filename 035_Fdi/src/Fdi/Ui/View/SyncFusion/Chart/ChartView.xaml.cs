@@ -14,6 +14,7 @@ namespace Fdi.Ui.View.SyncFusion.Chart
     using Fdi.Ui.View.SyncFusion.Common;
     using Fdi.Ui.ViewModel;
     using Syncfusion.UI.Xaml.Charts;
+    using ResourceKey = Fdi.Ui.View.ResourceKey;
 
     /// <summary>
     /// Interaction logic for ChartView.
@@ -226,7 +227,7 @@ namespace Fdi.Ui.View.SyncFusion.Chart
         {
             // The compact height switches to smaller fonts, toolbar and legend template. The axis
             // label format is the same in both branches.
-            if (this._viewModel.Height == SizeT.Min)
+            if (this._viewModel.Height == SizeT.XXX_SMALL)
             {
                 this._chartHeader.FontSize = 8;
                 this.ToolBar.Content = this.FindResource("SmallToolBar");
@@ -345,13 +346,13 @@ namespace Fdi.Ui.View.SyncFusion.Chart
                 if (source.Parameters != null)
                 {
                     source.PropertyChanged += this.OnSourcePropertyChanged;
-                    source.Parameters.CollectionChanged += this.OnSourceParametersChanged;
+                    ((INotifyCollectionChanged)source.Parameters).CollectionChanged += this.OnSourceParametersChanged;
                 }
             }
 
             // The handler is attached after the first pass, so the initial sources are not
             // processed twice.
-            this._viewModel.Sources.CollectionChanged += this.OnSourcesChanged;
+            ((INotifyCollectionChanged)this._viewModel.Sources).CollectionChanged += this.OnSourcesChanged;
 
             // IMPORTANT: DEFAULT X-AXIS IS CREATED AFTER BINGING THE FIRST 2D SERIES.
             // Temp fix hide corrupted default x axis.
@@ -381,7 +382,7 @@ namespace Fdi.Ui.View.SyncFusion.Chart
                 this._axesManager.IsDisposing = true;
 
                 // unsubscribe from changes.
-                this._viewModel.Sources.CollectionChanged -= this.OnSourcesChanged;
+                ((INotifyCollectionChanged)this._viewModel.Sources).CollectionChanged -= this.OnSourcesChanged;
 
                 foreach (var source in this._viewModel.Sources)
                 {
@@ -393,7 +394,7 @@ namespace Fdi.Ui.View.SyncFusion.Chart
 
                     if (source.Parameters != null)
                     {
-                        source.Parameters.CollectionChanged -= this.OnSourceParametersChanged;
+                        ((INotifyCollectionChanged)source.Parameters).CollectionChanged -= this.OnSourceParametersChanged;
                     }
 
                     source.PropertyChanged -= this.OnSourcePropertyChanged;
@@ -417,7 +418,7 @@ namespace Fdi.Ui.View.SyncFusion.Chart
         private XyDataSeries CreateChartSeries(LineTypeT? lineType, IChartParameterViewModel parameterViewModel)
         {
             XyDataSeries chartSeries;
-            if (lineType.HasValue && lineType.Value == LineTypeT.Dot)
+            if (lineType.HasValue && lineType.Value == LineTypeT.Transparent)
             {
                 chartSeries = new FastScatterBitmapSeries();
             }
@@ -543,7 +544,7 @@ namespace Fdi.Ui.View.SyncFusion.Chart
             // Dot and line styles use different series types, so changing between them replaces
             // the series. It copies the data collection, re-applies the styling, and swaps the
             // series in the chart.
-            if (source.LineType == LineTypeT.Dot)
+            if (source.LineType == LineTypeT.Transparent)
             {
                 if (chartSeries != null)
                 {
@@ -714,7 +715,7 @@ namespace Fdi.Ui.View.SyncFusion.Chart
 
                         if (source.Parameters != null)
                         {
-                            source.Parameters.CollectionChanged += this.OnSourceParametersChanged;
+                            ((INotifyCollectionChanged)source.Parameters).CollectionChanged += this.OnSourceParametersChanged;
                             source.PropertyChanged += this.OnSourcePropertyChanged;
                         }
                     }
@@ -745,7 +746,7 @@ namespace Fdi.Ui.View.SyncFusion.Chart
                                 }
                             }
 
-                            source.Parameters.CollectionChanged -= this.OnSourceParametersChanged;
+                            ((INotifyCollectionChanged)source.Parameters).CollectionChanged -= this.OnSourceParametersChanged;
                             source.PropertyChanged -= this.OnSourcePropertyChanged;
                         }
                     }
@@ -1172,7 +1173,7 @@ namespace Fdi.Ui.View.SyncFusion.Chart
         {
             // Only a new or unchanged value is plotted. Any other state becomes NaN, which leaves
             // a gap because empty points are not shown.
-            return (parameter.ChangeState == ChangeState.NewValue || parameter.ChangeState == ChangeState.Unchanged) ? parameter.Value : double.NaN;
+            return (parameter.ChangeState == ChangeState.Modified || parameter.ChangeState == ChangeState.NotModified) ? parameter.Value : double.NaN;
         }
 
         private void OnZoomCompletion()

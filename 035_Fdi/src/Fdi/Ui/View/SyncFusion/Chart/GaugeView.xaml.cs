@@ -664,12 +664,12 @@ namespace Fdi.Ui.View.SyncFusion.Chart
                 KeyValuePair<double, LineTypeT> lineType = _lineTypeSourceCollection.ElementAt(t);
                 switch (lineType.Value)
                 {
-                    case LineTypeT.Hi:
-                    case LineTypeT.GridHigh:
+                    case LineTypeT.HighLimit:
+                    case LineTypeT.HighHighLimit:
                         isAlertExist = true;
                         break;
-                    case LineTypeT.Lo:
-                    case LineTypeT.GridLow:
+                    case LineTypeT.LowLimit:
+                    case LineTypeT.LowLowLimit:
                         isActiveExist = true;
                         break;
                 }
@@ -698,16 +698,16 @@ namespace Fdi.Ui.View.SyncFusion.Chart
                     {
                         // y indexes _lineTypeSourceCollection, which holds only the non-infinite
                         // entries, so it advances only for those.
-                        if (_lineTypeSourceCollection.ElementAt(y).Value == LineTypeT.Lo ||
-                            _lineTypeSourceCollection.ElementAt(y).Value == LineTypeT.GridLow)
+                        if (_lineTypeSourceCollection.ElementAt(y).Value == LineTypeT.LowLimit ||
+                            _lineTypeSourceCollection.ElementAt(y).Value == LineTypeT.LowLowLimit)
                         {
                             rangeSequence.Item1.StartValue = rangeStart;
                             rangeSequence.Item1.EndValue = rangeSequence.Item2;
                             rangeStart = rangeSequence.Item2;
                         }
 
-                        else if (_lineTypeSourceCollection.ElementAt(y).Value == LineTypeT.Hi ||
-                                _lineTypeSourceCollection.ElementAt(y).Value == LineTypeT.GridHigh)
+                        else if (_lineTypeSourceCollection.ElementAt(y).Value == LineTypeT.HighLimit ||
+                                _lineTypeSourceCollection.ElementAt(y).Value == LineTypeT.HighHighLimit)
                         {
                             int j = y;
                             rangeSequence.Item1.StartValue =
@@ -734,10 +734,10 @@ namespace Fdi.Ui.View.SyncFusion.Chart
         {
             switch (EnumEddType)
             {
-                case GaugeColorEddType.OneGauge:
+                case GaugeColorEddType.OneGaugeColorbandSequence:
                     OneGaugeColorBandSequence(scale);
                     break;
-                case GaugeColorEddType.TwoGauge:
+                case GaugeColorEddType.TwoGaugeColorBandSequence:
                     TwoGaugeColorBandSequence(scale);
                     break;
                 default:
@@ -851,7 +851,7 @@ namespace Fdi.Ui.View.SyncFusion.Chart
             {
                 if (parameter.IsVisible)
                 {
-                    var fontSize = _viewModel.Height == Ui.DataModel.SizeT.Short ? 10 : FontSize;
+                    var fontSize = _viewModel.Height == Ui.DataModel.SizeT.SMALL ? 10 : FontSize;
                     // _defaultLineColorIndex is advanced by reference, so sources without an
                     // explicit color take successive palette colors. UninitializeChart resets it.
                     var brush = Palette.GetLineColor(gaugeSource.LineColor, ref _defaultLineColorIndex);
@@ -867,7 +867,7 @@ namespace Fdi.Ui.View.SyncFusion.Chart
                         BorderBrush = gaugeSource.LineType == LineTypeT.Transparent ? new SolidColorBrush(legend.ColorBrush.Color) : Brushes.Transparent,
                         BorderWidth = 1,
                         PointerWidth = legend.Emphasis ? 7 : 4,
-                        PointerLength = _viewModel.Height <= Ui.DataModel.SizeT.Short ? 8 : 10,
+                        PointerLength = _viewModel.Height <= Ui.DataModel.SizeT.SMALL ? 8 : 10,
                         ToolTip = new CustomToolTip { Content = legend, Style = FindResource("ToolTipStyle") as Style }
                     };
                     pointer.Style = CircularPointerStyle != null && CircularPointerStyle.TargetType == typeof(CircularPointer) ? CircularPointerStyle : TryFindResource("CircularPointerStyle") as Style;
@@ -903,7 +903,7 @@ namespace Fdi.Ui.View.SyncFusion.Chart
             if (!(gaugeSource.Parameters != null && gaugeSource.Parameters.Count > 0 && gaugeSource.Parameters[0].IsVisible))
                 return;
 
-            var fontSize = _viewModel.Height == Ui.DataModel.SizeT.Short ? 10 : FontSize;
+            var fontSize = _viewModel.Height == Ui.DataModel.SizeT.SMALL ? 10 : FontSize;
             var brush = Palette.GetLineColor(gaugeSource.LineColor, ref _defaultLineColorIndex);
             var legend = new ChartSeriesDataItem(gaugeSource, gaugeSource.Parameters[0], brush, true, fontSize);
 
@@ -933,9 +933,9 @@ namespace Fdi.Ui.View.SyncFusion.Chart
 
             switch (EnumEddType)
             {
-                case Ui.GaugeColorEddType.OneGauge:
+                case Ui.GaugeColorEddType.OneGaugeColorbandSequence:
                     break;
-                case Ui.GaugeColorEddType.TwoGauge:
+                case Ui.GaugeColorEddType.TwoGaugeColorBandSequence:
                     if (gauge.Scales[0].Minimum != 0)
                     {
                         foreach (RangeBase circularRange in gauge.Scales[0].Ranges)
@@ -953,7 +953,7 @@ namespace Fdi.Ui.View.SyncFusion.Chart
             {
                 GapSweepAngle = 300,
                 StartAngle = 120,
-                ScaleBarSize = _viewModel.Height < Ui.DataModel.SizeT.Middle ? 3.0 : 10.0,
+                ScaleBarSize = _viewModel.Height < Ui.DataModel.SizeT.MEDIUM ? 3.0 : 10.0,
                 Style = CircularScaleStyle != null && CircularScaleStyle.TargetType == typeof(CircularScale) ? CircularScaleStyle : TryFindResource("CircularScaleStyle") as Style
             };
 
@@ -1033,11 +1033,11 @@ namespace Fdi.Ui.View.SyncFusion.Chart
 
 		private int GetMajorIntervalCount(int tickLabelMaxLength)
 		{
-			if (_viewModel.Height <= Ui.DataModel.SizeT.Short)
+			if (_viewModel.Height <= Ui.DataModel.SizeT.SMALL)
 			{
 				return 2;
 			}
-			if (_viewModel.Height < Ui.DataModel.SizeT.Middle)
+			if (_viewModel.Height < Ui.DataModel.SizeT.MEDIUM)
 			{
 				// Long tick labels get fewer major intervals so the labels do not overlap. For
 				// example, at middle height "1000.5" (6 characters) gives 5 intervals instead of
@@ -1049,7 +1049,7 @@ namespace Fdi.Ui.View.SyncFusion.Chart
 
 		private int GetMinorIntervalCount()
 		{
-			return _viewModel.Height >= Ui.DataModel.SizeT.Middle ? 5 : 3;
+			return _viewModel.Height >= Ui.DataModel.SizeT.MEDIUM ? 5 : 3;
 		}
 
         private Grid CreateGaugePanel()
@@ -1202,8 +1202,8 @@ namespace Fdi.Ui.View.SyncFusion.Chart
                     var lineType = gaugeSource.LineType;
                     // Limit line types become colored bands. Every other line type, including a
                     // null LineType, becomes a needle.
-                    if (lineType is LineTypeT lt && (lt == LineTypeT.GridLow || lt == LineTypeT.GridHigh ||
-                            lt == LineTypeT.Lo || lt == LineTypeT.Hi))
+                    if (lineType is LineTypeT lt && (lt == LineTypeT.LowLowLimit || lt == LineTypeT.HighHighLimit ||
+                            lt == LineTypeT.LowLimit || lt == LineTypeT.HighLimit))
                     {
                         AddLimitLine(gaugeSource, gauge);
                     }

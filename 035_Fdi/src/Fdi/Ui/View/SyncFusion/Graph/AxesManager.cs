@@ -278,7 +278,7 @@ namespace Fdi.Ui.View.SyncFusion.Graph
                     // During initialization, adding an axis keeps the current zoom; afterwards it
                     // resets zoom so all axes start from the full range.
                     zoomResetNeeded = !isInitializationinProgress;
-                    _xAxisView = new AutoAxisView(isXAxis: true);
+                    _xAxisView = new AutoAxisView(includeAnnotationInRangeCalculation: true);
                 }
             }
             else
@@ -314,8 +314,8 @@ namespace Fdi.Ui.View.SyncFusion.Graph
                 if (_autoYAxis == null)
                 {
                     zoomResetNeeded = true;
-                    // The auto y-axis is built with isXAxis set to true, as the x-axis is.
-                    _autoYAxis = new AutoAxisView(isXAxis: true);
+                    // The auto y-axis includes the annotation range, as the x-axis does.
+                    _autoYAxis = new AutoAxisView(includeAnnotationInRangeCalculation: true);
                     // The dummy series gives the new axis a series, which range application
                     // depends on, per the summary on AttachDummySeries.
                     AttachDummySeries(_autoYAxis);

@@ -185,7 +185,7 @@ namespace Fdi.Ui.View.SyncFusion.Graph
             bool isNotNull = this._viewModel.VisibleWaveforms != null;
             if (isNotNull)
             {
-                this._viewModel.VisibleWaveforms.CollectionChanged += this.OnWaveformsCollectionChanged;
+                ((INotifyCollectionChanged)this._viewModel.VisibleWaveforms).CollectionChanged += this.OnWaveformsCollectionChanged;
             }
         }
 
@@ -210,7 +210,7 @@ namespace Fdi.Ui.View.SyncFusion.Graph
                 // Set before references are released, so the axes manager can treat the removals
                 // as teardown instead of ordinary reference changes.
                 this._axesManager.IsDisposing = true;
-                this._viewModel.VisibleWaveforms.CollectionChanged -= this.OnWaveformsCollectionChanged;
+                ((INotifyCollectionChanged)this._viewModel.VisibleWaveforms).CollectionChanged -= this.OnWaveformsCollectionChanged;
                 foreach (IWaveformViewModel waveform in this._viewModel.VisibleWaveforms)
                 {
                     waveform.PropertyChanged -= this.OnWaveformPropertyChanged;
@@ -343,7 +343,7 @@ namespace Fdi.Ui.View.SyncFusion.Graph
         private XyDataSeries CreateWaveformXySeries(IWaveformViewModel waveform)
         {
             XyDataSeries xyDataSeries;
-            if (waveform.LineType == LineTypeT.SCATTER)
+            if (waveform.LineType == LineTypeT.Transparent)
             {
                 xyDataSeries = new FastScatterBitmapSeries();
             }
@@ -770,7 +770,7 @@ namespace Fdi.Ui.View.SyncFusion.Graph
                         {
                             break;
                         }
-                        if (waveformViewModel.LineType == LineTypeT.SCATTER)
+                        if (waveformViewModel.LineType == LineTypeT.Transparent)
                         {
                             if (waveformUiInfo.DataSeries is FastLineBitmapSeries fastLineBitmapSeries)
                             {
