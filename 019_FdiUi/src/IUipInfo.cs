@@ -6,16 +6,12 @@ using System.Windows;
 using System.Windows.Threading;
 using Fdi.Frame;
 using Fdi.Dtm.Ui;
-using Fdi.Frame.Diagnostics;
 using Fdi.Ui.View;
 using Fdi.Ui.ViewModel;
 using System.Windows.Automation.Peers;
 using System.Windows.Automation.Provider;
 using Fdi.DataTypes;
 using Fdi.DeviceAccess;
-using Fdi.PropertyServices;
-using Fdi.PropertyServices.UITemplate;
-using Fdi.PropertyServices.UITemplate.Edd;
 
 namespace Fdi.Ui
 {

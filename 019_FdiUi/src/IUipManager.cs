@@ -7,7 +7,6 @@ using System.Windows.Forms;
 
 using Fdi.Frame;
 using Fdi.Dtm.Ui;
-using Fdi.PropertyServices.UITemplate.Edd;
 using Fdi.Ui.Common;
 using Fdi.Ui.View;
 using Fdi.Ui.ViewModel;

@@ -12,16 +12,16 @@ namespace Fdi.Ui
 		/// Instances are built only inside this assembly; the two dictionaries are stored as given,
 		/// so the lookups a caller sees are read-only views.
 		/// </summary>
-		internal MenuRenderingSettings(MenuStyleT defaultStyleOfChildMenu, MenuStyleT defaultStyleOfEmptyChildMenu,
-					ReadOnlyDictionary<MenuStyleT, RenderingOption> childMenuRenderingOptions, 
-					ReadOnlyDictionary<ContentType, RenderingOption> childContentRenderingOptions)
+		internal MenuRenderingSettings(MenuStyleT displayedStyle, MenuStyleT childLayoutStyle,
+					ReadOnlyDictionary<MenuStyleT, RenderingOption> childMenusRenderingSettings, 
+					ReadOnlyDictionary<ContentType, RenderingOption> childContentRenderingSettings)
 		{
-			DefaultStyleOfChildMenu = defaultStyleOfChildMenu;
-			DefaultStyleOfEmptyChildMenu =  defaultStyleOfEmptyChildMenu;
+			DefaultStyleOfChildMenu = displayedStyle;
+			DefaultStyleOfEmptyChildMenu =  childLayoutStyle;
 			// Menu styles and content types missing from these dictionaries have no rendering
 			// option here; callers must handle a failed lookup.
-			ChildMenuRenderingOptions = childMenuRenderingOptions;
-			ChildContentRenderingOptions = childContentRenderingOptions;
+			ChildMenuRenderingOptions = childMenusRenderingSettings;
+			ChildContentRenderingOptions = childContentRenderingSettings;
 		}
 
 		/// <summary>

@@ -119,7 +119,7 @@ namespace Fdi.Ui
 		public const int CannotOpenUipBeforePreviousInstanceIsClosed = 10;
 
 		/// <summary>
-		/// Codes 11 to 50 follow; each needs a matching case in ToString, otherwise it reports
+		/// Codes 11 to 75 follow; each needs a matching case in ToString, otherwise it reports
 		/// "Unknown error code".
 		/// </summary>
 		public const int CannotOpenModalUipIfSameUipIsAlreadyOpen = 11;
@@ -202,12 +202,72 @@ namespace Fdi.Ui
 
 		public const int UipHtmlFilePathIsEmptyOrNotSpecified = 50;
 
+		public const int ActionRequestMissing = 51;
+
+		public const int ApplicationFatal = 52;
+
+		public const int AssemblyNotFoundOrSignatureVerificationFailed = 53;
+
+		public const int CannotCreateProtocolInstance = 54;
+
+		public const int CreateLayoutSubscriptionFailed = 55;
+
+		public const int ErrorPendingActionWindowNotClosed = 56;
+
+		public const int FunctionManagerInternalError = 57;
+
+		public const int InitializationFailed = 58;
+
+		public const int InitiateWriteFailed = 59;
+
+		public const int InteractionError = 60;
+
+		public const int InvalidActionResponse = 61;
+
+		public const int MenuOrMethodLaunchFailed = 62;
+
+		public const int NestedActionExecutionInProgress = 63;
+
+		public const int NullSubscriptionIdReceivedFromSessionManager = 64;
+
+		public const int SynchronizationError = 65;
+
+		public const int UidInitializationFailed = 66;
+
+		public const int UidInitializationPartiallyFailed = 67;
+
+		public const int UipClosed = 68;
+
+		public const int UipClosingDenied = 69;
+
+		public const int UipClosingError = 70;
+
+		public const int UipDeactivated = 71;
+
+		public const int UipError = 72;
+
+		public const int UipHostingError = 73;
+
+		public const int UipOpeningError = 74;
+
+		public const int UnexpectedFatalError = 75;
+
+		// Other names of the codes above.
+		public const int UipInUnexpectedState = UipInUnexpectedStateException;
+		public const int CreateUipHostWindowFailure = FailedToCreateUipHostWindow;
+		public const int UipServiceHostingError = FailedToHostUipService;
+		public const int FailedToCreateSubscription = FailedToCreateSubscriptionChannel;
+		public const int InvalidSubscriptionIdReceivedFromServer = InvalidSubscriptionIdReceived;
+		public const int ErrorPendingActionWindowClosed = PendingActionWindowAlreadyClosed;
+		public const int ErrorPendingActionWindowUnknown = PendingActionWindowInInvalidState;
+		public const int UipHostProcessInitializeTimeout = UipHostProcessStartupTimeout;
+
 
 		/// <summary>
 		/// Exclusive upper bound for valid codes; it must be one above the last public constant
 		/// when a code is added.
 		/// </summary>
-		private const int NextErrorCode = 51;
+		private const int NextErrorCode = 76;
 
 
 		/// <summary>
@@ -224,7 +284,7 @@ namespace Fdi.Ui
 		/// </param>
 		public UiEngineErrorCode(int errorCode)
 		{
-			// Accepted range is 0 to 50, so 0 is accepted although no constant names it.
+			// Accepted range is 0 to NextErrorCode - 1, so 0 is accepted although no constant names it.
 			if (errorCode < 0 || errorCode >= NextErrorCode)
 				throw new System.ArgumentException("Illegal UIEngine error code " + errorCode.ToString());
 
@@ -241,6 +301,15 @@ namespace Fdi.Ui
 			// Every int literal compared or assigned as an error code runs the range check, so
 			// out-of-range values throw ArgumentException.
 			return new UiEngineErrorCode(errorCode);
+		}
+
+		/// <summary>
+		/// An error code converts to its integer value, so a switch over an error code can use
+		/// the constants of this structure as case labels.
+		/// </summary>
+		public static implicit operator int(UiEngineErrorCode errorCode)
+		{
+			return errorCode._errorCode;
 		}
 
 		/// <summary>
@@ -460,6 +529,81 @@ namespace Fdi.Ui
 
 				case UnknownUipServiceError:
 					return "An unknown error occured during communication between host and UIP host process.";
+
+				case ActionRequestMissing:
+					return "The action request document holds no action request.";
+
+				case ApplicationFatal:
+					return "The UIP host application failed fatally.";
+
+				case AssemblyNotFoundOrSignatureVerificationFailed:
+					return "The UIP assembly was not found or its signature could not be verified.";
+
+				case CannotCreateProtocolInstance:
+					return "The UIP host could not create the protocol instance.";
+
+				case CreateLayoutSubscriptionFailed:
+					return "Failed to create the subscription for layout updates.";
+
+				case ErrorPendingActionWindowNotClosed:
+					return "The pending action window has not been closed.";
+
+				case FunctionManagerInternalError:
+					return "Internal error of the UIP function manager.";
+
+				case InitializationFailed:
+					return "Initialization failed.";
+
+				case InitiateWriteFailed:
+					return "Failed to start writing the value.";
+
+				case InteractionError:
+					return "Error in the interaction with the running action.";
+
+				case InvalidActionResponse:
+					return "An invalid action response was produced.";
+
+				case MenuOrMethodLaunchFailed:
+					return "Failed to launch the menu or method.";
+
+				case NestedActionExecutionInProgress:
+					return "A nested action is already being executed.";
+
+				case NullSubscriptionIdReceivedFromSessionManager:
+					return "No subscription id received from the session manager.";
+
+				case SynchronizationError:
+					return "Synchronization error.";
+
+				case UidInitializationFailed:
+					return "Initialization of the UID renderer failed.";
+
+				case UidInitializationPartiallyFailed:
+					return "Initialization of the UID renderer partially failed.";
+
+				case UipClosed:
+					return "The UIP has been closed.";
+
+				case UipClosingDenied:
+					return "The UIP denied to close.";
+
+				case UipClosingError:
+					return "Error while closing the UIP.";
+
+				case UipDeactivated:
+					return "The UIP has been deactivated.";
+
+				case UipError:
+					return "The UIP reported an error.";
+
+				case UipHostingError:
+					return "Error while hosting the UIP.";
+
+				case UipOpeningError:
+					return "Error while opening the UIP.";
+
+				case UnexpectedFatalError:
+					return "An unexpected fatal error occured.";
 
 				default:
 					return "Unknown error code " + _errorCode.ToString();

@@ -1,5 +1,6 @@
 namespace Fdi.Ui.DataModel
 {
+    using StatusCode = Fdi.DeviceAccess.StatusCode;
     using System;
     using DeviceAccess;
     using DataTypes;
@@ -13,7 +14,7 @@ namespace Fdi.Ui.DataModel
         internal DataItem(string nodePath)
         {
             NodePath = nodePath;
-            StatusCode = StatusCode.Uninitialized;
+            StatusCode = StatusCode.Bad_WaitingForInitialData;
             RefCount = 1;
         }
 

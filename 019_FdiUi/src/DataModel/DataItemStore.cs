@@ -10,6 +10,7 @@ using Fdi.Ui.Common.Utilities;
 
 namespace Fdi.Ui.DataModel
 {
+    using StatusCode = Fdi.DeviceAccess.StatusCode;
     /// <summary>
     /// Tracks live values of device parameters through one device-server subscription. All buffers
     /// and pending lists are touched only on the owner dispatcher thread; every server callback is

@@ -4,6 +4,8 @@ using Fdi.DeviceAccess;
 
 namespace Fdi.Ui.DataModel
 {
+    using StatusCode = Fdi.DeviceAccess.StatusCode;
+
     /// <summary>
     /// Carries one parameter update: its node path, value and status.
     /// </summary>

@@ -37,5 +37,9 @@ namespace Fdi.Ui.DataModel {
         
         /// <remarks/>
         UnsignedInteger,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        NotSpecified,
     }
 }

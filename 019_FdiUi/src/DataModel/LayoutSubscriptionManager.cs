@@ -1,5 +1,6 @@
 namespace Fdi.Ui.DataModel
 {
+    using StatusCode = Fdi.DeviceAccess.StatusCode;
     using System;
     using System.Collections.Generic;
     using System.Linq;
@@ -371,10 +372,10 @@ namespace Fdi.Ui.DataModel
                 switch(subscribeResult.ResultCode)
                 {
                     case Fdi.DeviceAccess.StatusCode.Good:
-                    case Fdi.DeviceAccess.StatusCode.GoodLocalOverride:
-                    case Fdi.DeviceAccess.StatusCode.GoodEdited:
-                    case Fdi.DeviceAccess.StatusCode.GoodPostActionFailed:
-                    case Fdi.DeviceAccess.StatusCode.GoodDependentValueChanged:
+                    case Fdi.DeviceAccess.StatusCode.Good_LocalOverride:
+                    case Fdi.DeviceAccess.StatusCode.Good_Edited:
+                    case Fdi.DeviceAccess.StatusCode.Good_PostActionFailed:
+                    case Fdi.DeviceAccess.StatusCode.Good_DependentValueChanged:
                         continue;
                         
                     // Any status outside the Good family is retried, up to MaxRetryCount (10)

@@ -55,5 +55,9 @@ namespace Fdi.Ui.DataModel {
         
         /// <remarks/>
         Transparent,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        NoneNoLine,
     }
 }

@@ -37,5 +37,9 @@ namespace Fdi.Ui.DataModel {
         
         /// <remarks/>
         EditDisplay,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        NOT_SPECIFIED,
     }
 }

@@ -10,7 +10,6 @@ using Fdi.Frame;
 using Fdi.Ui.Common.Utilities;
 using Fdi.Ui.Presentation;
 using Fdi.Ui.Web;
-using Fdi.Util.Properties;
 
 namespace Fdi.Ui.DefaultDeviceWindowFactory
 {
@@ -687,25 +686,25 @@ namespace Fdi.Ui.DefaultDeviceWindowFactory
             switch (kind)
             {
                 case MessageBoxKind.FailedToAcquireLock:
-                    return GetFormattedString(nameof(Resources.RES_FAILEDTOLOCKDEVICE));
+                    return GetFormattedString(nameof(Fdi.Ui.Resources.Resources.RES_FAILEDTOLOCKDEVICE));
                 case MessageBoxKind.UipCouldNotCloseProperly:
-                    return GetFormattedString(nameof(Resources.RES_FAILEDTOCLOSEUIP));
+                    return GetFormattedString(nameof(Fdi.Ui.Resources.Resources.RES_FAILEDTOCLOSEUIP));
                 case MessageBoxKind.FailedToModifyParameter:
-                    return GetFormattedString(nameof(Resources.RES_FAILEDTOMODIFYPARAMETER), args);
+                    return GetFormattedString(nameof(Fdi.Ui.Resources.Resources.RES_FAILEDTOMODIFYPARAMETER), args);
                 case MessageBoxKind.PreEditActionOfParameterFailed:
-                    return GetFormattedString(nameof(Resources.RES_PARAMETERPREEDITACTIONFAILED), args);
+                    return GetFormattedString(nameof(Fdi.Ui.Resources.Resources.RES_PARAMETERPREEDITACTIONFAILED), args);
                 case MessageBoxKind.PostEditActionOfParameterFailed:
-                    return GetFormattedString(nameof(Resources.RES_PARAMETERPOSTEDITACTIONFAILED), args);
+                    return GetFormattedString(nameof(Fdi.Ui.Resources.Resources.RES_PARAMETERPOSTEDITACTIONFAILED), args);
                 case MessageBoxKind.FailedToModifyWaveform:
-                    return GetFormattedString(nameof(Resources.RES_FAILEDTOMODIFYWAVEFORM), args);
+                    return GetFormattedString(nameof(Fdi.Ui.Resources.Resources.RES_FAILEDTOMODIFYWAVEFORM), args);
                 case MessageBoxKind.FailedToWriteZoomingValues:
-                    return GetFormattedString(nameof(Resources.RES_FAILEDTOMODIFYZOOMINGVALUES), args);
+                    return GetFormattedString(nameof(Fdi.Ui.Resources.Resources.RES_FAILEDTOMODIFYZOOMINGVALUES), args);
                 case MessageBoxKind.FailedToInitializeMenu:
-                    return GetFormattedString(nameof(Resources.RES_FAILEDTOINITIALIZEMENU), args);
+                    return GetFormattedString(nameof(Fdi.Ui.Resources.Resources.RES_FAILEDTOINITIALIZEMENU), args);
                 case MessageBoxKind.FailedToCreateEddWindow:
-                    return GetFormattedString(nameof(Resources.RES_FAILEDTOCREATEEDDWINDOW));
+                    return GetFormattedString(nameof(Fdi.Ui.Resources.Resources.RES_FAILEDTOCREATEEDDWINDOW));
                 case MessageBoxKind.FileOverwirtePrompt:
-                    return GetFormattedString(nameof(Resources.RES_FILEOVERRITEPROMPT), args);
+                    return GetFormattedString(nameof(Fdi.Ui.Resources.Resources.RES_FILEOVERRITEPROMPT), args);
                 default:
                     // Each new MessageBoxKind needs a case here. Otherwise BeginShowMessageBox
                     // throws before any dialog is shown.
@@ -838,7 +837,7 @@ namespace Fdi.Ui.DefaultDeviceWindowFactory
                     fileDialog.Close();
                 }
 
-                var x = FileDialogs.Select(a => a.Handle).Concat(MessageBoxes);
+                var x = FileDialogs.Select(a => (IntPtr)a.Handle).Concat(MessageBoxes);
                 foreach (var handle in x)
                 {
                     var win32Window = _deviceWindowFactory._modalityStack.FirstOrDefault(a => (IntPtr)a.Handle == handle);

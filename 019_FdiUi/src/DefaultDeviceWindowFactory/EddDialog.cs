@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Windows.Threading;
-using Fdi.Ui.Device;
 using Fdi.Frame;
 
 namespace Fdi.Ui.DefaultDeviceWindowFactory

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Fdi.Ui.Device;
 using Fdi.Frame;
 
 namespace Fdi.Ui.DefaultDeviceWindowFactory

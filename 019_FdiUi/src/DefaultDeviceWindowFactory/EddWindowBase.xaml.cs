@@ -91,9 +91,9 @@ namespace Fdi.Ui.DefaultDeviceWindowFactory
         }
         void IStatusUi.ShowStatus(StatusCode statusCode, params string[] arguments)
         {
-            // NoError clears the text; any other code is shown by its enum name, and the arguments
+            // None clears the text; any other code is shown by its enum name, and the arguments
             // are ignored.
-            StatusBar.StatusText.Text = statusCode == StatusCode.NoError ? string.Empty : statusCode.ToString();
+            StatusBar.StatusText.Text = statusCode == StatusCode.None ? string.Empty : statusCode.ToString();
         }
         void IStatusUi.ShowStatus(string statusText)
         {

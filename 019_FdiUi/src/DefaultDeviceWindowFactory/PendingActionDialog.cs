@@ -5,7 +5,6 @@ using Fdi.Ui.Common;
 using Fdi.Ui.Common.Utilities;
 using System.Diagnostics;
 using System.Windows.Interop;
-using Fdi.Ui.Common.Serialization;
 using Fdi.Frame;
 using System.Windows.Threading;
 using Fdi.Ui.DefaultDeviceWindowFactory;

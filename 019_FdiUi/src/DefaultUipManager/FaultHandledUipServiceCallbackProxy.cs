@@ -1,8 +1,6 @@
-using API.Ui;
 using Fdi.DeviceAccess;
 using Fdi.Dtm.Ui;
 using Fdi.Frame;
-using Fdi.Ui.Common.Extensions;
 using System;
 using System.ServiceModel;
 

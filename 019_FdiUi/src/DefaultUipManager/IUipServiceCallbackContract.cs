@@ -4,6 +4,7 @@ using System.ServiceModel;
 using Fdi.Frame;
 using Fdi.DataTypes;
 using Fdi.DeviceAccess;
+using Fdi.Dtm.Ui;
 
 namespace Fdi.Ui.DefaultUipManager
 {

@@ -1,7 +1,6 @@
 using System;
 using System.ServiceModel;
 using Fdi.Frame;
-using Fdi.Frame.HostingProperty;
 using Fdi.Frame.ImportExport;
 using Fdi.Frame.AuditTrail;
 using Fdi.DataTypes;

@@ -1744,7 +1744,7 @@ namespace Fdi.Ui.DefaultUipManager
         private static FaultException ToFdiServiceResultException(Exception ex)
         {
             FdiServiceResultException exception = (FdiServiceResultException)ex;
-            StatusCode statusCode = exception.StatusCode;
+            Fdi.DeviceAccess.StatusCode statusCode = exception.StatusCode;
             InnerErrorInfo innerErrorInfo = exception.ErrorInfo;
             return new FaultException<FdiServiceResultException>(new FdiServiceResultException(ex.Message, null, statusCode, innerErrorInfo), new FaultReason(ex.Message));
         }

@@ -199,9 +199,9 @@ namespace Fdi.Ui.Presentation
                 return;
             }
 
-            // Only Pending actions show their window at once; others show it when the first
+            // Only user actions show their window at once; others show it when the first
             // request or error arrives.
-            if (_currentActionSequence.ActionType == ActionType.Pending)
+            if (_currentActionSequence.ActionType == ActionType.UserAction)
             {
                 pendingAction.ShowPendingActionWindow();
             }

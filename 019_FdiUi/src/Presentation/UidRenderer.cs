@@ -111,10 +111,10 @@ namespace Fdi.Ui.Presentation
         private void OnRootLayoutUpdate(Fdi.DeviceAccess.StatusCode statusCode, MenuT updatedLayout)
         {
             // all HART special status codes on menu layout (so reload/update)
-            if (statusCode == Fdi.DeviceAccess.StatusCode.GoodMenuLayout || statusCode == Fdi.DeviceAccess.StatusCode.GoodConfiguration ||
-                statusCode == Fdi.DeviceAccess.StatusCode.GoodStructuralStructureContentChanged ||
-                statusCode == Fdi.DeviceAccess.StatusCode.GoodDefaultValueConditionsAdded ||
-                statusCode == Fdi.DeviceAccess.StatusCode.GoodDefaultValueConditionsDeleted)
+            if (statusCode == Fdi.DeviceAccess.StatusCode.Good || statusCode == Fdi.DeviceAccess.StatusCode.Good_LocalOverride ||
+                statusCode == Fdi.DeviceAccess.StatusCode.Good_Edited ||
+                statusCode == Fdi.DeviceAccess.StatusCode.Good_PostActionFailed ||
+                statusCode == Fdi.DeviceAccess.StatusCode.Good_DependentValueChanged)
             {
                 // While the first build is still running, only the newest layout is kept. It is
                 // applied once the build succeeds, so updates that arrive in the meantime are
@@ -177,7 +177,7 @@ namespace Fdi.Ui.Presentation
                 }
             }
             // initial value carries no layout change
-            else if (statusCode == Fdi.DeviceAccess.StatusCode.UncertainInitialValue)
+            else if (statusCode == Fdi.DeviceAccess.StatusCode.Uncertain_InitialValue)
             {
                 // An initial value carries no new layout, so it changes neither the state nor the
                 // views.

@@ -38,7 +38,7 @@ namespace Fdi.Ui.Presentation
 		}
 
 		private void CreateEddWindow(string nodePath, string nodeLabel, string nodeHelp, 
-			Fdi.DeviceAccess.IEditContext editContext, bool isModal, Action<Presentation.IEddWindowBase> continuation)
+			Fdi.Ui.IEditContext editContext, bool isModal, Action<IEddWindowBase> continuation)
 		{
 			var windowFactory = _rendererState.DeviceInstanceUiManager.WindowFactory;
 
@@ -67,7 +67,7 @@ namespace Fdi.Ui.Presentation
 						}
 						if (eddWindow == null)
 						{
-							_rendererState.ShowMessageBox(Fdi.Ui.Presentation.MessageBoxKind.FailedToCreateEddWindow);
+							_rendererState.ShowMessageBox(Fdi.Ui.MessageBoxKind.FailedToCreateEddWindow);
 							TraceError("WindowFactory failed to create EDD dialog.");
 						}
 						// The continuation is always invoked, with null on failure, because it
@@ -95,7 +95,7 @@ namespace Fdi.Ui.Presentation
 						}
 						if (eddWindow == null)
 						{
-							_rendererState.ShowMessageBox(Fdi.Ui.Presentation.MessageBoxKind.FailedToCreateEddWindow);
+							_rendererState.ShowMessageBox(Fdi.Ui.MessageBoxKind.FailedToCreateEddWindow);
 							TraceError("WindowFactory failed to create EDD window.");
 						}
 						// Always called, even with null, so the guard in the continuation is
@@ -182,11 +182,11 @@ namespace Fdi.Ui.Presentation
 					TraceInfo($"Received layout update for window {eddWindow.NodePath}");
 					switch (statusCode)
 					{
-						case Fdi.DeviceAccess.StatusCode.Success:
-						case Fdi.DeviceAccess.StatusCode.BlankStartingMenu:
-						case Fdi.DeviceAccess.StatusCode.RibbonMenuWarning:
-						case Fdi.DeviceAccess.StatusCode.NotInMethod:
-						case Fdi.DeviceAccess.StatusCode.MethodStarted:
+						case Fdi.DeviceAccess.StatusCode.Good:
+						case Fdi.DeviceAccess.StatusCode.Good_LocalOverride:
+						case Fdi.DeviceAccess.StatusCode.Good_Edited:
+						case Fdi.DeviceAccess.StatusCode.Good_PostActionFailed:
+						case Fdi.DeviceAccess.StatusCode.Good_DependentValueChanged:
 							// The first successful layout builds the view model and shows the
 							// window. Later ones only refresh the existing view model.
 							if (eddWindow.ViewModel == null) 
@@ -196,9 +196,9 @@ namespace Fdi.Ui.Presentation
 							break;
 						// Ignored: the window keeps its current layout until a definite status
 						// arrives.
-						case Fdi.DeviceAccess.StatusCode.UncertainInitialValue:
+						case Fdi.DeviceAccess.StatusCode.Uncertain_InitialValue:
 							break;
-						case Fdi.DeviceAccess.StatusCode.RequiredItemNotFound:
+						case Fdi.DeviceAccess.StatusCode.Bad_NodeInvalid:
 							TraceInfo("Closing window because it became invalid. NodePath=" + eddWindow.NodePath);
 							// Actions are suppressed so that closing an invalid window does not
 							// run post-edit or exit actions against an item that no longer exists.
@@ -219,7 +219,7 @@ namespace Fdi.Ui.Presentation
 							TraceError($"Received layout update for {eddWindow.NodePath} with following status code: {statusCode}");
 							// Any status not listed is treated as fatal for the UI engine, though
 							// the engine is not terminated (isTerminating is false).
-							RaiseUnhandledException(Fdi.Ui.Presentation.UiEngineErrorCode.UnexpectedFatalError, null, false);
+							RaiseUnhandledException(Fdi.Ui.UiEngineErrorCode.UnexpectedFatalError, null, false);
 							break;
 					}
 				});
@@ -285,7 +285,7 @@ namespace Fdi.Ui.Presentation
 					return;
 				if (!succeeded)
 				{
-					_rendererState.ShowMessageBox(Fdi.Ui.Presentation.MessageBoxKind.FailedToInitializeMenu, "'" + menuLayoutViewModel.Label + "'");
+					_rendererState.ShowMessageBox(Fdi.Ui.MessageBoxKind.FailedToInitializeMenu, "'" + menuLayoutViewModel.Label + "'");
 					windowInfo.DeviceWindow.BeginClose(result => OnWindoCloseCompletion(result, windowInfo), null);
 					return;
 				}
@@ -294,7 +294,7 @@ namespace Fdi.Ui.Presentation
 
 		private void DisplayWindow(WindowInfo windowInfo, Fdi.Ui.ViewModel.Layout.MenuLayoutViewModelBase menuLayoutViewModel)
 		{
-			if (windowInfo.DeviceWindow is Fdi.Ui.Presentation.IEddWindowBase eddWindow)
+			if (windowInfo.DeviceWindow is Fdi.Ui.IEddWindowBase eddWindow)
 			{
 				// A cancelled window must not run post-edit actions.
 				eddWindow.Cancelled += (sender, args) => menuLayoutViewModel.InvokePostEditActions = false;
@@ -305,7 +305,7 @@ namespace Fdi.Ui.Presentation
 					return;
 				}
 
-				if (windowInfo.DeviceWindow is Fdi.Ui.Presentation.IEddDialog eddDialog)
+				if (windowInfo.DeviceWindow is Fdi.Ui.IEddDialog eddDialog)
 				{
 					TraceInfo($"About to show new dialog for {windowInfo.NodePath}");
 					// The dedicated-context flag tells the window whether it owns a separate
@@ -315,7 +315,7 @@ namespace Fdi.Ui.Presentation
 				else
 				{
 					TraceInfo($"About to show new window for {windowInfo.NodePath}");
-					((Fdi.Ui.Presentation.IEddWindow)windowInfo.DeviceWindow).Show(windowInfo.View, windowInfo.HasDedicatedDeviceContext);
+					((Fdi.Ui.IEddWindow)windowInfo.DeviceWindow).Show(windowInfo.View, windowInfo.HasDedicatedDeviceContext);
 				}
 			}
 		}
@@ -412,7 +412,7 @@ namespace Fdi.Ui.Presentation
 				});
 		}
 
-		private void EddWindowForSingleLayoutCreated(Presentation.IEddWindowBase window, Fdi.Ui.ViewModel.DeviceContext callerDeviceContext, Fdi.Ui.ViewModel.Layout.MenuLayoutViewModelBase parentViewModel,
+		private void EddWindowForSingleLayoutCreated(IEddWindowBase window, Fdi.Ui.ViewModel.DeviceContext callerDeviceContext, Fdi.Ui.ViewModel.Layout.MenuLayoutViewModelBase parentViewModel,
 			Fdi.Ui.ViewModel.Layout.SingleLayoutItemViewModel singleLayoutItemViewModel, string nodePath)
 		{
 			if (window == null)
@@ -493,7 +493,7 @@ namespace Fdi.Ui.Presentation
 			// When the originating item view model is disposed, its window is closed too.
 			singleLayoutItemViewModel.Disposed += eddWindow.SingleLayoutItemViewModelDisposedEventHandler;
 			TraceInfo($"About to show new dialog for {eddWindow.NodePath}");
-			((Fdi.Ui.Presentation.IEddDialog)eddWindow.DeviceWindow).ShowDialog(view, eddWindow.HasDedicatedDeviceContext, null);
+			((Fdi.Ui.IEddDialog)eddWindow.DeviceWindow).ShowDialog(view, eddWindow.HasDedicatedDeviceContext, null);
 		}
 
 		private void OnSingleLayoutItemWindowViewModelDisposed(WindowInfo windowInfo)
@@ -531,7 +531,7 @@ namespace Fdi.Ui.Presentation
 				eddWindow.DeviceWindow.BeginClose(result => OnWindoCloseCompletion(result, eddWindow), null);
 			});
 		}
-		private void RaiseUnhandledException(Presentation.UiEngineErrorCode errorCode, Exception ex, bool isTerminating)
+		private void RaiseUnhandledException(UiEngineErrorCode errorCode, Exception ex, bool isTerminating)
 		{
 			// A UiEngineException wraps the error code, with ex as the inner exception only when
 			// one is given.

@@ -23,6 +23,14 @@ namespace Fdi.Ui.ViewModel
         /// <summary>
         /// The item is in an error state.
         /// </summary>
-        Error
+        Error,
+        /// <summary>
+        /// Same as <see cref="NotModified"/>.
+        /// </summary>
+        None = NotModified,
+        /// <summary>
+        /// Same as <see cref="NotModified"/>.
+        /// </summary>
+        NotSpecified = NotModified,
     }
 }

@@ -1,5 +1,6 @@
 namespace Fdi.Ui.ViewModel
 {
+	using StatusCode = Fdi.DeviceAccess.StatusCode;
 	using System.ComponentModel;
 	using System.Windows;
 	using System.Windows.Media;
@@ -35,7 +36,7 @@ namespace Fdi.Ui.ViewModel
             // This goes through the setter, so ChangeState, StatusInfo and the image are derived
             // from the start code. That only happens when the code differs from the field's
             // default value, because the setter returns early when nothing changes.
-            StatusCode = StatusCode.Code5028;
+            StatusCode = StatusCode.Uncertain_InitialValue;
         }
 
 		/// <summary>

@@ -39,7 +39,7 @@ namespace Fdi.Ui.ViewModel
 				editContext.DeviceModel,
 				rendererState.Trace,
 				rendererState.Dispatcher,
-                rendererState.Context == Dtm.Ui.Context.OnlinePlugin,
+                rendererState.Context == Dtm.Ui.Context.Online,
                 OnDataItemStoreCreated);
 
             _referenceCount = 0;

@@ -1,7 +1,6 @@
 using Fdi.DeviceAccess;
 using Fdi.Dtm;
 using Fdi.Frame.Ui;
-using Fdi.Frame.Ui.ChangeState;
 using Fdi.Ui.DataModel;
 using System.ComponentModel;
 using System.Windows.Media;
@@ -20,7 +19,7 @@ namespace Fdi.Ui.ViewModel
         /// prior to the rule lookup to simplify specification of rules.
         /// </summary>
         /// <value> The status code. </value>
-        StatusCode StatusCode { get; }
+        Fdi.DeviceAccess.StatusCode StatusCode { get; }
         /// <summary> Gets the status information. </summary>
         /// <value> Information describing the status. </value>
         string StatusInfo { get; }

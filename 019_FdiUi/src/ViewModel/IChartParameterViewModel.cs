@@ -56,7 +56,7 @@ namespace Fdi.Ui.ViewModel
 
         /// <summary> Gets the status code. </summary>
         /// <value> The status code. </value>
-        StatusCode StatusCode { get; }
+        Fdi.DeviceAccess.StatusCode StatusCode { get; }
 
         /// <summary>
         /// Gets the status information.

@@ -1,5 +1,4 @@
 using Fdi.Frame.Ui;
-using Fdi.Frame.Ui.ConfigurationData.OptionalFeature.MenuFeature;
 using Fdi.Ui.DataModel;
 using Fdi.Ui.View;
 using System.Windows;

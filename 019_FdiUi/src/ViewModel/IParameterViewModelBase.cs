@@ -100,7 +100,7 @@ namespace Fdi.Ui.ViewModel
         /// Gets the status code.
         /// </summary>
         /// <value>The status code.</value>
-        StatusCode StatusCode { get; }
+        Fdi.DeviceAccess.StatusCode StatusCode { get; }
         /// <summary>
         /// Gets the change state tool tip text.
         /// </summary>

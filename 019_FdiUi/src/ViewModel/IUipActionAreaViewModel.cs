@@ -44,7 +44,7 @@ namespace Fdi.Ui.ViewModel
         /// Gets the standard action item set changed.
         /// </summary>
 
-        event StandardActionItemEventHandler StandardActionItemSetChanged;
+        event StandardActionsChangedHandler StandardActionItemSetChanged;
         /// <summary>
         /// Gets the application specific action item set changed.
         /// </summary>

@@ -154,7 +154,7 @@ namespace Fdi.Ui.ViewModel
 		/// Event is raised when any of the standard action item such as
 		/// Ok, Apply, Cancel, Help are changed.
 		/// </summary>
-		public event StandardActionItemEventHandler StandardActionItemSetChanged;
+		public event StandardActionsChangedHandler StandardActionItemSetChanged;
 
 		/// <summary>
 		/// Event is raised when the application specific action items are changed.

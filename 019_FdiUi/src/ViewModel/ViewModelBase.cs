@@ -12,8 +12,6 @@ using Fdi.Ui.Presentation;
 using Fdi.Ui.Common;
 using System.Xml;
 using System.Windows.Input;
-using Fdi.Ui.Presentation.Device;
-using Fdi.Ui.ViewModel.Container;
 
 namespace Fdi.Ui.ViewModel
 {
@@ -377,7 +375,7 @@ namespace Fdi.Ui.ViewModel
 			}
 			catch(Exception ex)
 			{
-				Trace(TraceEventTypes.Problem, "{0}", "Failed to convert variant to double" + ex.Message);
+				Trace(TraceEventTypes.Warning, "{0}", "Failed to convert variant to double" + ex.Message);
 				return 0;
 			}
 		}

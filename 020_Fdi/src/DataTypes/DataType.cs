@@ -156,5 +156,17 @@ namespace Fdi.DataTypes
         // Names the UI host's copy of these types used (Fdi.Ui.Web.Extension).
         Bool = Boolean,
         EUInfo = EngineeringUnit,
+
+        // Names the UI engine (Fdi.Ui) uses for the types above.
+        Int32 = Int,
+        Int64 = Long,
+        UInt32 = UInt,
+        UInt64 = ULong,
+        TimeValue32 = TimeSpan,
+        ByteArray = Binary,
+        Bytes = Binary,
+        Bit_String = Binary,
+        Undefined = Null,
+        Unknown = Null,
     }
 }

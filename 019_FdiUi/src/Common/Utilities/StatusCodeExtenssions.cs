@@ -2,6 +2,7 @@ using Fdi.DeviceAccess;
 
 namespace Fdi.Ui.Common.Utilities
 {
+    using StatusCode = Fdi.DeviceAccess.StatusCode;
     /// <summary>
     /// Provides extenssions methods to examine StatusCode values.
     /// </summary>
@@ -12,10 +13,10 @@ namespace Fdi.Ui.Common.Utilities
             switch (statusCode)
             {
                 case StatusCode.Good:
-                case StatusCode.GoodPassedValidation:
-                case StatusCode.GoodReadback:
-                case StatusCode.GoodUnknownReadback:
-                case StatusCode.GoodLocalOverride:
+                case StatusCode.Good_LocalOverride:
+                case StatusCode.Good_Edited:
+                case StatusCode.Good_PostActionFailed:
+                case StatusCode.Good_DependentValueChanged:
                     return true;
             }
 
@@ -27,15 +28,15 @@ namespace Fdi.Ui.Common.Utilities
             switch (statusCode)
             {
                 case StatusCode.Uncertain:
-                case StatusCode.UncertainFailedValidation:
-                case StatusCode.UncertainInitialValue:
-                case StatusCode.UncertainOutOfRange:
-                case StatusCode.UncertainUnitViolation:
-                case StatusCode.UncertainUnverifiedReadback:
-                case StatusCode.UncertainUnverifiedSimpleGet:
-                case StatusCode.UncertainLastUsableValue:
-                case StatusCode.UncertainSubstituteValue:
-                case StatusCode.UncertainSensorNotAccurate:
+                case StatusCode.Uncertain_NoCommunicationLastValue:
+                case StatusCode.Uncertain_InitialValue:
+                case StatusCode.Uncertain_EngineeringUnitsExceeded:
+                case StatusCode.Uncertain_Subnormal:
+                case StatusCode.Uncertain_DominantValueChanged:
+                case StatusCode.Uncertain_DependentValueChanged:
+                case StatusCode.Uncertain_LastUsableValue:
+                case StatusCode.Uncertain_SubstituteValue:
+                case StatusCode.Uncertain_SensorNotAccurate:
                     return true;
             }
 

@@ -1,6 +1,5 @@
 using System;
 using System.ServiceModel;
-using Fdi.Logger;
 using Fdi.Frame;
 using Fdi.DeviceAccess;
 using Fdi.Frame.AuditTrail;

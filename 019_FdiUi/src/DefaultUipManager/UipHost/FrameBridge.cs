@@ -418,9 +418,9 @@ namespace Fdi.Ui.DefaultUipManager.UipHost
             var msgboxResult = this._messageBoxService.ShowMessageBox(
                 messageBoxText,
                 caption,
-                (Web.Backend.MessageBoxButton)Enum.Parse(typeof(Web.Backend.MessageBoxButton), button.ToString(), true),
-                (Web.Backend.MessageBoxImage)Enum.Parse(typeof(Web.Backend.MessageBoxImage), icon.ToString(), true),
-                (Web.Backend.MessageBoxResult)Enum.Parse(typeof(Web.Backend.MessageBoxResult), defaultResult.ToString(), true));
+                (global::Fdi.Ui.Web.Backend.MessageBoxButton)Enum.Parse(typeof(global::Fdi.Ui.Web.Backend.MessageBoxButton), button.ToString(), true),
+                (global::Fdi.Ui.Web.Backend.MessageBoxImage)Enum.Parse(typeof(global::Fdi.Ui.Web.Backend.MessageBoxImage), icon.ToString(), true),
+                (global::Fdi.Ui.Web.Backend.MessageBoxResult)Enum.Parse(typeof(global::Fdi.Ui.Web.Backend.MessageBoxResult), defaultResult.ToString(), true));
             // The backend result is mapped back to the WPF result by name in the same
             // case-insensitive way.
             return (MessageBoxResult)Enum.Parse(typeof(MessageBoxResult), msgboxResult.ToString(), true);

@@ -118,7 +118,7 @@ namespace Fdi.Ui.DefaultUipManager.UipHost
                 case MessageBoxButton.OK:
                     return System.Windows.MessageBoxButton.OK;
 
-                case MessageBoxButton.OkCancel:
+                case MessageBoxButton.OKCancel:
                     return System.Windows.MessageBoxButton.OKCancel;
 
                 case MessageBoxButton.YesNo:

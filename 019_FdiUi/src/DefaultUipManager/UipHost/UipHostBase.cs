@@ -17,9 +17,7 @@ using Fdi.Ui.Web.Backend;
 using Fdi.Ui.Web.Backend.Configuration;
 using Fdi.Ui.DefaultUipManager.Web;
 using System.Xml.Linq;
-using Fdi.Ui.Common.DataModel;
 using System.ComponentModel;
-using Fdi.Ui.Common.Configuration;
 using Fdi.Ui.Web.Backend.Exceptions;
 
 namespace Fdi.Ui.DefaultUipManager.UipHost;

@@ -51,7 +51,7 @@ namespace Fdi.Ui.ViewModel.Chart
             _name = axis.Name;
             _deviceContext = deviceContext;
             // Empty node path: the lock covers the device as a whole, not a single parameter node.
-            _deviceNodeSpecifier = new NodeSpecifier(string.Empty, rendererState.Context == Dtm.Ui.Context.Configure);
+            _deviceNodeSpecifier = new NodeSpecifier(string.Empty, rendererState.Context == Dtm.Ui.Context.Online);
 
             Update(axis);
         }
@@ -269,14 +269,14 @@ namespace Fdi.Ui.ViewModel.Chart
             // write is allowed.
             if (!string.IsNullOrEmpty(_axis.DisplayedRange.NodePathViewMaximum) && _viewMax.HasValue)
             {
-                var nodeSpecifier = new NodeSpecifier(_axis.DisplayedRange.NodePathViewMaximum, _rendererState.Context == Dtm.Ui.Context.Configure);
+                var nodeSpecifier = new NodeSpecifier(_axis.DisplayedRange.NodePathViewMaximum, _rendererState.Context == Dtm.Ui.Context.Online);
                 var value = new DoubleValue(_viewMax.Value);
 
                 writeSpecifiers.Add(new WriteSpecifier(nodeSpecifier, value));
             }
             if (!string.IsNullOrEmpty(_axis.DisplayedRange.NodePathViewMinimum) && _viewMin.HasValue)
             {
-                var nodeSpecifier = new NodeSpecifier(_axis.DisplayedRange.NodePathViewMinimum, _rendererState.Context == Dtm.Ui.Context.Configure);
+                var nodeSpecifier = new NodeSpecifier(_axis.DisplayedRange.NodePathViewMinimum, _rendererState.Context == Dtm.Ui.Context.Online);
                 var value = new DoubleValue(_viewMin.Value);
 
                 writeSpecifiers.Add(new WriteSpecifier(nodeSpecifier, value));

@@ -84,7 +84,7 @@ namespace Fdi.Ui.ViewModel.Chart
 
             // Starts uncertain until the first data update arrives; setting it here also
             // initializes ChangeState and StatusInfo.
-            StatusCode = StatusCode.UncertainInitialValue;
+            StatusCode = StatusCode.Uncertain_InitialValue;
         }
 
         #region Initialize / Uninitialize
@@ -162,8 +162,8 @@ namespace Fdi.Ui.ViewModel.Chart
                 switch (statusCode)
                 {
                     case StatusCode.Good:
-                    case StatusCode.GoodDependentValueChanged:
-                    case StatusCode.GoodEdited:
+                    case StatusCode.Good_DependentValueChanged:
+                    case StatusCode.Good_Edited:
                         {
                             StatusCode = StatusCode.BadOutOfRange;
                             break;

@@ -978,7 +978,7 @@ namespace Fdi.Ui.ViewModel.Chart
                 data.Add(doubleValue);
             }
             
-            var currentWaveformDataBuffer = new WaveformDataBuffer { DataPoints = data, StatusCode = args.StatusCode };
+            var currentWaveformDataBuffer = new WaveformDataBuffer { DataPoints = data, StatusCode = (Fdi.DeviceAccess.StatusCode)args.StatusCode };
             this._waveformDataBuffer[(int)valuesIndex] = currentWaveformDataBuffer;
             this._pendingUpdates[(int)valuesIndex] = true;
 

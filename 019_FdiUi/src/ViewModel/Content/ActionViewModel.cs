@@ -12,6 +12,7 @@ using Fdi.Dtm.Ui;
 
 namespace Fdi.Ui.ViewModel.Content
 {
+    using ResourceKey = Fdi.Ui.View.ResourceKey;
     /// <summary>
     /// Button that runs a device action, enabled according to access rights, the specialist flag
     /// and DisplayOptions.
@@ -114,10 +115,10 @@ namespace Fdi.Ui.ViewModel.Content
 
                 // Read-only access, of the parent layout or the action, disables the button only
                 // in the Nmt context.
-                if (_rendererState.Context == Dtm.Ui.Context.Nmt)
+                if (_rendererState.Context == Dtm.Ui.Context.Offline)
                 {
-                    if ((_parentLayoutViewModel is not null && _parentLayoutViewModel.Access == AccessT.ro) ||
-                        (_actionItem.AccessSpecified && _actionItem.Access == AccessT.ro))
+                    if ((_parentLayoutViewModel is not null && _parentLayoutViewModel.Access == AccessT.ONLINE) ||
+                        (_actionItem.AccessSpecified && _actionItem.Access == AccessT.ONLINE))
                     {
                         return false;
                     }
@@ -201,7 +202,7 @@ namespace Fdi.Ui.ViewModel.Content
 
         private void OnParentPropertyChanged(object sender, PropertyChangedEventArgs args)
         {
-            if (args.PropertyName != nameof(ViewModelBase.Access))
+            if (args.PropertyName != nameof(LayoutViewModelBase.Access))
             {
                 return;
             }

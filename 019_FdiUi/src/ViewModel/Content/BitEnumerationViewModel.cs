@@ -12,6 +12,7 @@ using System.Diagnostics;
 
 namespace Fdi.Ui.ViewModel.Content
 {
+    using ResourceKey = Fdi.Ui.View.ResourceKey;
     /// <summary>
     /// ViewModel for bit-enumerations
     /// </summary>

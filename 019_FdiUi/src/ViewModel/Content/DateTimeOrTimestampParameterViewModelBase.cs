@@ -12,6 +12,7 @@ using Fdi.DeviceAccess;
 
 namespace Fdi.Ui.ViewModel.Content
 {
+    using StatusCode = Fdi.DeviceAccess.StatusCode;
     using Fdi.Frame;
 
     /// <summary>
@@ -183,7 +184,7 @@ namespace Fdi.Ui.ViewModel.Content
                 return;
             }
 
-            StatusCode = StatusCode.GoodEdited;
+            StatusCode = StatusCode.Good_Edited;
         }
 
         protected string GetFormatSpecifier()

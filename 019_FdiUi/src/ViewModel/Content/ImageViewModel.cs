@@ -22,6 +22,7 @@ using System.Windows.Media.Imaging;
 
 namespace Fdi.Ui.ViewModel.Content
 {
+    using StatusCode = Fdi.DeviceAccess.StatusCode;
     /// <summary>
     /// View model representing an image
     /// </summary>
@@ -344,7 +345,7 @@ namespace Fdi.Ui.ViewModel.Content
             // A null value leaves the current image in place instead of clearing it.
             if (e.Value == null)
             {
-                if (e.StatusCode != StatusCode.DeviceBusy)
+                if (e.StatusCode != StatusCode.Bad_WaitingForInitialData)
                 {
                     // Suppress since for the case where DeviceBusy is received, a subsequent data updated is published with correct value.
                     Trace(Frame.TraceEventTypes.Warning, "null value received for image with status:{0}.", e.StatusCode);
@@ -886,11 +887,11 @@ namespace Fdi.Ui.ViewModel.Content
             if (openAction != null)
             {
                 // depending on ccable access as well as on layout access?
-                if (_rendererState.Context == Dtm.Ui.Context.OFFLINE)
+                if (_rendererState.Context == Dtm.Ui.Context.Offline)
                 {
                     if (
-                        (_parentLayoutViewModel != null && _parentLayoutViewModel.Access == Fdi.Ui.DataModel.AccessT.NOT_SPECIFIED)
-                        || (openAction.AccessSpecified && openAction.Access == Fdi.Ui.DataModel.AccessT.NOT_SPECIFIED)
+                        (_parentLayoutViewModel != null && _parentLayoutViewModel.Access == Fdi.Ui.DataModel.AccessT.ONLINE)
+                        || (openAction.AccessSpecified && openAction.Access == Fdi.Ui.DataModel.AccessT.ONLINE)
                         )
                         return ImageLinkType.None;
                 }

@@ -1,12 +1,12 @@
 namespace Fdi.Ui.ViewModel.Content
 {
+    using StatusCode = Fdi.DeviceAccess.StatusCode;
     using Fdi.DeviceAccess;
     using Fdi.Frame;
     using Fdi.Ui.Common.Utilities;
     using Fdi.Ui.DataModel;
     using Fdi.Ui.Presentation;
     using Fdi.Ui.View;
-    using Fdi.Ui.ViewModel.ApplicationRuntimeService;
     using Fdi.Ui.ViewModel.Layout;
     using System;
     using System.Collections.Generic;
@@ -373,7 +373,7 @@ namespace Fdi.Ui.ViewModel.Content
             else if (DataItem != null)
             {
                 // Skip updating the display if value is Bad init value and the old display value is empty.
-                if (DataItem.StatusCode == StatusCode.S_DEVICE_INIT_VALUE && (_currentUnscaledValue == null))
+                if (DataItem.StatusCode == StatusCode.Uncertain_InitialValue && (_currentUnscaledValue == null))
                 {
                     return;
                 }
@@ -446,13 +446,13 @@ namespace Fdi.Ui.ViewModel.Content
                 // Error checking applies only to user modification.
                 if (isTypeMismatch)
                 {
-                    StatusCode = StatusCode.S_VAL_TYPE_MISMATCH;
+                    StatusCode = StatusCode.Bad_TypeMismatch;
                 }
                 else if (isOutOfRange)
                 {
                     // Build the valid ranges text to be shown while hovering plus the default text
                     string validRanges = BuildRangesText();
-                    StatusCode = StatusCode.S_CHECK_PARAMETER_VALUE;
+                    StatusCode = StatusCode.Bad_OutOfRange;
                     // _validRangesText is a localized composite format with one placeholder that
                     // receives the ranges list.
                     StatusInfo = StatusInfoFromStatusCode(StatusCode) + Environment.NewLine + string.Format(_validRangesText, validRanges);
@@ -460,7 +460,7 @@ namespace Fdi.Ui.ViewModel.Content
                 else
                 {
                     // Everything is good. There should not be any errors.
-                    StatusCode = StatusCode.S_UPDATED;
+                    StatusCode = StatusCode.Good_Edited;
                 }
             }
         }

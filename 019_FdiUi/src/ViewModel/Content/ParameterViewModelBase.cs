@@ -15,6 +15,7 @@ using Fdi.Ui.ViewModel.Layout;
 
 namespace Fdi.Ui.ViewModel.Content
 {
+    using ResourceKey = Fdi.Ui.View.ResourceKey;
     using StatusCode = Fdi.DeviceAccess.StatusCode;
 
     internal abstract class ParameterViewModelBase: ViewModelBase,
@@ -1544,7 +1545,7 @@ namespace Fdi.Ui.ViewModel.Content
             {
                 // In offline mode a read-only parent layout locks its parameters. Online, the
                 // parent's Access does not affect the result here.
-                if (_rendererState.Context == Context.Offline && _parentLayoutViewModel.Access == LayoutAccess.ReadOnly)
+                if (_rendererState.Context == Context.Offline && _parentLayoutViewModel.Access == AccessT.ONLINE)
                 {
                     IsEnabled = false;
                     return;

@@ -5,8 +5,6 @@ using System.Windows.Threading;
 using Fdi.Dtm;
 using Fdi.Dtm.Ui;
 using Fdi.Frame;
-using Fdi.Frame.Security;
-using Fdi.Idl;
 using System.Windows.Media;
 using System.Windows;
 using Fdi.Ui.ViewModel.Layout;
@@ -16,6 +14,7 @@ using Fdi.Ui.View;
 
 namespace Fdi.Ui.ViewModel.Content
 {
+    using ResourceKey = Fdi.Ui.View.ResourceKey;
     /// <summary>
     /// View model for a plugin link that launches the plugin UI through the UIP manager.
     /// </summary>

@@ -11,6 +11,7 @@ using Fdi.Ui.ViewModel.Layout;
 
 namespace Fdi.Ui.ViewModel.Content
 {
+    using StatusCode = Fdi.DeviceAccess.StatusCode;
     /// <summary>
     /// View model for a text parameter: maps stored values to option labels for display and checks
     /// typed text against the character set and template size before it is accepted.
@@ -227,7 +228,7 @@ namespace Fdi.Ui.ViewModel.Content
             if (invalidCharacter != null)
             {
                 _currentValue = null;
-                StatusCode = StatusCode.UserModificationError;
+                StatusCode = StatusCode.Bad_TypeMismatch;
                 // The second line names the offending character, e.g. "{0}" in the localized text
                 // is replaced by the rejected char.
                 StatusInfo = $"{StatusInfoFromStatusCode(StatusCode)}{Environment.NewLine}" +
@@ -242,7 +243,7 @@ namespace Fdi.Ui.ViewModel.Content
                 valueText.Length > UidParameter.UITemplate.UiTemplateSize)
             {
                 _currentValue = null;
-                StatusCode = StatusCode.UserModificationError;
+                StatusCode = StatusCode.Bad_TypeMismatch;
                 StatusInfo = $"{StatusInfoFromStatusCode(StatusCode)}{Environment.NewLine}" +
                              $"{string.Format(_maximumLengthText, UidParameter.UITemplate.UiTemplateSize)}";
 
@@ -255,7 +256,7 @@ namespace Fdi.Ui.ViewModel.Content
             // as available for writing.
             if(isUserModification)
             {
-                StatusCode = StatusCode.ModificationAvailable;
+                StatusCode = StatusCode.Good_Edited;
             }
         }
 

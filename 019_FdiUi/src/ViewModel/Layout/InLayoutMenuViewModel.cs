@@ -86,7 +86,7 @@ namespace Fdi.Ui.ViewModel.Layout
 
 			// Reaching this branch presumes that an explicit style was given, and the assert
 			// guards that assumption.
-			if (renderingOption == RenderingOption.UnknownTargetDeviceDefaultSetting)
+			if (renderingOption == RenderingOption.Allowed)
 			{
 				System.Diagnostics.Debug.Assert(menuStyle != null);
 

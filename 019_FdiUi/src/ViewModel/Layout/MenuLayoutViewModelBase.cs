@@ -11,6 +11,7 @@ using Fdi.Ui.Presentation;
 
 namespace Fdi.Ui.ViewModel.Layout
 {
+    using StatusCode = Fdi.DeviceAccess.StatusCode;
 	/// <summary>
 	/// The base class of the view model for a menu or a menu item in a menu.
 	/// </summary>
@@ -104,18 +105,18 @@ namespace Fdi.Ui.ViewModel.Layout
 			// is encoded as a bit mask, which does not work with switch case statements.
 			switch (statusCode)
 			{
-				case StatusCode.S_OK:
-				case StatusCode.S_OK_DEVICE_STATUS_BUSY:
-				case StatusCode.W_INITIAL_VALUE:
-				case StatusCode.W_MAY_BE_INVALID:
-				case StatusCode.W_SUBDEVICE_MISSING:
+				case StatusCode.Good:
+				case StatusCode.Good_LocalOverride:
+				case StatusCode.Good_Edited:
+				case StatusCode.Good_PostActionFailed:
+				case StatusCode.Good_DependentValueChanged:
 					// All success and warning codes are treated as a usable layout and are
 					// applied.
 					IsVisible = !updatedLayout.VisibilitySpecified || updatedLayout.Visibility;
 					UpdateLayoutAndRaiseLayoutUpdatedEvent(updatedLayout);
 					break;
 
-				case StatusCode.E_DEVICE_BUSY:
+				case StatusCode.Uncertain_NoCommunicationLastValue:
 					// If a method action is being executed, updates requested by the backend are ignored!
 					// For certain device commands the device might become busy after the command has returned.
 					// For those cases we don't want to update the UI, instead the menu action will already have

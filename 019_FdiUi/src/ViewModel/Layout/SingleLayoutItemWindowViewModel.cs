@@ -9,6 +9,7 @@ using Fdi.Ui.ViewModel.Content;
 
 namespace Fdi.Ui.ViewModel.Layout
 {
+    using StatusCode = Fdi.DeviceAccess.StatusCode;
     /// <summary>
     /// View model for a single layout item, hosted inside a separate window:
     /// wraps the layout content with chrome (label) and keeps the underlying layout item alive
@@ -40,16 +41,16 @@ namespace Fdi.Ui.ViewModel.Layout
             if (_doomed) return;
             switch (statusCode)
             {
-                case StatusCode.Meth_Success:
-                case StatusCode.Meth_UpdateRequired:
-                case StatusCode.Meth_WriteHaveResultsPending:
-                case StatusCode.Meth_MiscteleprocessingSuccessAndDataChange:
-                case StatusCode.Comm_DataChangedSuccessAndPartialContent:
+                case StatusCode.Good:
+                case StatusCode.Good_LocalOverride:
+                case StatusCode.Good_Edited:
+                case StatusCode.Good_PostActionFailed:
+                case StatusCode.Good_DependentValueChanged:
                     UpdateMatchingLayoutItem(updatedLayout);
                     break;
                 // A temporarily unavailable device is not an error: the current item is kept and
                 // nothing is traced.
-                case StatusCode.Comm_DeviceTemporarilyUnavailable:
+                case StatusCode.Uncertain_NoCommunicationLastValue:
                     break;
                 default:
                     Trace(TraceEventTypes.Error, "Layout update failed with status code " + statusCode.ToString());

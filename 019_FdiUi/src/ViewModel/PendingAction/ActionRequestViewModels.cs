@@ -6,7 +6,6 @@ using Fdi.Frame;
 using Fdi.Ui.DataModel;
 using Fdi.Ui.Presentation;
 using Fdi.Ui.ViewModel.Content;
-using Fdi.Ui.Presentation.Device;
 using Fdi.Ui.Common;
 using System.Windows;
 

@@ -14,6 +14,7 @@ using System.Windows.Input;
 
 namespace Fdi.Ui.ViewModel.PendingAction
 {
+    using ResourceKey = Fdi.Ui.View.ResourceKey;
     /// <summary>
     /// Drives one action request at a time; at most one request is current, and the buttons always
     /// follow it, falling back to a lone abort button when there is none.

@@ -27,5 +27,11 @@ namespace Fdi.Dtm.Ui
         /// </summary>
         [EnumMember]
         Help = 2,
+
+        [EnumMember]
+        Ok = 3,
+
+        [EnumMember]
+        Cancel = 4,
     }
 }

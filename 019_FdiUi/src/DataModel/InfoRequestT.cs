@@ -1,0 +1,14 @@
+namespace Fdi.Ui.DataModel {
+    using System.Xml.Serialization;
+    
+    
+    /// <summary>
+    /// A running action shows a message and goes on. (UID schema type InfoRequestT, Client_UID_schema.xsd)
+    /// </summary>
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://fdi.org/2010/client")]
+    public partial class InfoRequestT {
+        
+        public string Message { get; set; }
+    }
+}

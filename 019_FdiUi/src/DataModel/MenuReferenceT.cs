@@ -1,0 +1,33 @@
+namespace Fdi.Ui.DataModel {
+    using System.Xml.Serialization;
+    
+    
+    /// <summary>
+    /// A reference to a menu that is shown on its own (window, dialog, table). (UID schema type MenuReferenceT, Client_UID_schema.xsd)
+    /// </summary>
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://fdi.org/2010/client")]
+    public partial class MenuReferenceT : LabelHelpT {
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string NodePath { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public MenuStyleT Style { get; set; }
+
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool StyleSpecified { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool Visibility { get; set; }
+
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool VisibilitySpecified { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public bool Review { get; set; }
+
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool ReviewSpecified { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+namespace Fdi.Ui.DataModel {
+    using System.Xml.Serialization;
+    
+    
+    /// <summary>
+    /// The option the user picked (0-based). (UID schema type SelectionResponseT, Client_UID_schema.xsd)
+    /// </summary>
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://fdi.org/2010/client")]
+    public partial class SelectionResponseT {
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public ulong SelectedOption { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+namespace Fdi.Ui.DataModel {
+    using System.Xml.Serialization;
+    
+    
+    /// <summary>
+    /// The string type of an input value. (UID schema type StringT, Client_UID_schema.xsd)
+    /// </summary>
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://fdi.org/2010/client")]
+    public partial class StringT {
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public StringDataT DataType { get; set; }
+    }
+}

@@ -1,0 +1,22 @@
+namespace Fdi.Ui.DataModel {
+    using System.Xml.Serialization;
+    
+    
+    /// <summary>
+    /// One element of a waveform value array. (UID schema type WaveformVectorElementT, Client_UID_schema.xsd)
+    /// </summary>
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://fdi.org/2010/client")]
+    public partial class WaveformVectorElementT {
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        [System.ComponentModel.DefaultValueAttribute(HandlingT.rw)]
+        public HandlingT Handling { get; set; } = HandlingT.rw;
+
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public double ScalingFactor { get; set; }
+
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool ScalingFactorSpecified { get; set; }
+    }
+}

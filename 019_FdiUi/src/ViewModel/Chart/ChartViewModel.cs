@@ -1,0 +1,382 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Windows;
+using System.Windows.Threading;
+using Fdi.Frame;
+using Fdi.Ui.Common;
+using Fdi.Ui.DataModel;
+using Fdi.Ui.Presentation;
+using Fdi.Ui.ViewModel.Layout;
+
+namespace Fdi.Ui.ViewModel.Chart
+{
+    /// <summary>
+    /// A chart of the device description (trend, gauge or bar chart). It subscribes the values
+    /// of its sources' parameters in a store of its own, at the chart's cycle time, runs the
+    /// chart's init, refresh and exit actions, and raises ChartRefreshed once per cycle so that
+    /// a trend view takes a sample.
+    /// </summary>
+    internal sealed class ChartViewModel : ViewModelBase, IChartViewModel
+    {
+        /// <summary>
+        /// Cycle time (ms) when the layout gives none.
+        /// </summary>
+        internal const uint DefaultCycleTime = 1000;
+
+        /// <summary>
+        /// Shown time span (ms) when the layout gives none.
+        /// </summary>
+        internal const ulong DefaultLength = 600000;
+
+        private readonly IUidRendererState _rendererState;
+        private readonly DeviceContext _deviceContext;
+        private readonly LayoutViewModelBase _parentViewModel;
+        private readonly List<AxisViewModel> _axes = new List<AxisViewModel>();
+        private readonly ObservableCollection<IChartSourceViewModel> _sources = new ObservableCollection<IChartSourceViewModel>();
+        private ChartT _chart;
+        private DataItemStore _dataItemStore;
+        private DispatcherTimer _refreshTimer;
+        private bool _initialized;
+        private bool _disposed;
+        private bool _isEnabled = true;
+
+        internal ChartViewModel(IUidRendererState rendererState, DeviceContext deviceContext, ChartT chart, LayoutViewModelBase parentViewModel)
+            : base(rendererState)
+        {
+            _rendererState = rendererState;
+            _deviceContext = deviceContext;
+            _parentViewModel = parentViewModel;
+            Sources = new ReadOnlyObservableCollection<IChartSourceViewModel>(_sources);
+
+            UpdateChart(chart, out _);
+
+            _dataItemStore = new DataItemStore(
+                deviceContext.EditContext.DeviceModel,
+                rendererState.Trace,
+                rendererState.Dispatcher,
+                rendererState.Context == Dtm.Ui.Context.Online,
+                CycleTime,
+                OnDataItemStoreCreated);
+        }
+
+        internal DataItemStore DataItemStore => _dataItemStore;
+
+        internal DeviceContext DeviceContext => _deviceContext;
+
+        public ILayoutViewModelBase ParentViewModel => _parentViewModel;
+
+        public bool IsVisible => !_chart.VisibilitySpecified || _chart.Visibility;
+
+        public Visibility Visibility => IsVisible ? Visibility.Visible : Visibility.Collapsed;
+
+        public GaugeColorEddType EnumEddType => GaugeColorEddType.OneGaugeColorbandSequence;
+
+        public ChartTypeT Type => _chart.Type;
+
+        public SizeT Width => _chart.WidthSpecified ? _chart.Width : SizeT.MEDIUM;
+
+        public SizeT Height => _chart.HeightSpecified ? _chart.Height : SizeT.MEDIUM;
+
+        public bool IsEnabled
+        {
+            get => _isEnabled;
+            private set
+            {
+                _isEnabled = value;
+                OnPropertyChanged(nameof(IsEnabled));
+            }
+        }
+
+        public uint CycleTime => _chart.CycleTimeSpecified && _chart.CycleTime > 0 ? _chart.CycleTime : DefaultCycleTime;
+
+        public ulong Length => _chart.LengthSpecified && _chart.Length > 0 ? _chart.Length : DefaultLength;
+
+        public ReadOnlyObservableCollection<IChartSourceViewModel> Sources { get; }
+
+        public event EventHandler ChartUpdated;
+
+        public event EventHandler ChartRefreshed;
+
+        internal AxisViewModel FindAxisByName(string name)
+        {
+            return string.IsNullOrEmpty(name) ? null : _axes.FirstOrDefault(axis => axis.Name == name);
+        }
+
+        internal override void Update(object updatedLayout)
+        {
+            base.Update(updatedLayout);
+            if (_disposed || !(updatedLayout is ChartT chart))
+            {
+                return;
+            }
+
+            UpdateChart(chart, out var parameterChanges);
+            if (_initialized)
+            {
+                foreach (var removed in parameterChanges.Removed)
+                {
+                    AsyncUninitializeObject(removed, exception => TraceException(exception));
+                    DisposeObject(removed);
+                }
+                foreach (var added in parameterChanges.Added)
+                {
+                    AsyncInitializeObject(added, exception => TraceException(exception));
+                }
+                RaiseChartUpdated();
+            }
+        }
+
+        /// <summary>
+        /// Writes the shown ranges (view minimum/maximum) of every axis to the device, one axis
+        /// after the other.
+        /// </summary>
+        public void PerformZoom(Action<Exception> continuation)
+        {
+            WriteNextAxis(0, continuation);
+        }
+
+        private void WriteNextAxis(int index, Action<Exception> continuation)
+        {
+            if (index >= _axes.Count)
+            {
+                continuation?.Invoke(null);
+                return;
+            }
+
+            _axes[index].WriteViewMinViewMax(() => WriteNextAxis(index + 1, continuation));
+        }
+
+        private sealed class ParameterChanges
+        {
+            internal readonly List<ChartParameterViewModel> Added = new List<ChartParameterViewModel>();
+            internal readonly List<ChartParameterViewModel> Removed = new List<ChartParameterViewModel>();
+        }
+
+        private void UpdateChart(ChartT chart, out ParameterChanges changes)
+        {
+            _chart = chart;
+            Label = chart.Label;
+            Help = chart.Help;
+            changes = new ParameterChanges();
+
+            // Axes are matched by name and keep their view model (and zoom) across layouts.
+            var axes = chart.AxisList?.Axis ?? new AxisT[0];
+            foreach (var axisViewModel in _axes.Where(a => axes.All(axis => axis.Name != a.Name)).ToList())
+            {
+                _axes.Remove(axisViewModel);
+                DisposeObject(axisViewModel);
+            }
+            foreach (var axis in axes.Where(axis => axis != null))
+            {
+                var axisViewModel = FindAxisByName(axis.Name);
+                if (axisViewModel == null)
+                {
+                    _axes.Add(new AxisViewModel(_rendererState, _deviceContext, axis));
+                }
+                else
+                {
+                    axisViewModel.Update(axis);
+                }
+            }
+
+            // Sources are matched by name as well.
+            var sources = chart.SourceList?.Source ?? new ChartSourceT[0];
+            foreach (var sourceViewModel in _sources.Cast<ChartSourceViewModel>().Where(s => sources.All(source => source.Name != s.Name)).ToList())
+            {
+                _sources.Remove(sourceViewModel);
+                changes.Removed.AddRange(sourceViewModel.ParameterViewModels);
+                DisposeObject(sourceViewModel);
+            }
+            foreach (var source in sources.Where(source => source != null))
+            {
+                var sourceViewModel = _sources.Cast<ChartSourceViewModel>().FirstOrDefault(s => s.Name == source.Name);
+                if (sourceViewModel == null)
+                {
+                    sourceViewModel = new ChartSourceViewModel(_rendererState, this, source);
+                    _sources.Add(sourceViewModel);
+                }
+                sourceViewModel.Update(source, out var added, out var removed);
+                changes.Added.AddRange(added);
+                changes.Removed.AddRange(removed);
+            }
+
+            OnPropertyChanged(nameof(IsVisible));
+            OnPropertyChanged(nameof(Visibility));
+            OnPropertyChanged(nameof(Type));
+        }
+
+        private IEnumerable<ChartParameterViewModel> AllParameters =>
+            _sources.Cast<ChartSourceViewModel>().SelectMany(source => source.ParameterViewModels).ToList();
+
+        private void OnDataItemStoreCreated(Exception exception)
+        {
+            if (_disposed)
+            {
+                return;
+            }
+
+            if (exception != null)
+            {
+                TraceException(exception);
+                IsEnabled = false;
+                return;
+            }
+
+            _deviceContext.ExecuteActionList(_chart.InitActionList, succeeded =>
+            {
+                if (!succeeded)
+                {
+                    Trace(TraceEventTypes.Warning, "Init actions of chart {0} failed.", _chart.NodePath);
+                }
+                InitializeParameters();
+                return null;
+            });
+        }
+
+        private void InitializeParameters()
+        {
+            var parameters = AllParameters.ToList();
+            int pending = parameters.Count;
+            if (pending == 0)
+            {
+                InitializationCompleted();
+                return;
+            }
+
+            foreach (var parameter in parameters)
+            {
+                AsyncInitializeObject(parameter, exception =>
+                {
+                    TraceException(exception);
+                    if (--pending == 0)
+                    {
+                        InitializationCompleted();
+                    }
+                });
+            }
+        }
+
+        private void InitializationCompleted()
+        {
+            if (_disposed)
+            {
+                return;
+            }
+
+            _initialized = true;
+            _refreshTimer = new DispatcherTimer(TimeSpan.FromMilliseconds(CycleTime), DispatcherPriority.Background, OnRefreshTimer, OwnerThread);
+            _refreshTimer.Start();
+            RaiseChartUpdated();
+        }
+
+        private void OnRefreshTimer(object sender, EventArgs e)
+        {
+            if (_disposed)
+            {
+                return;
+            }
+
+            if (_refreshTimer.Interval.TotalMilliseconds != CycleTime)
+            {
+                _refreshTimer.Interval = TimeSpan.FromMilliseconds(CycleTime);
+            }
+
+            if (_chart.RefreshActionList?.Action != null && _chart.RefreshActionList.Action.Length > 0)
+            {
+                // The sample is taken after the refresh actions have updated the values.
+                _refreshTimer.Stop();
+                _deviceContext.ExecuteActionList(_chart.RefreshActionList, succeeded =>
+                {
+                    if (!_disposed)
+                    {
+                        ChartRefreshed?.Invoke(this, EventArgs.Empty);
+                        _refreshTimer.Start();
+                    }
+                    return null;
+                });
+                return;
+            }
+
+            ChartRefreshed?.Invoke(this, EventArgs.Empty);
+        }
+
+        private void RaiseChartUpdated()
+        {
+            ChartUpdated?.Invoke(this, EventArgs.Empty);
+            RaiseLayoutUpdatedEvent();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (_disposed)
+            {
+                return;
+            }
+            _disposed = true;
+
+            _refreshTimer?.Stop();
+            _refreshTimer = null;
+
+            var parameters = AllParameters.ToList();
+            var dataItemStore = _dataItemStore;
+            var wasInitialized = _initialized;
+            _initialized = false;
+
+            void releaseStore()
+            {
+                dataItemStore?.Uninitialize(exception => TraceException(exception));
+            }
+
+            if (wasInitialized)
+            {
+                int pending = parameters.Count;
+                void parameterReleased(Exception exception)
+                {
+                    TraceException(exception);
+                    if (--pending <= 0)
+                    {
+                        _deviceContext.ExecuteActionList(_chart.ExitActionList, succeeded =>
+                        {
+                            releaseStore();
+                            return null;
+                        });
+                    }
+                }
+
+                if (pending == 0)
+                {
+                    parameterReleased(null);
+                }
+                foreach (var parameter in parameters)
+                {
+                    AsyncUninitializeObject(parameter, parameterReleased);
+                }
+            }
+            else
+            {
+                releaseStore();
+            }
+
+            foreach (var source in _sources.ToList())
+            {
+                DisposeObject(source);
+            }
+            foreach (var axis in _axes)
+            {
+                DisposeObject(axis);
+            }
+
+            base.Dispose(disposing);
+        }
+
+        private void TraceException(Exception exception)
+        {
+            if (exception != null)
+            {
+                Trace(TraceEventTypes.Warning, "{0}", exception.Message);
+            }
+        }
+    }
+}
