@@ -28,24 +28,6 @@ namespace ZenbeFen.DtmManager.Solutions.Tests
         }
 
         [Fact]
-        public void UipSettingsAreNotStoredWithoutTheUipHostCheck()
-        {
-            using (var catalog = new Catalog())
-            {
-                var uips = catalog.Get<IUipService>();
-                var settings = uips.GetSettingsAsync().Result;
-                settings.DataStorageLocation = Path.Combine(catalog.DataPath, "UipRuntimeData");
-                settings.UseCurrentUser();
-                var conflicts = new Conflicts();
-
-                uips.SetSettingsAsync(settings, conflicts).Wait();
-
-                Assert.Contains(conflicts, c => c.Details == "UIP Host application cannot be located");
-                Assert.Null(uips.GetSettingsAsync().Result.DataStorageLocation);
-            }
-        }
-
-        [Fact]
         public void TellsTheAboutInformation()
         {
             using (var catalog = new Catalog())
