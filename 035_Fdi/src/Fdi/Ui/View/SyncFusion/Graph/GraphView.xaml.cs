@@ -14,6 +14,7 @@ using Fdi.Ui.DataModel;
 using Fdi.Ui.View.SyncFusion.Chart;
 using Fdi.Ui.View.SyncFusion.Common;
 using Fdi.Ui.ViewModel;
+using Fdi.Ui.ViewModel.Chart;
 
 using Syncfusion.UI.Xaml.Charts;
 namespace Fdi.Ui.View.SyncFusion.Graph
@@ -554,7 +555,7 @@ namespace Fdi.Ui.View.SyncFusion.Graph
         {
             foreach (IWaveformViewModel waveform in this._viewModel.VisibleWaveforms)
             {
-                if (waveform.WaveformType == WaveformType.HORIZONTAL)
+                if (waveform.WaveformType == WaveformType.Horizontal)
                 {
                     if (waveform.Tag is WaveformUiInfo waveformUiInfo && waveformUiInfo.YAxis == axisViewBase)
                     {
@@ -677,10 +678,10 @@ namespace Fdi.Ui.View.SyncFusion.Graph
                 case WaveformType.YT:
                     this.UpdateWaveform_XYOrYT(waveform, waveformUiInfo);
                     break;
-                case WaveformType.HORIZONTAL:
+                case WaveformType.Horizontal:
                     this.UpdateHorizontalWaveform(waveform, waveformUiInfo);
                     break;
-                case WaveformType.VERTICAL:
+                case WaveformType.Vertical:
                     this.UpdateVerticalWaveform(waveform, waveformUiInfo);
                     break;
             }
@@ -698,7 +699,7 @@ namespace Fdi.Ui.View.SyncFusion.Graph
             }
             else
             {
-                if (waveform.WaveformType == WaveformType.HORIZONTAL)
+                if (waveform.WaveformType == WaveformType.Horizontal)
                 {
                     List<HorizontalLineAnnotation> list = waveformUiInfo.DataSeries as List<HorizontalLineAnnotation>;
                     if (list != null)
@@ -710,7 +711,7 @@ namespace Fdi.Ui.View.SyncFusion.Graph
                         list.Clear();
                     }
                 }
-                if (waveform.WaveformType == WaveformType.VERTICAL)
+                if (waveform.WaveformType == WaveformType.Vertical)
                 {
                     List<VerticalLineAnnotation> verticalList = waveformUiInfo.DataSeries as List<VerticalLineAnnotation>;
                     if (verticalList != null)
@@ -747,7 +748,7 @@ namespace Fdi.Ui.View.SyncFusion.Graph
             {
                 // Horizontal lines are rebuilt only if the axis name really changed and
                 // annotations exist. Vertical lines stay on the primary axis and need nothing.
-                if (updatedWaveform.WaveformType == WaveformType.HORIZONTAL && currentAxis.Axis.Name != updatedAxis.Axis.Name && this._graphControl.Annotations != null && this._graphControl.Annotations.Count > 0)
+                if (updatedWaveform.WaveformType == WaveformType.Horizontal && currentAxis.Axis.Name != updatedAxis.Axis.Name && this._graphControl.Annotations != null && this._graphControl.Annotations.Count > 0)
                 {
                     this.UpdateHorizontalWaveform(updatedWaveform, waveformUiInfo);
                 }
@@ -827,7 +828,7 @@ namespace Fdi.Ui.View.SyncFusion.Graph
                         }
                         break;
                     }
-                case WaveformType.HORIZONTAL:
+                case WaveformType.Horizontal:
                     {
                         List<HorizontalLineAnnotation> list = waveformUiInfo.DataSeries as List<HorizontalLineAnnotation>;
                         if (list != null)
@@ -839,7 +840,7 @@ namespace Fdi.Ui.View.SyncFusion.Graph
                         }
                         break;
                     }
-                case WaveformType.VERTICAL:
+                case WaveformType.Vertical:
                     {
                         List<VerticalLineAnnotation> verticalList = waveformUiInfo.DataSeries as List<VerticalLineAnnotation>;
                         if (verticalList != null)
@@ -877,7 +878,7 @@ namespace Fdi.Ui.View.SyncFusion.Graph
                         }
                         break;
                     }
-                case WaveformType.HORIZONTAL:
+                case WaveformType.Horizontal:
                     {
                         List<HorizontalLineAnnotation> list = waveformUiInfo.DataSeries as List<HorizontalLineAnnotation>;
                         if (list != null)
@@ -889,7 +890,7 @@ namespace Fdi.Ui.View.SyncFusion.Graph
                         }
                         break;
                     }
-                case WaveformType.VERTICAL:
+                case WaveformType.Vertical:
                     {
                         List<VerticalLineAnnotation> verticalList = waveformUiInfo.DataSeries as List<VerticalLineAnnotation>;
                         if (verticalList != null)
@@ -927,7 +928,7 @@ namespace Fdi.Ui.View.SyncFusion.Graph
                         }
                         break;
                     }
-                case WaveformType.HORIZONTAL:
+                case WaveformType.Horizontal:
                     {
                         if (waveformUiInfo.DataSeries is List<HorizontalLineAnnotation> list)
                         {
@@ -938,7 +939,7 @@ namespace Fdi.Ui.View.SyncFusion.Graph
                         }
                         break;
                     }
-                case WaveformType.VERTICAL:
+                case WaveformType.Vertical:
                     {
                         if (waveformUiInfo.DataSeries is List<VerticalLineAnnotation> verticalList)
                         {

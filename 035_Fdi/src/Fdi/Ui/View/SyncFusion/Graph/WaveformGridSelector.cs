@@ -1,4 +1,5 @@
 using Fdi.Ui.ViewModel;
+using Fdi.Ui.ViewModel.Chart;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -29,9 +30,9 @@ internal class WaveformGridSelector : DataTemplateSelector
                 // FindResource throws if the key is not found anywhere in the element's resource
                 // lookup.
                 return element.FindResource("XYOrYTWaveformDataGrid") as DataTemplate;
-            case WaveformType.HorizontalFFT:
+            case WaveformType.Horizontal:
                 return element.FindResource("HorizontalWaveformDataGrid") as DataTemplate;
-            case WaveformType.VerticalFFT:
+            case WaveformType.Vertical:
                 return element.FindResource("VerticalWaveformDataGrid") as DataTemplate;
             default: return null;
         }

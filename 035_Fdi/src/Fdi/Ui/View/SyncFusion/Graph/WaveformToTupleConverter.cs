@@ -1,4 +1,5 @@
 using Fdi.Ui.ViewModel;
+using Fdi.Ui.ViewModel.Chart;
 using System;
 using System.Globalization;
 using System.Linq;
