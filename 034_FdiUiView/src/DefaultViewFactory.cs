@@ -233,17 +233,17 @@ namespace Fdi.Ui.View
 
       switch (viewModel.Type)
       {
-        case Fdi.Ui.DataModel.ChartTypeT.Line2d:
-        case Fdi.Ui.DataModel.ChartTypeT.Area2d:
-        case Fdi.Ui.DataModel.ChartTypeT.Scatter2d:
+        case Fdi.Ui.DataModel.ChartTypeT.Strip:
+        case Fdi.Ui.DataModel.ChartTypeT.Scope:
+        case Fdi.Ui.DataModel.ChartTypeT.Sweep:
           // The type name is a string; if the class is renamed, GetType returns null and
           // CreateInstance throws ArgumentNullException. The view needs a public constructor that
           // takes this view model.
           return Activator.CreateInstance(executingAssembly.GetType("Fdi.Ui.View.SyncFusion.Chart.ChartView"), viewModel) as FrameworkElement;
-        case Fdi.Ui.DataModel.ChartTypeT.Dial:
+        case Fdi.Ui.DataModel.ChartTypeT.Gauge:
           return Activator.CreateInstance(executingAssembly.GetType("Fdi.Ui.View.SyncFusion.Chart.GaugeView"), viewModel) as FrameworkElement;
-        case Fdi.Ui.DataModel.ChartTypeT.Bar2d:
-        case Fdi.Ui.DataModel.ChartTypeT.Bar3d:
+        case Fdi.Ui.DataModel.ChartTypeT.HorizontalBar:
+        case Fdi.Ui.DataModel.ChartTypeT.VerticalBar:
           return Activator.CreateInstance(executingAssembly.GetType("Fdi.Ui.View.SyncFusion.Chart.BarChartView"), viewModel) as FrameworkElement;
         default:
           return null;

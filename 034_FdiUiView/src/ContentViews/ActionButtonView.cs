@@ -14,7 +14,7 @@ namespace Fdi.Ui.View.ContentViews
             // Takes the application's implicit Button style as a dynamic resource, so the button
             // follows theme changes.
             SetResourceReference(StyleProperty, typeof(Button));
-            Grid button = new Grid() { HorizontalAlignment = HorizontalAlignment.Left };
+            System.Windows.Controls.Grid button = new System.Windows.Controls.Grid() { HorizontalAlignment = HorizontalAlignment.Left };
             // The icon column sizes to the icon. The label gets the rest, so a long label is cut
             // with an ellipsis instead of widening the button.
             button.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(1, GridUnitType.Auto) });
@@ -38,7 +38,7 @@ namespace Fdi.Ui.View.ContentViews
                 TextTrimming = TextTrimming.CharacterEllipsis 
             };
             textBlock.SetBinding(TextBlock.TextProperty, "Label");
-            Grid.SetColumn(textBlock, 1);
+            System.Windows.Controls.Grid.SetColumn(textBlock, 1);
 
             button.Children.Add(image);
             button.Children.Add(textBlock);
@@ -52,7 +52,7 @@ namespace Fdi.Ui.View.ContentViews
 
             Command = viewModel.ExecuteActionCommand;
 
-            if(viewModel.LayoutSettings.LayoutType == LayoutType.Full)
+            if(viewModel.LayoutSettings.LayoutType == LayoutType.COLUMNWIDTH_EQUAL)
             {
                 MinWidth = 80;
             }

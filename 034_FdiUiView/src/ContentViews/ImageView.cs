@@ -37,7 +37,7 @@ namespace Fdi.Ui.View.ContentViews
             toolTip.SetBinding(ContentProperty, new Binding { Source = viewModel });
             ToolTipService.SetToolTip(this, toolTip);
 
-            if (viewModel.ImageLinkType != DataModel.ImageLinkType.None)
+            if (viewModel.ImageLinkType != ImageLinkType.None)
             {
                 Cursor = Cursors.Hand;
             }

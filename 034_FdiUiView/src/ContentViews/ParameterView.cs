@@ -37,7 +37,7 @@ namespace Fdi.Ui.View.ContentViews
             label.SetBinding(TextBlock.TextProperty, nameof(IParameterViewModelBase.Label));
             label.SetBinding(VisibilityProperty, nameof(IParameterViewModelBase.LabelVisibility));
             var toolTip = new CustomToolTip();
-            toolTip.SetBinding(ContentProperty, new Binding { Source = viewModel });
+            toolTip.SetBinding(ContentControl.ContentProperty, new Binding { Source = viewModel });
             ToolTipService.SetToolTip(label, toolTip);
             Add(label, 0);
 
@@ -52,7 +52,7 @@ namespace Fdi.Ui.View.ContentViews
             Add(unit, 2);
 
             var status = new ContentControl { VerticalAlignment = VerticalAlignment.Center, Focusable = false };
-            status.SetBinding(ContentProperty, nameof(IParameterViewModelBase.ChangeStateImage));
+            status.SetBinding(ContentControl.ContentProperty, nameof(IParameterViewModelBase.ChangeStateImage));
             status.SetBinding(ToolTipProperty, nameof(IParameterViewModelBase.ChangeStateToolTipText));
             Add(status, 3);
 

@@ -53,8 +53,8 @@ namespace Fdi.Ui.View.ContentViews
             Command = viewModel.LaunchUipCommand;
             // Visibility and IsEnabled are bound rather than copied so that later changes in the
             // view model reach the button.
-            SetBinding(VisibilityProperty,nameof(ViewModelBase.Visibility));
-            SetBinding(IsEnabledProperty, nameof(ViewModelBase.IsEnabled));
+            SetBinding(VisibilityProperty,nameof(IPluginViewModel.Visibility));
+            SetBinding(IsEnabledProperty, nameof(IPluginViewModel.IsEnabled));
 
             Controls.CustomToolTip customToolTip = new Controls.CustomToolTip();
             // The tooltip takes the whole view model as its content, so its template decides what

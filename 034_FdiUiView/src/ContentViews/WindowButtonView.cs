@@ -35,7 +35,7 @@ namespace Fdi.Ui.View.ContentViews
             Height = viewModel.LayoutSettings.HeightUnit;
             Padding = new System.Windows.Thickness(4,2,4,2);
             Command = viewModel.OpenWindowCommand;
-            SetBinding(VisibilityProperty,nameof(ViewModelBase.Visibility));
+            SetBinding(VisibilityProperty,nameof(IWindowButtonViewModel.Visibility));
 
             Controls.CustomToolTip customToolTip = new Controls.CustomToolTip();
             customToolTip.SetBinding(ContentProperty, new Binding() { Source = viewModel });

@@ -56,7 +56,7 @@ namespace Fdi.Ui.View.LayoutViews
 
             // Initialize content canvas.
             var layoutSettings = viewModel.LayoutSettings;
-            if (viewModel.LayoutSettings.LayoutType == LayoutType.ToolBox)
+            if (viewModel.LayoutSettings.LayoutType == LayoutType.COLUMNWIDTH_OPTIMIZED)
             {
                 _uidPanel2 = new UidPanel2(layoutSettings)
                 {

@@ -79,9 +79,9 @@ namespace Fdi.Ui.View.LayoutViews
 
                         if (_layoutItemsToRender.Count > 0 &&
                             resolvedTypeOfNextItem.HasValue &&
-                            resolvedTypeOfNextItem.Value == MenuStyleT.PAGE &&
+                            resolvedTypeOfNextItem.Value == MenuStyleT.Page &&
                             _layoutItemsToRender[_layoutItemsToRender.Count - 1].ResolvedType.HasValue &&
-                            _layoutItemsToRender[_layoutItemsToRender.Count - 1].ResolvedType.Value == MenuStyleT.PAGE)
+                            _layoutItemsToRender[_layoutItemsToRender.Count - 1].ResolvedType.Value == MenuStyleT.Page)
                         {
                             // A break between two consecutive pages is dropped so both pages land
                             // in the same tab view instead of splitting into two tab views; a
@@ -142,33 +142,32 @@ namespace Fdi.Ui.View.LayoutViews
 
             switch (resolvedStyle.Value)
             {
-                case MenuStyleT.CONTEXT_MENU:
-                case MenuStyleT.TOP_LEVEL_MENU:
-                case MenuStyleT.MENU_BAR:
-                case MenuStyleT.COMMAND_BAR:
+                case MenuStyleT.Menu:
+                case MenuStyleT.Window:
+                case MenuStyleT.Dialog:
+                case MenuStyleT.EditDisplay:
+                case MenuStyleT.Table:
+                    // Menus and links to windows and dialogs are shown as they are; the view model
+                    // turns a window link in a modal context into a dialog link.
                     return resolvedStyle.Value;
-                case MenuStyleT.MENU:
-                    // In a modal context a menu cannot open as a separate menu, so it is shown as
-                    // a context menu instead.
-                    return layoutContext.IsModal ? MenuStyleT.CONTEXT_MENU : MenuStyleT.MENU;
-                case MenuStyleT.PAGE:
+                case MenuStyleT.Page:
                     // A page nested inside a page or group cannot become another tab; it becomes a
-                    // group while nesting is below the maximum, otherwise a context menu.
+                    // group while nesting is below the maximum, otherwise a link to a window.
                     if (layoutContext.IsPage || layoutContext.GroupNesting > 0)
                     {
                         return layoutContext.GroupNesting < viewModel.LayoutSettings.MaximumGroupNesting
-                            ? MenuStyleT.MENU_GROUP
-                            : MenuStyleT.CONTEXT_MENU;
+                            ? MenuStyleT.Group
+                            : MenuStyleT.Window;
                     }
-                    return  MenuStyleT.PAGE;
-                case MenuStyleT.MENU_GROUP:
-                case MenuStyleT.INTEGRATED_UI:
-                case MenuStyleT.APPLET:
-                case MenuStyleT.WEB_BROWSER:
+                    return  MenuStyleT.Page;
+                case MenuStyleT.Group:
+                case MenuStyleT.Record:
+                case MenuStyleT.Collection:
+                case MenuStyleT.ItemArray:
                     // Once the maximum group nesting is reached, embedded content falls back to a
-                    // context menu so nesting never exceeds the limit.
+                    // link to a window so nesting never exceeds the limit.
                     if (layoutContext.GroupNesting >= viewModel.LayoutSettings.MaximumGroupNesting)
-                        return MenuStyleT.CONTEXT_MENU;
+                        return MenuStyleT.Window;
                     return resolvedStyle;
                 default:
                     return null;
@@ -179,16 +178,16 @@ namespace Fdi.Ui.View.LayoutViews
         {
             switch (renderingOption)
             {
-                case RenderingOption.BestMatch:
+                case RenderingOption.Allowed:
                     return actualStyle;
-                case RenderingOption.UsesDefaultStyle:
+                case RenderingOption.Default:
+                case RenderingOption.DefaultWhenParentInWindowElseLinkToDisplayOnModelessWindow:
                     return defaultMenuStyle;
-                case RenderingOption.ForcesContextMenu:
-                    return MenuStyleT.CONTEXT_MENU;
-                case RenderingOption.ForcesMenu:
-                case RenderingOption.ForcesMenuInContextMenu:
-                    return MenuStyleT.MENU;
-                case RenderingOption.RenderNothing:
+                case RenderingOption.LinkToDisplayOnModalWindow:
+                    return MenuStyleT.Dialog;
+                case RenderingOption.LinkToDisplayOnModelessWindow:
+                    return MenuStyleT.Window;
+                case RenderingOption.None:
                     return null;
                 default:
                     return null;
@@ -243,8 +242,8 @@ namespace Fdi.Ui.View.LayoutViews
         {
             // Anything resolved to a menu style is shown as a compact entry of fixed width and
             // natural height, whatever the layout item itself specifies.
-            if (resolvedType.HasValue && (resolvedType == MenuStyleT.MENU_BAR || resolvedType == MenuStyleT.MENU ||
-                resolvedType == MenuStyleT.CONTEXT_MENU || resolvedType == MenuStyleT.TOP_LEVEL_MENU))
+            if (resolvedType.HasValue && (resolvedType == MenuStyleT.Menu || resolvedType == MenuStyleT.Window ||
+                resolvedType == MenuStyleT.Dialog || resolvedType == MenuStyleT.EditDisplay))
             {
                 UidPanel.SetUidWidth(view, UidSize.XX_SMALL);
                 UidPanel.SetUidHeight(view, null);
@@ -408,7 +407,7 @@ namespace Fdi.Ui.View.LayoutViews
             // creating a new one.
             if (_currentTab == null && item.RenderedAsType.HasValue)
             {
-                if (item.RenderedAsType.Value == MenuStyleT.PAGE)
+                if (item.RenderedAsType.Value == MenuStyleT.Page)
                 {
                     if (item.View is FrameworkElement renderedElement)
                     {
@@ -430,7 +429,7 @@ namespace Fdi.Ui.View.LayoutViews
 
         protected override void RenderItem(LayoutItemToRender currentLayoutItem, ref int indexOfNextLayoutItem)
         {
-            if (currentLayoutItem.ResolvedType.HasValue && currentLayoutItem.ResolvedType.Value == MenuStyleT.PAGE)
+            if (currentLayoutItem.ResolvedType.HasValue && currentLayoutItem.ResolvedType.Value == MenuStyleT.Page)
             {
                 RenderPage(currentLayoutItem, ref indexOfNextLayoutItem);
             }
@@ -440,7 +439,7 @@ namespace Fdi.Ui.View.LayoutViews
                 // prior item at this position was not a page, or when pages were already placed in
                 // the current tab; any of these means the next page must open a fresh tab view.
                 if (_itemsRenderedInPriorLayoutUpdatesEnumerator == null ||
-                    ((_itemsRenderedInPriorLayoutUpdatesEnumerator.Current.RenderedAsType.HasValue && _itemsRenderedInPriorLayoutUpdatesEnumerator.Current.RenderedAsType.Value != MenuStyleT.PAGE) || _currentIndexInCurrentTab > 0) )
+                    ((_itemsRenderedInPriorLayoutUpdatesEnumerator.Current.RenderedAsType.HasValue && _itemsRenderedInPriorLayoutUpdatesEnumerator.Current.RenderedAsType.Value != MenuStyleT.Page) || _currentIndexInCurrentTab > 0) )
                 {
                     _currentTab = null;
                     _currentIndexInCurrentTab = 0;
@@ -493,7 +492,7 @@ namespace Fdi.Ui.View.LayoutViews
                 integratedUidView.ColumnCountChanged -= ColumnCountOfIntegratedUidChanged;
             }
 
-            if (currentRenderedItem.RenderedAsType.HasValue && currentRenderedItem.RenderedAsType.Value == MenuStyleT.PAGE)
+            if (currentRenderedItem.RenderedAsType.HasValue && currentRenderedItem.RenderedAsType.Value == MenuStyleT.Page)
             {
                 if(_currentTab != null && _currentTab.Contains(currentRenderedItem.View))
                 {
@@ -531,7 +530,7 @@ namespace Fdi.Ui.View.LayoutViews
 
         protected override void AdjustItemRenderedInPriorLayoutUpdate(RenderedItem currentRenderedItem, ref int indexOfNextLayoutItem)
         {
-            if (currentRenderedItem.RenderedAsType.HasValue && currentRenderedItem.RenderedAsType.Value == MenuStyleT.PAGE)
+            if (currentRenderedItem.RenderedAsType.HasValue && currentRenderedItem.RenderedAsType.Value == MenuStyleT.Page)
             {
                 if (_currentTab == null)
                 {

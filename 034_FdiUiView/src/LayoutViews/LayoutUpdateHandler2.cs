@@ -147,7 +147,7 @@ namespace Fdi.Ui.View.LayoutViews
             var layoutContext = viewModel.LayoutContext;
             var viewModelMenuStyle = viewModel.RenderedMenuStyle;
             // Null when the reference declares no style, so ResolveStyle under
-            // RenderingOption.Actual also returns null.
+            // RenderingOption.Allowed also returns null.
             var referenceStyle = menuReference.StyleSpecified ? menuReference.Style : (MenuStyleT?)null;
             var defaultMenuStyle = viewModel.GetDefaultChildMenuStyle(viewModelMenuStyle, true);
 
@@ -156,34 +156,34 @@ namespace Fdi.Ui.View.LayoutViews
 
             switch (style)
             {
-                case MenuStyleT.TopLevelMenu:
-                case MenuStyleT.TabControl:
-                case MenuStyleT.PopupMenu:
-                case MenuStyleT.ContextMenu:
+                case MenuStyleT.Menu:
+                case MenuStyleT.Window:
+                case MenuStyleT.Dialog:
+                case MenuStyleT.EditDisplay:
+                case MenuStyleT.Table:
+                    // Menus and links to windows and dialogs are shown as they are; the view model
+                    // turns a window link in a modal context into a dialog link.
                     return style;
-                case MenuStyleT.Modal:
-                    // A modal inside a modal context falls back to a popup menu.
-                    return layoutContext.IsModal ? MenuStyleT.PopupMenu : MenuStyleT.Modal;
                 case MenuStyleT.Page:
                     // A page inside a page or a group cannot start another tab. It becomes a group
-                    // box while nesting is under the maximum, and otherwise a popup menu.
+                    // while nesting is under the maximum, and otherwise a link to a window.
                     if ((layoutContext.IsPage) || (layoutContext.GroupNesting > 0))
                     {
-                        return layoutContext.GroupNesting < viewModel.LayoutSettings.MaximumGroupNesting ? MenuStyleT.GroupBox : MenuStyleT.PopupMenu;
+                        return layoutContext.GroupNesting < viewModel.LayoutSettings.MaximumGroupNesting ? MenuStyleT.Group : MenuStyleT.Window;
                     }
                     else
                     {
                         return MenuStyleT.Page;
                     }
-                case MenuStyleT.GroupBox:
-                case MenuStyleT.DropDownMenu:
-                case MenuStyleT.DropDownMenuUnsplit:
-                case MenuStyleT.ToolBar:
+                case MenuStyleT.Group:
+                case MenuStyleT.Record:
+                case MenuStyleT.Collection:
+                case MenuStyleT.ItemArray:
                     // Group-like styles that would go past the maximum nesting depth fall back to
-                    // a popup menu, which adds no nesting.
+                    // a link to a window, which adds no nesting.
                     if (layoutContext.GroupNesting >= viewModel.LayoutSettings.MaximumGroupNesting)
                     {
-                        return MenuStyleT.PopupMenu;
+                        return MenuStyleT.Window;
                     }
                     else
                     {
@@ -198,16 +198,16 @@ namespace Fdi.Ui.View.LayoutViews
         {
             switch (renderingOption)
             {
-                case RenderingOption.Actual:
+                case RenderingOption.Allowed:
                     return actualStyle;
                 case RenderingOption.Default:
+                case RenderingOption.DefaultWhenParentInWindowElseLinkToDisplayOnModelessWindow:
                     return defaultMenuStyle;
-                case RenderingOption.PopupMenu:
-                    return MenuStyleT.PopupMenu;
-                case RenderingOption.Submenu:
-                case RenderingOption.Submenu2:
-                    return MenuStyleT.Modal;
-                case RenderingOption.Ui:
+                case RenderingOption.LinkToDisplayOnModalWindow:
+                    return MenuStyleT.Dialog;
+                case RenderingOption.LinkToDisplayOnModelessWindow:
+                    return MenuStyleT.Window;
+                case RenderingOption.None:
                     return null;
                 default:
                     return null;
@@ -266,10 +266,10 @@ namespace Fdi.Ui.View.LayoutViews
 
         private static void SetUidSizes(UIElement view, object newLayoutItem, MenuStyleT? resolvedType)
         {
-            if (resolvedType == MenuStyleT.TopLevelMenu ||
-                resolvedType == MenuStyleT.Modal ||
-                resolvedType == MenuStyleT.PopupMenu ||
-                resolvedType == MenuStyleT.ContextMenu)
+            if (resolvedType == MenuStyleT.Menu ||
+                resolvedType == MenuStyleT.Window ||
+                resolvedType == MenuStyleT.Dialog ||
+                resolvedType == MenuStyleT.EditDisplay)
             {
                 UidPanel2.SetUidWidth(view, UidSize.XX_SMALL);
                 UidPanel2.SetUidHeight(view, null);
@@ -366,23 +366,23 @@ namespace Fdi.Ui.View.LayoutViews
         {
             switch (size)
             {
-                case SizeT.Default:
-                    // A Default size maps to the smallest UID size, not to MEDIUM. Values outside
-                    // the enum map to MEDIUM.
+                case SizeT.XXX_SMALL:
+                    // The smallest size maps to the smallest UID size. Values outside the enum map
+                    // to MEDIUM.
                     return UidSize.XXX_SMALLL;
-                case SizeT.XX_Small:
+                case SizeT.XX_SMALL:
                     return UidSize.XX_SMALL;
-                case SizeT.X_Small:
+                case SizeT.X_SMALL:
                     return UidSize.X_SMALL;
-                case SizeT.Small:
+                case SizeT.SMALL:
                     return UidSize.SMALL;
-                case SizeT.Medium:
+                case SizeT.MEDIUM:
                     return UidSize.MEDIUM;
-                case SizeT.Large:
+                case SizeT.LARGE:
                     return UidSize.LARGE;
-                case SizeT.X_Large:
+                case SizeT.X_LARGE:
                     return UidSize.X_LARGE;
-                case SizeT.XX_Large:
+                case SizeT.XX_LARGE:
                     return UidSize.XX_LARGE;
                 default:
                     return UidSize.MEDIUM;

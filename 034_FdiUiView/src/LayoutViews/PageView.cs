@@ -11,7 +11,7 @@ using Fdi.Ui.ViewModel;
 namespace Fdi.Ui.View.LayoutViews
 {
     /// <summary>
-    /// Tab page for one page view model; content is a UidPanel or, for LayoutType.Multiple, a
+    /// Tab page for one page view model; content is a UidPanel or, for LayoutType.COLUMNWIDTH_OPTIMIZED, a
     /// UidPanel2, never both, so exactly one of the two panel fields is non-null.
     /// </summary>
     internal sealed class PageView : TabItem, IDisposable
@@ -67,7 +67,7 @@ namespace Fdi.Ui.View.LayoutViews
             SetBinding(IsEnabledProperty, nameof(ILayoutViewModelBase.IsEnabled));
             _viewModel.PropertyChanged += ViewModelOnPropertyChanged;
             var layoutSettings = viewModel.LayoutSettings;
-            if (LayoutType.Multiple == layoutSettings.LayoutType)
+            if (LayoutType.COLUMNWIDTH_OPTIMIZED == layoutSettings.LayoutType)
             {
                 // Column width grows with unused nesting depth, e.g. minimum 200, frame space 10,
                 // max nesting 3, page nesting 1 gives 200 + 10 * 2 = 220.
@@ -209,7 +209,7 @@ namespace Fdi.Ui.View.LayoutViews
         {
             // Only visibility and access changes affect the tab; Access changes are expected to be
             // reflected in Visibility.
-            if (e.PropertyName != nameof(ILayoutViewModelBase.Visibility) && e.PropertyName != nameof(IPageViewModel.Access))
+            if (e.PropertyName != nameof(ILayoutViewModelBase.Visibility) && e.PropertyName != "Access")
             {
                 return;
             }

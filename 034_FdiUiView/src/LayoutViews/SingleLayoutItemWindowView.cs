@@ -37,7 +37,7 @@ namespace Fdi.Ui.View.LayoutViews
             this.Padding = new Thickness(0, _viewModel.LayoutSettings.GapBetweenColumnItems, 0, 0);
             this.SetBinding(IsEnabledProperty, "IsEnabled");
 
-         if (_viewModel.LayoutSettings.LayoutType == LayoutType.ToolBox)
+         if (_viewModel.LayoutSettings.LayoutType == LayoutType.COLUMNWIDTH_OPTIMIZED)
             {
                 // The column width leaves room for the deepest group nesting. For example, a
                 // minimum of 200 with 10 per group frame and a nesting of 3 gives 230.

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using Fdi.Ui.View.Controls;
 
 namespace Fdi.Ui.View.LayoutViews
 {

@@ -35,7 +35,7 @@ namespace Fdi.Ui.View.LayoutViews
 
             var stackPanel = new StackPanel();
             var layoutSettings = viewModel.LayoutSettings;
-            if (layoutSettings.LayoutType == LayoutType.ToolBox)
+            if (layoutSettings.LayoutType == LayoutType.COLUMNWIDTH_OPTIMIZED)
             {
                 _uidPanel2 = new UidPanel2(layoutSettings);
                 stackPanel.Children.Add(_uidPanel2);

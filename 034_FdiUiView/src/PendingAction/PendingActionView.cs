@@ -35,7 +35,7 @@ namespace Fdi.Ui.View.PendingAction
             Children.Add(buttons);
 
             var request = new ContentControl { Margin = new Thickness(4), ContentTemplateSelector = new ActionRequestTemplateSelector() };
-            request.SetBinding(ContentProperty, nameof(IPendingActionViewModel.CurrentActionRequest));
+            request.SetBinding(ContentControl.ContentProperty, nameof(IPendingActionViewModel.CurrentActionRequest));
             Children.Add(request);
         }
 

@@ -11,6 +11,8 @@ namespace Fdi.Ui.View.ContentViews.Grid
 {
     internal partial class GridView
     {
+        private readonly IGridViewModel _viewModel;
+
         /// <summary>
         /// Table of parameter vectors. It is rebuilt from scratch on every LayoutUpdated of the
         /// view model.
@@ -46,10 +48,10 @@ namespace Fdi.Ui.View.ContentViews.Grid
             // Any other orientation value also leaves the grid empty.
             switch (_viewModel.Orientation)
             {
-                case Fdi.Ui.DataModel.OrientationT.horizontal:
+                case Fdi.Ui.DataModel.OrientationT.Horizontal:
                     BuildHorizontalDataGrid();
                     break;
-                case Fdi.Ui.DataModel.OrientationT.vertical:
+                case Fdi.Ui.DataModel.OrientationT.Vertical:
                     BuidVerticalDataGrid();
                     break;
                 default:
@@ -212,14 +214,14 @@ namespace Fdi.Ui.View.ContentViews.Grid
 
             switch (parameterViewModel.ModificationState)
             {
-                case ModificationState.Displaying:
-                case ModificationState.UpdateFailed:
+                case ModificationState.None:
+                case ModificationState.ModificationFailed:
                     // The bit is applied only after preparation completes and the state has
                     // reached DataIsModified. If there is no current value, the item bit or 0
                     // becomes the new value.
                     parameterViewModel.PrepareModification((exception) =>
                                                            {
-                                                               if( parameterViewModel.ModificationState == ModificationState.DataIsModified )
+                                                               if( parameterViewModel.ModificationState == ModificationState.ModificationPending )
                                                                {
                                                                    var toUpdate = selectedEnumItem.Value;
                                                                    var newValue = !parameterViewModel.CurrentValue.HasValue
@@ -232,9 +234,9 @@ namespace Fdi.Ui.View.ContentViews.Grid
                                                            });
                     break;
                 // While an edit or save is already in progress, check box changes are dropped.
-                case ModificationState.PreparingForModification:
-                case ModificationState.DataIsModified:
-                case ModificationState.BeingSaved:
+                case ModificationState.PreparingModification:
+                case ModificationState.ModificationPending:
+                case ModificationState.CompletingModification:
                 default:
                     return;
             }

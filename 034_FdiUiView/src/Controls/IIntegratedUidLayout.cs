@@ -1,6 +1,6 @@
 using System;
 
-namespace Fdi.Ui.View.LayoutViews
+namespace Fdi.Ui.View.Controls
 {
     /// <summary>
     /// A child of a UID panel that lays out UID items itself (a group, a tab view): it tells the
