@@ -20,16 +20,6 @@ namespace Fdi.Ui.ViewModel.Chart
     /// </summary>
     internal sealed class ChartViewModel : ViewModelBase, IChartViewModel
     {
-        /// <summary>
-        /// Cycle time (ms) when the layout gives none.
-        /// </summary>
-        internal const uint DefaultCycleTime = 1000;
-
-        /// <summary>
-        /// Shown time span (ms) when the layout gives none.
-        /// </summary>
-        internal const ulong DefaultLength = 600000;
-
         private readonly IUidRendererState _rendererState;
         private readonly DeviceContext _deviceContext;
         private readonly LayoutViewModelBase _parentViewModel;
@@ -89,9 +79,26 @@ namespace Fdi.Ui.ViewModel.Chart
             }
         }
 
-        public uint CycleTime => _chart.CycleTimeSpecified && _chart.CycleTime > 0 ? _chart.CycleTime : DefaultCycleTime;
+        /// <summary>
+        /// The chart's cycle time (ms): the layout's, but not below the protocol's minimum; the
+        /// protocol's default when the layout gives none.
+        /// </summary>
+        public uint CycleTime => GetCycleTime(LayoutSettings, _chart.CycleTimeSpecified, _chart.CycleTime);
 
-        public ulong Length => _chart.LengthSpecified && _chart.Length > 0 ? _chart.Length : DefaultLength;
+        /// <summary>
+        /// The shown time span (ms): the layout's, or the protocol's default.
+        /// </summary>
+        public ulong Length => _chart.LengthSpecified && _chart.Length > 0 ? _chart.Length : LayoutSettings.DefaultChartLength;
+
+        internal static uint GetCycleTime(UidLayoutSettings layoutSettings, bool cycleTimeSpecified, uint cycleTime)
+        {
+            if (!cycleTimeSpecified || cycleTime == 0)
+            {
+                return layoutSettings.DefaultChartCycleTime;
+            }
+
+            return System.Math.Max(cycleTime, layoutSettings.MinimumSupportedChartCycleTime);
+        }
 
         public ReadOnlyObservableCollection<IChartSourceViewModel> Sources { get; }
 

@@ -77,7 +77,7 @@ namespace Fdi.Ui.ViewModel.Chart
         /// <summary>
         /// Cycle time (ms) of the graph's subscriptions and refresh actions.
         /// </summary>
-        internal uint CycleTime => _graph.CycleTimeSpecified && _graph.CycleTime > 0 ? _graph.CycleTime : ChartViewModel.DefaultCycleTime;
+        internal uint CycleTime => ChartViewModel.GetCycleTime(LayoutSettings, _graph.CycleTimeSpecified, _graph.CycleTime);
 
         public bool IsEnabled
         {

@@ -12,7 +12,7 @@ namespace Fdi.Ui.ViewModel.Content
 
     /// <summary>
     /// A parameter with the OCTET string template: a byte string shown and edited with the
-    /// parameter's display and edit formats (hex octets such as "0A FF 10" by default).
+    /// parameter's display and edit formats (the protocol's octet format by default).
     /// </summary>
     internal sealed class OctetParameterViewModel : ParameterViewModelBase, IOctetParameterViewModel
     {
@@ -101,8 +101,8 @@ namespace Fdi.Ui.ViewModel.Content
         }
 
         /// <summary>
-        /// Octets are shown and entered as pairs of hex digits unless the layout gives a format.
+        /// The protocol's octet format, used when the layout gives none.
         /// </summary>
-        private const string DefaultOctetFormat = "X";
+        private string DefaultOctetFormat => LayoutSettings.DefaultOctetFormatString;
     }
 }

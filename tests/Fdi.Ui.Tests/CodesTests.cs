@@ -1,0 +1,61 @@
+using System;
+using System.Linq;
+using Fdi.DeviceAccess;
+using Fdi.Ui.Common.Utilities;
+using Fdi.Ui.DefaultUipManager;
+using Xunit;
+
+namespace Fdi.Ui.Tests;
+
+using StatusCode = Fdi.DeviceAccess.StatusCode;
+
+public class CodesTests
+{
+    [Fact]
+    public void ErrorCodesGiveTheirTextAndTheExceptionCarriesIt()
+    {
+        var exception = new UiEngineException(UiEngineErrorCode.UidInitializationPartiallyFailed);
+
+        Assert.Equal("Initialization of the UID renderer partially failed.", exception.Message);
+        Assert.Equal("Failed to subscribe for layout updates", new UiEngineErrorCode(UiEngineErrorCode.FailedToSubscribeForLayouts).ToString());
+        Assert.Equal("Unknown error code 0", default(UiEngineErrorCode).ToString());
+        // every named code has a text of its own
+        var codes = typeof(UiEngineErrorCode).GetFields().Where(f => f.IsLiteral).Select(f => (int)f.GetValue(null)).Distinct();
+        Assert.All(codes, code => Assert.DoesNotContain("Unknown error code", new UiEngineErrorCode(code).ToString()));
+        Assert.Throws<ArgumentException>(() => new UiEngineErrorCode(76));
+    }
+
+    [Theory]
+    [InlineData(UiEngineErrorCode.UipInUnexpectedState, UipServiceErrorCode.UipInUnexpectedStateException)]
+    [InlineData(UiEngineErrorCode.CreateUipHostWindowFailure, UipServiceErrorCode.FailedToCreateUipHostWindow)]
+    [InlineData(UiEngineErrorCode.UipHostProcessStartupTimeout, UipServiceErrorCode.UipHostProcessStartupTimeout)]
+    [InlineData(UiEngineErrorCode.UipClosingError, UipServiceErrorCode.UipDoomed)]
+    public void ErrorCodesCrossTheUipServiceBoundary(int engineCode, UipServiceErrorCode serviceCode)
+    {
+        Assert.Equal(serviceCode, new UiEngineException(engineCode).ToUipServiceErrorCode());
+        if (serviceCode != UipServiceErrorCode.UipDoomed)
+        {
+            Assert.True(serviceCode.ToUiEngineException().ErrorCode == engineCode);
+        }
+    }
+
+    [Fact]
+    public void EveryDeviceStatusCodeFallsIntoTheClassOfItsSeverityBits()
+    {
+        foreach (StatusCode code in Enum.GetValues(typeof(StatusCode)))
+        {
+            uint severity = (uint)code & 0xC0000000;
+            Assert.Equal(severity == 0, code.IsGood());
+            Assert.Equal(severity == 0x40000000, code.IsUncertain());
+            Assert.Equal(severity == 0x80000000, code.IsBad());
+        }
+    }
+
+    [Fact]
+    public void StatusCodesOfTheViewModelsAreTheDeviceStatusCodes()
+    {
+        Assert.Equal(StatusCode.Bad_TypeMismatch, SharedConstants.StatusCode_BadTypeMistatch);
+        Assert.Equal(StatusCode.Good_Edited, SharedConstants.StatusCode_GoodEdited);
+        Assert.Equal(StatusCode.Uncertain_InitialValue, SharedConstants.StatusCode_UncertainInitialValue);
+    }
+}
