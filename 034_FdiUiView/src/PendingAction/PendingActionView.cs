@@ -9,8 +9,9 @@ namespace Fdi.Ui.View.PendingAction
 {
     /// <summary>
     /// The screen of a running EDD method (a pending action): the prompt of the current request at
-    /// the top, the request itself in the middle (the parameter to enter, the menu to show, the bits
-    /// to choose, or its label and help), and its buttons (abort, next, the menu's own) at the bottom.
+    /// the top, the request itself in the middle (the parameter, text, number, date, enumeration item,
+    /// selection or bits to enter, the menu to show, or its label and help), and its buttons (abort,
+    /// next, the menu's own) at the bottom.
     /// </summary>
     internal sealed class PendingActionView : DockPanel, IDisposable
     {
@@ -69,9 +70,42 @@ namespace Fdi.Ui.View.PendingAction
                         return Presenter(nameof(MenuDisplayRequestViewModel.UidRenderer));
                     case BitEnumInputRequestViewModel _:
                         return BitEnumerationTemplate();
+                    case TextInputRequestViewModelBase _:
+                        return InputTemplate(typeof(TextBox), TextBox.TextProperty, nameof(TextInputRequestViewModelBase.Value));
+                    case EnumInputRequestViewModel _:
+                        return InputTemplate(typeof(ComboBox), System.Windows.Controls.Primitives.Selector.SelectedItemProperty,
+                            nameof(EnumInputRequestViewModel.SelectedItem), nameof(EnumInputRequestViewModel.Enumerations), "Label");
+                    case SelectionRequestViewModel _:
+                        return InputTemplate(typeof(ListBox), System.Windows.Controls.Primitives.Selector.SelectedIndexProperty,
+                            nameof(SelectionRequestViewModel.SelectedIndex), nameof(SelectionRequestViewModel.Options));
                     default:
                         return LabelHelpTemplate();
                 }
+            }
+
+            /// <summary>The request's label and help above an editor whose value is bound both ways to the request.</summary>
+            private static DataTemplate InputTemplate(Type editorType, DependencyProperty valueProperty, string valuePath,
+                string itemsPath = null, string displayMemberPath = null)
+            {
+                var template = LabelHelpTemplate();
+                var editor = new FrameworkElementFactory(editorType);
+                editor.SetBinding(valueProperty, new Binding(valuePath)
+                {
+                    Mode = BindingMode.TwoWay,
+                    UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
+                });
+                if (itemsPath != null)
+                {
+                    editor.SetBinding(ItemsControl.ItemsSourceProperty, new Binding(itemsPath));
+                }
+
+                if (displayMemberPath != null)
+                {
+                    editor.SetValue(ItemsControl.DisplayMemberPathProperty, displayMemberPath);
+                }
+
+                template.VisualTree.AppendChild(editor);
+                return template;
             }
 
             private static DataTemplate Presenter(string viewProperty)
