@@ -74,3 +74,34 @@ public class ParameterTests
         Assert.Equal(octets, Formatter.ParseOctetString(text, format, "X"));
     }
 }
+
+public class FormatTests
+{
+    [Theory]
+    [InlineData("%.2f", 3.14159, "3.14")]
+    [InlineData("%x", 255u, "ff")]
+    [InlineData("%d", -12, "-12")]
+    public void ValuesAreShownWithTheirEddDisplayFormat(string format, object value, string text)
+    {
+        Assert.Equal(text, Formatter.Printf(format, value, System.Globalization.CultureInfo.InvariantCulture));
+    }
+
+    [Theory]
+    [InlineData("%x", System.TypeCode.UInt32, "ff", 255u)]
+    [InlineData("%d", System.TypeCode.Int32, " -12 ", -12)]
+    [InlineData("%.2f", System.TypeCode.Double, "1.5", 1.5)]
+    public void EnteredTextIsParsedWithTheEddEditFormat(string format, System.TypeCode type, string text, object value)
+    {
+        Assert.Equal(value, Formatter.Scanf(format, type, text, System.Globalization.CultureInfo.InvariantCulture));
+    }
+
+    [Fact]
+    public void StringsAndSizesAreValidatedForTheirEncodingAndWidth()
+    {
+        Assert.Null(DataValidator.ValidatePackedAsciiString("ABC 123"));
+        Assert.Equal('a', DataValidator.ValidatePackedAsciiString("ABa"));
+        Assert.True(DataValidator.IsValidEddValue(8388607, 3));
+        Assert.False(DataValidator.IsValidEddValue(8388608, 3));
+        Assert.False(DataValidator.IsValidEddValue(16777216u, 3));
+    }
+}

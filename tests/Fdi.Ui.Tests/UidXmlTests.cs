@@ -25,7 +25,7 @@ public class UidXmlTests
     {
         var trace = new RecordingTrace();
         var xml = MenuDocument(@"
-      <Parameter NodePath=""/root/p1"" Handling=""ro"" ScalingFactor=""2.5"">
+      <Parameter NodePath=""/root/p1"" Handling=""ro"" ScalingFactor=""2.5"" Class=""DIAGNOSTIC SPECIALIST"">
         <Label>Pressure</Label>
         <Unit>bar</Unit>
         <UITemplate UiTemplateSize=""4""><Numeric DataType=""FloatingPoint""/></UITemplate>
@@ -51,6 +51,7 @@ public class UidXmlTests
                 Assert.True(parameter.ScalingFactorSpecified);
                 Assert.Equal(2.5, parameter.ScalingFactor);
                 Assert.True(parameter.DisplayValue);
+                Assert.Equal(ParameterClassT.DIAGNOSTIC | ParameterClassT.SPECIALIST, parameter.Class);
                 Assert.Equal(4, parameter.UITemplate.UiTemplateSize);
                 Assert.Equal(NumericDataT.FloatingPoint, Assert.IsType<NumericTemplateT>(parameter.UITemplate.Item).DataType);
                 var range = parameter.RangeList.Range.Single();
