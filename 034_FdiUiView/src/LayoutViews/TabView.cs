@@ -14,10 +14,7 @@ namespace Fdi.Ui.View.LayoutViews
         public TabView(UidLayoutSettings layoutSettings)
         {
             SetResourceReference(StyleProperty, typeof(TabControl));
-            LayoutSettings = layoutSettings;
         }
-
-        public UidLayoutSettings LayoutSettings { get; }
 
         public int Count => Items.Count;
 

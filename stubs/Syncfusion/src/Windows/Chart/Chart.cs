@@ -197,12 +197,9 @@ namespace Syncfusion.Windows.Chart
 
         public ChartAxis YAxis { get; set; }
 
-        /// <summary>Counts the redraws asked for; the stand-in draws nothing.</summary>
-        public int InvalidateCount { get; private set; }
-
+        /// <summary>Asks for a redraw; the stand-in draws nothing.</summary>
         public void Invalidate()
         {
-            InvalidateCount++;
         }
 
         public void Dispose()

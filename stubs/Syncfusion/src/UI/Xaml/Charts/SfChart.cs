@@ -160,18 +160,10 @@ namespace Syncfusion.UI.Xaml.Charts
 
         public ChartStripLines StripLines { get; } = new ChartStripLines();
 
-        /// <summary>The range shown now; set by the one who lays the axis out, and reported by ActualRangeChanged.</summary>
-        public DoubleRange VisibleRange { get; private set; }
+        /// <summary>The range shown now; the stand-in lays out no axis, so it stays empty and ActualRangeChanged is not raised.</summary>
+        public DoubleRange VisibleRange { get; }
 
         public event EventHandler<ActualRangeChangedEventArgs> ActualRangeChanged;
-
-        /// <summary>Sets the range the axis shows and tells the ActualRangeChanged listeners.</summary>
-        public void OnActualRangeChanged(DoubleRange actualRange, DoubleRange visibleRange, bool isScrolling)
-        {
-            VisibleRange = visibleRange;
-            ActualRangeChanged?.Invoke(this, new ActualRangeChangedEventArgs(
-                actualRange.Start, actualRange.End, visibleRange.Start, visibleRange.End, isScrolling));
-        }
     }
 
     public abstract class ChartAxisBase2D : ChartAxis
@@ -179,20 +171,11 @@ namespace Syncfusion.UI.Xaml.Charts
         public static readonly DependencyProperty ZoomFactorProperty =
             DependencyProperty.Register(nameof(ZoomFactor), typeof(double), typeof(ChartAxisBase2D), new PropertyMetadata(1d));
 
-        public static readonly DependencyProperty ZoomPositionProperty =
-            DependencyProperty.Register(nameof(ZoomPosition), typeof(double), typeof(ChartAxisBase2D), new PropertyMetadata(0d));
-
         /// <summary>The share of the range shown, 1 = all.</summary>
         public double ZoomFactor
         {
             get => (double)GetValue(ZoomFactorProperty);
             set => SetValue(ZoomFactorProperty, value);
-        }
-
-        public double ZoomPosition
-        {
-            get => (double)GetValue(ZoomPositionProperty);
-            set => SetValue(ZoomPositionProperty, value);
         }
 
         public bool IncludeAnnotationRange { get; set; }
@@ -311,9 +294,6 @@ namespace Syncfusion.UI.Xaml.Charts
 
     public class FastScatterBitmapSeries : XyDataSeries
     {
-        public double ScatterWidth { get; set; } = 3;
-
-        public double ScatterHeight { get; set; } = 3;
     }
 
     /// <summary>What the chart does with the mouse.</summary>
