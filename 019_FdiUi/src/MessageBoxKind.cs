@@ -15,5 +15,17 @@ namespace Fdi.Ui
 		FailedToInitializeMenu = 7,
 		FailedToCreateEddWindow = 8,
 		FileOverwirtePrompt = 9,
+
+		// Other names of the kinds above (the DTM's device window factory uses them).
+		DeviceLockError = FailedToAcquireLock,
+		MethodError = UipCouldNotCloseProperly,
+		ParameterWriteError = FailedToModifyParameter,
+		PreEditActionError = PreEditActionOfParameterFailed,
+		PostEditActionError = PostEditActionOfParameterFailed,
+		WaveformUpdateError = FailedToModifyWaveform,
+		WaveformZoomError = FailedToWriteZoomingValues,
+		InitializeMenuError = FailedToInitializeMenu,
+		WindowCreationError = FailedToCreateEddWindow,
+		OverwriteObject = FileOverwirtePrompt,
 	}
 }
