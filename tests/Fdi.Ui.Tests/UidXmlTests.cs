@@ -13,10 +13,12 @@ public class UidXmlTests
 
     internal static string MenuDocument(string items, string style = "Window") =>
         $@"<UidLayoutInformation xmlns=""{Ns}"">
-  <Menu NodePath=""/root"" Style=""{style}"">
+  <Menu>
     <Label>Root</Label>
     <Help>Root help</Help>
     <ItemList>{items}</ItemList>
+    <NodePath>/root</NodePath>
+    <Style>{style}</Style>
   </Menu>
 </UidLayoutInformation>";
 
@@ -25,16 +27,20 @@ public class UidXmlTests
     {
         var trace = new RecordingTrace();
         var xml = MenuDocument(@"
-      <Parameter NodePath=""/root/p1"" Handling=""ro"" ScalingFactor=""2.5"" Class=""DIAGNOSTIC SPECIALIST"">
+      <Parameter>
         <Label>Pressure</Label>
+        <NodePath>/root/p1</NodePath>
         <Unit>bar</Unit>
-        <UITemplate UiTemplateSize=""4""><Numeric DataType=""FloatingPoint""/></UITemplate>
+        <UITemplate><Numeric><DataType>FloatingPoint</DataType></Numeric><UiTemplateSize>4</UiTemplateSize></UITemplate>
         <RangeList><Range><MinimumValue><Double>0</Double></MinimumValue><MaximumValue><Double>10</Double></MaximumValue></Range></RangeList>
+        <Class>DIAGNOSTIC SPECIALIST</Class>
+        <Handling>ro</Handling>
+        <ScalingFactor>2.5</ScalingFactor>
       </Parameter>
       <Text>Some text</Text>
       <RowBreak/>
-      <MenuReference NodePath=""/root/sub"" Style=""Dialog""><Label>Sub</Label></MenuReference>
-      <Image NodePath=""/root/img"" Inline=""true""><Link><Action Name=""m1""><Label>Run</Label></Action></Link></Image>");
+      <Menu><Label>Sub</Label><NodePath>/root/sub</NodePath><Style>Dialog</Style><Review>true</Review></Menu>
+      <Image><Link><Action><Label>Run</Label><Name>m1</Name></Action></Link><NodePath>/root/img</NodePath><Inline>true</Inline></Image>");
 
         var layout = UidXmlSerializer.Deserialize(xml, true, trace);
 
@@ -60,7 +66,12 @@ public class UidXmlTests
             },
             item => Assert.Equal("Some text", item),
             item => Assert.IsType<RowBreakT>(item),
-            item => Assert.Equal(MenuStyleT.Dialog, Assert.IsType<MenuReferenceT>(item).Style),
+            item =>
+            {
+                var menuReference = Assert.IsType<MenuReferenceT>(item);
+                Assert.Equal(MenuStyleT.Dialog, menuReference.Style);
+                Assert.True(menuReference.ReviewSpecified && menuReference.Review);
+            },
             item => Assert.Equal("m1", Assert.IsType<ActionT>(Assert.IsType<ImageT>(item).Link.Item).Name));
     }
 
@@ -68,8 +79,7 @@ public class UidXmlTests
     public void DocumentOutsideTheSchemaIsTracedButStillRead()
     {
         var trace = new RecordingTrace();
-        var xml = MenuDocument(@"<Parameter NodePath=""/p"" Handling=""readwrite""><Label>P</Label></Parameter>")
-            .Replace("Handling=\"readwrite\"", "Unknown=\"1\"");
+        var xml = MenuDocument(@"<Parameter><NodePath>/p</NodePath><Label>P</Label></Parameter>");
 
         var layout = UidXmlSerializer.Deserialize(xml, true, trace);
 
@@ -112,5 +122,31 @@ public class UidXmlTests
         var value = Assert.IsType<InputResponseT>(actionResponse.Item).InputValue;
         Assert.Equal(FdiVariantType.UnsignedInteger, value.ItemElementName);
         Assert.Equal("42", value.Item);
+    }
+}
+
+public class ActionRequestXmlTests
+{
+    private const string Ns = "http://fdi.org/2010/client";
+
+    [Fact]
+    public void RequestsOfARunningActionAreRead()
+    {
+        var trace = new RecordingTrace();
+        string Request(string body) => $@"<UidLayoutInformation xmlns=""{Ns}""><ActionRequest>{body}</ActionRequest></UidLayoutInformation>";
+
+        var menu = UidXmlSerializer.Deserialize(Request("<UidRequest><UidRef>/m</UidRef><ButtonList><Button><Label>Yes</Label></Button><Button><Label>No</Label></Button></ButtonList></UidRequest>"), true, trace);
+        var selection = UidXmlSerializer.Deserialize(Request("<SelectionRequest><Prompt>Pick</Prompt><OptionList><Option><Label>A</Label></Option><Option><Label>B</Label></Option></OptionList></SelectionRequest>"), true, trace);
+        var input = UidXmlSerializer.Deserialize(Request("<InputRequest><Prompt>Value?</Prompt><InputValue><Label>V</Label><InitialValue><Float>1.5</Float></InitialValue><Type><NumericType>FloatingPoint</NumericType></Type></InputValue></InputRequest>"), true, trace);
+
+        Assert.Empty(trace.Errors);
+        var uidRequest = Assert.IsType<UidRequestT>(Assert.IsType<ActionRequestT>(menu.Item).Item);
+        Assert.Equal("/m", uidRequest.UidRef);
+        Assert.Equal(new[] { "Yes", "No" }, uidRequest.ButtonList.Button.Select(b => b.Label));
+        Assert.Equal(new[] { "A", "B" }, Assert.IsType<SelectionRequestT>(((ActionRequestT)selection.Item).Item).OptionList.Option.Select(o => o.Label));
+        var inputValue = Assert.IsType<InputRequestT>(((ActionRequestT)input.Item).Item).InputValue;
+        Assert.Equal(NumericDataT.FloatingPoint, inputValue.Type.Item);
+        Assert.Equal(FdiVariantType.Float, inputValue.InitialValue.ItemElementName);
+        Assert.Equal(1.5f, inputValue.InitialValue.Item);
     }
 }

@@ -9,22 +9,18 @@ namespace Fdi.Ui.DataModel {
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://fdi.org/2010/client")]
     public partial class ActionT : LabelHelpT {
         
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public string Name { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public AccessT Access { get; set; }
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool AccessSpecified { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public ActionClassT Class { get; set; }
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool ClassSpecified { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public bool Visibility { get; set; }
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]

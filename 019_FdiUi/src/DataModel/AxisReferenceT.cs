@@ -9,7 +9,6 @@ namespace Fdi.Ui.DataModel {
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://fdi.org/2010/client")]
     public partial class AxisReferenceT {
         
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public string AxisRef { get; set; }
     }
 }

@@ -17,10 +17,8 @@ namespace Fdi.Ui.DataModel {
 
         public DisplayedRangeT DisplayedRange { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public string Name { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public ScalingT Scaling { get; set; }
     }
 }

@@ -10,6 +10,6 @@ namespace Fdi.Ui.DataModel {
     public partial class ButtonListT {
         
         [System.Xml.Serialization.XmlElementAttribute("Button")]
-        public ButtonT[] Button { get; set; }
+        public LabelT[] Button { get; set; }
     }
 }

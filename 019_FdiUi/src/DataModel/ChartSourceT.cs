@@ -14,22 +14,17 @@ namespace Fdi.Ui.DataModel {
 
         public AxisReferenceT VerticalAxis { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public string Name { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public bool Emphasis { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public string LineColor { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public LineTypeT LineType { get; set; }
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool LineTypeSpecified { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public bool Visibility { get; set; }
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]

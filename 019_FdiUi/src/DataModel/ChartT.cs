@@ -19,16 +19,13 @@ namespace Fdi.Ui.DataModel {
 
         public ActionListT RefreshActionList { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public ChartTypeT Type { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public uint CycleTime { get; set; }
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool CycleTimeSpecified { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public ulong Length { get; set; }
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]

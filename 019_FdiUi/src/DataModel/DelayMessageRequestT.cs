@@ -11,7 +11,6 @@ namespace Fdi.Ui.DataModel {
         
         public string Message { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public uint Delay { get; set; }
     }
 }

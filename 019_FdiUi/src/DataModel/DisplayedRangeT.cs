@@ -9,10 +9,8 @@ namespace Fdi.Ui.DataModel {
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://fdi.org/2010/client")]
     public partial class DisplayedRangeT {
         
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public string NodePathViewMinimum { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public string NodePathViewMaximum { get; set; }
     }
 }

@@ -21,7 +21,6 @@ namespace Fdi.Ui.DataModel {
 
         public ActionListT RefreshActionList { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public uint CycleTime { get; set; }
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]

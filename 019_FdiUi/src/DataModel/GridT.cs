@@ -11,10 +11,8 @@ namespace Fdi.Ui.DataModel {
         
         public VectorListT VectorList { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public OrientationT Orientation { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         [System.ComponentModel.DefaultValueAttribute(HandlingT.rw)]
         public HandlingT Handling { get; set; } = HandlingT.rw;
     }

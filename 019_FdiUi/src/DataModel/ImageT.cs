@@ -11,16 +11,12 @@ namespace Fdi.Ui.DataModel {
         
         public ImageLinkT Link { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public string NodePath { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public bool Inline { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public bool AlignLeft { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public bool AlignRight { get; set; }
     }
 }

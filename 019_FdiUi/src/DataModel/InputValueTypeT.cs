@@ -9,11 +9,11 @@ namespace Fdi.Ui.DataModel {
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://fdi.org/2010/client")]
     public partial class InputValueTypeT {
         
-        [System.Xml.Serialization.XmlElementAttribute("Enumeration", typeof(EnumerationItemListT))]
         [System.Xml.Serialization.XmlElementAttribute("BitEnumeration", typeof(BitEnumerationItemListT))]
-        [System.Xml.Serialization.XmlElementAttribute("DateTime", typeof(DateTimeDataT))]
-        [System.Xml.Serialization.XmlElementAttribute("Numeric", typeof(NumericDataT))]
-        [System.Xml.Serialization.XmlElementAttribute("String", typeof(StringT))]
+        [System.Xml.Serialization.XmlElementAttribute("DateTimeType", typeof(DateTimeDataT))]
+        [System.Xml.Serialization.XmlElementAttribute("Enumeration", typeof(EnumerationItemListT))]
+        [System.Xml.Serialization.XmlElementAttribute("NumericType", typeof(NumericDataT))]
+        [System.Xml.Serialization.XmlElementAttribute("StringType", typeof(StringT))]
         public object Item { get; set; }
     }
 }

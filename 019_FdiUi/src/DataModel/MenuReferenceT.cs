@@ -9,22 +9,18 @@ namespace Fdi.Ui.DataModel {
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://fdi.org/2010/client")]
     public partial class MenuReferenceT : LabelHelpT {
         
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public string NodePath { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public MenuStyleT Style { get; set; }
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool StyleSpecified { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public bool Visibility { get; set; }
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool VisibilitySpecified { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public bool Review { get; set; }
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]

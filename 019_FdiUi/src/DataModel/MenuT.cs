@@ -9,8 +9,7 @@ namespace Fdi.Ui.DataModel {
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://fdi.org/2010/client")]
     public partial class MenuT : LabelHelpT {
         
-        [System.Xml.Serialization.XmlArrayItemAttribute("Menu", typeof(MenuT), IsNullable=false)]
-        [System.Xml.Serialization.XmlArrayItemAttribute("MenuReference", typeof(MenuReferenceT), IsNullable=false)]
+        [System.Xml.Serialization.XmlArrayItemAttribute("Menu", typeof(MenuReferenceT), IsNullable=false)]
         [System.Xml.Serialization.XmlArrayItemAttribute("Parameter", typeof(ParameterT), IsNullable=false)]
         [System.Xml.Serialization.XmlArrayItemAttribute("Action", typeof(ActionT), IsNullable=false)]
         [System.Xml.Serialization.XmlArrayItemAttribute("Image", typeof(ImageT), IsNullable=false)]
@@ -21,6 +20,7 @@ namespace Fdi.Ui.DataModel {
         [System.Xml.Serialization.XmlArrayItemAttribute("Text", typeof(string), IsNullable=false)]
         [System.Xml.Serialization.XmlArrayItemAttribute("RowBreak", typeof(RowBreakT), IsNullable=false)]
         [System.Xml.Serialization.XmlArrayItemAttribute("ColumnBreak", typeof(ColumnBreakT), IsNullable=false)]
+        [System.Xml.Serialization.XmlArrayItemAttribute("Separator", typeof(SeparatorT), IsNullable=false)]
         public object[] ItemList { get; set; }
 
         public ActionListT InitActionList { get; set; }
@@ -31,22 +31,18 @@ namespace Fdi.Ui.DataModel {
 
         public ActionListT PostEditActionList { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public string NodePath { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public MenuStyleT Style { get; set; }
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool StyleSpecified { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public AccessT Access { get; set; }
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool AccessSpecified { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public bool Visibility { get; set; }
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]

@@ -11,7 +11,6 @@ namespace Fdi.Ui.DataModel {
         
         public VariantOptionListT Options { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public NumericDataT DataType { get; set; }
     }
 }

@@ -19,46 +19,36 @@ namespace Fdi.Ui.DataModel {
 
         public ActionListT PostEditActionList { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public ParameterClassT Class { get; set; }
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool ClassSpecified { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         [System.ComponentModel.DefaultValueAttribute(HandlingT.rw)]
         public HandlingT Handling { get; set; } = HandlingT.rw;
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public string DisplayFormat { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public string EditFormat { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public string TimeFormat { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public TimeScaleT TimeScale { get; set; }
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool TimeScaleSpecified { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public double ScalingFactor { get; set; }
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool ScalingFactorSpecified { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         [System.ComponentModel.DefaultValueAttribute(true)]
         public bool DisplayLabel { get; set; } = true;
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         [System.ComponentModel.DefaultValueAttribute(true)]
         public bool DisplayValue { get; set; } = true;
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         [System.ComponentModel.DefaultValueAttribute(true)]
         public bool DisplayUnit { get; set; } = true;
     }

@@ -9,10 +9,8 @@ namespace Fdi.Ui.DataModel {
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://fdi.org/2010/client")]
     public partial class PluginT : LabelHelpT {
         
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public string Identifier { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public bool Visibility { get; set; }
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]

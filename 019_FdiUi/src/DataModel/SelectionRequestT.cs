@@ -11,7 +11,6 @@ namespace Fdi.Ui.DataModel {
         
         public string Prompt { get; set; }
 
-        [System.Xml.Serialization.XmlElementAttribute("Option")]
-        public string[] Option { get; set; }
+        public OptionListT OptionList { get; set; }
     }
 }

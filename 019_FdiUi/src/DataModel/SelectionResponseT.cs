@@ -9,7 +9,6 @@ namespace Fdi.Ui.DataModel {
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://fdi.org/2010/client")]
     public partial class SelectionResponseT {
         
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public ulong SelectedOption { get; set; }
     }
 }

@@ -3,13 +3,14 @@ namespace Fdi.Ui.DataModel {
     
     
     /// <summary>
-    /// The string type of an input value. (UID schema type StringT, Client_UID_schema.xsd)
+    /// The string type of an input value and its length. (UID schema type StringT, Client_UID_schema.xsd)
     /// </summary>
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://fdi.org/2010/client")]
     public partial class StringT {
         
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public StringDataT DataType { get; set; }
+
+        public uint Length { get; set; }
     }
 }

@@ -11,7 +11,6 @@ namespace Fdi.Ui.DataModel {
         
         public StringOptionListT Options { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public StringDataT DataType { get; set; }
     }
 }

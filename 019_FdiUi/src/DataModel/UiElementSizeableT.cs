@@ -9,16 +9,13 @@ namespace Fdi.Ui.DataModel {
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://fdi.org/2010/client")]
     public partial class UiElementSizeableT : UiElementT {
         
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public string NodePath { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public SizeT Height { get; set; }
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool HeightSpecified { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public SizeT Width { get; set; }
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]

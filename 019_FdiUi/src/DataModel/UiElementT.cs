@@ -9,7 +9,6 @@ namespace Fdi.Ui.DataModel {
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://fdi.org/2010/client")]
     public partial class UiElementT : LabelHelpT {
         
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public bool Visibility { get; set; }
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]

@@ -16,7 +16,6 @@ namespace Fdi.Ui.DataModel {
         [System.Xml.Serialization.XmlElementAttribute("String", typeof(StringTemplateT))]
         public object Item { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public int UiTemplateSize { get; set; }
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]

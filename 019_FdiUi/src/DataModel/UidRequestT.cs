@@ -9,9 +9,8 @@ namespace Fdi.Ui.DataModel {
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://fdi.org/2010/client")]
     public partial class UidRequestT {
         
-        public ButtonListT ButtonList { get; set; }
-
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public string UidRef { get; set; }
+
+        public ButtonListT ButtonList { get; set; }
     }
 }

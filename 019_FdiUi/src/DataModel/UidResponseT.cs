@@ -9,7 +9,6 @@ namespace Fdi.Ui.DataModel {
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://fdi.org/2010/client")]
     public partial class UidResponseT {
         
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public ulong SelectedButton { get; set; }
     }
 }

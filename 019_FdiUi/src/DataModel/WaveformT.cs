@@ -25,26 +25,20 @@ namespace Fdi.Ui.DataModel {
 
         public ActionListT RefreshActionList { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public string Name { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public bool Emphasis { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public string LineColor { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public LineTypeT LineType { get; set; }
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool LineTypeSpecified { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         [System.ComponentModel.DefaultValueAttribute(HandlingT.rw)]
         public HandlingT Handling { get; set; } = HandlingT.rw;
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public bool Visibility { get; set; }
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]

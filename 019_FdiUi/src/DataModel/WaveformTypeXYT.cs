@@ -13,7 +13,6 @@ namespace Fdi.Ui.DataModel {
 
         public WaveformValuesT Yvalues { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public string NumberOfPoints { get; set; }
     }
 }

@@ -12,7 +12,6 @@ namespace Fdi.Ui.DataModel {
         [System.Xml.Serialization.XmlArrayItemAttribute("WaveformVectorElement", IsNullable=false)]
         public WaveformVectorElementT[] WaveformVectorElementList { get; set; }
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public string DataArrayNodePath { get; set; }
     }
 }

@@ -9,11 +9,9 @@ namespace Fdi.Ui.DataModel {
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://fdi.org/2010/client")]
     public partial class WaveformVectorElementT {
         
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         [System.ComponentModel.DefaultValueAttribute(HandlingT.rw)]
         public HandlingT Handling { get; set; } = HandlingT.rw;
 
-        [System.Xml.Serialization.XmlAttributeAttribute()]
         public double ScalingFactor { get; set; }
 
         [System.Xml.Serialization.XmlIgnoreAttribute()]

@@ -116,7 +116,7 @@ namespace Fdi.Ui.ViewModel.PendingAction
 			: base(pendingActionViewModel.RendererState)
 		{
 			Prompt = selectionRequest.Prompt;
-			Options = selectionRequest.Option ?? new string[0];
+			Options = selectionRequest.OptionList?.Option?.Select(option => option?.Label).ToArray() ?? new string[0];
 			Buttons = new[]
 			{
 				new ButtonViewModel(pendingActionViewModel.AbortText, pendingActionViewModel.AbortCommand),

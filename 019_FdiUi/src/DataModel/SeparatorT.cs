@@ -3,11 +3,11 @@ namespace Fdi.Ui.DataModel {
     
     
     /// <summary>
-    /// A button of a menu shown by a running action. (UID schema type ButtonT, Client_UID_schema.xsd)
+    /// A separator between layout items. (UID schema type SeparatorT, Client_UID_schema.xsd)
     /// </summary>
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://fdi.org/2010/client")]
-    public partial class ButtonT : LabelT {
+    public partial class SeparatorT {
         
     }
 }
