@@ -61,7 +61,7 @@ namespace Fdi.Ui.ViewModel.Chart
 
         public Visibility Visibility => IsVisible ? Visibility.Visible : Visibility.Collapsed;
 
-        public GaugeColorEddType EnumEddType => GaugeColorEddType.OneGaugeColorbandSequence;
+        public GaugeColorEddType EnumEddType => LayoutSettings.EnumEddType;
 
         public ChartTypeT Type => _chart.Type;
 
