@@ -104,13 +104,9 @@ namespace Fdi.Ui.ViewModel.Layout
 		/// </summary>
 		public void ActivateMenu(Action<bool> continuation)
 		{
-			if (_isActive)
-			{
-				continuation(true);
-				return;
-			}
-
-			if (!_runActionsOnActivation)
+			// A table already in use (e.g. the table of a window, whose init actions the window
+			// has run) only becomes active.
+			if (_isActive || !_runActionsOnActivation || InitializationState == InitializationState.InitializationSucceeded)
 			{
 				_isActive = true;
 				continuation(true);
@@ -136,7 +132,7 @@ namespace Fdi.Ui.ViewModel.Layout
 
 			_isActive = false;
 			ClearChildren();
-			if (_runActionsOnActivation)
+			if (_runActionsOnActivation && InitializationState == InitializationState.InitializationSucceeded)
 			{
 				UninitializeUsage(() => { });
 			}
@@ -239,16 +235,18 @@ namespace Fdi.Ui.ViewModel.Layout
 				return;
 			}
 			_disposed = true;
+			_isActive = false;
 
 			ClearChildren();
-			if (_isActive && _runActionsOnActivation && InitializationState == InitializationState.InitializationSucceeded)
+			// As for other menus: a table in use runs its exit actions before it is released.
+			if (InitializationState == InitializationState.InitializationSucceeded)
 			{
-				_isActive = false;
 				UninitializeUsage(() => base.Dispose(disposing));
-				return;
 			}
-
-			base.Dispose(disposing);
+			else
+			{
+				base.Dispose(disposing);
+			}
 		}
 	}
 }
