@@ -150,3 +150,64 @@ public class ActionRequestXmlTests
         Assert.Equal(1.5f, inputValue.InitialValue.Item);
     }
 }
+
+public class LayoutRoundTripTests
+{
+    private static VariantT Variant(object item, FdiVariantType type) => new VariantT { Item = item, ItemElementName = type };
+
+    [Fact]
+    public void ChartsGraphsGridsAndPluginsAreWrittenAsTheSchemaDescribesThemAndReadBack()
+    {
+        var values = new WaveformValuesT { DataArrayNodePath = "/g/y", WaveformVectorElementList = new[] { new WaveformVectorElementT { ScalingFactor = 2, ScalingFactorSpecified = true }, new WaveformVectorElementT { Handling = HandlingT.ro } } };
+        var layout = new UidLayoutInformation
+        {
+            Item = new MenuT
+            {
+                Label = "Root", NodePath = "/root", Style = MenuStyleT.Page, StyleSpecified = true, Access = AccessT.OFFLINE, AccessSpecified = true,
+                InitActionList = new ActionListT { Action = new[] { new ActionT { Name = "init", Class = ActionClassT.DIAGNOSTIC | ActionClassT.SERVICE, ClassSpecified = true } } },
+                ItemList = new object[]
+                {
+                    new ChartT
+                    {
+                        NodePath = "/c", Type = ChartTypeT.Strip, CycleTime = 500, CycleTimeSpecified = true, Width = SizeT.LARGE, WidthSpecified = true,
+                        AxisList = new AxisListT { Axis = new[] { new AxisT { Name = "a", Unit = "bar", Scaling = ScalingT.Logarithmic, MinimumValue = Variant(1.0, FdiVariantType.Double), DisplayedRange = new DisplayedRangeT { NodePathViewMinimum = "/min" } } } },
+                        SourceList = new ChartSourceListT { Source = new[] { new ChartSourceT { Name = "s", LineType = LineTypeT.HighLimit, LineTypeSpecified = true, VerticalAxis = new AxisReferenceT { AxisRef = "a" }, Parameter = new[] { new ParameterT { NodePath = "/p" } } } } },
+                    },
+                    new SeparatorT(),
+                    new GraphT
+                    {
+                        NodePath = "/g",
+                        WaveformList = new WaveformListT { Waveform = new[]
+                        {
+                            new WaveformT { Name = "xy", WaveformType = new WaveformTypeXYT { Xvalues = values, Yvalues = values, NumberOfPoints = "2" }, KeyPointList = new KeyPointListT { Xvalues = values, Yvalues = values } },
+                            new WaveformT { Name = "yt", WaveformType = new WaveformTypeYTT { Xinitial = Variant("0", FdiVariantType.Integer), Xincrement = Variant(0.5f, FdiVariantType.Float), Yvalues = values } },
+                        } },
+                    },
+                    new GridT { NodePath = "/grid", Orientation = OrientationT.Vertical, VectorList = new VectorListT { Vector = new[] { new VectorT { Heading = "h", Items = new VectorItemsT { Items = new object[] { new ParameterT { NodePath = "/v" }, Variant(new System.DateTime(2020, 1, 2), FdiVariantType.Date) } } } } } },
+                    new PluginT { Identifier = "6d4f1a3c-0000-4000-8000-000000000001", Label = "UIP" },
+                    new ColumnBreakT(),
+                },
+            },
+        };
+
+        var xml = UidXmlSerializer.Serialize(layout);
+        var trace = new RecordingTrace();
+        var readBack = UidXmlSerializer.Deserialize(xml, true, trace);
+
+        Assert.Empty(trace.Errors);
+        var menu = (MenuT)readBack.Item;
+        Assert.Equal(ActionClassT.DIAGNOSTIC | ActionClassT.SERVICE, menu.InitActionList.Action.Single().Class);
+        Assert.Equal(new[] { typeof(ChartT), typeof(SeparatorT), typeof(GraphT), typeof(GridT), typeof(PluginT), typeof(ColumnBreakT) }, menu.ItemList.Select(i => i.GetType()));
+        var chart = (ChartT)menu.ItemList[0];
+        Assert.Equal(500u, chart.CycleTime);
+        Assert.Equal("a", chart.SourceList.Source.Single().VerticalAxis.AxisRef);
+        var graph = (GraphT)menu.ItemList[2];
+        var xy = Assert.IsType<WaveformTypeXYT>(graph.WaveformList.Waveform[0].WaveformType);
+        Assert.Equal(2, xy.Yvalues.WaveformVectorElementList.Length);
+        Assert.Equal(HandlingT.ro, xy.Yvalues.WaveformVectorElementList[1].Handling);
+        Assert.Equal(0.5f, Assert.IsType<WaveformTypeYTT>(graph.WaveformList.Waveform[1].WaveformType).Xincrement.Item);
+        var gridItems = ((GridT)menu.ItemList[3]).VectorList.Vector.Single().Items.Items;
+        Assert.IsType<ParameterT>(gridItems[0]);
+        Assert.Equal(FdiVariantType.Date, Assert.IsType<VariantT>(gridItems[1]).ItemElementName);
+    }
+}
