@@ -9,7 +9,7 @@ namespace Fdi.Ui.DataModel {
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://fdi.org/2010/client")]
     public partial class ImageLinkT {
         
-        [System.Xml.Serialization.XmlElementAttribute("MenuReference", typeof(MenuReferenceT))]
+        [System.Xml.Serialization.XmlElementAttribute("Menu", typeof(MenuReferenceT))]
         [System.Xml.Serialization.XmlElementAttribute("Action", typeof(ActionT))]
         [System.Xml.Serialization.XmlElementAttribute("Plugin", typeof(PluginT))]
         public object Item { get; set; }
