@@ -204,16 +204,15 @@ namespace Fdi.Ui.ViewModel.PendingAction
 
 		internal void SetInitialValue(VariantT initialValue)
 		{
-			if (initialValue?.Item != null
-				&& Formatter.TryParseXmlStringToValue(Convert.ToString(initialValue.Item, CultureInfo.InvariantCulture), initialValue.ItemElementName, out object value)
-				&& value != null)
+			// Typed items (numbers, dates) are taken as they are; texts (integers, durations)
+			// are parsed in their XML notation.
+			object value = initialValue?.Item;
+			if (value is string text && !Formatter.TryParseXmlStringToValue(text, initialValue.ItemElementName, out value))
 			{
-				Value = Format(value);
+				value = null;
 			}
-			else
-			{
-				Value = string.Empty;
-			}
+
+			Value = value == null ? string.Empty : Format(value);
 		}
 
 		internal override VariantT GetInputValue()
