@@ -182,12 +182,8 @@ namespace Fdi.Ui.ViewModel.Layout
 			switch (newItem)
 			{
 				case ParameterT parameter:
-					var parameterViewModel = ParameterViewModelBase.CreateParameterViewModel(_rendererState, DeviceContext, parameter, this, false);
-					if (parameterViewModel != null)
-					{
-						RegisterChangeState(parameterViewModel);
-					}
-					return parameterViewModel;
+					// The parameter registers its change state with this table itself.
+					return ParameterViewModelBase.CreateParameterViewModel(_rendererState, DeviceContext, parameter, this, false);
 				case MenuReferenceT menuReference:
 					return new TableViewModel(_rendererState, DeviceContext, this, tableContext, menuReference);
 				case MenuT menu:
@@ -213,10 +209,6 @@ namespace Fdi.Ui.ViewModel.Layout
 				return;
 			}
 
-			if (viewModel is IItemWithChangeState itemWithChangeState)
-			{
-				UnregisterChangeState(itemWithChangeState);
-			}
 			DisposeObject(viewModel);
 		}
 
