@@ -20,6 +20,13 @@ namespace Fdi.Ui.Presentation
         ///     - properties the user has changed
         ///     - uninitialzing a menu.
         /// </summary>
-        ImplicitAction
+        ImplicitAction,
+
+        /// <summary>
+        /// The name the DTM's window factory uses for <see cref="ImplicitAction"/>: actions the
+        /// framework runs by itself (such as exit actions while a window closes) are not cancelled
+        /// like the user's own.
+        /// </summary>
+        Read = ImplicitAction,
     }
 }
