@@ -50,7 +50,7 @@ namespace ZenbeFen.FdiDtm.Data
                     {
                         // The en-US row is always fetched alongside the requested culture so the
                         // localizer has its fallback in the same round trip.
-                        Condition = " AND (t.Culture = @Language OR t.Culture = \"en-US\")";
+                        Condition = " AND (t.Culture = @Language OR t.Culture = 'en-US')";
                         Obj = new { Key = key, Language = language };
                     }
                     var Sql = string.Format(@"
