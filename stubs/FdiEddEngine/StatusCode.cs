@@ -5,5 +5,8 @@ namespace Fdi.DeviceModelServices.Managed
     public enum StatusCode
     {
         Good = 0,
+        Failed,
+        ErrorGeneral,
+        UnspecificError,
     }
 }

@@ -9,6 +9,7 @@ namespace ZenbeFen.FdiDtm.ProtocolSupport.Extensions
     using Fdi.DeviceModelServices.Managed.Communication;
     using Fdt.Communication;
     using CommunicationError = Fdi.DeviceModelServices.Managed.Communication.CommunicationError;
+    using CommunicationProtocol = Fdi.DeviceModelServices.Managed.Communication.CommunicationProtocol;
     using CommunicationErrors = Fdi.DeviceModelServices.Managed.Communication.CommunicationErrors;
     using TransactionRequest = Fdt.Communication.TransactionRequest;
     using TransactionResponse = Fdt.Communication.TransactionResponse;
