@@ -1,3 +1,4 @@
+using Fdt;
 using Fdt.Communication;
 using Fdt.Communication.Hart;
 using Fdt.Dtm.Network;

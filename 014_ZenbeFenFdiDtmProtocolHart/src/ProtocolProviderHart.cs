@@ -541,8 +541,8 @@ namespace ZenbeFen.FdiDtm.ProtocolHart
                 CommunicationProfile commProfile = communicationInterface.Name.ToCommunicationProfile();
                 switch (commProfile)
                 {
-                    case CommunicationProfile.Fsk:
-                    case CommunicationProfile.Wireless:
+                    case CommunicationProfile.hart_fsk:
+                    case CommunicationProfile.hart_wirelesshart:
                         {
                             // A duplicate FSK or Wireless entry is logged and dropped, so each bus
                             // category is added once.
@@ -559,10 +559,10 @@ namespace ZenbeFen.FdiDtm.ProtocolHart
                         break;
                     // These profiles are only logged. Any unknown interface name throws, and that
                     // aborts the whole list.
-                    case CommunicationProfile.Ip:
-                    case CommunicationProfile.Rs485:
-                    case CommunicationProfile.Infrared:
-                    case CommunicationProfile.PhysicalLayerByPass:
+                    case CommunicationProfile.hart_ip:
+                    case CommunicationProfile.hart_rs485:
+                    case CommunicationProfile.hart_ir:
+                    case CommunicationProfile.hart_psk:
                         {
                             //Profiles not supported -> Warning log output.
                             Logger.LogWarning(this, "Fdi.CommunicationProfiles - hart_ip or hart_rs_485 or hart_ir or hart_psk are not supported.");
@@ -575,7 +575,7 @@ namespace ZenbeFen.FdiDtm.ProtocolHart
                 }
             }
 
-            busCategories.Protocol = CommunicationProtocol.Hart;
+            busCategories.Protocol = CommunicationProtocol.HART;
 
             if (!commProfiles.Any())
             {
@@ -716,20 +716,20 @@ namespace ZenbeFen.FdiDtm.ProtocolHart
 
                 switch (communicationProfile)
                 {
-                    case CommunicationProfile.Fsk:
+                    case CommunicationProfile.hart_fsk:
                         {
                             busCategory = HartFskInfo.CreateBusCategory();
                         }
                         break;
-                    case CommunicationProfile.Wireless:
+                    case CommunicationProfile.hart_wirelesshart:
                         {
                             busCategory = HartWirelessInfo.CreateBusCategory();
                         }
                         break;
-                    case CommunicationProfile.Ip:
-                    case CommunicationProfile.Rs485:
-                    case CommunicationProfile.Infrared:
-                    case CommunicationProfile.PhysicalLayerByPass:
+                    case CommunicationProfile.hart_ip:
+                    case CommunicationProfile.hart_rs485:
+                    case CommunicationProfile.hart_ir:
+                    case CommunicationProfile.hart_psk:
                         break;
                     default:
                         {

@@ -306,7 +306,7 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus
             // Only PA devices are read online, and only the manufacturer ID taken from that read
             // is reported. For DP the expected values from the device type GUID are reported
             // unchanged, so the type check always sees the expected manufacturer.
-            if (GetCommunicationProfile() == CommunicationProfile.ProfibusPa)
+            if (GetCommunicationProfile() == CommunicationProfile.profibus_pa)
             {
                 var paDevice = new PaDevice(Env, IoC.GetInstance<ICommunicationProvider>());
 
@@ -502,7 +502,7 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus
 
         private CommunicationProfile GetCommunicationProfile()
         {
-            var communicationProfile = CommunicationProfile.ProfibusDp;
+            var communicationProfile = CommunicationProfile.profibus_dp;
 
             // Defaults to DP when there is no active device type or the database lists no
             // communication interface.
@@ -582,8 +582,8 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus
 
                 switch (communicationProfile)
                 {
-                    case CommunicationProfile.ProfibusDp:
-                    case CommunicationProfile.ProfibusPa:
+                    case CommunicationProfile.profibus_dp:
+                    case CommunicationProfile.profibus_pa:
                         // this is what we support
                         break;
                     default:
@@ -691,11 +691,11 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus
 
             switch (communicationProfile)
             {
-                case CommunicationProfile.ProfibusDp:
+                case CommunicationProfile.profibus_dp:
                     var deviceIdentInfoDp = new ProfibusIdentInfoDp();
                     profibusDeviceIdentInfo = CreateProfibusDeviceIdentInfo(protocolId, manufacturerId, deviceTypeId, deviceIdentInfoDp);
                     break;
-                case CommunicationProfile.ProfibusPa:
+                case CommunicationProfile.profibus_pa:
                     var deviceIdentInfoPa = new ProfibusIdentInfoPa(
                         DeviceIdentValueAny.String,
                         DeviceIdentValueAny.String,
@@ -708,7 +708,7 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus
                     profibusDeviceIdentInfo = CreateProfibusDeviceIdentInfo(protocolId, manufacturerId, deviceTypeId, deviceIdentInfoPa);
                     break;
                 default:
-                    throw new ArgumentOutOfRangeException($"Expected {CommunicationProfile.ProfibusPa} or {CommunicationProfile.ProfibusDp}." +
+                    throw new ArgumentOutOfRangeException($"Expected {CommunicationProfile.profibus_pa} or {CommunicationProfile.profibus_dp}." +
                         $" Was {communicationProfile}.");
             }
 

@@ -220,7 +220,7 @@ namespace ZenbeFen.FdiDtm.ProtocolProfinet
         {
             foreach (var communicationInterface in communicationInterfaces)
             {
-                if (communicationInterface.Name.ToCommunicationProfile() != CommunicationProfile.ProfinetIO)
+                if (communicationInterface.Name.ToCommunicationProfile() != CommunicationProfile.profinet_io)
                 {
                     throw new ArgumentOutOfRangeException($"CommunicationProfile '{communicationInterface.Name}' not supported.");
                 }
@@ -258,13 +258,13 @@ namespace ZenbeFen.FdiDtm.ProtocolProfinet
         private ProtocolDeviceIdentInfo NewDeviceIdentInfo(int manufacturerId, int deviceTypeId, IEnumerable<DbDeviceRevision> deviceRevisions, CommunicationProfile communicationProfile)
         {
             PnDeviceIdentInfo result;
-            if (communicationProfile == CommunicationProfile.ProfinetIO)
+            if (communicationProfile == CommunicationProfile.profinet_io)
             {
                 result = CreatePnDeviceIdentInfo(manufacturerId, deviceTypeId, deviceRevisions);
             }
             else
             {
-                throw new ArgumentOutOfRangeException($"Expected {CommunicationProfile.ProfinetIO}. Was {communicationProfile}.");
+                throw new ArgumentOutOfRangeException($"Expected {CommunicationProfile.profinet_io}. Was {communicationProfile}.");
             }
 
             return result;

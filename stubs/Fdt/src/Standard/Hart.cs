@@ -1,24 +1,10 @@
 // Stands in for: FDT 2 .NET standard, the HART protocol annex (Fdt.Hart, Fdt.Dtm.Network.Hart, Fdt.Communication.Hart,
 // Fdt.Datatypes.Hart): protocol identifiers, addresses, network data, transactions, scan and identification data.
-// The protocol identifiers here are this stand-in's own values, made from the protocol names.
+// The protocol identifiers are the ones the DTM parts name (028 ProtocolSupportExtensions).
 namespace Fdt.Hart
 {
     using System;
-    using System.Security.Cryptography;
-    using System.Text;
     using Fdt.Dtm.Network;
-
-    internal static class ProtocolIds
-    {
-        /// <summary>A fixed identifier derived from <paramref name="name"/>.</summary>
-        internal static Guid FromName(string name)
-        {
-            using (var md5 = MD5.Create())
-            {
-                return new Guid(md5.ComputeHash(Encoding.UTF8.GetBytes("Fdt protocol " + name)));
-            }
-        }
-    }
 
     public static class HartInfo
     {
@@ -27,39 +13,39 @@ namespace Fdt.Hart
 
     public static class HartBasicInfo
     {
-        public static readonly Guid ProtocolId = ProtocolIds.FromName("HART");
+        public static readonly Guid ProtocolId = new Guid("036D1498-387B-11D4-86E1-00E0987270B9");
 
-        public static BusCategory CreateBusCategory(BusCategory.CategoryType categoryType) => new BusCategory(ProtocolId, "HART", categoryType);
+        public static BusCategory CreateBusCategory(BusCategory.CategoryType categoryType = BusCategory.CategoryType.Device) => new BusCategory(ProtocolId, "HART", categoryType);
     }
     public static class HartFskInfo
     {
-        public static readonly Guid ProtocolId = ProtocolIds.FromName("HART FSK");
+        public static readonly Guid ProtocolId = new Guid("98503B8F-0FFB-4EB7-BB67-F4D6BD16DB8D");
 
-        public static BusCategory CreateBusCategory(BusCategory.CategoryType categoryType) => new BusCategory(ProtocolId, "HART FSK", categoryType);
+        public static BusCategory CreateBusCategory(BusCategory.CategoryType categoryType = BusCategory.CategoryType.Device) => new BusCategory(ProtocolId, "HART FSK", categoryType);
     }
     public static class HartWirelessInfo
     {
-        public static readonly Guid ProtocolId = ProtocolIds.FromName("HART Wireless");
+        public static readonly Guid ProtocolId = new Guid("74D29D22-F752-40EF-A747-ACA72C791155");
 
-        public static BusCategory CreateBusCategory(BusCategory.CategoryType categoryType) => new BusCategory(ProtocolId, "HART Wireless", categoryType);
+        public static BusCategory CreateBusCategory(BusCategory.CategoryType categoryType = BusCategory.CategoryType.Device) => new BusCategory(ProtocolId, "HART Wireless", categoryType);
     }
     public static class HartRs485Info
     {
-        public static readonly Guid ProtocolId = ProtocolIds.FromName("HART RS485");
+        public static readonly Guid ProtocolId = new Guid("58001A08-C178-4A59-A76B-9EF9111CB83D");
 
-        public static BusCategory CreateBusCategory(BusCategory.CategoryType categoryType) => new BusCategory(ProtocolId, "HART RS485", categoryType);
+        public static BusCategory CreateBusCategory(BusCategory.CategoryType categoryType = BusCategory.CategoryType.Device) => new BusCategory(ProtocolId, "HART RS485", categoryType);
     }
     public static class HartInfraredInfo
     {
-        public static readonly Guid ProtocolId = ProtocolIds.FromName("HART Infrared");
+        public static readonly Guid ProtocolId = new Guid("EF708CB7-A2A1-42AF-890C-15CEB680CC12");
 
-        public static BusCategory CreateBusCategory(BusCategory.CategoryType categoryType) => new BusCategory(ProtocolId, "HART Infrared", categoryType);
+        public static BusCategory CreateBusCategory(BusCategory.CategoryType categoryType = BusCategory.CategoryType.Device) => new BusCategory(ProtocolId, "HART Infrared", categoryType);
     }
     public static class HartIpInfo
     {
-        public static readonly Guid ProtocolId = ProtocolIds.FromName("HART IP");
+        public static readonly Guid ProtocolId = new Guid("D122D172-F0C7-4B03-965B-512CD4C0871E");
 
-        public static BusCategory CreateBusCategory(BusCategory.CategoryType categoryType) => new BusCategory(ProtocolId, "HART IP", categoryType);
+        public static BusCategory CreateBusCategory(BusCategory.CategoryType categoryType = BusCategory.CategoryType.Device) => new BusCategory(ProtocolId, "HART IP", categoryType);
     }
 }
 

@@ -1,13 +1,13 @@
 // Stands in for: FDT 2 .NET standard, the PROFIBUS protocol annex (Fdt.Profibus, Fdt.Dtm.Network.Profibus,
 // Fdt.Communication.Profibus, Fdt.Datatypes.Profibus, Fdt.Dtm.Profibus, Fdt.Dtm.IO.Profibus): protocol identifier, DP/V1
-// transactions, addresses, network data, scan and identification data. The protocol identifier is this stand-in's own.
+// transactions, addresses, network data, scan and identification data. The protocol identifier is the one the DTM parts name.
 namespace Fdt.Profibus
 {
     using System;
 
     public static class ProfibusDpv1Info
     {
-        public static readonly Guid ProtocolId = Fdt.Hart.ProtocolIds.FromName("PROFIBUS DP/V1");
+        public static readonly Guid ProtocolId = new Guid("036D1499-387B-11D4-86E1-00E0987270B9");
     }
 }
 

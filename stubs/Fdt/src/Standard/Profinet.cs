@@ -1,13 +1,13 @@
 // Stands in for: FDT 2 .NET standard, the PROFINET protocol annex (Fdt.Profinet, Fdt.Dtm.Network.Profinet,
 // Fdt.Communication.Profinet, Fdt.Dtm.Profinet, Fdt.Datatypes.Profinet): protocol identifier, record transactions,
-// addresses, network data, scan and identification data. The protocol identifier is this stand-in's own.
+// addresses, network data, scan and identification data. The protocol identifier is the one the DTM parts name.
 namespace Fdt.Profinet
 {
     using System;
 
     public static class ProfinetInfo
     {
-        public static readonly Guid ProtocolId = Fdt.Hart.ProtocolIds.FromName("PROFINET IO");
+        public static readonly Guid ProtocolId = new Guid("DFC98364-DAB8-493B-BB92-23B3F92FEBCD");
         public const string ProtocolName = "PROFINET IO";
     }
 }
