@@ -20,10 +20,10 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus
     /// </summary>
     internal sealed class DtmNetworkDataProfibus : DtmNetworkDataProfi
     {
-        private readonly Gsd.GsdDocument _GsdDocument;
+        private readonly Gsd.Parser.GsdDocument _GsdDocument;
 
         private readonly ProcessDataManager _ProcessDataManager;
-        public DtmNetworkDataProfibus(IDtmLogger logger, Guid dtmSystemTag, IEnumerable<BusCategory> supportedBusCategories, Gsd.GsdDocument gsdDocument, IProcessDataManager processDataManager)
+        public DtmNetworkDataProfibus(IDtmLogger logger, Guid dtmSystemTag, IEnumerable<BusCategory> supportedBusCategories, Gsd.Parser.GsdDocument gsdDocument, IProcessDataManager processDataManager)
             : base(logger, dtmSystemTag, supportedBusCategories, ProfibusDpv1Info.ProtocolId)
         {
             // No network data exists until GetNetworkDataInfo builds it from the GSD or the host
@@ -160,7 +160,7 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus
         {
             return new Document(_GsdDocument.DeviceDescriptionReference, "GSD file", Document.DocumentClassification.External, "gsd");
         }
-        private FdtNetwork.NetworkData<ProfibusNetworkData> CreateNetworkDataFromGsd(Gsd.GsdDocument gsdDocument)
+        private FdtNetwork.NetworkData<ProfibusNetworkData> CreateNetworkDataFromGsd(Gsd.Parser.GsdDocument gsdDocument)
         {
             // DPV1 is enabled in the parameter data as soon as the device supports class 1
             // read/write or any one of the alarm types.
@@ -266,12 +266,12 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus
             profibusNetworkData.CurrentOutputLen = _ProcessDataManager.CurrentOutputLen;
         }
 
-        private byte[] CalculateExtUsrPrmData(List<Gsd.IExtUserParamData> prmDataInfos)
+        private byte[] CalculateExtUsrPrmData(List<Gsd.Parser.IExtUserParamData> prmDataInfos)
         {
             // Keyed by offset, so when two constant fragments share an offset the later one in the
             // collection replaces the earlier; fragments of other types are ignored.
             Dictionary<int, byte[]> fixedPrmFragments = new Dictionary<int, byte[]>();
-            foreach (var element in prmDataInfos.OfType<Gsd.ExtUserParamDataConst>())
+            foreach (var element in prmDataInfos.OfType<Gsd.Parser.ExtUserParamDataConst>())
             {
                 fixedPrmFragments[element.Offset] = element.Data;
             }

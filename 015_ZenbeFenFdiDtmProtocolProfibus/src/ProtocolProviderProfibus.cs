@@ -138,7 +138,7 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus
                 // several times. Only a time-out retries, and only while currentRetryIndex is
                 // below NumberOfRetries. Null responses or null error information count as
                 // finished.
-                if (response?.ErrorInformation?.Error == CommunicationErrors.TimeOut && currentRetryIndex < NumberOfRetries)
+                if (response?.ErrorInformation?.Error == CommunicationErrors.Timeout && currentRetryIndex < NumberOfRetries)
                 {
                     onRetry();
                 }
@@ -593,7 +593,7 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus
 
             var busCategoryList = new BusCategoryList()
             {
-                Protocol = CommunicationProtocol.Pdv0
+                Protocol = CommunicationProtocol.Profibus
             };
             busCategoryList.Add(BusCategoryProfibusDpv1);
             return busCategoryList;

@@ -23,7 +23,7 @@ namespace ZenbeFen.FdiDtm.ProtocolSupport
         [DataMember]
         public bool? IsMatch { get; set; }
 
-        public IdentCheckDetail(string identValueHeader, string identValueDtm, string identValueDevice, bool? isMatch)
+        public IdentCheckDetail(string identValueHeader, string identValueDtm, string identValueDevice, bool? isMatch = null)
         {
             IdentValueHeader = identValueHeader;
             IdentValueDtm = identValueDtm;

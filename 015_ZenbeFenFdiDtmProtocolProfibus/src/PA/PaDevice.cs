@@ -126,7 +126,7 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus.PA
 
                    // Reading stops once the slot correlation is read; earlier states chain another
                    // transaction from inside this callback.
-                   if (directoryObjectReader.CurrentState >= DirectoryObjectReader.ReaderState.SlotsCorrelationIsRead)
+                   if (directoryObjectReader.CurrentState >= DirectoryObjectReader.State.Finished)
                    {
                        // The directory object is stored before completion, so
                        // EnqueueReadManufacturerId can rely on it once this operation has

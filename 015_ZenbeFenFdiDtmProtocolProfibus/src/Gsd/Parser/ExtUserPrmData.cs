@@ -216,7 +216,7 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus.Gsd.Parser
             var extParam = new GsdExtParam<T>
             {
                 ParamType = gsdTypeEnum,
-                DefaultValue = Parser.ParsePropertyValue<T>(lineSplit[1]),
+                DefaultValue = (T)Parser.ParsePropertyValue<T>(lineSplit[1]),
                 Range = range
             };
 
@@ -242,8 +242,8 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus.Gsd.Parser
                 {
                     range = new GsdRange<T>
                     {
-                        MinValue = Parser.ParsePropertyValue<T>(line.Substring(0, dashIndexSecond)), 
-                        MaxValue = Parser.ParsePropertyValue<T>(line.Substring(dashIndexSecond+1))
+                        MinValue = (T)Parser.ParsePropertyValue<T>(line.Substring(0, dashIndexSecond)), 
+                        MaxValue = (T)Parser.ParsePropertyValue<T>(line.Substring(dashIndexSecond+1))
                     };
                 }
                 // regular "-" (for example 0-10)
@@ -252,15 +252,15 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus.Gsd.Parser
                     var splitRange = line.Split('-');
                     range = new GsdRange<T>
                     {
-                        MinValue = Parser.ParsePropertyValue<T>(splitRange[0].Trim()), 
-                        MaxValue = Parser.ParsePropertyValue<T>(splitRange[1].Trim())
+                        MinValue = (T)Parser.ParsePropertyValue<T>(splitRange[0].Trim()), 
+                        MaxValue = (T)Parser.ParsePropertyValue<T>(splitRange[1].Trim())
                     };
                 }
             }
             else
             {
                 // A single value without commas becomes a set of one entry.
-                allowedValues = line.Split(',').Select(v => Parser.ParsePropertyValue<T>(v.Trim())).ToList();
+                allowedValues = line.Split(',').Select(v => (T)Parser.ParsePropertyValue<T>(v.Trim())).ToList();
             }
         }
     }

@@ -106,6 +106,7 @@ namespace Fdt.Communication
         ContinueWithDeviceTypeMismatch,
         Abort,
         Match,
+        NoMatch,
         Yes,
         YesMinorDifferences,
         No,

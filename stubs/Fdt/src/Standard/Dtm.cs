@@ -196,6 +196,22 @@ namespace Fdt.Dtm
     public abstract class DeviceScanInfo : FdtDatatype<DeviceScanInfo>
     {
         [DataMember] public Guid ProtocolId { get; set; }
+
+        /// <summary>The manufacturer id the scan read (from the protocol-specific scan info), or null.</summary>
+        public object ManufacturerId
+        {
+            get
+            {
+                switch (GetProtocolSpecificScanInfo())
+                {
+                    case Fdt.Datatypes.Hart.HartDeviceScanInfo hart: return hart.ManufacturerIdentificationCode;
+                    case Fdt.Dtm.Profibus.ProfibusDeviceScanInfo profibus: return profibus.ManufacturerId;
+                    default: return null;
+                }
+            }
+        }
+
+        protected virtual object GetProtocolSpecificScanInfo() => null;
     }
 
     [DataContract]
@@ -207,6 +223,8 @@ namespace Fdt.Dtm
         }
 
         [DataMember] public T ProtocolSpecificScanInfo { get; set; }
+
+        protected override object GetProtocolSpecificScanInfo() => ProtocolSpecificScanInfo;
     }
 
     public enum MatchLevel
@@ -400,6 +418,7 @@ namespace Fdt.Dtm
             UserManual,
             Certificate,
             Other,
+            External,
         }
 
         public Document(Uri reference, string label, DocumentClassification classification, string description)

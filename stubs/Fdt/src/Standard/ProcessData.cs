@@ -35,16 +35,31 @@ namespace Fdt.Dtm.IO
     [DataContract]
     public class ProcessDataInfo : FdtDatatype<ProcessDataInfo>
     {
+        [DataMember] public FdtList<ProcessDataItem> ProcessDataItems { get; set; }
     }
 
     [DataContract]
-    public class IOSignalInfo : FdtDatatype<IOSignalInfo>
+    [KnownType(typeof(IOSignalInfo))]
+    public class ProcessDataItem : FdtDatatype<ProcessDataItem>
     {
+        [DataMember] public string Id { get; set; }
+    }
+
+    /// <summary>One IO signal of a device: its id, texts, direction and the frame application's tag and lock.</summary>
+    [DataContract]
+    public class IOSignalInfo : ProcessDataItem
+    {
+        [DataMember] public string Descriptor { get; set; }
+        [DataMember] public string Label { get; set; }
+        [DataMember] public SignalType SignalType { get; set; }
+        [DataMember] public bool IsLocked { get; set; }
+        [DataMember] public string FrameApplicationTag { get; set; }
     }
 
     [DataContract]
     public class IOSignalInfo<T> : IOSignalInfo
     {
+        [DataMember] public T ProtocolSpecificInfo { get; set; }
     }
 
     public enum SignalType

@@ -30,10 +30,67 @@ namespace Fdt.Dtm.Network.Profibus
         [DataMember] public byte BusAddress { get; set; }
     }
 
-    /// <summary>PROFIBUS bus parameters of a device.</summary>
+    /// <summary>PROFIBUS bus parameters of a device: slave flags, parameter data, configuration data and lengths.</summary>
     [DataContract]
     public class ProfibusNetworkData : FdtDatatype<ProfibusNetworkData>
     {
+        [DataMember] public Document DeviceDescriptionReference { get; set; }
+        [DataMember] public bool SlaveFlagExtraAlarmSap { get; set; }
+        [DataMember] public bool SlaveFlagDpv1DataTypes { get; set; }
+        [DataMember] public bool SlaveFlagDpv1Slave { get; set; }
+        [DataMember] public bool SlaveFlagPublisherSupport { get; set; }
+        [DataMember] public bool SlaveFlagFailSafe { get; set; }
+        [DataMember] public bool SlaveFlagNaToAbort { get; set; }
+        [DataMember] public bool SlaveFlagIgnoreAutoClear { get; set; }
+        [DataMember] public byte MaxDiagDataLen { get; set; }
+        [DataMember] public byte MaxAlarmLen { get; set; }
+        [DataMember] public byte MaxChannelDataLen { get; set; }
+        [DataMember] public byte DiagUpdateDelay { get; set; }
+        [DataMember] public byte AlarmMode { get; set; }
+        [DataMember] public ushort C1ResponseTimeout { get; set; }
+        [DataMember] public bool PrmDataWdOn { get; set; }
+        [DataMember] public bool PrmDataFreezeMode { get; set; }
+        [DataMember] public bool PrmDataSyncMode { get; set; }
+        [DataMember] public bool PrmDataLockReq { get; set; }
+        [DataMember] public bool PrmDataUnlockReq { get; set; }
+        [DataMember] public byte PrmDataWdFact1 { get; set; }
+        [DataMember] public byte PrmDataWdFact2 { get; set; }
+        [DataMember] public byte PrmDataMinTsdr { get; set; }
+        [DataMember] public ushort PrmDataIdentNumber { get; set; }
+        [DataMember] public byte PrmDataGroupIdent { get; set; }
+        [DataMember] public bool PrmDataWdBase1ms { get; set; }
+        [DataMember] public bool PrmDataFailSafe { get; set; }
+        [DataMember] public bool PrmDataFailSafeRequired { get; set; }
+        [DataMember] public bool PrmDataDpv1Enable { get; set; }
+        [DataMember] public bool PrmDataCheckCfgMode { get; set; }
+        [DataMember] public bool PrmDataUpdateAlarmRequired { get; set; }
+        [DataMember] public bool PrmDataUpdateAlarm { get; set; }
+        [DataMember] public bool PrmDataStatusAlarmRequired { get; set; }
+        [DataMember] public bool PrmDataStatusAlarm { get; set; }
+        [DataMember] public bool PrmDataManufacturerSpecificAlarmRequired { get; set; }
+        [DataMember] public bool PrmDataManufacturerSpecificAlarm { get; set; }
+        [DataMember] public bool PrmDataDiagnosticAlarmRequired { get; set; }
+        [DataMember] public bool PrmDataDiagnosticAlarm { get; set; }
+        [DataMember] public bool PrmDataProcessAlarmRequired { get; set; }
+        [DataMember] public bool PrmDataProcessAlarm { get; set; }
+        [DataMember] public bool PrmDataPullPlugAlarmRequired { get; set; }
+        [DataMember] public bool PrmDataPullPlugAlarm { get; set; }
+        [DataMember] public bool PrmDataBlockStructure { get; set; }
+        [DataMember] public bool PrmDataBlockStructureRequired { get; set; }
+        [DataMember] public bool PrmDataIsochronMode { get; set; }
+        [DataMember] public bool PrmDataIsochronModeRequired { get; set; }
+        [DataMember] public bool PrmDataPrmCmd { get; set; }
+        [DataMember] public byte[] PrmDataUsrPrmData { get; set; }
+        [DataMember] public byte[] AddTabData { get; set; }
+        [DataMember] public byte[] SlaveUserData { get; set; }
+        [DataMember] public byte[] ExtPrmData { get; set; }
+        [DataMember] public ushort MaxModules { get; set; }
+        [DataMember] public ushort MaxInputLen { get; set; }
+        [DataMember] public ushort MaxOutputLen { get; set; }
+        [DataMember] public ushort MaxDataLen { get; set; }
+        [DataMember] public byte[] CfgData { get; set; }
+        [DataMember] public ushort CurrentInputLen { get; set; }
+        [DataMember] public ushort CurrentOutputLen { get; set; }
     }
 }
 
@@ -78,6 +135,10 @@ namespace Fdt.Communication.Profibus
     [DataContract]
     public class Dpv1ReadRequest : TransactionRequest
     {
+        public Dpv1ReadRequest()
+        {
+        }
+
         public Dpv1ReadRequest(byte slot, byte index)
         {
             Slot = slot;
@@ -91,16 +152,20 @@ namespace Fdt.Communication.Profibus
     [DataContract]
     public class Dpv1WriteRequest : TransactionRequest
     {
+        public Dpv1WriteRequest()
+        {
+        }
+
         public Dpv1WriteRequest(byte slot, byte index, byte[] data)
         {
             Slot = slot;
             Index = index;
-            Data = data;
+            CommunicationData = data;
         }
 
         [DataMember] public byte Slot { get; set; }
         [DataMember] public byte Index { get; set; }
-        [DataMember] public byte[] Data { get; set; }
+        [DataMember] public byte[] CommunicationData { get; set; }
     }
 
     [DataContract]
@@ -108,7 +173,9 @@ namespace Fdt.Communication.Profibus
     {
         [DataMember] public byte Slot { get; set; }
         [DataMember] public byte Index { get; set; }
-        [DataMember] public byte[] Data { get; set; }
+        [DataMember] public byte[] CommunicationData { get; set; }
+        /// <summary>The DP/V1 error bytes (error decode, error code 1, error code 2); all zero when the read succeeded.</summary>
+        [DataMember] public byte[] ErrorCode { get; set; }
     }
 
     [DataContract]
@@ -116,6 +183,8 @@ namespace Fdt.Communication.Profibus
     {
         [DataMember] public byte Slot { get; set; }
         [DataMember] public byte Index { get; set; }
+        /// <summary>The DP/V1 error bytes (error decode, error code 1, error code 2); all zero when the write succeeded.</summary>
+        [DataMember] public byte[] ErrorCode { get; set; }
     }
 }
 
@@ -123,14 +192,37 @@ namespace Fdt.Datatypes.Profibus
 {
     using System.Runtime.Serialization;
 
-    [DataContract]
-    public class ProfibusDatatype : FdtDatatype<ProfibusDatatype>
+    public enum ProfibusDatatype
     {
+        Byte,
+        Int,
+        Unsigned,
+        Float,
+        Double,
+        Ascii,
+        Binary,
+        Date,
+        Time,
+        DateAndTime,
+        Duration,
+        BitString,
+        Integer,
+        Integer64,
+        Long,
+        Short,
+        OctetString,
+        UnsignedInteger8,
+        UnsignedInteger16,
+        UnsignedInteger32,
+        VisibleString,
     }
 
+    /// <summary>The data type and length of one PROFIBUS IO signal.</summary>
     [DataContract]
     public class ProfibusDatatypeInfo : FdtDatatype<ProfibusDatatypeInfo>
     {
+        [DataMember] public ProfibusDatatype Datatype { get; set; }
+        [DataMember] public uint ByteLength { get; set; }
     }
 }
 
@@ -254,13 +346,17 @@ namespace Fdt.Dtm.IO.Profibus
 {
     using System.Runtime.Serialization;
 
+    using Fdt.Datatypes.Profibus;
+
+    /// <summary>Where a PROFIBUS IO signal lies: slot, index, bit position and length, data type.</summary>
     [DataContract]
     public class Dpv1IOSignalInfo : FdtDatatype<Dpv1IOSignalInfo>
     {
-    }
-
-    [DataContract]
-    public class ProcessDataItem : FdtDatatype<ProcessDataItem>
-    {
+        [DataMember] public byte Slot { get; set; }
+        [DataMember] public byte Index { get; set; }
+        [DataMember] public int Api { get; set; }
+        [DataMember] public ProfibusDatatypeInfo DatatypeInfo { get; set; }
+        [DataMember] public uint BitPosition { get; set; }
+        [DataMember] public uint BitLength { get; set; }
     }
 }
