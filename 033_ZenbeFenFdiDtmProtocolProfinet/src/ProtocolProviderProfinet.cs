@@ -228,7 +228,7 @@ namespace ZenbeFen.FdiDtm.ProtocolProfinet
 
             var result = new BusCategoryList
             {
-                Protocol = CommunicationProtocol.ProfinetIO
+                Protocol = CommunicationProtocol.Profinet
             };
             result.Add(BusCategoryProfinet);
 
