@@ -217,9 +217,16 @@ namespace Fdt.Dtm
     [DataContract]
     public class DeviceScanInfo<T> : DeviceScanInfo
     {
+        /// <summary>The protocol is the one the protocol-specific scan info names.</summary>
         public DeviceScanInfo(T protocolSpecificScanInfo)
         {
             ProtocolSpecificScanInfo = protocolSpecificScanInfo;
+            switch (protocolSpecificScanInfo)
+            {
+                case Fdt.Datatypes.Hart.HartDeviceScanInfo hart: ProtocolId = hart.BusProtocolId; break;
+                case Fdt.Dtm.Profibus.ProfibusDeviceScanInfo profibus: ProtocolId = profibus.ProtocolId; break;
+                case Fdt.Dtm.Profinet.PnDeviceScanInfo profinet: ProtocolId = profinet.BusProtocolId; break;
+            }
         }
 
         [DataMember] public T ProtocolSpecificScanInfo { get; set; }

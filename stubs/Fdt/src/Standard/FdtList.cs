@@ -44,10 +44,11 @@ namespace Fdt
     public abstract class FdtDatatype<T> : ICloneable
         where T : FdtDatatype<T>
     {
-        /// <summary>A deep copy, made by a serialization round trip of the object's runtime type.</summary>
+        /// <summary>A deep copy, made by a serialization round trip of the object's runtime type (members of derived or
+        /// generic types included: the round trip names each type by its full name).</summary>
         public virtual T Clone()
         {
-            var serializer = new DataContractSerializer(GetType());
+            var serializer = new DataContractSerializer(GetType(), new DataContractSerializerSettings { DataContractResolver = new TypeNameResolver() });
             using (var stream = new MemoryStream())
             {
                 serializer.WriteObject(stream, this);
@@ -59,6 +60,25 @@ namespace Fdt
         object ICloneable.Clone()
         {
             return Clone();
+        }
+
+        private sealed class TypeNameResolver : DataContractResolver
+        {
+            public override bool TryResolveType(Type type, Type declaredType, DataContractResolver knownTypeResolver, out System.Xml.XmlDictionaryString typeName, out System.Xml.XmlDictionaryString typeNamespace)
+            {
+                if (!knownTypeResolver.TryResolveType(type, declaredType, null, out typeName, out typeNamespace))
+                {
+                    var dictionary = new System.Xml.XmlDictionary();
+                    typeName = dictionary.Add(type.FullName);
+                    typeNamespace = dictionary.Add(type.Assembly.FullName);
+                }
+                return true;
+            }
+
+            public override Type ResolveName(string typeName, string typeNamespace, Type declaredType, DataContractResolver knownTypeResolver)
+            {
+                return knownTypeResolver.ResolveName(typeName, typeNamespace, declaredType, null) ?? Type.GetType(typeName + ", " + typeNamespace);
+            }
         }
     }
 }

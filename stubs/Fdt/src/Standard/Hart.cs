@@ -119,13 +119,14 @@ namespace Fdt.Communication.Hart
     [DataContract]
     public class HartConnectRequest : ConnectRequest
     {
-        public HartConnectRequest(Guid protocolId, Guid busProtocolId, HartDeviceAddress address)
+        public HartConnectRequest(Guid protocolId, Guid dtmSystemTag, HartDeviceAddress address)
         {
             ProtocolId = protocolId;
-            BusProtocolId = busProtocolId;
+            DtmSystemTag = dtmSystemTag;
             Address = address;
         }
 
+        [DataMember] public Guid DtmSystemTag { get; set; }
         [DataMember] public Guid BusProtocolId { get; set; }
         [DataMember] public HartDeviceAddress Address { get; set; }
     }
