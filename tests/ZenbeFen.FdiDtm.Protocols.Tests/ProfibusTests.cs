@@ -1,0 +1,189 @@
+using System;
+using System.Linq;
+using Fdt;
+using Fdt.Communication;
+using Fdt.Communication.Profibus;
+using Fdt.Dtm.IO;
+using Fdt.Dtm.IO.Profibus;
+using Fdt.Dtm.Network;
+using Fdt.Dtm.Network.Profibus;
+using Fdt.Profibus;
+using Xunit;
+using ZenbeFen.FdiDtm.Common;
+using ZenbeFen.FdiDtm.ProtocolProfibus;
+using ZenbeFen.FdiDtm.ProtocolSupport;
+using Engine = Fdi.DeviceModelServices.Managed.Communication;
+
+namespace ZenbeFen.FdiDtm.Protocols.Tests
+{
+    /// <summary>The PROFIBUS protocol provider: the device type's GSD file from the catalog, and the DP/V1 transactions.</summary>
+    public sealed class ProfibusTests : IDisposable
+    {
+        /// <summary>A GSD file of a modular DP/V1 slave: two slots, three modules, user parameters with a text list.</summary>
+        private const string Gsd = @"#Profibus_DP
+; test device
+GSD_Revision = 5
+Vendor_Name = ""Test Vendor""
+Ident_Number = 0x1234
+DPV1_Slave = 1
+C1_Read_Write_supp = 1
+C1_Max_Data_Len = 200
+Max_Data_Len = 240
+Max_Diag_Data_Len = 20
+Modular_Station = 1
+Max_Module = 2
+Max_Input_Len = 10
+Max_Output_Len = 10
+Ext_User_Prm_Data_Const(0) = 0x01,0x02
+Ext_User_Prm_Data_Ref(2) = 1
+Ext_User_Prm_Data_Const(4) = 0x05
+PrmText = 1
+Text(0) = ""Off""
+Text(1) = ""On""
+EndPrmText
+ExtUserPrmData = 1 ""Mode""
+Unsigned8 1 0-1
+Prm_Text_Ref = 1
+EndExtUserPrmData
+Module = ""AI 1 word"" 0x50
+1
+EndModule
+Module = ""AO 1 word"" 0x60
+2
+EndModule
+Module = ""AI 2 words"" 0x51
+3
+EndModule
+SlotDefinition
+Slot(1) = ""Inputs"" 1 1,3
+Slot(2) = ""Outputs"" 2 2
+EndSlotDefinition
+; end
+";
+
+        private readonly DtmHost _Host = new DtmHost();
+        private readonly ProtocolProviderProfibus _Provider;
+
+        public ProfibusTests()
+        {
+            _Provider = new ProtocolProviderProfibus(_Host.Environment);
+            _Host.Activate(_Provider, _Host.AddDeviceType(CommunicationProtocol.Profibus, 0x26, 0x1234, "profibus_dp", new[] { "1.0" }, "device.gse", Gsd));
+        }
+
+        public void Dispose()
+        {
+            _Provider.Release();
+            _Host.Dispose();
+        }
+
+        [Fact]
+        public void NetworkData_IsMadeFromTheGsdFileOfTheCatalog()
+        {
+            var networkDataInfo = _Provider.NetworkData.GetNetworkDataInfo(ProfibusDpv1Info.ProtocolId);
+
+            var data = Assert.IsType<NetworkData<ProfibusNetworkData>>(Assert.Single(networkDataInfo.NetworkDataItems)).ProtocolSpecificNetworkData;
+            Assert.Equal((ushort)0x1234, data.PrmDataIdentNumber);
+            Assert.True(data.SlaveFlagDpv1Slave);
+            Assert.True(data.PrmDataDpv1Enable);
+            Assert.Equal(((byte)20, (byte)14, (byte)244), (data.MaxDiagDataLen, data.MaxAlarmLen, data.MaxChannelDataLen));
+            Assert.Equal(((ushort)2, (ushort)10, (ushort)240), (data.MaxModules, data.MaxInputLen, data.MaxDataLen));
+            Assert.Equal(new byte[] { 0x01, 0x02, 0x00, 0x00, 0x05 }, data.ExtPrmData);
+            Assert.Equal(new byte[] { 0x50, 0x60 }, data.CfgData);
+            Assert.Equal(((ushort)2, (ushort)2), (data.CurrentInputLen, data.CurrentOutputLen));
+            Assert.EndsWith("device.gse", data.DeviceDescriptionReference.Reference.LocalPath);
+        }
+
+        [Fact]
+        public void ProcessData_HasOneSignalPerModuleElement_WithItsSlotAndBitPosition()
+        {
+            _ = _Provider.NetworkData; // the DTM asks for the network data first, which reads the GSD file
+
+            var signals = _Provider.GetProcessDataInfo(ProfibusDpv1Info.ProtocolId).ProcessDataItems.Cast<IOSignalInfo<Dpv1IOSignalInfo>>().ToList();
+
+            Assert.Equal(new[] { "S1M1P0", "S2M2P0" }, signals.Select(s => s.Id));
+            Assert.Equal(new[] { "Input", "Output" }, signals.Select(s => s.SignalType.ToString()));
+            Assert.Equal(new[] { "Inputs", "Outputs" }, signals.Select(s => s.Label));
+            var input = signals[0].ProtocolSpecificInfo;
+            Assert.Equal(((byte)1, 0u, 16u, 2u), (input.Slot, input.BitPosition, input.BitLength, input.DatatypeInfo.ByteLength));
+        }
+
+        [Fact]
+        public void SlotsOfferTheirModules_AndTheUserParametersTheirTexts()
+        {
+            _ = _Provider.NetworkData;
+            var slots = _Provider.GetBusMasterParameters();
+
+            Assert.Equal(new[] { "1", "2" }, slots.Select(s => s.Id));
+            Assert.Equal(new[] { "1", "3" }, slots[0].Items.Select(m => m.Id));
+            var parameters = ((ProcessDataManager)_Provider.ProcessDataManager).SlotData[0].GsdParams;
+            Assert.Equal(new[] { true, false, true }, parameters.Select(p => p.Param.IsConst));
+            Assert.Equal("Mode", parameters[1].ParamInfo.Name);
+            Assert.Equal(new[] { "Off", "On" }, parameters[1].ParamText.TextItems.Select(t => t.Value));
+        }
+
+        [Fact]
+        public void ChoosingAnotherModule_ChangesTheConfigurationData()
+        {
+            var networkData = _Provider.NetworkData;
+            var slot = _Provider.GetBusMasterParameters()[0];
+
+            _Provider.SetBusMasterParameters(new System.Collections.Generic.List<UiParameterData> { new UiParameterData(slot.Id, slot.Name, "3", slot.Items, false) });
+
+            var data = ((NetworkData<ProfibusNetworkData>)networkData.GetNetworkDataInfo(ProfibusDpv1Info.ProtocolId).NetworkDataItems[0]).ProtocolSpecificNetworkData;
+            Assert.Equal(new byte[] { 0x51, 0x60 }, data.CfgData);
+        }
+
+        [Fact]
+        public void ConnectAndDisconnectRequests_UseTheBusAddress()
+        {
+            var networkData = _Provider.NetworkData;
+            var address = new AddressInfo { ProtocolId = ProfibusDpv1Info.ProtocolId, DeviceAddresses = new FdtList<DeviceAddress> { new DeviceAddress<ProfibusDeviceAddress>(1, new ProfibusDeviceAddress(5)) } };
+            networkData.SetAddressInfo(address);
+            var dtmSystemTag = Guid.NewGuid();
+
+            var connect = Assert.IsType<Dpv1ConnectRequest>(_Provider.NewConnectRequest(dtmSystemTag));
+
+            Assert.Equal((dtmSystemTag, (byte)5), (connect.DtmSystemTag, connect.Address.BusAddress));
+            var reference = Guid.NewGuid();
+            var disconnect = Assert.IsType<Dpv1DisconnectRequest>(_Provider.NewDisconnectRequest(reference));
+            Assert.Equal((reference, true), (disconnect.CommunicationReference, disconnect.Abort));
+        }
+
+        [Fact]
+        public void TransactionsConverter_TurnsEngineReadsAndWritesIntoDpv1Requests_AndTheRepliesBack()
+        {
+            var converter = _Provider.TransactionsConverter;
+
+            var requests = converter.ConvertTransactionRequest(new Engine.TransactionRequest[]
+            {
+                new Engine.ProfibusReadRequest("r", 1, 16), new Engine.ProfibusWriteRequest("w", 2, 17, new byte[] { 9 }),
+            });
+
+            var read = Assert.IsType<Dpv1ReadRequest>(requests[0]);
+            var write = Assert.IsType<Dpv1WriteRequest>(requests[1]);
+            Assert.Equal(("r", (byte)1, (byte)16), (read.Id, read.Slot, read.Index));
+            Assert.Equal(("w", (byte)2, (byte)17), (write.Id, write.Slot, write.Index));
+            Assert.Equal(new byte[] { 9 }, write.CommunicationData);
+
+            var readReply = Assert.IsType<Engine.ProfibusReadResponse>(Assert.Single(HartTests.Process(converter, read,
+                new Dpv1ReadResponse { Id = "r", Slot = 1, Index = 16, CommunicationData = new byte[] { 7, 8 }, ErrorCode = new byte[] { 0, 0, 0 } })));
+            Assert.Equal(new byte[] { 7, 8 }, readReply.GetReplyData());
+            Assert.Null(readReply.GetErrorInfo());
+            var writeReply = Assert.IsType<Engine.ProfibusWriteResponse>(Assert.Single(HartTests.Process(converter, write, new Dpv1WriteResponse { Id = "w", Slot = 2, Index = 17 })));
+            Assert.Equal("w", writeReply.GetTransactionId());
+        }
+
+        [Fact]
+        public void TransactionsConverter_ReportsAFailedWrite_AsAWriteResponseWithTheError()
+        {
+            var converter = _Provider.TransactionsConverter;
+            var write = Assert.Single(converter.ConvertTransactionRequest(new[] { new Engine.ProfibusWriteRequest("w", 2, 17, new byte[] { 9 }) }));
+            var failure = new DtmCommunicationErrorTransactionResponse("w", Guid.Empty, new CommunicationError(CommunicationErrors.AccessLocked, "L", "locked"));
+
+            var reply = Assert.IsType<Engine.ProfibusWriteResponse>(Assert.Single(HartTests.Process(converter, write, failure)));
+
+            Assert.Equal(Engine.CommunicationErrors.AccessLocked, reply.GetErrorInfo().GetError());
+            Assert.Empty(reply.GetResponseCodes());
+        }
+    }
+}
