@@ -32,7 +32,7 @@ namespace ZenbeFen.FdiDtm.Protocols.Tests
 
         public FdtList<TransactionResponse> EndTransaction(IAsyncResult handle) => ((Result)handle).Responses;
 
-        private sealed class Result : IAsyncResult
+        internal sealed class Result : IAsyncResult
         {
             public Result(object asyncState, FdtList<TransactionResponse> responses)
             {
@@ -50,5 +50,33 @@ namespace ZenbeFen.FdiDtm.Protocols.Tests
 
             public bool IsCompleted => true;
         }
+    }
+
+    /// <summary>
+    /// The user in front of the DTM's slow-communication prompt (the DTM's user interface shows it): answers each
+    /// prompt at once with <see cref="Choice"/> and keeps the prompts' texts.
+    /// </summary>
+    internal sealed class User : ISlowCommunicationProtectorProvider
+    {
+        public uint Choice { get; set; }
+
+        public List<SlowCommunicationProtectorArguments> Prompts { get; } = new List<SlowCommunicationProtectorArguments>();
+
+        public IAsyncResult BeginSlowCommunicationProtector(SlowCommunicationProtectorArguments slowCommunicationProtectorArguments, AsyncCallback callback, object asyncState = null)
+        {
+            lock (Prompts)
+            {
+                Prompts.Add(slowCommunicationProtectorArguments);
+            }
+            var result = new Device.Result(asyncState, null);
+            callback?.Invoke(result);
+            return result;
+        }
+
+        public void CancelSlowCommunicationProtector(IAsyncResult handle)
+        {
+        }
+
+        public SlowCommunicationProtectorResult EndSlowCommunicationProtector(IAsyncResult handle) => new SlowCommunicationProtectorResult(Choice);
     }
 }

@@ -36,6 +36,7 @@ namespace ZenbeFen.FdiDtm.Protocols.Tests
             ioc.Register<ILocalizer, NullLocalizer>(new PerContainerLifetime());
             ioc.RegisterInstance<IDbEngine>(new DbEngine(ioc, this, null));
             ioc.RegisterInstance<ICommunicationProvider>(Device);
+            ioc.RegisterInstance<ISlowCommunicationProtectorProvider>(User);
             Environment = new Environment(ioc) { Logger = new NullLogger(), AsyncOperation = new DtmOperationManager(new NullLogger(), null), DtmDataPath = DataPath, DtmLanguage = "en-US" };
             Environment.DtmComponent = Component;
         }
@@ -53,6 +54,8 @@ namespace ZenbeFen.FdiDtm.Protocols.Tests
         public Component Component { get; } = new Component();
 
         public Device Device { get; } = new Device();
+
+        public User User { get; } = new User();
 
         /// <summary>Stores a device type as a package import does; a document is a file of the type's catalog location.</summary>
         public EddGuid AddDeviceType(CommunicationProtocol protocol, int manufacturer, int deviceTypeCode, string communicationProfile, string[] revisions,
@@ -84,6 +87,14 @@ namespace ZenbeFen.FdiDtm.Protocols.Tests
                 }
             }
             return deviceType;
+        }
+
+        public void SetOption(string name, string value)
+        {
+            using (var connection = new SQLiteConnection(DatabaseConnectionStringProvider.GetConnectionString(false, true, DatabasePath)).OpenAndReturn())
+            {
+                Execute(connection, "INSERT INTO Option (OptionName, OptionValue) VALUES (@Name, @Value)", ("@Name", name), ("@Value", value));
+            }
         }
 
         /// <summary>Makes <paramref name="deviceType"/> the DTM's active device type, with the type configuration the DTM gives the frame for it.</summary>

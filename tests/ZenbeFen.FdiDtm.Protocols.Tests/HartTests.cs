@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Fdi.DeviceModelServices.Managed;
 using Fdi.DeviceModelServices.Managed.Errors;
 using Fdt;
@@ -148,10 +149,28 @@ namespace ZenbeFen.FdiDtm.Protocols.Tests
             Assert.Equal("retry", Decide(new DtmCommunicationErrorTransactionResponse(Guid.Empty, new CommunicationError(CommunicationErrors.Timeout, null, null)), 0));
         }
 
+        [Fact]
+        public void RetryRequired_WaitsOnADelayedResponse_UntilTheUserAbortsAfterTheTimeout()
+        {
+            _Host.SetOption("HART_DELAYED_RESPONSE_DELAY", "30");
+            _Host.SetOption("HART_DELAYED_RESPONSE_TIMEOUT", "100");
+            _Host.User.Choice = 3;
+            _Host.Device.Answer = request => new HartTransactionResponse { Id = request.Id, CommandNumber = 106 };
+            var delayed = new HartTransactionResponse { CommandNumber = 48 };
+            delayed.Status.CommandStatus = 36;
+
+            Assert.Equal("retry after 30", Decide(delayed, 0));
+            Assert.True(SpinWait.SpinUntil(() => _Host.Device.Requests.Count > 0, 5000));
+
+            Assert.Equal(106, ((HartTransactionRequest)Assert.Single(_Host.Device.Requests)).CommandNumber);
+            Assert.Single(_Host.User.Prompts);
+            Assert.Equal("finished", Decide(delayed, 1));
+        }
+
         private string Decide(TransactionResponse response, int retryIndex)
         {
             string decision = null;
-            _Provider.RetryRequired(new FdtList<TransactionResponse>(response), retryIndex, () => decision = "finished", _ => decision = "retry");
+            _Provider.RetryRequired(new FdtList<TransactionResponse>(response), retryIndex, () => decision = "finished", delay => decision = delay == null ? "retry" : "retry after " + delay);
             return decision;
         }
 
