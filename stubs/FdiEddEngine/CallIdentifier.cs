@@ -4,5 +4,13 @@ namespace Fdi.DeviceModelServices.Managed
 {
     public class CallIdentifier
     {
+        public CallIdentifier(string identifier)
+        {
+            Identifier = identifier;
+        }
+
+        public string Identifier { get; }
+
+        public override string ToString() => Identifier;
     }
 }

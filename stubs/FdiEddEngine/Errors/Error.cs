@@ -10,6 +10,10 @@ namespace Fdi.DeviceModelServices.Managed.Errors
             StatusCode = statusCode;
         }
 
+        public Error(string message) : this(message, StatusCode.ErrorGeneral)
+        {
+        }
+
         public string Message { get; }
 
         public StatusCode StatusCode { get; }
