@@ -1674,7 +1674,7 @@ namespace ZenbeFen.FdiDtm
                 LocalizedDatasetNotLockedError = "Read data from device failed because the device could not be locked. Please try again later.".Loc(Alize),
                 LocalizedSuccessResult = "Read data from device succeeded".Loc(Alize),
                 LocalizedFailResult = "Read data from device failed".Loc(Alize),
-                EnqueueDmsDataTransferOperationFunc = () => JustForAnalyzerGetResult(Dms.StartUpload(this))
+                EnqueueDmsDataTransferOperationFunc = () => JustForAnalyzerGetResult(Dms.StartUpload(this, fdiUpDownloadDialog))
             };
 
             EnqueueTransferDeviceDataSequence(settings);
@@ -1704,7 +1704,7 @@ namespace ZenbeFen.FdiDtm
                 LocalizedDatasetNotLockedError = "Write data to device failed because the device could not be locked. Please try again later.".Loc(Alize),
                 LocalizedSuccessResult = "Write data to device succeeded".Loc(Alize),
                 LocalizedFailResult = "Write data to device failed".Loc(Alize),
-                EnqueueDmsDataTransferOperationFunc = () => JustForAnalyzerGetResult(Dms.StartDownload(this))
+                EnqueueDmsDataTransferOperationFunc = () => JustForAnalyzerGetResult(Dms.StartDownload(this, fdiUpDownloadDialog))
             };
 
             EnqueueTransferDeviceDataSequence(settings);

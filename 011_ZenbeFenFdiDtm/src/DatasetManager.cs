@@ -9,7 +9,7 @@ using ZenbeFen.FdiDtm.Core.Extensions;
 using ZenbeFen.FdiDtm.DatasetManagement;
 using ZenbeFen.FdiDtm.DatasetManagement.Persistence;
 using ZenbeFen.FdiDtm.DatasetManagement.Persistence.Extensions;
-using ZenbeFen.FdiDtm.DatasetManagement.Persistence.PersistenceMigration;
+using static ZenbeFen.FdiDtm.DatasetManagement.Persistence.PersistenceMigration;
 using ZenbeFen.FdiDtm.ProtocolSupport;
 using ZenbeFen.Infrastructure.LightInject;
 using Fdi.DeviceModelServices.Managed;

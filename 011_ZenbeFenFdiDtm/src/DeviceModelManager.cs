@@ -38,6 +38,7 @@ using System.Threading;
 using System.Windows;
 using Parameter = Fdi.DeviceModelServices.Managed.Parameter;
 using EditContext = Fdi.DeviceModelServices.Managed.EditContext;
+using DmsHostIdMapping = ZenbeFen.FdiDtm.FdiLayer.DeviceModelServices.DmsHostIdMapping;
 
 namespace ZenbeFen.FdiDtm
 {

@@ -36,6 +36,8 @@ using Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations;
 using Fdt.Dtm.Functions;
 using Fdt.Exceptions;
 using JetBrains.Annotations;
+using ChangeNotificationData = Fdi.DeviceAccess.ChangeNotificationData;
+using SubscriptionId = Fdi.DeviceAccess.SubscriptionId;
 
 namespace ZenbeFen.FdiDtm
 {

@@ -40,6 +40,9 @@ namespace Fdi.DeviceModelServices.Managed
         /// <summary>Applies (or drops) the changes of an edit context into its parent.</summary>
         void StartCommit(CallIdentifier callIdentifier, EditContext editContext, bool applyChanges, ICallback<CommitResult> callback);
 
+        /// <summary>The parameters an edit context changed (not yet committed), with their new values.</summary>
+        void StartGetModifiedParameters(CallIdentifier callIdentifier, EditContext editContext, ICallback<IEnumerable<Parameter>> callback);
+
         void StartBrowse(CallIdentifier callIdentifier, EditContext editContext, string nodePath, ICallback<IEnumerable<BrowseResult>> callback);
 
         void StartRead(CallIdentifier callIdentifier, EditContext editContext, IEnumerable<ReadSpecifier> readSpecifiers, ICallback<IEnumerable<ReadResult>> callback);

@@ -234,6 +234,25 @@ namespace ZenbeFen.FdiDtm.DeviceModelManagement
     /// <summary>
     /// Currently returns the node path unchanged.
     /// </summary>
+    /// <summary>
+    /// Before a commit: the parameters the edit context changed, each as a notification "node = value"; none
+    /// (null) when the changes are dropped.
+    /// </summary>
+    public DtmOperation<FdtList<AuditTrailNotification>> PrepareModifiedParameterNotification(DtmOperationExecutionGroup exg, EditContext context, bool applyChanges)
+    {
+      return DeviceModelManager.StartDmsCall(exg, Dms.StartGetModifiedParameters, DmsResult.Type<FdtList<AuditTrailNotification>, System.Collections.Generic.IEnumerable<Parameter>>(), context,
+        parameters =>
+        {
+          if (!applyChanges) return null;
+          var notifications = new FdtList<AuditTrailNotification>();
+          foreach (var parameter in parameters)
+          {
+            notifications.Add(new GeneralNotification($"{parameter.NodePath} = {parameter.Value}"));
+          }
+          return notifications.Count == 0 ? null : notifications;
+        });
+    }
+
     private string GetNameFromNode(string nodePath)
     {
       return nodePath;

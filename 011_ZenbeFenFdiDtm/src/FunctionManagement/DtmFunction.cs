@@ -3,6 +3,7 @@ using ZenbeFen.FdiDtm.Core;
 using ZenbeFen.FdiDtm.FunctionManagement.Extensions;
 using Fdt;
 using Fdt.Dtm.Functions;
+using ApplicationId = Fdt.ApplicationId;
 
 namespace ZenbeFen.FdiDtm.FunctionManagement
 {

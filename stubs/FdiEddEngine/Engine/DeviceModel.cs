@@ -101,6 +101,15 @@ namespace Fdi.DeviceModelServices.Managed.Engine
             },
         };
 
+        /// <summary>The root menus of the device model (node path, label).</summary>
+        public static readonly IReadOnlyDictionary<string, string> Menus = new Dictionary<string, string>
+        {
+            ["/device_root_menu"] = "Device",
+            ["/offline_root_menu"] = "Offline",
+            ["/diagnostic_root_menu"] = "Diagnostics",
+            ["/process_variables_root_menu"] = "Process variables",
+        };
+
         public static ParameterDefinition FindParameter(string nodePath) => Parameters.FirstOrDefault(p => string.Equals(p.NodePath, nodePath, StringComparison.OrdinalIgnoreCase));
 
         public static ActionDefinition FindAction(string nodePath) => Actions.FirstOrDefault(a => string.Equals(a.NodePath, nodePath, StringComparison.OrdinalIgnoreCase));

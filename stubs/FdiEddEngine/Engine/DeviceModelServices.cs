@@ -160,6 +160,23 @@ namespace Fdi.DeviceModelServices.Managed.Engine
             });
         }
 
+        public void StartGetModifiedParameters(CallIdentifier callIdentifier, EditContext editContext, ICallback<IEnumerable<Parameter>> callback)
+        {
+            Run(callIdentifier, callback, () =>
+            {
+                lock (_Sync)
+                {
+                    CheckContext(editContext);
+                    if (IsRoot(editContext))
+                    {
+                        return new List<Parameter>();
+                    }
+                    return _Contexts[editContext.Id].Changes
+                        .Select(c => new Parameter(c.Key, Convert.ToString(c.Value.GetObject(), CultureInfo.InvariantCulture))).ToList();
+                }
+            });
+        }
+
         public void StartBrowse(CallIdentifier callIdentifier, EditContext editContext, string nodePath, ICallback<IEnumerable<BrowseResult>> callback)
         {
             Run(callIdentifier, callback, () =>
@@ -169,7 +186,8 @@ namespace Fdi.DeviceModelServices.Managed.Engine
                 IEnumerable<BrowseResult> children;
                 if (path.Length == 0)
                 {
-                    children = new[] { new BrowseResult(HartDeviceModel.ParameterSet, "ParameterSet", "Parameters"), new BrowseResult(HartDeviceModel.ActionSet, "ActionSet", "Methods") };
+                    children = new[] { new BrowseResult(HartDeviceModel.ParameterSet, "ParameterSet", "Parameters"), new BrowseResult(HartDeviceModel.ActionSet, "ActionSet", "Methods") }
+                        .Concat(HartDeviceModel.Menus.Select(m => new BrowseResult(m.Key, m.Key.TrimStart('/'), m.Value)));
                 }
                 else if (string.Equals(path, HartDeviceModel.ParameterSet, StringComparison.OrdinalIgnoreCase))
                 {

@@ -4,6 +4,7 @@ namespace ZenbeFen.FdiDtm.FunctionManagement.Extensions
 
 	using Fdt;
 	using Fdt.Dtm.Functions;
+	using ApplicationId = Fdt.ApplicationId;
 	
 	public static class DtmFunctionExtensions
 	{

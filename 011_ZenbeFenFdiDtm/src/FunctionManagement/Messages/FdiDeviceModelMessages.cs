@@ -11,7 +11,7 @@ namespace ZenbeFen.FdiDtm.FunctionManagement.Messages
 	using Fdi;
 	using Fdi.DataTypes;
 	using Fdi.DeviceAccess;
-	using Fdi.DeviceModelServices.Managed;
+	using EditContextType = Fdi.DeviceModelServices.Managed.EditContextType;
 
 	// The known types list every concrete value type a member may carry, so the data contract
 	// serializer can read a value declared by a base type. A value type not listed here fails to

@@ -1,0 +1,6 @@
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("ZenbeFen.FdiDtm.UserInterface")]
+[assembly: InternalsVisibleTo("ZenbeFen.DtmAdapter")]
+[assembly: InternalsVisibleTo("ZenbeFen.DtmAdapter.UserInterface")]
+[assembly: InternalsVisibleTo("ZenbeFen.FdiDtm.Tests")]
