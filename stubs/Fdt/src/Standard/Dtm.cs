@@ -196,17 +196,42 @@ namespace Fdt.Dtm
     public abstract class DeviceScanInfo : FdtDatatype<DeviceScanInfo>
     {
         [DataMember] public Guid ProtocolId { get; set; }
+
+        /// <summary>The manufacturer id the scan read (from the protocol-specific scan info), or null.</summary>
+        public object ManufacturerId
+        {
+            get
+            {
+                switch (GetProtocolSpecificScanInfo())
+                {
+                    case Fdt.Datatypes.Hart.HartDeviceScanInfo hart: return hart.ManufacturerIdentificationCode;
+                    case Fdt.Dtm.Profibus.ProfibusDeviceScanInfo profibus: return profibus.ManufacturerId;
+                    default: return null;
+                }
+            }
+        }
+
+        protected virtual object GetProtocolSpecificScanInfo() => null;
     }
 
     [DataContract]
     public class DeviceScanInfo<T> : DeviceScanInfo
     {
+        /// <summary>The protocol is the one the protocol-specific scan info names.</summary>
         public DeviceScanInfo(T protocolSpecificScanInfo)
         {
             ProtocolSpecificScanInfo = protocolSpecificScanInfo;
+            switch (protocolSpecificScanInfo)
+            {
+                case Fdt.Datatypes.Hart.HartDeviceScanInfo hart: ProtocolId = hart.BusProtocolId; break;
+                case Fdt.Dtm.Profibus.ProfibusDeviceScanInfo profibus: ProtocolId = profibus.ProtocolId; break;
+                case Fdt.Dtm.Profinet.PnDeviceScanInfo profinet: ProtocolId = profinet.BusProtocolId; break;
+            }
         }
 
         [DataMember] public T ProtocolSpecificScanInfo { get; set; }
+
+        protected override object GetProtocolSpecificScanInfo() => ProtocolSpecificScanInfo;
     }
 
     public enum MatchLevel
@@ -400,6 +425,7 @@ namespace Fdt.Dtm
             UserManual,
             Certificate,
             Other,
+            External,
         }
 
         public Document(Uri reference, string label, DocumentClassification classification, string description)
