@@ -1140,8 +1140,7 @@ namespace ZenbeFen.FdiDtm
                     _SyncCreateSubscriptionOnlineOperation =
                         StartManual("SyncCreateSubscriptionOnlineOperation",
                                     ExG.DeviceModelServices.SyncCreateSubscriptionOnline,
-                                    _ => { } /* just wait in this group until released */,
-                                    initialStepHasToCompleteSynchronously: true);
+                                    _ => { } /* just wait in this group until released */);
                 }
             }
         }

@@ -93,19 +93,19 @@ namespace ZenbeFen.FdiDtm
         /// </summary>
         IDeviceModelRoleAccess IDeviceModel.CreateDeviceModelRoleAccess(Guid roleId)
         {
-            _DeviceModelManager.Logger.LogError(this, $"The {nameof(IDeviceModel)}.{nameof(((IDeviceModel)this).CreateDeviceModelRoleAccess)} is not implemented as the DTM doesn't provide any Roles.");
+            _DeviceModelManager.Logger.LogError(this, $"The {nameof(IDeviceModel)}.{nameof(IDeviceModel.CreateDeviceModelRoleAccess)} is not implemented as the DTM doesn't provide any Roles.");
             throw new NotImplementedException();
         }
 
         IAsyncResult IDeviceModel.BeginCloseDeviceModelRoleAccess(Guid roleId, AsyncCallback callback, object asyncState)
         {
-            _DeviceModelManager.Logger.LogError(this, $"The {nameof(IDeviceModel)}.{nameof(((IDeviceModel)this).BeginCloseDeviceModelRoleAccess)} is not implemented as the DTM doesn't provide any Roles.");
+            _DeviceModelManager.Logger.LogError(this, $"The {nameof(IDeviceModel)}.{nameof(IDeviceModel.BeginCloseDeviceModelRoleAccess)} is not implemented as the DTM doesn't provide any Roles.");
             throw new NotImplementedException();
         }
 
         void IDeviceModel.EndCloseDeviceModelRoleAccess(IAsyncResult asyncResult)
         {
-            _DeviceModelManager.Logger.LogError(this, $"The {nameof(IDeviceModel)}.{nameof(((IDeviceModel)this).EndCloseDeviceModelRoleAccess)} is not implemented as the DTM doesn't provide any Roles.");
+            _DeviceModelManager.Logger.LogError(this, $"The {nameof(IDeviceModel)}.{nameof(IDeviceModel.EndCloseDeviceModelRoleAccess)} is not implemented as the DTM doesn't provide any Roles.");
             throw new NotImplementedException();
         }
 

@@ -1,4 +1,5 @@
 using ZenbeFen.FdiDtm.Common;
+using ZenbeFen.FdiDtm.Common.Extensions;
 using ZenbeFen.FdiDtm.Core;
 using ZenbeFen.FdiDtm.Core.Extensions;
 using ZenbeFen.FdiDtm.Data;
@@ -253,7 +254,7 @@ namespace ZenbeFen.FdiDtm
                 return;
             }
             IDtmServiceEnvironment env = (IDtmServiceEnvironment)this.Env;
-            Guid _iid = env.InstanceId;
+            Guid _iid = env.InstanceId.GlobalId;
             string _dtmRootPath = env.DtmRootPath;
             Guid _dtid = diagnosticInformation.ActiveDeviceType.Identity.Id;
             string _guiLabel = diagnosticInformation.DtmSystemGuiLabel;
@@ -1169,8 +1170,8 @@ namespace ZenbeFen.FdiDtm
 
             // Begin the transacation.
             CommunicationManager.BeginTransferMessage(
-                callIdentifier: CreateCallIdentifier(nameof(CommunicationManager.BeginTransferMessage)),
-                value: message.SendData,
+                identifier: CreateCallIdentifier(nameof(CommunicationManager.BeginTransferMessage)),
+                messageData: message.SendData,
                 callback: new DeviceModelServiceCallback<TransferResult>(
                     // CommunicationManager.BeginTransferMessage succeeded result.
                     (_, result) =>
@@ -1257,7 +1258,7 @@ namespace ZenbeFen.FdiDtm
                 // while draining stops further closes.
                 while (_DelayClosingEditContextByUiInstances.Count == 0 && _DelayedClosingEditContexts.TryDequeue(out FdiDeviceModelCloseEditContextRequestMessage request))
                 {
-                    StartManual<DtmResponseMessage>($"DelayedClose-EditContext-{request.EditContextReference.Identifier}", ExG.DeviceModelServices.SyncCloseDelayedEditContext, action: (c, ct) =>
+                    StartManual<DtmResponseMessage>($"DelayedClose-EditContext-{request.EditContextReference.Identifier}", ExG.DeviceModelServices.SyncCloseDelayedEditContext, beginAction: (c, ct) =>
                     {
                         OnCloseEditContextRequestMessage(c, ct, request, null, true);
                     });

@@ -40,7 +40,7 @@ namespace ZenbeFen.FdiDtm.CommunicationManagement
         {
             switch (protocol)
             {
-                case CommunicationProtocol.Hart:
+                case CommunicationProtocol.HART:
                     return IoC.Create<ProtocolProviderHart>();
                 case CommunicationProtocol.Profibus:
                     return IoC.Create<ProtocolProviderProfibus>();

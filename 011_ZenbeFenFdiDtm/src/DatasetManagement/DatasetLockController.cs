@@ -99,7 +99,7 @@ namespace ZenbeFen.FdiDtm.DatasetManagement
             {
                 // A monitor opened while the lock is already held starts as Started and gets no
                 // notification for it.
-                monitor = new DatasetTransactionMonitor(stateChange, _HasDatasetLock ? DatasetTransactionState.Started : DatasetTransactionState.Inactive);
+                monitor = new DatasetTransactionMonitor(stateChange, _HasDatasetLock ? DatasetTransactionState.Started : DatasetTransactionState.Idle);
                 _OpenTransactions.Add(monitor);
             }
 

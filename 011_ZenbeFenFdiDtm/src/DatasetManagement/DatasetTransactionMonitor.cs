@@ -6,7 +6,8 @@ namespace ZenbeFen.FdiDtm.DatasetManagement
 	public enum DatasetTransactionState
 	{
 		Started = 0,
-		Closed = 1
+		Closed = 1,
+		Idle = 2
 	}
 
 	/// <summary>

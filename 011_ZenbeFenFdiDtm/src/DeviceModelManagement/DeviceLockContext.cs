@@ -10,6 +10,7 @@ namespace ZenbeFen.FdiDtm.DeviceModelManagement
 		Upload = 2,
 		Download = 3,
 		DeviceHealth = 4,
-		Report = 5
+		Report = 5,
+		SensorStatus = 6
 	}
 }

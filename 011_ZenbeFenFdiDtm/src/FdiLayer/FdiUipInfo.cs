@@ -55,7 +55,7 @@ namespace ZenbeFen.FdiDtm.FdiLayer
         /// </summary>
         public bool RequiresModalUi
         {
-            get => Style == UipStyle.Modal;
+            get => Style == UipStyle.Dialog;
         }
 
         public FdiUipInfo(Guid uipId, string label, string help, string assemblyPath, string systemLabel, string deviceTypeName, UipStyle style, bool isRestricted, string runtime, string uipVersion)

@@ -31,6 +31,6 @@ namespace ZenbeFen.FdiDtm.FdiLayer
 		/// actionsCompleted is passed so the caller learns when the cancelled actions have
 		/// finished.
 		/// </summary>
-		void ForceCancelAction(EditContext editContext, Action actionsCompleted);
+		void ForceCancelAction(EditContext editContext, Action actionsCompleted = null);
 	}
 }

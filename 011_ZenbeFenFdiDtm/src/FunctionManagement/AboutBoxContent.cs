@@ -52,7 +52,7 @@ namespace ZenbeFen.FdiDtm.FunctionManagement
         public string DtmPlatformVersion => typeof(AboutBoxContent).Assembly.GetName().Version.ToString(3);
         public string GetDtmProductVersion(string dtmDataPath)
         {
-            _ = ProductVersionReader.Read(dtmDataPath, out System.Version productVersion);
+            ProductVersionReader.Read(dtmDataPath, out System.Version productVersion);
             return productVersion.ToString(3);
         }
     }

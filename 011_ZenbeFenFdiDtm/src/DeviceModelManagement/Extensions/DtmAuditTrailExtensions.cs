@@ -1,6 +1,7 @@
 using Fdi.DataTypes;
 using Fdi.DeviceModelServices.Managed;
 using ZenbeFen.FdiDtm.FdiLayer.Extensions;
+using EUInfoValue = Fdi.DataTypes.EUInfoValue;
 
 namespace ZenbeFen.FdiDtm.DeviceModelManagement.Extensions
 {

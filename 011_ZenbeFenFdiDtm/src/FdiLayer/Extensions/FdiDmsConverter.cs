@@ -15,6 +15,7 @@ using ArrayIndexRange = Fdi.DeviceAccess.ArrayIndexRange;
 using BrowseResult = Fdi.DeviceAccess.BrowseResult;
 using MonitoredItemSpecifier = Fdi.DeviceAccess.MonitoredItemSpecifier;
 using NodeSpecifier = Fdi.DeviceAccess.NodeSpecifier;
+using StatusCode = Fdi.DeviceModelServices.Managed.StatusCode;
 using WriteResult = Fdi.DeviceAccess.WriteResult;
 
 namespace ZenbeFen.FdiDtm.FdiLayer.Extensions
@@ -351,7 +352,7 @@ namespace ZenbeFen.FdiDtm.FdiLayer.Extensions
         {
             switch (communicationProtocol)
             {
-                case Common.CommunicationProtocol.Hart:
+                case Common.CommunicationProtocol.HART:
                     return Fdi.DeviceModelServices.Managed.Communication.CommunicationProtocol.Hart;
                 case Common.CommunicationProtocol.Profibus:
                     return Fdi.DeviceModelServices.Managed.Communication.CommunicationProtocol.Profibus;

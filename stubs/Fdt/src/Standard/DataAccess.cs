@@ -87,7 +87,7 @@ namespace Fdt.Dtm.DataAccess
         ValidModified,
     }
 
-    public delegate void ModifiedInDeviceChangedEventHandler(Guid dtmSystemTag, ModificationInDevice modificationInDevice);
+    public delegate void ModifiedInDeviceChangedEventHandler(Guid dtmSystemTag, bool modifiedOnline);
 
     public delegate void ModifiedInDtmChangedEventHandler(Guid dtmSystemTag, ModificationInDtm modificationInDtm);
 

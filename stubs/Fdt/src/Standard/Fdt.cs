@@ -106,6 +106,10 @@ namespace Fdt
         {
             User,
             Administrator,
+            Observer,
+            Operator,
+            Maintenance,
+            PlanningEngineer,
         }
 
         [DataMember] public string Name { get; set; }
