@@ -23,6 +23,18 @@ namespace ZenbeFen.DtmTransparentProxy
 
         #endregion
 
+        #region Constructors
+
+        /// <summary>
+        /// The instance name is the DTM proxy's one with this class's running number, for example "3_pch_0".
+        /// </summary>
+        internal ProcessChannelProxy(string dtmProxyInstance, IFdtChannel channel, RuntimeInformation runtimeInformation)
+            : base(dtmProxyInstance + "_pch_" + (_s_instanceCounter++).ToString(), channel, runtimeInformation)
+        {
+        }
+
+        #endregion
+
         #region ToString
 
         public override String ToString()
@@ -43,6 +55,19 @@ namespace ZenbeFen.DtmTransparentProxy
         #region Attributes
 
         private static int _s_instanceCounter;
+
+        #endregion
+
+        #region Constructors
+
+        /// <summary>
+        /// Public for the dynamically compiled channel wrapper, which builds one around each communication channel.
+        /// The instance name is the DTM proxy's one with this class's running number, for example "3_cch_0".
+        /// </summary>
+        public CommunicationChannelProxy(string dtmProxyInstance, IFdtChannel channel, RuntimeInformation runtimeInformation)
+            : base(dtmProxyInstance + "_cch_" + (_s_instanceCounter++).ToString(), channel, runtimeInformation)
+        {
+        }
 
         #endregion
 

@@ -162,7 +162,7 @@ namespace ZenbeFen.DtmTransparentProxy.DynamicProxy
             references.Add("System.Data.dll");
             references.Add("System.Drawing.dll");
             references.Add("System.Windows.Forms.dll");
-            references.Add("System.XML.dll");
+            references.Add("System.Xml.dll");
 
             references.Add(Assemblies.Jigfdt.Location);
             references.Add(Assemblies.log4net.Location);

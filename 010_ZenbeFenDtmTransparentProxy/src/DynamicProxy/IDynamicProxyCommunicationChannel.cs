@@ -11,6 +11,6 @@ namespace ZenbeFen.DtmTransparentProxy.DynamicProxy
         /// <summary>
         /// The dtmProxyInstance string is the prefix used to name this channel's instance.
         /// </summary>
-        void Initialize(string dtmProxyInstance, IFdtChannel channel, RuntimeInformation runtimeInformation);
+        void Initialize(string dtmProxyInstance, IFdtChannel channel, ZenbeFen.DtmTransparentProxy.RuntimeInformation runtimeInformation);
     }
 }
