@@ -38,6 +38,7 @@ namespace Fdt.Communication
     [DataContract]
     public class ConnectResponse : FdtDatatype<ConnectResponse>
     {
+        [DataMember] public Guid CommunicationReference { get; set; }
     }
 
     [DataContract]
@@ -49,6 +50,7 @@ namespace Fdt.Communication
     [DataContract]
     public class DisconnectResponse : FdtDatatype<DisconnectResponse>
     {
+        [DataMember] public Guid CommunicationReference { get; set; }
     }
 
     [DataContract]
@@ -74,6 +76,7 @@ namespace Fdt.Communication
         [DataMember] public CommunicationErrors Error { get; set; }
         [DataMember] public string ErrorCode { get; set; }
         [DataMember] public string ErrorDescriptor { get; set; }
+        [DataMember] public CommunicationError InnerError { get; set; }
     }
 
     /// <summary>Communication through a parent channel: connect, transactions, disconnect.</summary>

@@ -166,11 +166,11 @@ namespace Fdt.Dtm
             if (scanned == null)
             {
                 error = MatchErrorType.NoValue;
-                return RegularExpressions != null && RegularExpressions.Count > 0 && RegularExpressions.Exists(e => e.Value == ".*");
+                return RegularExpressions != null && RegularExpressions.Count > 0 && RegularExpressions.Exists(e => e.Text == ".*");
             }
             var text = Convert.ToString(scanned, System.Globalization.CultureInfo.InvariantCulture);
             bool matches = RegularExpressions != null && RegularExpressions.Count > 0
-                ? RegularExpressions.Exists(e => System.Text.RegularExpressions.Regex.IsMatch(text, e.Value))
+                ? RegularExpressions.Exists(e => System.Text.RegularExpressions.Regex.IsMatch(text, e.Text))
                 : Value != null && Convert.ToString(Value, System.Globalization.CultureInfo.InvariantCulture) == text;
             error = matches ? (MatchErrorType?)null : MatchErrorType.ValueMismatch;
             return matches;
@@ -384,11 +384,11 @@ namespace Fdt.Dtm
     [DataContract]
     public class RegularExpression : FdtDatatype<RegularExpression>
     {
-        public RegularExpression(string value)
+        public RegularExpression(string text)
         {
-            Value = value;
+            Text = text;
         }
-        [DataMember] public string Value { get; set; }
+        [DataMember] public string Text { get; set; }
     }
 
     /// <summary>A document that comes with a device type (manual, certificate, ...).</summary>

@@ -61,6 +61,8 @@ namespace Fdt.Communication.Profibus
     [DataContract]
     public class Dpv1ConnectResponse : ConnectResponse
     {
+        [DataMember] public ProfibusDeviceAddress BusAddress { get; set; }
+        [DataMember] public int Api { get; set; }
     }
 
     [DataContract]
