@@ -10,7 +10,7 @@ namespace ZenbeFen.DtmAdapter
     using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
     using Managers.LifetimeManagement;
     using Core;
-    using IoC = Infrastructure.LightInject.IServiceContainer;
+    using IoC = global::LightInject.IServiceContainer;
     using ProtocolSupport;
     using System.Xml;
 

@@ -1,6 +1,6 @@
 using ZenbeFen.DtmAdapter.StateMaschine;
 using ZenbeFen.Infrastructure.LightInject;
-using IoC = ZenbeFen.Infrastructure.LightInject.IServiceContainer;
+using IoC = global::LightInject.IServiceContainer;
 
 
 namespace ZenbeFen.DtmAdapter

@@ -5,7 +5,7 @@ namespace ZenbeFen.DtmAdapter
     using Fdt.Dtm.CommonComponent.Contract;
     using Fdt.Dtm.CommonComponent.Contract.Configuration;
     using Fdt.Dtm.CommonComponent.Contract.DtmOperations;
-    using IoC = ZenbeFen.Infrastructure.LightInject.IServiceContainer;
+    using IoC = global::LightInject.IServiceContainer;
     using EddGuid = ZenbeFen.FdiDtm.Common.EddGuid;
 
     /// <summary>

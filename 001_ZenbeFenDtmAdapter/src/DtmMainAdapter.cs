@@ -108,7 +108,7 @@ namespace ZenbeFen.DtmAdapter
         /// Factory used by the container to build the host: the host gets the GUI thread's
         /// execution provider and thread id, so its calls can be marshalled to that thread.
         /// </summary>
-        static internal ZenbeFen.DtmAdapter.BrinoLin.Fdt12Host.IDtmCalls Fdt12HostInitializer(ZenbeFen.Infrastructure.LightInject.IServiceFactory ioc)
+        static internal ZenbeFen.DtmAdapter.BrinoLin.Fdt12Host.IDtmCalls Fdt12HostInitializer(global::LightInject.IServiceFactory ioc)
         {
             // The GUI thread manager must resolve before the host, because the host needs its
             // provider and thread id at construction.

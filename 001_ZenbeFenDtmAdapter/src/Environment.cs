@@ -16,7 +16,6 @@ namespace ZenbeFen.DtmAdapter
     using ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.TransactionalData.TranscationalTypes;
     using LocaleId = Fdt.Dtm.CommonComponent.Contract.LocaleId;
 
-    using HostLocaleId = ZenbeFen.DtmAdapter.BrinoLin.Common.LocaleId;
 
     using Fdt.Interfaces;
 

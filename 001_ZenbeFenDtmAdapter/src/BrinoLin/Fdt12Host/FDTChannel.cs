@@ -7,7 +7,7 @@ using ZenbeFen.DtmAdapter.BrinoLin.Services.Extension.Fdt.Application.Topology;
 using ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Threading.ExecutionEngine.Interfaces.Entry;
 using ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.DesignByContract;
 using ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.DTMStateMachine.Signals;
-using ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.DTMStateMachine.Signals.FDTSignals;
+using static ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.DTMStateMachine.Signals.FDTSignals;
 using ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.Types;
 using ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.FDT.Parser;
 using GetChannelParameters = ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.DTMStateMachine.Signals.SignalParameter.FDTSignals.IFdtChannelDataContainer.GetChannelParameters;

@@ -2,6 +2,7 @@
 using System;
 
 using ZenbeFen.DtmAdapter.BrinoLin.Services.Extension.Fdt.Application.Topology;
+using DtmAccessService = ZenbeFen.DtmAdapter.BrinoLin.Services.Extension.Fdt.Application.Topology.DtmAccessService;
 #endregion Using_Directives
 
 namespace ZenbeFen.DtmAdapter.BrinoLin.Fdt12Host.OutgoingScheduler

@@ -5,8 +5,6 @@ using ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.DTMStateMachine.
 using ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.DesignByContract;
 using ExecutionModes = ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Threading.ExecutionEngine.Types.ExecutionModes;
 using ThreadModes = ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Threading.ExecutionEngine.Types.ThreadModes;
-using OpenReturnValues = ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.DTMStateMachine.Signals.SignalParameter.FDTSignals.IFdtDialog.Open.OpenReturnValues;
-using CloseReturnValues = ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.DTMStateMachine.Signals.SignalParameter.FDTSignals.IFdtDialog.Close.CloseReturnValues;
 
 namespace ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.Types
 {

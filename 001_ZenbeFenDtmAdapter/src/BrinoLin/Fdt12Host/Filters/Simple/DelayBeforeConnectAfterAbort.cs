@@ -1,12 +1,12 @@
 namespace ZenbeFen.DtmAdapter.BrinoLin.Fdt12Host.Filters.Simple
 {
     using ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject;
-    using ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.DTMStateMachine.Signals.SignalParameter.FDTSignals.IFdtCommunicationDataContainer.Outgoing;
+    using static ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.DTMStateMachine.Signals.SignalParameter.FDTSignals.IFdtCommunicationDataContainer.Outgoing;
     using ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.Types;
     using ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Exceptions;
     using ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Logging;
     using ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Text;
-    using Dtm.CommonComponent.Infrastructure.DtmOperations;
+    using global::Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations;
     using System;
 
     #region Definition

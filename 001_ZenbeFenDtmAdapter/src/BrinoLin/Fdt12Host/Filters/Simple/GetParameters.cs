@@ -7,7 +7,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Fdt12Host.Filters.Simple
     using ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.DesignByContract.Infrastructure;
     using ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Logging;
 
-    using Dtm.CommonComponent.Infrastructure.DtmOperations;
+    using global::Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations;
 
     #region Definition
 	/// <summary>

@@ -6,7 +6,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Fdt12Host.Filters.Simple
     using ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Exceptions;
     using ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Logging;
     using ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Text;
-    using Dtm.CommonComponent.Infrastructure.DtmOperations;
+    using global::Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations;
     using System;
     using System.Threading;
 

@@ -4,7 +4,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Fdt12Host.Filters.Simple
     using ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.Types;
     using ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Logging;
     using ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Threading.ExecutionEngine.Types;
-    using Dtm.CommonComponent.Infrastructure.DtmOperations;
+    using global::Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations;
 
     #region Definition
 	/// <summary>

@@ -5,6 +5,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.Types.Interf
     using System.Runtime.InteropServices;
 
     using ZenbeFen.DtmAdapter.BrinoLin.Services.Extension.Fdt.Application.Topology;
+    using DtmAccessService = ZenbeFen.DtmAdapter.BrinoLin.Services.Extension.Fdt.Application.Topology.DtmAccessService;
     using ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Threading;
     using ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Threading.ExecutionEngine.Types;
     
