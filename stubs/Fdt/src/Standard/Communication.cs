@@ -109,6 +109,7 @@ namespace Fdt.Communication
         ContinueWithDeviceTypeMismatch,
         Abort,
         Match,
+        NoMatch,
         Yes,
         YesMinorDifferences,
         No,
