@@ -308,7 +308,7 @@ namespace ZenbeFen.DtmAdapter.ProtocolHart
 				switch (hartProtocol)
 				{
 					case FdiDtm.ProtocolHart.HartProtocol.Basic:
-					case FdiDtm.ProtocolHart.HartProtocol.Fsk:
+					case FdiDtm.ProtocolHart.HartProtocol.FSK:
 						// Basic and Fsk share one address object, so both AddressInfo entries
 						// reference the same instance with the slave address as short address.
 						extInfo.HartDeviceAddress.ShortAddress = hartAddress;

@@ -4,3 +4,4 @@ using System.Runtime.CompilerServices;
 // provider factory).
 [assembly: InternalsVisibleTo("ZenbeFen.FdiDtm")]
 [assembly: InternalsVisibleTo("ZenbeFen.FdiDtm.Protocols.Tests")]
+[assembly: InternalsVisibleTo("ZenbeFen.DtmAdapter.ProtocolHart")]

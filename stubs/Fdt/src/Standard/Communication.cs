@@ -27,6 +27,8 @@ namespace Fdt.Communication
     [DataContract]
     public class AbortMessage : FdtDatatype<AbortMessage>
     {
+        [DataMember] public Guid CommunicationReference { get; set; }
+        [DataMember] public FdtList<AbortDetails> Details { get; set; }
     }
 
     [DataContract]

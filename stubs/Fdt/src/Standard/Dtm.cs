@@ -91,8 +91,21 @@ namespace Fdt.Dtm
     {
         [DataMember] public DeviceSupportLevel SupportLevel { get; set; }
 
-        /// <summary>The manufacturer value of the protocol-specific identification.</summary>
-        public abstract DeviceIdentValue ManufacturerId { get; }
+        /// <summary>The protocol the identification is for.</summary>
+        public abstract Guid ProtocolId { get; }
+
+        /// <summary>The manufacturer value of the protocol-specific identification, as text.</summary>
+        public abstract DeviceIdentValue<string> ManufacturerId { get; }
+
+        /// <summary>The device type value of the protocol-specific identification, as text (null when the protocol has none).</summary>
+        public abstract DeviceIdentValue<string> DeviceTypeId { get; }
+
+        public abstract DeviceIdentValue<string> SoftwareRevision { get; }
+
+        public abstract DeviceIdentValue<string> HardwareRevision { get; }
+
+        /// <summary>Further values of the protocol, each named by its ProtocolSpecificName.</summary>
+        public abstract FdtList<DeviceIdentValue<string>> ProtocolSpecificProperties { get; }
 
         /// <summary>Compares the identification with what a hardware scan found.</summary>
         public abstract DeviceIdentMatchResult Match(DeviceScanInfo deviceScanInfo);
@@ -110,9 +123,17 @@ namespace Fdt.Dtm
 
         [DataMember] public T ProtocolSpecificIdentInfo { get; set; }
 
-        public FdtList<DeviceIdentValue<string>> ProtocolSpecificProperties => ProtocolSpecificIdentInfo.ProtocolSpecificProperties;
+        public override FdtList<DeviceIdentValue<string>> ProtocolSpecificProperties => ProtocolSpecificIdentInfo.ProtocolSpecificProperties;
 
-        public override DeviceIdentValue ManufacturerId => ProtocolSpecificIdentInfo.ManufacturerIdent;
+        public override Guid ProtocolId => ProtocolSpecificIdentInfo.ProtocolId;
+
+        public override DeviceIdentValue<string> ManufacturerId => ProtocolSpecificIdentInfo.ManufacturerIdent?.ToText();
+
+        public override DeviceIdentValue<string> DeviceTypeId => ProtocolSpecificIdentInfo.DeviceTypeIdent?.ToText();
+
+        public override DeviceIdentValue<string> SoftwareRevision => ProtocolSpecificIdentInfo.SoftwareRevisionIdent?.ToText();
+
+        public override DeviceIdentValue<string> HardwareRevision => ProtocolSpecificIdentInfo.HardwareRevisionIdent?.ToText();
 
         public override DeviceIdentMatchResult Match(DeviceScanInfo deviceScanInfo)
         {
@@ -137,6 +158,9 @@ namespace Fdt.Dtm
 
         /// <summary>True when <paramref name="scanned"/> fits this value; otherwise false with the kind of mismatch.</summary>
         public abstract bool Match(object scanned, out MatchErrorType? error);
+
+        /// <summary>The same value with its value as invariant text (name and regular expressions kept).</summary>
+        public abstract DeviceIdentValue<string> ToText();
     }
 
     /// <summary>One identification value: a fixed value, or regular expressions its text must match.</summary>
@@ -159,6 +183,16 @@ namespace Fdt.Dtm
 
         [DataMember] public T Value { get; set; }
         [DataMember] public FdtList<RegularExpression> RegularExpressions { get; set; }
+
+        public override DeviceIdentValue<string> ToText()
+        {
+            return new DeviceIdentValue<string>
+            {
+                Value = Value == null ? null : Convert.ToString(Value, System.Globalization.CultureInfo.InvariantCulture),
+                RegularExpressions = RegularExpressions,
+                ProtocolSpecificName = ProtocolSpecificName,
+            };
+        }
 
         public override bool Match(object scanned, out MatchErrorType? error)
         {
@@ -186,6 +220,13 @@ namespace Fdt.Dtm
 
         /// <summary>The value that identifies the manufacturer.</summary>
         public abstract DeviceIdentValue ManufacturerIdent { get; }
+
+        /// <summary>The value that identifies the device type; null when the protocol has none.</summary>
+        public virtual DeviceIdentValue DeviceTypeIdent => null;
+
+        public virtual DeviceIdentValue SoftwareRevisionIdent => null;
+
+        public virtual DeviceIdentValue HardwareRevisionIdent => null;
 
         /// <summary>Compares with the protocol-specific part of <paramref name="deviceScanInfo"/>.</summary>
         public abstract DeviceIdentMatchResult Match(DeviceScanInfo deviceScanInfo);

@@ -53,28 +53,44 @@ namespace Fdt.Dtm.Network.Hart
 {
     using System.Runtime.Serialization;
 
-    public enum HartAddressingMode
+    /// <summary>The five bytes of a HART long (unique) address.</summary>
+    [DataContract]
+    public class HartLongAddress : FdtDatatype<HartLongAddress>
     {
-        PollingAddress,
-        ShortTag,
-        LongTag,
+        public HartLongAddress(byte byte1, byte byte2, byte byte3, byte byte4, byte byte5)
+        {
+            Bytes = new[] { byte1, byte2, byte3, byte4, byte5 };
+        }
+
+        [DataMember] public byte[] Bytes { get; set; }
     }
 
     [DataContract]
     [KnownType(typeof(HartDeviceWirelessAddress))]
     public class HartDeviceAddress : FdtDatatype<HartDeviceAddress>
     {
+        /// <summary>How the device is addressed on the bus.</summary>
+        public enum AddressingModeSelection
+        {
+            HartShortAddress,
+            HartShortTag,
+            HartLongTag,
+            HartLongAddress,
+        }
+
         public HartDeviceAddress(int pollingAddress, string shortTag, string longTag)
         {
-            PollingAddress = pollingAddress;
+            ShortAddress = (byte)pollingAddress;
             ShortTag = shortTag;
             LongTag = longTag;
         }
 
-        [DataMember] public int PollingAddress { get; set; }
+        /// <summary>The polling (short) address.</summary>
+        [DataMember] public byte ShortAddress { get; set; }
         [DataMember] public string ShortTag { get; set; }
         [DataMember] public string LongTag { get; set; }
-        [DataMember] public HartAddressingMode AddressingMode { get; set; }
+        [DataMember] public AddressingModeSelection AddressingMode { get; set; }
+        [DataMember] public HartLongAddress LongAddress { get; set; }
     }
 
     [DataContract]
@@ -85,7 +101,14 @@ namespace Fdt.Dtm.Network.Hart
         {
         }
 
-        [DataMember] public int NetworkID { get; set; }
+        public HartDeviceWirelessAddress(string shortTag, string longTag, byte shortAddress, AddressingModeSelection addressingMode, HartLongAddress longAddress)
+            : base(shortAddress, shortTag, longTag)
+        {
+            AddressingMode = addressingMode;
+            LongAddress = longAddress;
+        }
+
+        [DataMember] public ushort? NetworkID { get; set; }
     }
 
     [DataContract]
@@ -94,8 +117,8 @@ namespace Fdt.Dtm.Network.Hart
         public enum PollingAddressRangeSelection
         {
             Unique,
-            Range0To15,
-            Range0To63,
+            Range15,
+            Range63,
         }
 
         public HartNetworkData(int retries, PollingAddressRangeSelection pollingAddressRange)
@@ -224,6 +247,8 @@ namespace Fdt.Datatypes.Hart
         [DataMember] public DeviceIdentValue<int?> DeviceIdentTag { get; set; }
 
         public override DeviceIdentValue ManufacturerIdent => ManufacturerId;
+
+        public override DeviceIdentValue DeviceTypeIdent => DeviceTypeId;
 
         /// <summary>Compares manufacturer, device type and device revision with a HART scan result.</summary>
         public override DeviceIdentMatchResult Match(DeviceScanInfo deviceScanInfo)

@@ -25,6 +25,15 @@ namespace Fdt.Dtm.Network
     [DataContract]
     public class AddressInfo : FdtDatatype<AddressInfo>
     {
+        public AddressInfo()
+        {
+        }
+
+        public AddressInfo(Guid protocolId)
+        {
+            ProtocolId = protocolId;
+        }
+
         [DataMember] public Guid ProtocolId { get; set; }
         [DataMember] public FdtList<DeviceAddress> DeviceAddresses { get; set; }
     }
@@ -41,7 +50,7 @@ namespace Fdt.Dtm.Network
     [DataContract]
     public class DeviceAddress<T> : DeviceAddress
     {
-        public DeviceAddress(int id, T protocolSpecificDeviceAddress) { Id = id; ProtocolSpecificDeviceAddress = protocolSpecificDeviceAddress; }
+        public DeviceAddress(int id, T deviceAddress) { Id = id; ProtocolSpecificDeviceAddress = deviceAddress; }
         [DataMember] public T ProtocolSpecificDeviceAddress { get; set; }
     }
 
@@ -79,10 +88,10 @@ namespace Fdt.Dtm.Network
         {
         }
 
-        public NetworkData(int id, T protocolSpecificNetworkData)
+        public NetworkData(int id, T protocolData)
         {
             Id = id;
-            ProtocolSpecificNetworkData = protocolSpecificNetworkData;
+            ProtocolSpecificNetworkData = protocolData;
         }
 
         [DataMember] public T ProtocolSpecificNetworkData { get; set; }

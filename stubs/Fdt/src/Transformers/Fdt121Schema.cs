@@ -147,3 +147,11 @@ namespace Fdt.Transformers
             new XDeclaration("1.0", "utf-8", null) + Environment.NewLine + root.ToString(SaveOptions.DisableFormatting);
     }
 }
+
+// Imported by the PROFIBUS provider (022) beside Fdt.Transformers.Profibus; holds no type of its own.
+namespace Fdt.ProfibusTransformers
+{
+    internal static class NamespaceMarker
+    {
+    }
+}

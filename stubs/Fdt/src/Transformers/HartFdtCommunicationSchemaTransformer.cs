@@ -15,8 +15,8 @@ namespace Fdt.Transformers.Hart
         protected override string Protocol => "HART";
 
         /// <summary>
-        /// ConnectRequest with the device's tag and, by addressing mode, its polling address (ShortAddress) or its long tag
-        /// (LongTag).
+        /// ConnectRequest with the device's tag and, by addressing mode, its polling address (ShortAddress), its long tag
+        /// (LongTag) or its long address (LongAddress).
         /// </summary>
         public override string CreateConnectRequestXml(ConnectRequest request)
         {
@@ -24,7 +24,7 @@ namespace Fdt.Transformers.Hart
             var address = hartRequest.Address ?? throw new ArgumentException("The HART connect request has no address", nameof(request));
 
             var body = new XElement(Ns + "ConnectRequest",
-                new XAttribute("longFrameRequired", address.AddressingMode == HartAddressingMode.PollingAddress ? "0" : "1"),
+                new XAttribute("longFrameRequired", address.AddressingMode == HartDeviceAddress.AddressingModeSelection.HartShortAddress ? "0" : "1"),
                 new XAttribute("primaryMaster", "1"));
             if (!string.IsNullOrEmpty(address.ShortTag))
             {
@@ -33,13 +33,16 @@ namespace Fdt.Transformers.Hart
 
             switch (address.AddressingMode)
             {
-                case HartAddressingMode.LongTag:
+                case HartDeviceAddress.AddressingModeSelection.HartLongTag:
                     body.Add(new XElement(Ns + "LongTag", new XAttribute("longTag", address.LongTag ?? string.Empty)));
                     break;
-                case HartAddressingMode.ShortTag:
+                case HartDeviceAddress.AddressingModeSelection.HartLongAddress:
+                    body.Add(new XElement(Ns + "LongAddress", new XAttribute("byteArray", Fdt121Xml.ToHex(address.LongAddress?.Bytes))));
+                    break;
+                case HartDeviceAddress.AddressingModeSelection.HartShortTag:
                     break;
                 default:
-                    body.Add(new XElement(Ns + "ShortAddress", new XAttribute("slaveAddress", address.PollingAddress.ToString(CultureInfo.InvariantCulture))));
+                    body.Add(new XElement(Ns + "ShortAddress", new XAttribute("slaveAddress", address.ShortAddress.ToString(CultureInfo.InvariantCulture))));
                     break;
             }
 

@@ -55,7 +55,7 @@ namespace Fdt.Transformers.Profibus
                     break;
                 case Dpv1WriteRequest write:
                     content = new XElement(Ns + "WriteRequest", SlotIndex(write.Slot, write.Index),
-                        new XElement(Ns + "CommunicationData", new XAttribute("byteArray", Fdt121Xml.ToHex(write.Data))));
+                        new XElement(Ns + "CommunicationData", new XAttribute("byteArray", Fdt121Xml.ToHex(write.CommunicationData))));
                     break;
                 default:
                     throw new ArgumentException("Expected a DP/V1 read or write request", nameof(request));
@@ -81,7 +81,7 @@ namespace Fdt.Transformers.Profibus
                         return new Dpv1ReadResponse
                         {
                             CommunicationReference = reference, Slot = slot, Index = index,
-                            Data = Fdt121Xml.FromHex(data == null ? string.Empty : Fdt121Xml.Attribute(data, "byteArray")),
+                            CommunicationData = Fdt121Xml.FromHex(data == null ? string.Empty : Fdt121Xml.Attribute(data, "byteArray")),
                         };
                     case "WriteResponse":
                         return new Dpv1WriteResponse { CommunicationReference = reference, Slot = slot, Index = index };

@@ -15,7 +15,7 @@ namespace Fdt.Transformers.Hart
         protected override void AddBusInformation(XElement busInformation, object protocolSpecificAddress, NetworkDataInfo networkDataInfo)
         {
             var address = protocolSpecificAddress as HartDeviceAddress;
-            busInformation.Add(new XElement(Ns + "SlaveAddress", new XAttribute("slaveAddress", address?.PollingAddress ?? 0)));
+            busInformation.Add(new XElement(Ns + "SlaveAddress", new XAttribute("slaveAddress", address?.ShortAddress ?? 0)));
         }
 
         /// <summary>
@@ -34,33 +34,35 @@ namespace Fdt.Transformers.Hart
             }
 
             var deviceAddress = Variables("HartDeviceAddress",
-                EnumeratorVariable("addressingMode", (int)(address?.AddressingMode ?? HartAddressingMode.PollingAddress), AddressingMode(address?.AddressingMode)),
+                EnumeratorVariable("addressingMode", (int)(address?.AddressingMode ?? HartDeviceAddress.AddressingModeSelection.HartShortAddress), AddressingMode(address?.AddressingMode)),
                 StringVariable("shortTag", address?.ShortTag),
                 StringVariable("longTag", address?.LongTag));
+            var longAddress = address?.LongAddress?.Bytes ?? new byte[5];
             for (int i = 1; i <= 5; i++)
             {
-                deviceAddress.Add(NumberVariable("longAddressByte" + i, "byte", 0));
+                deviceAddress.Add(NumberVariable("longAddressByte" + i, "byte", longAddress[i - 1]));
             }
 
-            if (address is HartDeviceWirelessAddress wireless)
+            if (address is HartDeviceWirelessAddress wireless && wireless.NetworkID.HasValue)
             {
-                deviceAddress.Add(NumberVariable("networkID", "unsigned", wireless.NetworkID));
+                deviceAddress.Add(NumberVariable("networkID", "unsigned", wireless.NetworkID.Value));
             }
 
             extension.Add(deviceAddress);
             extension.Add(Variables("HartNetworkData",
                 NumberVariable("hartVersion", "int", networkData?.HartRevision ?? 0),
-                EnumeratorVariable("pollingAddressRange", networkData?.PollingAddressRange == HartNetworkData.PollingAddressRangeSelection.Range0To63 ? 1 : 0,
-                    networkData?.PollingAddressRange == HartNetworkData.PollingAddressRangeSelection.Range0To63 ? "0 to 63" : "0 to 15")));
+                EnumeratorVariable("pollingAddressRange", networkData?.PollingAddressRange == HartNetworkData.PollingAddressRangeSelection.Range63 ? 1 : 0,
+                    networkData?.PollingAddressRange == HartNetworkData.PollingAddressRangeSelection.Range63 ? "0 to 63" : "0 to 15")));
             exported.Add(extension);
         }
 
-        private static string AddressingMode(HartAddressingMode? mode)
+        private static string AddressingMode(HartDeviceAddress.AddressingModeSelection? mode)
         {
             switch (mode)
             {
-                case HartAddressingMode.ShortTag: return "shortTag";
-                case HartAddressingMode.LongTag: return "longTag";
+                case HartDeviceAddress.AddressingModeSelection.HartShortTag: return "shortTag";
+                case HartDeviceAddress.AddressingModeSelection.HartLongTag: return "longTag";
+                case HartDeviceAddress.AddressingModeSelection.HartLongAddress: return "longAddress";
                 default: return "shortAddress";
             }
         }

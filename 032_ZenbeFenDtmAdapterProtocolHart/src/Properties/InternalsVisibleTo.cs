@@ -1,0 +1,5 @@
+using System.Runtime.CompilerServices;
+
+// The adapter's protocol provider factory creates the internal HART provider.
+[assembly: InternalsVisibleTo("ZenbeFen.DtmAdapter")]
+[assembly: InternalsVisibleTo("ZenbeFen.DtmAdapter.Tests")]

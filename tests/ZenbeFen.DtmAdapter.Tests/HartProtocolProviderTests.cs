@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml;
+using Fdt;
+using Fdt.Communication;
+using Fdt.Communication.Hart;
+using Fdt.Datatypes.Hart;
+using Fdt.Dtm;
+using Fdt.Dtm.DataAccess;
+using Fdt.Dtm.Network;
+using Fdt.Dtm.Network.Hart;
+using Fdt.Hart;
+using Xunit;
+using ZenbeFen.DtmAdapter.Core;
+using ZenbeFen.DtmAdapter.ProtocolHart;
+using ZenbeFen.FdiDtm.Core;
+using ZenbeFen.FdiDtm.ProtocolSupport;
+
+namespace ZenbeFen.DtmAdapter.Tests;
+
+/// <summary>
+/// The HART protocol provider turns the FDT 2 DTM's communication and parameters into the FDT 1.2 documents a frame's
+/// HART channel and the frame itself speak, and back (the adapter's connect/transaction and Get/SetParameters jobs).
+/// </summary>
+public class HartProtocolProviderTests
+{
+    private static ProtocolProviderHart Provider(params BusCategory[] categories) =>
+        new ProtocolProviderHart(categories.Length == 0 ? new[] { HartBasicInfo.CreateBusCategory(BusCategory.CategoryType.Device) } : categories, new NullLogger());
+
+    [Fact]
+    public void ConnectAndTransactionGoOutAsFdt12FramesAndTheChannelsAnswersComeBack()
+    {
+        var provider = Provider();
+        var reference = Guid.NewGuid();
+
+        var connect = provider.BuildFdt1ConnectRequest(new HartConnectRequest(HartBasicInfo.ProtocolId, HartBasicInfo.ProtocolId, new HartDeviceAddress(3, "TT101", "long")));
+        var connectFrame = new XmlDocument();
+        connectFrame.LoadXml(connect);
+        Assert.Equal("3", connectFrame.SelectSingleNode("//*[local-name()='ShortAddress']/@slaveAddress")?.Value);
+
+        var connected = provider.ConvertToFdt2ConnectResponse(Frame($"<ConnectResponse fdt:communicationReference=\"{reference.ToString().ToUpperInvariant()}\"/>"));
+        Assert.Equal(reference, connected.CommunicationReference);
+
+        var request = new HartTransactionRequest(3) { Id = "req-1", CommunicationData = new byte[] { 0x01, 0xAB } };
+        var transaction = provider.BuildFdt1TransactionRequest(new FdtList<TransactionRequest>(request), reference);
+        Assert.Contains(reference.ToString(), transaction);
+        Assert.Contains("commandNumber=\"3\"", transaction);
+        Assert.Contains("byteArray=\"01AB\"", transaction);
+
+        var answer = provider.ConvertToFdt2TransactionResponse(
+            Frame($"<TransactionResponse fdt:communicationReference=\"{reference}\" commandNumber=\"3\" responseCode=\"0\" deviceStatus=\"64\"><CommunicationData byteArray=\"0A0B0C\"/></TransactionResponse>"),
+            new FdtList<TransactionRequest>(request), reference).Single();
+        var hart = Assert.IsType<HartTransactionResponse>(answer);
+        Assert.Equal("req-1", hart.Id);
+        Assert.Equal(new byte[] { 0x0A, 0x0B, 0x0C }, hart.CommunicationData);
+        Assert.Equal(64, hart.Status.DeviceStatus);
+
+        var failed = provider.ConvertToFdt2TransactionResponse(
+            Frame("<CommunicationError errorCode=\"Timeout\" errorDescriptor=\"no answer\"/>"),
+            new FdtList<TransactionRequest>(request), reference).Single();
+        Assert.IsType<DtmCommunicationErrorTransactionResponse>(failed);
+        Assert.Equal(CommunicationErrors.Timeout, failed.ErrorInformation.Error);
+        Assert.Equal("req-1", failed.Id);
+
+        Assert.Throws<FdtXmlTransformationException>(() => provider.ConvertToFdt2TransactionResponse(
+            Frame("<Unexpected/>"), new FdtList<TransactionRequest>(request), reference));
+    }
+
+    [Fact]
+    public void ParameterDocumentCarriesAddressAndActiveProtocolBackIntoFdt2()
+    {
+        var provider = Provider(HartBasicInfo.CreateBusCategory(BusCategory.CategoryType.Device), HartFskInfo.CreateBusCategory(BusCategory.CategoryType.Device));
+        var address = new HartDeviceAddress(5, "PT200", "pressure 200")
+        {
+            AddressingMode = HartDeviceAddress.AddressingModeSelection.HartShortTag,
+            LongAddress = new HartLongAddress(1, 2, 3, 4, 5),
+        };
+        var network = new NetworkDataStandIn(HartFskInfo.ProtocolId, address);
+
+        var xml = provider.CreateParameterXml(new DeviceTypeInfo(), ModificationInDtm.DataModifiedInDtm, ModificationInDevice.NoModificationInDevice, network, "PT200", null);
+
+        // The adapter strips the parameter schema's default namespace before it parses a frame's document.
+        var document = new XmlDocument();
+        document.LoadXml(xml.RemoveDTMParameterSchemaNamespace());
+        var namespaces = new XmlNamespaceManager(document.NameTable);
+        namespaces.AddNamespace("fdt", "x-schema:FDTDataTypesSchema.xml");
+        var addresses = provider.ParseParameterXml(document, namespaces, out var activeProtocol, out _, out var errors);
+
+        Assert.Null(errors);
+        Assert.Equal(HartFskInfo.ProtocolId, activeProtocol);
+        var parsed = ((DeviceAddress<HartDeviceAddress>)addresses[HartFskInfo.ProtocolId].DeviceAddresses[0]).ProtocolSpecificDeviceAddress;
+        Assert.Equal(5, parsed.ShortAddress);
+        Assert.Equal("PT200", parsed.ShortTag);
+        Assert.Equal(HartDeviceAddress.AddressingModeSelection.HartShortTag, parsed.AddressingMode);
+        Assert.Equal(new byte[] { 1, 2, 3, 4, 5 }, parsed.LongAddress.Bytes);
+    }
+
+    [Fact]
+    public void ParameterDocumentWithoutSlaveAddressIsReportedNotGuessed()
+    {
+        var document = new XmlDocument();
+        document.LoadXml("<FDT><DtmDevice><BusInformation/></DtmDevice></FDT>");
+        var addresses = Provider().ParseParameterXml(document, new XmlNamespaceManager(document.NameTable), out var activeProtocol, out _, out var errors);
+
+        Assert.Contains("SlaveAddress", errors);
+        Assert.Empty(addresses);
+        Assert.Equal(HartBasicInfo.ProtocolId, activeProtocol);
+    }
+
+    [Fact]
+    public void DeviceIdentificationDocumentNamesManufacturerDeviceTypeAndPatterns()
+    {
+        var ident = new DeviceIdentInfo<HartDeviceIdentInfo>(DeviceSupportLevel.SpecificSupport,
+            new HartDeviceIdentInfo(HartBasicInfo.ProtocolId, new DeviceIdentValue<int?>(26), new DeviceIdentValue<int?>(0x2A), null, null, null,
+                new DeviceIdentValue<int?>(new FdtList<RegularExpression>(new RegularExpression("[3-5]"))), null, null, null));
+
+        var xml = ((ZenbeFen.DtmAdapter.ProtocolSupport.IDtmAdapterCommunicationProtocolProvider)Provider()).BuildFdt1DeviceIdentificiationInformation(ident);
+
+        var document = new XmlDocument();
+        document.LoadXml(xml);
+        Assert.Equal("x-schema:FDTHARTDeviceTypeIdentSchema.xml", document.DocumentElement.NamespaceURI);
+        Assert.Equal("26", document.SelectSingleNode("//*[local-name()='IdManufacturer']/@*[local-name()='manufacturerIdentificationCode']")?.Value);
+        Assert.Equal("42", document.SelectSingleNode("//*[local-name()='IdTypeID']/@*[local-name()='deviceTypeID']")?.Value);
+        Assert.Equal("specificSupport", document.SelectSingleNode("//*[local-name()='DeviceIdentification']/@*[local-name()='idDTMSupportLevel']")?.Value);
+    }
+
+    private static string Frame(string body) =>
+        "<?xml version=\"1.0\"?><FDT xmlns=\"x-schema:FDTHARTCommunicationSchema.xml\" xmlns:fdt=\"x-schema:FDTDataTypesSchema.xml\">" + body + "</FDT>";
+
+    /// <summary>The network data of a DTM as the FDT 2 DTM reports them: one active protocol and its address.</summary>
+    private sealed class NetworkDataStandIn : INetworkData
+    {
+        private readonly AddressInfo _Address;
+
+        public NetworkDataStandIn(Guid protocolId, HartDeviceAddress address)
+        {
+            ActiveProtocols = new FdtList<BusCategory>(new BusCategory(protocolId, "HART"));
+            _Address = new AddressInfo(protocolId) { DeviceAddresses = new FdtList<DeviceAddress>(new DeviceAddress<HartDeviceAddress>(1, address)) };
+        }
+
+        public FdtList<BusCategory> ActiveProtocols { get; set; }
+        public event AddressInfoChangedEventHandler AddressInfoChanged;
+        public event NetworkDataInfoChangedEventHandler NetworkDataInfoChanged;
+        public AddressInfo GetAddressInfo(Guid protocolId) => _Address;
+        public NetworkDataInfo GetNetworkDataInfo(Guid protocolId) => new NetworkDataInfo { ProtocolId = protocolId, NetworkDataItems = new FdtList<NetworkDataItem>() };
+        public void SetAddressInfo(AddressInfo deviceAddresses) { }
+        public void SetNetworkData(NetworkData networkData) { }
+    }
+}
