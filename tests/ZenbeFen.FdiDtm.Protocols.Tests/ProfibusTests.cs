@@ -133,6 +133,52 @@ EndSlotDefinition
             Assert.Equal(new byte[] { 0x51, 0x60 }, data.CfgData);
         }
 
+        /// <summary>
+        /// A PA device: its directory object (slot 1) lists one physical, transducer and function block; the physical
+        /// block starts at slot 0, index 16, and holds the manufacturer id at its index 10.
+        /// </summary>
+        private static TransactionResponse PaDevice(TransactionRequest request, ushort manufacturer)
+        {
+            var read = (Dpv1ReadRequest)request;
+            byte[] data;
+            switch ((read.Slot, read.Index))
+            {
+                case (1, 0): data = new byte[] { 0, 0, 0, 1, 0, 1, 0, 6, 0, 1, 0, 3 }; break;
+                case (1, 1): data = new byte[] { 1, 4, 0, 1, 1, 5, 0, 1, 1, 6, 0, 1, 0, 16, 0, 50, 0, 80, 0, 30, 1, 16, 0, 20 }; break;
+                case (0, 26): data = new byte[] { (byte)(manufacturer >> 8), (byte)manufacturer }; break;
+                default: return new Dpv1ReadResponse { Id = read.Id, Slot = read.Slot, Index = read.Index, ErrorCode = new byte[] { 0x80, 0xB0, 0 } };
+            }
+            return new Dpv1ReadResponse { Id = read.Id, Slot = read.Slot, Index = read.Index, CommunicationData = data };
+        }
+
+        [Fact]
+        public void HardwareScan_OfAPaDevice_ReadsTheManufacturerFromThePhysicalBlock()
+        {
+            var host = new DtmHost();
+            var provider = new ProtocolProviderProfibus(host.Environment);
+            try
+            {
+                host.Activate(provider, host.AddDeviceType(CommunicationProtocol.Profibus, 0x2A, 0x1234, "profibus_pa", new[] { "1.0" }, "device.gse", Gsd));
+                var group = new ZenbeFen.FdiDtm.Core.DtmOperationExecutionGroup("HardwareScan");
+                Fdt.Dtm.DeviceScanInfo Scan() => provider.StartManual<Fdt.Dtm.DeviceScanInfo>("HardwareScan", group, (operation, token) => provider.HardwareScan(operation, token, ProfibusDpv1Info.ProtocolId, null)).GetResult();
+
+                host.Device.Answer = request => PaDevice(request, 0x2A);
+                var scanInfo = Scan();
+
+                Assert.Equal(new[] { "1/0", "1/1", "0/26" }, host.Device.Requests.Cast<Dpv1ReadRequest>().Select(r => $"{r.Slot}/{r.Index}"));
+                Assert.Equal((ushort)0x2A, ((Fdt.Dtm.DeviceScanInfo<Fdt.Dtm.Profibus.ProfibusDeviceScanInfo>)scanInfo).ProtocolSpecificScanInfo.ManufacturerId);
+                Assert.Equal(DeviceTypeCheckResult.Match, provider.GetDeviceTypeCheckResult(scanInfo));
+
+                host.Device.Answer = request => PaDevice(request, 0x2B);
+                Assert.Throws<DtmDeviceTypeNotSupportedException>(() => provider.GetDeviceTypeCheckResult(Scan()));
+            }
+            finally
+            {
+                provider.Release();
+                host.Dispose();
+            }
+        }
+
         [Fact]
         public void ConnectAndDisconnectRequests_UseTheBusAddress()
         {

@@ -27,9 +27,10 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus.PA
 
         #region Fields
 
+        // Synchronous: the manufacturer id read needs the directory object read before it to have finished.
         private static readonly DtmOperationExecutionGroup ExgProfibusProtocolProvider = 
             new DtmOperationExecutionGroup("ProfibusProtocolProvider", 
-                DtmOperationExecutionType.Asynchronous,
+                DtmOperationExecutionType.Synchronous,
                 DtmOperationThreadType.Background);
 
         private readonly ICommunicationProvider _CommunicationProvider;
