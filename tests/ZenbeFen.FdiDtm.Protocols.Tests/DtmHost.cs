@@ -37,7 +37,7 @@ namespace ZenbeFen.FdiDtm.Protocols.Tests
             ioc.RegisterInstance<IDbEngine>(new DbEngine(ioc, this, null));
             ioc.RegisterInstance<ICommunicationProvider>(Device);
             ioc.RegisterInstance<ISlowCommunicationProtectorProvider>(User);
-            Environment = new Environment(ioc) { Logger = new NullLogger(), AsyncOperation = new DtmOperationManager(new NullLogger(), null), DtmDataPath = DataPath, DtmLanguage = "en-US" };
+            Environment = new DtmEnvironment(ioc) { Logger = new NullLogger(), AsyncOperation = new DtmOperationManager(new NullLogger(), null), DtmDataPath = DataPath, DtmLanguage = "en-US" };
             Environment.DtmComponent = Component;
         }
 
@@ -49,7 +49,7 @@ namespace ZenbeFen.FdiDtm.Protocols.Tests
 
         public string DatabasePath => IOPath.Combine(DataPath, "Core", DatabaseConstants.DatabaseName);
 
-        public Environment Environment { get; }
+        public DtmEnvironment Environment { get; }
 
         public Component Component { get; } = new Component();
 
@@ -135,9 +135,9 @@ namespace ZenbeFen.FdiDtm.Protocols.Tests
     }
 
     /// <summary>The DTM's environment (the DTM part itself makes it at start).</summary>
-    internal sealed class Environment : DtmServiceEnvironment, IDtmEnvironment
+    internal sealed class DtmEnvironment : DtmServiceEnvironment, IDtmEnvironment
     {
-        public Environment(IServiceContainer ioc) : base(ioc)
+        public DtmEnvironment(IServiceContainer ioc) : base(ioc)
         {
             DtmSystemTag = Guid.NewGuid();
         }
