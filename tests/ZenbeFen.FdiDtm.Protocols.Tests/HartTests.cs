@@ -136,6 +136,21 @@ namespace ZenbeFen.FdiDtm.Protocols.Tests
         }
 
         [Fact]
+        public void TransactionsConverter_TurnsADirectAccessMessageIntoARequest_AndTheReplyIntoReceiveData()
+        {
+            var converter = _Provider.TransactionsConverter;
+
+            var request = Assert.IsType<HartTransactionRequest>(Assert.Single(converter.XmlToTransactionRequest(
+                @"<sendData xmlns=""http://HCF/2012/FDI/PROFILE/HART"" COMMAND=""33"" REQUEST=""0102"" />")));
+            string xml = converter.TransactionResponseToXml(new[] { new Engine.HartTransactionResponse(request.Id, 33, new byte[] { 0, 0x40, 0xAB }, 0, null) });
+
+            Assert.Equal((byte)33, request.CommandNumber);
+            Assert.Equal(new byte[] { 1, 2 }, request.CommunicationData);
+            var receiveData = System.Xml.Linq.XElement.Parse(xml);
+            Assert.Equal(("receiveData", "33", "0040AB"), (receiveData.Name.LocalName, (string)receiveData.Attribute("COMMAND"), (string)receiveData.Attribute("REPLY")));
+        }
+
+        [Fact]
         public void RetryRequired_RetriesABusyDevice_UpToTheRetryLimit()
         {
             var busy = new HartTransactionResponse();
