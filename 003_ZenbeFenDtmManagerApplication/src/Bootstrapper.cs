@@ -37,7 +37,7 @@ namespace ZenbeFen.DtmManager.Application
             // The first element is the executable path, so it is skipped before parsing.
             string[] args = System.Environment.GetCommandLineArgs().Skip(1).ToArray();
             _AppArguments = new AppArguments();
-            ArgumentsParser.Parse(args, out _AppArguments);
+            ArgumentsParser.Parse(args, ref _AppArguments);
             // Must be registered before base.Run, because CompositionRoot looks this instance up
             // while composing.
             Container.RegisterInstance(_AppArguments);
@@ -115,7 +115,7 @@ namespace ZenbeFen.DtmManager.Application
                 result = false;
             }
 
-            System.Windows.Application.Current.Shutdown(result ? 0 : 1);
+            Shutdown(result ? 0 : 1);
         }
 
         protected override void ConfigureAggregateCatalog()
@@ -160,7 +160,7 @@ namespace ZenbeFen.DtmManager.Application
                 LoggerFacade.Error("Error migration", ex);
                 result = false;
             }
-            System.Windows.Application.Current.Shutdown(result ? 0 : 1);
+            Shutdown(result ? 0 : 1);
         }
     }
 }
