@@ -111,6 +111,10 @@ namespace ZenbeFen.DtmManager.View
             serviceRegistry.Register<ManagePackagesView>(new PerContainerLifetime());
 
             serviceRegistry.Register<DeviceTypeDetailsView>(new PerContainerLifetime());
+            // The details tabs, shown through the ViewModeToViewConverter (ViewResolver) like the wizard steps.
+            serviceRegistry.Register<Views.Details.Tabs.DetailsTabView>(new PerContainerLifetime());
+            serviceRegistry.Register<Views.Details.Tabs.AttachmentsTabView>(new PerContainerLifetime());
+            serviceRegistry.Register<Views.Details.Tabs.UipsTabView>(new PerContainerLifetime());
 
             serviceRegistry.Register<DragAndDropView>(new PerContainerLifetime());
             serviceRegistry.Register<PackageLockedView>(new PerContainerLifetime());

@@ -11,7 +11,7 @@ namespace ZenbeFen.DtmManager.View.Controllers
     {
         public override int OrderHint { get { return 2; } }
 
-        public ManagePackagesController(IEventAggregator eventAggregator, ZenbeFen.Infrastructure.LightInject.IServiceContainer serviceContainer, IRegionManager regionManager) : base(eventAggregator, serviceContainer, regionManager)
+        public ManagePackagesController(IEventAggregator eventAggregator, IServiceContainer serviceContainer, IRegionManager regionManager) : base(eventAggregator, serviceContainer, regionManager)
         {
         }
 

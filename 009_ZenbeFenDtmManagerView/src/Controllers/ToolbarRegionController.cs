@@ -1,6 +1,5 @@
 using ZenbeFen.DtmManager.Environment.Interfaces;
 using ZenbeFen.DtmManager.View.Events;
-using ZenbeFen.DtmManager.View.UserControls;
 using ZenbeFen.DtmManager.View.Views;
 using ZenbeFen.DtmManager.View.Views.Toolbars;
 using ZenbeFen.Infrastructure.LightInject;
@@ -11,7 +10,7 @@ namespace ZenbeFen.DtmManager.View.Controllers
     {
         public override int OrderHint { get { return 5; } }
 
-        public ToolbarRegionController(IEventAggregator eventAggregator, ZenbeFen.Infrastructure.LightInject.IServiceContainer serviceContainer, IRegionManager regionManager) : base(eventAggregator, serviceContainer, regionManager)
+        public ToolbarRegionController(IEventAggregator eventAggregator, IServiceContainer serviceContainer, IRegionManager regionManager) : base(eventAggregator, serviceContainer, regionManager)
         {
         }
 

@@ -86,9 +86,10 @@ namespace ZenbeFen.DtmManager.View.ViewModels
 
             switch (DocumentType)
             {
-                case DocumentType.Image:
-                case DocumentType.Pdf:
-                    // Image and Pdf types read as, for example, "PDF Document"; all other types
+                case DocumentType.PNG:
+                case DocumentType.BMP:
+                case DocumentType.PDF:
+                    // Image (PNG, BMP) and PDF types read as, for example, "PDF Document"; all other types
                     // read as, for example, "ZIP File".
                     Description = Extension.ToUpper() + " " + LocalizationHelper.L("Document");
                     break;

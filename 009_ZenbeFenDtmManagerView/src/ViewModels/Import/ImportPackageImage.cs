@@ -10,5 +10,10 @@ namespace ZenbeFen.DtmManager.View.ViewModels.Import
         Failed,
         Canceled,
         Success,
+
+        /// <summary>
+        /// No image: the import of the package has not shown a result.
+        /// </summary>
+        None,
     }
 }

@@ -11,9 +11,9 @@ namespace ZenbeFen.DtmManager.View.ViewModels.Import
     using Environment.Interfaces;
     using Environment.Localization;
     using Infrastructure;
-    using Interfaces;
-    using Interfaces.Services;
-    using Interfaces.TransferObjects;
+    using ZenbeFen.DtmManager.Interfaces;
+    using ZenbeFen.DtmManager.Interfaces.Services;
+    using ZenbeFen.DtmManager.Interfaces.TransferObjects;
     using ViewModels.Import.PackageSteps;
 
     /// <summary>

@@ -238,14 +238,14 @@ namespace ZenbeFen.DtmManager.View.ViewModels.Import
             }
 
             // Only the first device type is shown, even when the package holds several.
-            DataContainer.DeviceTypeSet.DeviceType deviceType = PackageInfo.Devices.FirstOrDefault();
+            ZenbeFen.DtmManager.Interfaces.DataObjects.DataContainer.DeviceTypeSet.DeviceType deviceType = PackageInfo.Devices.FirstOrDefault();
             if(deviceType != null)
             {
                 LoadDevice(deviceType);
             }
         }
 
-        private void LoadDevice(DataContainer.DeviceTypeSet.DeviceType deviceType)
+        private void LoadDevice(ZenbeFen.DtmManager.Interfaces.DataObjects.DataContainer.DeviceTypeSet.DeviceType deviceType)
         {
             Classification = deviceType.Classification;
             DeviceTypeCodeHex = deviceType.DeviceTypeCode.ToHexX4();

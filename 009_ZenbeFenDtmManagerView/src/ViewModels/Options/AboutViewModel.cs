@@ -195,7 +195,7 @@ namespace ZenbeFen.DtmManager.View.ViewModels.Options
 
         private void LoadDeviceTypeInfo()
         {
-            Interfaces.TransferObjects.DeviceTypeObject lastImportedDeviceType = _DeviceTypeService.LastImportedDeviceType;
+            ZenbeFen.DtmManager.Interfaces.TransferObjects.DeviceTypeObject lastImportedDeviceType = _DeviceTypeService.LastImportedDeviceType;
             if (lastImportedDeviceType == null)
             {
                 // Null when nothing has been imported, so the view can show no date.
@@ -210,7 +210,7 @@ namespace ZenbeFen.DtmManager.View.ViewModels.Options
 
         private void LoadLicenseInfo()
         {
-            Interfaces.TransferObjects.LicenseObject lastImportedLicense = _LicenseService.GetLastImportedLicense();
+            ZenbeFen.DtmManager.Interfaces.TransferObjects.LicenseObject lastImportedLicense = _LicenseService.GetLastImportedLicense();
             if (lastImportedLicense == null)
             {
                 LastLicenseDescription = null;

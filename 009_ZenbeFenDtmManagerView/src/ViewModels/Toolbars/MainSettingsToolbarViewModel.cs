@@ -1,7 +1,7 @@
 namespace ZenbeFen.DtmManager.View.ViewModels.Toolbars
 {
     using Environment.Interfaces;
-    using Interfaces.Services;
+    using ZenbeFen.DtmManager.Interfaces.Services;
 
 
     internal class MainSettingsToolbarViewModel : BaseAuthorizedToolbarViewModel

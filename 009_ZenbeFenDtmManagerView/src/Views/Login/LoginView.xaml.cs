@@ -1,4 +1,5 @@
 using System.Windows.Controls;
+using ZenbeFen.DtmManager.Environment.Modularity;
 using ZenbeFen.DtmManager.Environment.Controls;
 using ZenbeFen.DtmManager.View.ViewModels;
 
@@ -15,6 +16,7 @@ namespace ZenbeFen.DtmManager.View.Views.Login
         public LoginView(LoginViewModel viewModel)
         {
             InitializeComponent();
+            RegionManager.SetRegionName(ContentRegion, LoginRegionNames.ContentRegion);
 
             DataContext = viewModel;
         }

@@ -142,7 +142,7 @@ namespace ZenbeFen.DtmManager.View.ViewModels.Details.Tabs
 
         private void LoadUips()
         {
-            foreach (Interfaces.TransferObjects.UipObject item in base.Subject.DeviceType.Package.Uips)
+            foreach (ZenbeFen.DtmManager.Interfaces.TransferObjects.UipObject item in base.Subject.DeviceType.Package.Uips)
             {
                 UipViewModel uipViewModel = new UipViewModel(item);
                 Items.Add(uipViewModel);

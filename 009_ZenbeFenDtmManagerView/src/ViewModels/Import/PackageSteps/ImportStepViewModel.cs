@@ -117,8 +117,8 @@ namespace ZenbeFen.DtmManager.View.ViewModels.Import.PackageSteps
         private void ValidateState()
         {
             
-            SuccessCount = Items.Count(x=> x.ResolveState == Interfaces.Services.TriState.Allow);
-            FailureCount = Items.Count(x => x.ResolveState == Interfaces.Services.TriState.Deny);
+            SuccessCount = Items.Count(x=> x.ResolveState == ZenbeFen.DtmManager.Interfaces.Services.TriState.Allow);
+            FailureCount = Items.Count(x => x.ResolveState == ZenbeFen.DtmManager.Interfaces.Services.TriState.Deny);
         }
 
         public void SetCurrentItem(PackageInfoViewModel item)

@@ -1,0 +1,17 @@
+using ZenbeFen.DtmManager.Environment.Controls;
+using ZenbeFen.DtmManager.View.ViewModels.Options;
+
+namespace ZenbeFen.DtmManager.View.Views.Options
+{
+    /// <summary>
+    /// About: versions, supported protocols, last licence and package imports.
+    /// </summary>
+    internal partial class AboutView : DraggableUserControl
+    {
+        public AboutView(AboutViewModel viewModel)
+        {
+            InitializeComponent();
+            DataContext = viewModel;
+        }
+    }
+}
