@@ -11,6 +11,7 @@ namespace ZenbeFen.DtmManager.Environment.Modularity
     /// (taken from the container) in the region: a ContentControl shows one view at a time, an ItemsControl or a
     /// Panel adds each view once. A request made before its region is loaded waits until the region appears.
     /// The view models (DataContext) that are INavigationAware are told when their view is shown and replaced.
+    /// Requests from other threads are carried out on the application's thread.
     /// </summary>
     public class RegionManager : IRegionManager
     {
@@ -40,6 +41,14 @@ namespace ZenbeFen.DtmManager.Environment.Modularity
 
         public void RequestNavigate(string regionName, Type type)
         {
+            // Events may come from a worker thread (e.g. the login's authorization): views are made and shown on the
+            // application's thread.
+            var dispatcher = System.Windows.Application.Current?.Dispatcher;
+            if (dispatcher != null && !dispatcher.CheckAccess())
+            {
+                dispatcher.Invoke(() => RequestNavigate(regionName, type));
+                return;
+            }
             var view = _ServiceFactory.GetInstance(type);
             if (Regions.TryGetValue(regionName, out var region))
                 Show(region, view);
