@@ -22,7 +22,6 @@ namespace ZenbeFen.DtmManager.View.Views
             RegionManager.SetRegionName(MainRegion, ContentRegionNames.MainRegion);
             RegionManager.SetRegionName(RightRegion, ContentRegionNames.RightRegion);
             RegionManager.SetRegionName(BottomRegion, ContentRegionNames.BottomRegion);
-            RegionManager.SetRegionName(Dialog, DialogRegionNames.MainRegion);
         }
 
         private LayoutViewModel ViewModel => (LayoutViewModel)DataContext;
