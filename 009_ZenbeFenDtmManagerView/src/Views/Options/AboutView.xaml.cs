@@ -13,5 +13,13 @@ namespace ZenbeFen.DtmManager.View.Views.Options
             InitializeComponent();
             DataContext = viewModel;
         }
+
+        /// <summary>
+        /// Copies the About text (titles, versions, support address) to the clipboard.
+        /// </summary>
+        private void OnCopy(object sender, System.Windows.RoutedEventArgs e)
+        {
+            ((AboutViewModel)DataContext).CopyAboutTextToClipboard();
+        }
     }
 }
