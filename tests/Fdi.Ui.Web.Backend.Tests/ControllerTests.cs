@@ -80,7 +80,7 @@ namespace Fdi.Ui.Web.Backend.Tests
             var read = await Ok("PUT", r + "read", new { fileHandle = 7, maxLength = 3 });
             await Ok("PUT", r + "finish", new { fileHandle = 7 });
             Assert.Contains("/in/a.txt", init.ToString());
-            Assert.Contains("1", read.ToString());
+            Assert.Equal(new byte[] { 1, 2, 3 }, read["Data"].ToObject<byte[]>());
             Called("InitImport(a.txt,*.txt,1)", "ReadImport(7,3)", "FinishImport(7)");
         }
 
@@ -147,7 +147,7 @@ namespace Fdi.Ui.Web.Backend.Tests
             await Ok("PUT", r + "closeuserinterface", new { uipHandle = handle });
             var (status, unknown) = await _server.SendAsync("PUT", r + "closeuserinterface", new { uipHandle = handle });
 
-            Assert.Contains(typeof(Fdi.FdiList<>).Assembly.GetName().Version.Major.ToString(), version.ToString());
+            Assert.Equal(typeof(Fdi.FdiList<>).Assembly.GetName().Version.Major, (int)version["version"]["major"]);
             Assert.Contains("\"v\"", properties.ToString());
             Assert.Contains("\"a\"", settings.ToString());
             Assert.Equal(400, status);

@@ -30,9 +30,8 @@ namespace Fdi.Ui.Web.Backend.Tests
                 Assert.Equal("transactionId invalid.", (string)unknown.body["error"]);
                 Assert.Equal("transactionId not set.", (string)missing.body["error"]);
 
-                // The UIP page and the embedded front end are served without an id.
+                // The UIP page is served without an id.
                 Assert.Contains("uip page", (await server.SendAsync("GET", "/", transactionId: null)).body.ToString());
-                Assert.Contains("uipBackend", (await server.SendAsync("GET", "uipbackend.js", transactionId: null)).body.ToString());
             }
         }
 

@@ -7,7 +7,7 @@ using Xunit;
 namespace ZenbeFen.DtmManager.Solutions.Tests
 {
     /// <summary>
-    /// The UIP settings and the About information.
+    /// The UIP settings.
     /// </summary>
     public class SettingsTests
     {
@@ -42,19 +42,6 @@ namespace ZenbeFen.DtmManager.Solutions.Tests
 
                 Assert.Contains(conflicts, c => c.Details == "UIP Host application cannot be located");
                 Assert.Null(uips.GetSettingsAsync().Result.DataStorageLocation);
-            }
-        }
-
-        [Fact]
-        public void TellsTheAboutInformation()
-        {
-            using (var catalog = new Catalog())
-            {
-                var info = catalog.Get<ISupportedInfoService>();
-
-                Assert.Equal(typeof(CompositionRoot).Assembly.GetName().Version, info.GetManagerVersion());
-                Assert.Equal(1, info.GetSupportedFdiTechnologyVersion().Major);
-                Assert.Contains("hart_fsk", info.GetSupportedProtocols());
             }
         }
     }

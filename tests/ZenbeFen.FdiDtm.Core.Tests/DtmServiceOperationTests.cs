@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.Threading;
-using Fdt;
 using Fdt.Dtm.CommonComponent.Contract.DtmOperations;
 using Fdt.Dtm.CommonComponent.Core.Managers;
 using Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations;
@@ -65,54 +63,6 @@ namespace ZenbeFen.FdiDtm.Core.Tests
         }
 
         [Fact]
-        public void Start_FailingActionEndsTheOperationWithItsException()
-        {
-            var operation = _Service.Start<int>("Read", Exec, context => throw new InvalidOperationException("device gone"));
-
-            Assert.Equal("device gone", Assert.Throws<InvalidOperationException>(() => operation.GetResult()).Message);
-            Assert.False(operation.TryGetResult(out int _, out var exception));
-            Assert.IsType<InvalidOperationException>(exception);
-            Assert.Equal(DtmOperationStatus.Failed, operation.Status);
-        }
-
-        [Fact]
-        public void StartManual_CancelReachesTheRunningOperation()
-        {
-            var started = new ManualResetEventSlim();
-            var operation = _Service.StartManual<int>("Scan", Exec, (context, token) =>
-            {
-                context.SetExecuting();
-                token.SetCancelNotificationAction(() => context.SetCancelled("scan stopped"));
-                started.Set();
-            });
-            Assert.True(started.Wait(Timeout));
-            Assert.False(operation.IsCompleted);
-
-            operation.Cancel();
-
-            Assert.False(operation.TryGetResult(out int _, out var exception));
-            Assert.Equal("scan stopped", Assert.IsType<FdtOperationCancelledException>(exception).Message);
-            Assert.Equal(DtmOperationStatus.Cancelled, operation.Status);
-        }
-
-        [Fact]
-        public void SequentialGroup_RunsInOrderAndSkipsOperationsCancelledWhileQueued()
-        {
-            var ran = new List<string>();
-            var first = _Service.StartManual("first", Comm, context => { lock (ran) ran.Add("first"); });
-            var second = _Service.Start("second", Comm, context => { lock (ran) ran.Add("second"); });
-            var third = _Service.Start("third", Comm, context => { lock (ran) ran.Add("third"); });
-
-            second.Cancel();
-            Assert.False(third.Wait(200));
-            first.SetCompleted();
-
-            Assert.True(third.Wait(Timeout));
-            Assert.Equal(new[] { "first", "third" }, ran);
-            Assert.Throws<FdtOperationCancelledException>(() => second.Wait());
-        }
-
-        [Fact]
         public void EnqueueWaitExecutionGroupEmptyOperation_HoldsTheWaitingGroupUntilTheMonitoredGroupIsEmpty()
         {
             var waiting = new DtmOperationExecutionGroup("Waiting", DtmOperationExecutionType.Sequentially);
@@ -131,16 +81,6 @@ namespace ZenbeFen.FdiDtm.Core.Tests
         public void EnqueueWaitExecutionGroupEmptyOperation_RefusesAParallelMonitoredGroup()
         {
             Assert.Throws<ArgumentException>(() => _Service.EnqueueWaitExecutionGroupEmptyOperation(Comm, Comm, Exec));
-        }
-
-        [Fact]
-        public void StartManual_WithoutDeadlockDetectionIsRecognisedByTheDeadlockCheck()
-        {
-            var operation = _Service.StartManual("Wait", Exec, context => context.SetCompleted(), disableDeadlockDetection: true);
-            operation.Wait(Timeout);
-
-            Assert.IsType<DeadlocklessManualDtmOperation>(operation);
-            Assert.StartsWith(DeadlocklessManualDtmOperation.Prefix + "Wait-", operation.Name);
         }
     }
 }

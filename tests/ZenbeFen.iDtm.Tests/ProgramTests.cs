@@ -16,7 +16,19 @@ namespace ZenbeFen.iDtm.Tests
         [Fact]
         public void Help_PrintsUsageAndSucceeds()
         {
-            Assert.Equal(0, DataFolder.Run("-?").ExitCode);
+            var console = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                Assert.Equal(0, DataFolder.Run("-?").ExitCode);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Contains("Usage: ", output.ToString());
+            Assert.Contains("-set-uip-data-path", output.ToString());
         }
 
         [Fact]
@@ -76,6 +88,9 @@ namespace ZenbeFen.iDtm.Tests
                     string location = Path.Combine(folder.DtmData.Catalog, deviceType.DeploymentLocation);
                     Assert.True(File.Exists(Path.Combine(location, "fdiPackage", "edd", "device.fm8")));
                     Assert.True(File.Exists(Path.Combine(location, "Package.md5")));
+                    Assert.True(new DbEngine(new ParserLogger()).GetUipsForDeviceType(connection, guid, out var uips, out _));
+                    Assert.Equal(DataFolder.UipId, Assert.Single(uips).UipGuid);
+                    Assert.True(File.Exists(Path.Combine(folder.DtmData.UiPs, DataFolder.UipId + "_v1.0.0", "index.html")));
                 }
             }
         }
@@ -195,10 +210,16 @@ namespace ZenbeFen.iDtm.Tests
         {
             using (var folder = new DataFolder())
             {
-                var result = DataFolder.Run("-quiet", "-remove", "00000026-1234-5001-8000-010100000001", "--d", folder.Path);
+                var result = DataFolder.Run("-quiet", "-set-uip-data-path", "/tmp/uip-data", "--d", folder.Path);
 
                 Assert.Equal(0, result.ExitCode);
                 Assert.Null(result.Json);
+                Assert.True(DbEngine.NewConnection(folder.DtmData.DbEngineSettings, out var connection, out _));
+                using (connection)
+                {
+                    Assert.True(new DbEngine(new ParserLogger()).GetOption(connection, DatabaseConstants.Options.UipTempDataPath, out string value, out _));
+                    Assert.Equal("/tmp/uip-data", value);
+                }
             }
         }
 

@@ -38,7 +38,7 @@ namespace ZenbeFen.DtmManager.Infrastructure.DataBase
         public static string GetUpdateQuery(string tableName, dynamic item)
         {
             var attributeNames = ((string[])GetColumns(item)).Select(name => name + "=@" + name).ToList();
-            // The key column is left out of SET and matched through the parameter named ID.
+            // The key column is left out of SET and matched through the parameter named Id.
             return "UPDATE " + tableName + " SET " + string.Join(",", attributeNames) + " WHERE " + ((Type)item.GetType()).GetIdColumnName() + "=@Id";
         }
 

@@ -19,7 +19,7 @@ namespace ZenbeFen.DtmManager.Solutions.MappingProviders
 
         /// <summary>
         /// Fills an existing object in place. A null Restricted column means not restricted, and
-        /// RestrictedValue is then false.
+        /// RestrictedValue is then default(DateTime).
         /// </summary>
         public static void MapToDto(this Uip.Columns entity, UipObject dto)
         {

@@ -93,7 +93,7 @@ public static class PackageDecompressor
                 //This is for uip-plugin storage
                 if (entryNameUpper.EndsWith(".uip".ToUpper()))
                 {
-                    filePath = PackagePathUtility.Combine(targetDir, entryNameUpper.Replace("UIP/", ""));
+                    filePath = PackagePathUtility.Combine(targetDir, entry.Name);
                 }
                 filePath = GetPathInsideFolder(targetDir, filePath);
 

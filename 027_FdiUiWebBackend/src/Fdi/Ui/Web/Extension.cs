@@ -10,12 +10,12 @@ namespace Fdi.Ui.Web
 
     using System.Collections.Immutable;
     using System.Linq;
-    using Fdi.DataTypes;
-    using Fdi.Frame;
-    using Fdi.Frame.AuditTrail;
-    using Fdi.Frame.ImportExport;
+    using uFDI.Infrastructure.Datatypes;
+    using uFDI.Infrastructure.Frame;
+    using uFDI.Infrastructure.Frame.AuditTrail;
+    using uFDI.Infrastructure.Frame.ImportExport;
 
-    using UFDI = Fdi.DeviceAccess;
+    using UFDI = uFDI.Infrastructure.DeviceAccess;
 
     #endregion Namespace
 
@@ -47,7 +47,7 @@ namespace Fdi.Ui.Web
         /// </summary>
         /// <param name="browseResult">The ufdi browse results</param>
         /// <returns>The fdi browse results</returns>
-        public static FdiList<Fdi.DeviceAccess.BrowseResult> ToFdiBrowseResults(this FdiList<UFDI.BrowseResult> browseResult)
+        public static FdiList<Fdi.DeviceAccess.BrowseResult> ToFdiBrowseResults(this uDTMList<UFDI.BrowseResult> browseResult)
         {
             // A null list maps to null, not to an empty list.
             if (browseResult == null)
@@ -74,14 +74,14 @@ namespace Fdi.Ui.Web
         /// </summary>
         /// <param name="readSpecifiers">The fdi read specifiers.</param>
         /// <returns>The ufdi read specifiers</returns>
-        public static FdiList<UFDI.ReadSpecifier> ToUFdiReadSpecifiers(this FdiList<Fdi.DeviceAccess.ReadSpecifier> readSpecifiers)
+        public static uDTMList<UFDI.ReadSpecifier> ToUFdiReadSpecifiers(this FdiList<Fdi.DeviceAccess.ReadSpecifier> readSpecifiers)
         {
             if (readSpecifiers == null)
             {
                 return null;
             }
 
-            var uFdiReadSpecifiers = new FdiList<UFDI.ReadSpecifier>();
+            var uFdiReadSpecifiers = new uDTMList<UFDI.ReadSpecifier>();
             foreach (var input in readSpecifiers)
             {
                 // Null entries are dropped, so result lists from the host will not line up by
@@ -109,7 +109,7 @@ namespace Fdi.Ui.Web
         /// </summary>
         /// <param name="readResults">The ufdi read results.</param>
         /// <returns>The fdi read results</returns>
-        public static FdiList<Fdi.DeviceAccess.ReadResult> ToFdiReadResults(this FdiList<UFDI.ReadResult> readResults)
+        public static FdiList<Fdi.DeviceAccess.ReadResult> ToFdiReadResults(this uDTMList<UFDI.ReadResult> readResults)
         {
             if (readResults == null)
             {
@@ -460,7 +460,7 @@ namespace Fdi.Ui.Web
         /// </summary>
         /// <param name="moniterItemSpecifierToAdd">The FDI monitor item specifier</param>
         /// <returns>The converted UFDI moniter item specifier</returns>
-        internal static FdiList<UFDI.MonitoredItemSpecifier> ToUFdiMoniterItemSpecifiers(
+        internal static uDTMList<UFDI.MonitoredItemSpecifier> ToUFdiMoniterItemSpecifiers(
                     this FdiList<Fdi.DeviceAccess.MonitoredItemSpecifier> moniterItemSpecifierToAdd)
         {
             // Unlike the read and browse converters, a null list throws here instead of returning
@@ -470,7 +470,7 @@ namespace Fdi.Ui.Web
                 throw new ArgumentNullException(nameof(moniterItemSpecifierToAdd));
             }
 
-            var uFdiItemSpecifiers = new FdiList<UFDI.MonitoredItemSpecifier>();
+            var uFdiItemSpecifiers = new uDTMList<UFDI.MonitoredItemSpecifier>();
             moniterItemSpecifierToAdd.ForEach(m =>
             {
                 // Entries with no Node are skipped along with null entries. The returned list can
@@ -501,7 +501,7 @@ namespace Fdi.Ui.Web
         /// </summary>
         /// <param name="writeResults">The write results</param>
         /// <returns>Converted FDI write result</returns>
-        internal static FdiList<Fdi.DeviceAccess.WriteResult> ToFdiWriteResult(this FdiList<UFDI.WriteResult> writeResults)
+        internal static FdiList<Fdi.DeviceAccess.WriteResult> ToFdiWriteResult(this uDTMList<UFDI.WriteResult> writeResults)
         {
             // A null list is rejected. An empty list gives an empty result.
             if (writeResults == null)
@@ -537,14 +537,14 @@ namespace Fdi.Ui.Web
         /// </summary>
         /// <param name="writeSpecifiers">The fdi write specifiers</param>
         /// <returns>Converted UFDI write specifiers</returns>
-        internal static FdiList<UFDI.WriteSpecifier> ToUFdiWriteSpecifier(this FdiList<Fdi.DeviceAccess.WriteSpecifier> writeSpecifiers)
+        internal static uDTMList<UFDI.WriteSpecifier> ToUFdiWriteSpecifier(this FdiList<Fdi.DeviceAccess.WriteSpecifier> writeSpecifiers)
         {
             if (writeSpecifiers == null)
             {
                 throw new ArgumentNullException(nameof(writeSpecifiers));
             }
 
-            var uFdiWriteSpecifiers = new FdiList<UFDI.WriteSpecifier>();
+            var uFdiWriteSpecifiers = new uDTMList<UFDI.WriteSpecifier>();
 
             foreach (var input in writeSpecifiers)
             {
@@ -671,7 +671,7 @@ namespace Fdi.Ui.Web
         /// </summary>
         /// <param name="notificationDatas">The notification datas</param>
         /// <returns>Returns FDI change notification data</returns>
-        internal static FdiList<Fdi.DeviceAccess.ChangeNotificationData> ToFdiChangeNotificationData(this FdiList<UFDI.ChangeNotificationData> notificationDatas)
+        internal static FdiList<Fdi.DeviceAccess.ChangeNotificationData> ToFdiChangeNotificationData(this uDTMList<UFDI.ChangeNotificationData> notificationDatas)
         {
             // A null list is rejected, but null entries inside it are ignored.
             if (notificationDatas == null)
@@ -719,14 +719,14 @@ namespace Fdi.Ui.Web
         /// </summary>
         /// <param name="auditTrailNotifications">The auditTrail notifications.</param>
         /// <returns>Converted UFDI auditTrail notification</returns>
-        internal static FdiList<AuditTrailNotification> ToUFdiAuditTrailNotification(this FdiList<Fdi.Frame.AuditTrail.AuditTrailNotification> auditTrailNotifications)
+        internal static uDTMList<AuditTrailNotification> ToUFdiAuditTrailNotification(this FdiList<Fdi.Frame.AuditTrail.AuditTrailNotification> auditTrailNotifications)
         {
             if (auditTrailNotifications == null)
             {
                 throw new ArgumentNullException(nameof(auditTrailNotifications));
             }
 
-            var cAuditTrailNotification = new FdiList<AuditTrailNotification>();
+            var cAuditTrailNotification = new uDTMList<AuditTrailNotification>();
             foreach (var input in auditTrailNotifications)
             {
                 if (input != null)
@@ -743,7 +743,7 @@ namespace Fdi.Ui.Web
         /// </summary>
         /// <param name="hostProperties">The host properties.</param>
         /// <returns>Converted FDI host properties</returns>
-        internal static FdiList<Fdi.Frame.HostProperty> ToFdiHostProperty(this FdiList<Fdi.Frame.HostProperty> hostProperties)
+        internal static FdiList<Fdi.Frame.HostProperty> ToFdiHostProperty(this uDTMList<uFDI.Infrastructure.Frame.HostProperty> hostProperties)
         {
             if (hostProperties == null)
             {
@@ -769,20 +769,20 @@ namespace Fdi.Ui.Web
         /// </summary>
         /// <param name="userSettings">The user settings.</param>
         /// <returns>Converted UFDI user settings.</returns>
-        internal static FdiList<Fdi.Frame.UserSetting> TouFdiUserSetting(this FdiList<Fdi.Frame.UserSetting> userSettings)
+        internal static uDTMList<uFDI.Infrastructure.Frame.UserSetting> TouFdiUserSetting(this FdiList<Fdi.Frame.UserSetting> userSettings)
         {
             if (userSettings == null)
             {
                 throw new ArgumentNullException(nameof(userSettings));
             }
 
-            var uFdiUserSetting = new FdiList<Fdi.Frame.UserSetting>();
+            var uFdiUserSetting = new uDTMList<uFDI.Infrastructure.Frame.UserSetting>();
             foreach (var userSetting in userSettings)
             {
                 if (userSetting != null)
                 {
                     // Entries are copied one for one in order. Duplicate names are not merged.
-                    uFdiUserSetting.Add(new Fdi.Frame.UserSetting(userSetting.Name, userSetting.Value));
+                    uFdiUserSetting.Add(new uFDI.Infrastructure.Frame.UserSetting(userSetting.Name, userSetting.Value));
                 }
             }
 
@@ -794,7 +794,7 @@ namespace Fdi.Ui.Web
         /// </summary>
         /// <param name="userSettings">The user settings.</param>
         /// <returns>Converted FDI user setting.</returns>
-        internal static FdiList<Fdi.Frame.UserSetting> ToFdiUserSetting(this FdiList<Fdi.Frame.UserSetting> userSettings)
+        internal static FdiList<Fdi.Frame.UserSetting> ToFdiUserSetting(this uDTMList<uFDI.Infrastructure.Frame.UserSetting> userSettings)
         {
             if (userSettings == null)
             {
@@ -861,19 +861,19 @@ namespace Fdi.Ui.Web
         /// </summary>
         /// <param name="actionItems">The action Items</param>
         /// <returns>Converted UFDI actionItems</returns>
-        internal static FdiList<Fdi.Dtm.Ui.StandardActionItem> ToUFdiStandardActionItems(this FdiList<Fdi.Dtm.Ui.StandardActionItem> actionItems)
+        internal static uDTMList<uFDI.Infrastructure.Dtm.Ui.StandardActionItem> ToUFdiStandardActionItems(this FdiList<Fdi.Dtm.Ui.StandardActionItem> actionItems)
         {
             if (actionItems == null)
             {
                 throw new ArgumentNullException(nameof(actionItems));
             }
 
-            var uFdiStandardActionItems = new FdiList<Fdi.Dtm.Ui.StandardActionItem>();
+            var uFdiStandardActionItems = new uDTMList<uFDI.Infrastructure.Dtm.Ui.StandardActionItem>();
             foreach (var actionItem in actionItems)
             {
                 if (actionItem != null)
                 {
-                    uFdiStandardActionItems.Add(new Fdi.Dtm.Ui.StandardActionItem(actionItem.Enabled, actionItem.ActionId));
+                    uFdiStandardActionItems.Add(new uFDI.Infrastructure.Dtm.Ui.StandardActionItem(actionItem.Enabled, actionItem.ActionId));
                 }
             }
 
@@ -885,19 +885,19 @@ namespace Fdi.Ui.Web
         /// </summary>
         /// <param name="actionItems">The action Items</param>
         /// <returns>Converted UFDI actionItems</returns>
-        internal static FdiList<Fdi.Dtm.Ui.ApplicationSpecificActionItem> ToUFdiCustomActionItems(this FdiList<Fdi.Dtm.Ui.ApplicationSpecificActionItem> actionItems)
+        internal static uDTMList<uFDI.Infrastructure.Dtm.Ui.ApplicationSpecificActionItem> ToUFdiCustomActionItems(this FdiList<Fdi.Dtm.Ui.ApplicationSpecificActionItem> actionItems)
         {
             if (actionItems == null)
             {
                 throw new ArgumentNullException(nameof(actionItems));
             }
 
-            var uFdiCustomActionItems = new FdiList<Fdi.Dtm.Ui.ApplicationSpecificActionItem>();
+            var uFdiCustomActionItems = new uDTMList<uFDI.Infrastructure.Dtm.Ui.ApplicationSpecificActionItem>();
             foreach (var actionItem in actionItems)
             {
                 if (actionItem != null)
                 {
-                    uFdiCustomActionItems.Add(new Fdi.Dtm.Ui.ApplicationSpecificActionItem(actionItem.Enabled, actionItem.ActionId, actionItem.Label, actionItem.Descriptor));
+                    uFdiCustomActionItems.Add(new uFDI.Infrastructure.Dtm.Ui.ApplicationSpecificActionItem(actionItem.Enabled, actionItem.ActionId, actionItem.Label, actionItem.Descriptor));
                 }
             }
 
@@ -909,7 +909,7 @@ namespace Fdi.Ui.Web
         /// </summary>
         /// <param name="uipHostUnsubscribeResult">The list of UFDI unsubscribeResults to be converted</param>
         /// <returns>Converted FDI unsubscribeResults</returns>
-        internal static FdiList<Fdi.DeviceAccess.UnsubscribeResult> ToFdiUnsubscribeResult(this FdiList<UFDI.UnsubscribeResult> uipHostUnsubscribeResult)
+        internal static FdiList<Fdi.DeviceAccess.UnsubscribeResult> ToFdiUnsubscribeResult(this uDTMList<UFDI.UnsubscribeResult> uipHostUnsubscribeResult)
         {
             if (uipHostUnsubscribeResult == null)
             {
