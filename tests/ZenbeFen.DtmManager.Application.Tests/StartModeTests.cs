@@ -23,17 +23,12 @@ namespace ZenbeFen.DtmManager.Application.Tests
         }
 
         [Fact]
-        public void WithoutSwitchesTheMainWindowStarts()
-        {
-            var arguments = Parse();
-
-            Assert.False(arguments.Upgrade);
-            Assert.Null(arguments.LocalizationFile);
-        }
-
-        [Fact]
         public void SwitchesAreReadByShortAndFullName()
         {
+            var mainWindow = Parse();
+            Assert.False(mainWindow.Upgrade);
+            Assert.Null(mainWindow.LocalizationFile);
+
             var upgrade = Parse("-u");
             Assert.True(upgrade.Upgrade);
             Assert.Null(upgrade.LocalizationFile);
