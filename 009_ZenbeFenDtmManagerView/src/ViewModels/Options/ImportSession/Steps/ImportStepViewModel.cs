@@ -166,13 +166,14 @@ namespace ZenbeFen.DtmManager.View.ViewModels.Options.ImportSession.Steps
 
         /// <summary>
         /// Each report replaces the count for its category and shows it; other entry types are
-        /// ignored.
+        /// ignored. The counts are those the backup service reports of the catalog database after a
+        /// save or restore: packages, UIPs and licensed device types.
         /// </summary>
         public void OnProgressChanged(BackupProgressItem backupProgressItem)
         {
             switch (backupProgressItem.BackupEntryType)
             {
-                case BackupEntryType.DevicePkgs:
+                case BackupEntryType.CatalogStorage:
                     {
                         this.BralaTiasCount = backupProgressItem.Count;
                         this.BralaTiasCountActive = true;
@@ -180,7 +181,7 @@ namespace ZenbeFen.DtmManager.View.ViewModels.Options.ImportSession.Steps
                         break;
                     }
 
-                case BackupEntryType.Package:
+                case BackupEntryType.UipStorage:
                     {
                         this.UipsCount = backupProgressItem.Count;
                         this.UipsCountActive = true;
@@ -188,7 +189,7 @@ namespace ZenbeFen.DtmManager.View.ViewModels.Options.ImportSession.Steps
                         break;
                     }
 
-                case BackupEntryType.LicenseInfo:
+                case BackupEntryType.LicenseDeviceTypeStorage:
                     {
                         this.LicensesCount = backupProgressItem.Count;
                         this.LicensesCountActive = true;
