@@ -94,7 +94,7 @@ namespace ZenbeFen.FdiDtm.Protocols.Tests
 
             Assert.Equal(networkData.GetPreferredProtocol(), connect.ProtocolId);
             Assert.Equal(dtmSystemTag, connect.DtmSystemTag);
-            Assert.Equal(0, connect.Address.PollingAddress);
+            Assert.Equal(0, connect.Address.ShortAddress);
             var reference = Guid.NewGuid();
             Assert.Equal(reference, Assert.IsType<HartDisconnectRequest>(_Provider.NewDisconnectRequest(reference)).CommunicationReference);
         }
@@ -177,7 +177,7 @@ namespace ZenbeFen.FdiDtm.Protocols.Tests
         internal static IEnumerable<Engine.TransactionResponse> Process(ITransactionsConverter converter, TransactionRequest request, TransactionResponse response)
         {
             var callback = new Callback();
-            converter.ProcessCommunicationResponse(new Dictionary<string, TransactionRequest> { { request.Id, request } }, new FdtList<TransactionResponse>(response), callback, new CallIdentifier());
+            converter.ProcessCommunicationResponse(new Dictionary<string, TransactionRequest> { { request.Id, request } }, new FdtList<TransactionResponse>(response), callback, new CallIdentifier("transactions"));
             Assert.Null(callback.Error);
             return callback.Result;
         }
