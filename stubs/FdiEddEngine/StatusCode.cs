@@ -5,5 +5,25 @@ namespace Fdi.DeviceModelServices.Managed
     public enum StatusCode
     {
         Good = 0,
+        Failed,
+        ErrorGeneral,
+        UnspecificError,
+        Dms_ERR_Exception,
+        FdiAlreadyLocked,
+        FdiInvalidNode,
+        FdiInvalidState,
+        FdiInvalidSubscriptionId,
+        FdiTimeout,
+        FdiTooManySubscriptions,
+        FdiTooManyOperations,
+        FdiNotSupported,
+        FdiFileTransferInProgress,
+        FdiUserCancel,
+        FdiNotReadable,
+        FdiNotWritable,
+        FdiTypeMismatch,
+        FdiUnexpectedError,
+        FdiMaxAgeInvalid,
+        FdiNothingToDo,
     }
 }
