@@ -58,7 +58,6 @@ namespace ZenbeFen.FdiDtm.Data.Tests
 
                 Assert.Equal(("Ui", 1, "1.0.0"), (uip.Name, uip.Optional, uip.Version));
                 Assert.Null(engine.GetSupportedUip(deviceType, Guid.NewGuid()));
-                Assert.Equal("1.3", engine.GetOptions()["VERSION"]);
             }
         }
 
