@@ -125,7 +125,7 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus.PA
                    var transactionResponses = _CommunicationProvider.EndTransaction(ar);
                    directoryObjectReader.SetResponses(transactionResponses);
 
-                   // Reading stops once the slot correlation is read; earlier states chain another
+                   // Reading stops once the reader has finished (or failed); earlier states chain another
                    // transaction from inside this callback.
                    if (directoryObjectReader.CurrentState >= DirectoryObjectReader.State.Finished)
                    {
