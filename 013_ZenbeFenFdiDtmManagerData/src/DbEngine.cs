@@ -48,7 +48,7 @@ namespace ZenbeFen.FdiDtm.ManagerData
                 // en-US, which is all DbLocalizer needs.
                 if (language != null)
                 {
-                    where = " AND (t.Culture = @Language OR t.Culture = 'en-US')";
+                    where = " AND (t.Culture = @Language OR t.Culture = \"en-US\")";
                     parameters = new { Key = key, Language = language };
                 }
 
