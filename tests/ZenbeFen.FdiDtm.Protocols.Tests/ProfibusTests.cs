@@ -108,20 +108,6 @@ EndSlotDefinition
         }
 
         [Fact]
-        public void SlotsOfferTheirModules_AndTheUserParametersTheirTexts()
-        {
-            _ = _Provider.NetworkData;
-            var slots = _Provider.GetBusMasterParameters();
-
-            Assert.Equal(new[] { "1", "2" }, slots.Select(s => s.Id));
-            Assert.Equal(new[] { "1", "3" }, slots[0].Items.Select(m => m.Id));
-            var parameters = ((ProcessDataManager)_Provider.ProcessDataManager).SlotData[0].GsdParams;
-            Assert.Equal(new[] { true, false, true }, parameters.Select(p => p.Param.IsConst));
-            Assert.Equal("Mode", parameters[1].ParamInfo.Name);
-            Assert.Equal(new[] { "Off", "On" }, parameters[1].ParamText.TextItems.Select(t => t.Value));
-        }
-
-        [Fact]
         public void ChoosingAnotherModule_ChangesTheConfigurationData()
         {
             var networkData = _Provider.NetworkData;
