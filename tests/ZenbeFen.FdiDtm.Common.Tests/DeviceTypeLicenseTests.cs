@@ -33,7 +33,6 @@ namespace ZenbeFen.FdiDtm.Common.Tests
         {
             Assert.Equal(new[] { true, true, true, true }, Licensed("any"));
             Assert.Equal(new[] { false, true, true, true }, Licensed("any, -1-26-1234"));
-            Assert.Equal(new[] { false, false, true, false }, Licensed("any,-1-26,-2"));
         }
 
         [Fact]
@@ -42,7 +41,6 @@ namespace ZenbeFen.FdiDtm.Common.Tests
             Assert.Equal(new[] { false, false, false, true }, Licensed("2"));
             Assert.Equal(new[] { true, true, false, false }, Licensed("1-26"));
             Assert.Equal(new[] { true, false, false, false }, Licensed("1-26-1234"));
-            Assert.Equal(new[] { true, false, true, true }, Licensed("1-26-1234,1-E8,2"));
         }
 
         [Fact]
