@@ -25,21 +25,11 @@ namespace ZenbeFen.DtmManager.Environment.Modularity
         public Assembly Assembly => _Assembly.Value;
 
         /// <summary>
-        /// The concrete classes of the assembly that implement T. Types that do not load here (e.g. a WPF class where
-        /// WPF is missing) are passed by.
+        /// The concrete classes of the assembly that implement T.
         /// </summary>
         public IEnumerable<Type> GetImplementations<T>()
         {
-            Type[] types;
-            try
-            {
-                types = Assembly.GetTypes();
-            }
-            catch (ReflectionTypeLoadException ex)
-            {
-                types = ex.Types.Where(t => t != null).ToArray();
-            }
-            return types.Where(t => t.IsClass && !t.IsAbstract && typeof(T).IsAssignableFrom(t));
+            return Assembly.GetTypes().Where(t => t.IsClass && !t.IsAbstract && typeof(T).IsAssignableFrom(t));
         }
     }
 }
