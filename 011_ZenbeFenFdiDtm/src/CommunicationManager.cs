@@ -959,7 +959,7 @@ namespace ZenbeFen.FdiDtm
                 {
                     if (abortDetail != null)
                     {
-                        abortMessageBuilder.AppendFormat("{0} {1}", abortDetail.DtmSystemGuiLabel ?? "", abortDetail.Cause ?? "");
+                        abortMessageBuilder.AppendFormat("{0} {1}", abortDetail.DtmSystemGuiLabel ?? "", abortDetail.Message ?? "");
                     }
                 }
                 var abortCause = abortMessageBuilder.ToString();
@@ -2336,8 +2336,8 @@ namespace ZenbeFen.FdiDtm
                 if(transactionResponse.Exists(response =>
                 {
                     var communicationError = response.ErrorInformation;
-                    return communicationError?.Error == CommunicationErrors.TimeOut ||
-                           communicationError?.Error == CommunicationErrors.AbortCommunication;
+                    return communicationError?.Error == CommunicationErrors.Timeout ||
+                           communicationError?.Error == CommunicationErrors.Aborted;
                 }))
                 {
                     _CancelUpDownloadDmsWorkaround = true;

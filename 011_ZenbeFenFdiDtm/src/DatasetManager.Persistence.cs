@@ -14,7 +14,6 @@ namespace ZenbeFen.FdiDtm
             if (parameters.Count > 0)
             {
                 var restore = this.DeviceModelManager.StartDmsCall(ExG.Exec, this.Dms.StartSetOfflineParameters, parameters.AsEnumerable());
-                restore.Wait();
                 if (!restore.TryGetResult(out System.Exception exception))
                 {
                     this.Logger.LogError(this, exception, "The stored device parameters could not be restored");

@@ -17,6 +17,7 @@ using Fdt.Dtm;
 using Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations;
 using Fdt.Frame.AuditTrail;
 using EditContext = Fdi.DeviceModelServices.Managed.EditContext;
+using DmsHostIdMapping = ZenbeFen.FdiDtm.FdiLayer.DeviceModelServices.DmsHostIdMapping;
 using FdiBrowseResult = Fdi.DeviceAccess.BrowseResult;
 using FdiReadResult = Fdi.DeviceAccess.ReadResult;
 using FdiSubscribeResult = Fdi.DeviceAccess.SubscribeResult;
@@ -53,7 +54,6 @@ namespace ZenbeFen.FdiDtm
                 BuiltinDialogSupport = _BuiltinDialogSupport,
             };
             var configure = StartDmsCall(ExG.Exec, Dms.StartConfigure, configuration);
-            configure.Wait();
             if (!configure.TryGetResult(out Exception exception))
             {
                 Logger.LogError(this, exception, "The device model services could not load the device package");

@@ -40,6 +40,8 @@ using System.Windows;
 using Parameter = Fdi.DeviceModelServices.Managed.Parameter;
 using EditContext = Fdi.DeviceModelServices.Managed.EditContext;
 using DmsHostIdMapping = ZenbeFen.FdiDtm.FdiLayer.DeviceModelServices.DmsHostIdMapping;
+using DtmOnlineState = Fdt.Dtm.OnlineState;
+using FunctionEventMessage = Fdt.Dtm.DtmEventMessage;
 
 namespace ZenbeFen.FdiDtm
 {

@@ -8,10 +8,10 @@ namespace ZenbeFen.FdiDtm
     {
         /// <summary>Reads the device's parameters into the offline data set; progress and messages go to <paramref name="dialog"/>.</summary>
         public static ManualDtmOperation<UploadResult> StartUpload(this IDeviceModelServices dms, CommunicationManager communicationManager, IUpDownloadDialog dialog)
-            => communicationManager.StartDmsTransfer(dms.StartUpload, dialog);
+            => communicationManager.StartDmsTransfer<UploadResult>(dms.StartUpload, dialog);
 
         /// <summary>Writes the offline data set's parameters to the device; progress and messages go to <paramref name="dialog"/>.</summary>
         public static ManualDtmOperation<DownloadResult> StartDownload(this IDeviceModelServices dms, CommunicationManager communicationManager, IUpDownloadDialog dialog)
-            => communicationManager.StartDmsTransfer(dms.StartDownload, dialog);
+            => communicationManager.StartDmsTransfer<DownloadResult>(dms.StartDownload, dialog);
     }
 }

@@ -29,7 +29,7 @@ namespace ZenbeFen.FdiDtm
         /// </summary>
         public static IServiceContainer CreateEmpty()
         {
-            ServiceContainer ioc = new ServiceContainer(new EmptyCompositionRootTypeExtractor());
+            ServiceContainer ioc = new ServiceContainer { CompositionRootTypeExtractor = new EmptyCompositionRootTypeExtractor() };
             ioc.EnableAnnotatedConstructorInjection();
             ioc.EnableAnnotatedPropertyInjection();
             ioc.RegisterInstance<IServiceContainer>(ioc);

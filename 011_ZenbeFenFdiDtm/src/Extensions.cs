@@ -45,3 +45,24 @@ namespace ZenbeFen.FdiDtm
         }
     }
 }
+
+namespace ZenbeFen.FdiDtm.DeviceModelManagement
+{
+    using ZenbeFen.FdiDtm.Core;
+
+    /// <summary>How a progress message without a percentage is meant (information or warning).</summary>
+    internal enum ProgressNotificationLevel
+    {
+        Information,
+        Warning,
+    }
+
+    internal static class ProgressConnectorExtensions
+    {
+        /// <summary>Passes a message without progress (0 %); a warning is marked as such in its text.</summary>
+        public static void Update(this IProgressConnector progressConnector, ProgressNotificationLevel level, string message)
+        {
+            progressConnector?.Update(0, level == ProgressNotificationLevel.Warning ? "Warning: " + message : message);
+        }
+    }
+}

@@ -114,7 +114,7 @@ namespace ZenbeFen.FdiDtm
         /// <summary>Writes the report file and gives its full path.</summary>
         private string WriteParameterReport(Uri directoryPath, List<BrowseResult> nodes, List<ReadResult> values)
         {
-            var deviceType = Env.ActiveDeviceTypeInfo?.IdentityInfo;
+            var deviceType = Env.ActiveDeviceTypeInfo?.Identity;
             var html = new StringBuilder();
             html.AppendLine("<!DOCTYPE html>");
             html.AppendLine("<html><head><meta charset=\"utf-8\"/><title>" + WebUtility.HtmlEncode(ParameterReportTitle) + "</title></head><body>");

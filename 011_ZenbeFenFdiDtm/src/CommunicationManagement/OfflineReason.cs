@@ -13,29 +13,29 @@ namespace ZenbeFen.FdiDtm.CommunicationManagement
     [DataContract]
     public sealed class OfflineReason : IEquatable<OfflineReason>
     {
-        public OfflineReason(OfflineReasonType reasonType, string message)
+        public OfflineReason(OfflineReasonType reasonType, string details)
         {
             ReasonType = reasonType;
-            Message = message;
+            Details = details;
         }
 
         [DataMember]
         public OfflineReasonType ReasonType { get; private set; }
 
         [DataMember]
-        public string Message { get; private set; }
+        public string Details { get; private set; }
 
         public IEnumerable<IdentCheckDetail> IdentCheckDetails { get; set; }
 
         public bool Equals(OfflineReason other)
         {
-            return other != null && other.ReasonType == ReasonType && other.Message == Message;
+            return other != null && other.ReasonType == ReasonType && other.Details == Details;
         }
 
         public override bool Equals(object obj) => Equals(obj as OfflineReason);
 
-        public override int GetHashCode() => (int)ReasonType * 397 ^ (Message?.GetHashCode() ?? 0);
+        public override int GetHashCode() => (int)ReasonType * 397 ^ (Details?.GetHashCode() ?? 0);
 
-        public override string ToString() => Message;
+        public override string ToString() => Details;
     }
 }

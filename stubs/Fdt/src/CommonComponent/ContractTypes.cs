@@ -93,22 +93,22 @@ namespace Fdt.Dtm.CommonComponent.Contract
     }
 
     [DataContract]
-    public class DtmDiagnosticInformation : FdtDatatype<DtmDiagnosticInformation>
+    public partial class DtmDiagnosticInformation : FdtDatatype<DtmDiagnosticInformation>
     {
     }
 
     [DataContract]
-    public class CommonComponentState : FdtDatatype<CommonComponentState>
+    public partial class CommonComponentState : FdtDatatype<CommonComponentState>
     {
     }
 
     [DataContract]
-    public class InteractionControllerInformation : FdtDatatype<InteractionControllerInformation>
+    public partial class InteractionControllerInformation : FdtDatatype<InteractionControllerInformation>
     {
     }
 
     [DataContract]
-    public class SchedulerInfo : FdtDatatype<SchedulerInfo>
+    public partial class SchedulerInfo : FdtDatatype<SchedulerInfo>
     {
     }
 
@@ -213,6 +213,12 @@ namespace Fdt.Dtm.CommonComponent.Contract.Configuration
             Version = version;
         }
 
+        /// <summary>With the id as text (a GUID).</summary>
+        public IdentityInfo(string id, string name, string vendor, string version)
+            : this(new Guid(id), name, vendor, version)
+        {
+        }
+
         [DataMember] public Guid Id { get; set; }
         [DataMember] public string Name { get; set; }
         [DataMember] public string Vendor { get; set; }
@@ -272,12 +278,12 @@ namespace Fdt.Dtm.CommonComponent.Contract.Configuration
     }
 
     [DataContract]
-    public class FdtBitmapInfo : FdtDatatype<FdtBitmapInfo>
+    public partial class FdtBitmapInfo : FdtDatatype<FdtBitmapInfo>
     {
     }
 
     [DataContract]
-    public class FdtIconInfo : FdtDatatype<FdtIconInfo>
+    public partial class FdtIconInfo : FdtDatatype<FdtIconInfo>
     {
     }
 

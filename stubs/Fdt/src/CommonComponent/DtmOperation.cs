@@ -76,7 +76,7 @@ namespace Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations
     /// An operation started in an execution group by an <see cref="Contract.IDtmOperationController"/>. It completes when
     /// its action returns (or throws); its callback and continuations then run.
     /// </summary>
-    public class DtmOperation : DtmOperationContext, IAsyncResult
+    public partial class DtmOperation : DtmOperationContext, IAsyncResult
     {
         [ThreadStatic] private static DtmOperation _Current;
 

@@ -32,7 +32,7 @@ namespace Fdt.Communication
     }
 
     [DataContract]
-    public class ConnectRequest : FdtDatatype<ConnectRequest>
+    public partial class ConnectRequest : FdtDatatype<ConnectRequest>
     {
         [DataMember] public Guid ProtocolId { get; set; }
     }

@@ -38,6 +38,7 @@ namespace Fdt.Dtm.DataAccess
 
     public interface IDeviceData : IData
     {
+        ModificationInDevice ModifiedInDevice { get; }
         event ModifiedInDeviceChangedEventHandler ModifiedInDeviceChanged;
     }
 
@@ -66,7 +67,7 @@ namespace Fdt.Dtm.DataAccess
     }
 
     [DataContract]
-    public class ResponseInfo : FdtDatatype<ResponseInfo>
+    public partial class ResponseInfo : FdtDatatype<ResponseInfo>
     {
     }
 

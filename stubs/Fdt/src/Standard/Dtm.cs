@@ -329,7 +329,7 @@ namespace Fdt.Dtm
     }
 
     [DataContract]
-    public class DeviceStatus : FdtDatatype<DeviceStatus>
+    public partial class DeviceStatus : FdtDatatype<DeviceStatus>
     {
     }
 
@@ -398,6 +398,11 @@ namespace Fdt.Dtm
         PnMaintenanceDemanded,
         PnMaintenanceRequired,
         PnOutOfSpecification,
+        Good,
+        Failure,
+        FunctionCheck,
+        OutOfSpecification,
+        MaintenanceRequired,
     }
 
     [Flags]
@@ -409,7 +414,7 @@ namespace Fdt.Dtm
     }
 
     [DataContract]
-    public class DeviceClassification : FdtDatatype<DeviceClassification>
+    public partial class DeviceClassification : FdtDatatype<DeviceClassification>
     {
     }
 
@@ -498,7 +503,7 @@ namespace Fdt.Dtm.Functions
 {
     /// <summary>The functions a DTM offers.</summary>
     [DataContract]
-    public class FunctionInfo : FdtDatatype<FunctionInfo>
+    public partial class FunctionInfo : FdtDatatype<FunctionInfo>
     {
         [DataMember] public FdtList<FunctionItem> FunctionItems { get; set; }
     }
@@ -531,6 +536,8 @@ namespace Fdt.Dtm.Functions
 
     public interface IFunctionController
     {
+        void SetFunctions(FunctionInfo functionInfo);
+        void SendUiFunctionEvent(DtmEventMessage eventMessage);
     }
 
     public interface ICommandFunction
@@ -608,7 +615,7 @@ namespace Fdt.Dtm.Ui
 namespace Fdt.Dtm.Reporting
 {
     [DataContract]
-    public class ReportInfo : FdtDatatype<ReportInfo>
+    public partial class ReportInfo : FdtDatatype<ReportInfo>
     {
     }
 }

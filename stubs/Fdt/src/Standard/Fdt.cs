@@ -96,6 +96,10 @@ namespace Fdt
         OfflineParameterize,
         OnlineCompare,
         OnlineParameterize,
+        Default,
+        Offline,
+        Diagnostic,
+        ProcessVariables,
     }
 
     /// <summary>The user working with the frame.</summary>

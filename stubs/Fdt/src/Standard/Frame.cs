@@ -160,17 +160,17 @@ namespace Fdt.Frame.AuditTrail
     }
 
     [DataContract]
-    public class FunctionStartNotification : AuditTrailNotification
+    public partial class FunctionStartNotification : AuditTrailNotification
     {
     }
 
     [DataContract]
-    public class FunctionEndNotification : AuditTrailNotification
+    public partial class FunctionEndNotification : AuditTrailNotification
     {
     }
 
     [DataContract]
-    public class GeneralNotification : AuditTrailNotification
+    public partial class GeneralNotification : AuditTrailNotification
     {
     }
 
@@ -179,6 +179,11 @@ namespace Fdt.Frame.AuditTrail
         Succeeded,
         Cancelled,
         Failed,
+        Successful,
+        Error,
+        Aborted,
+        Completed,
+        FailedException,
     }
 
     public enum ParameterFilter

@@ -149,7 +149,6 @@ namespace Fdt.Communication.Hart
             Address = address;
         }
 
-        [DataMember] public Guid DtmSystemTag { get; set; }
         [DataMember] public Guid BusProtocolId { get; set; }
         [DataMember] public HartDeviceAddress Address { get; set; }
     }

@@ -110,7 +110,6 @@ namespace Fdt.Communication.Profibus
             Address = address;
         }
 
-        [DataMember] public Guid DtmSystemTag { get; set; }
         [DataMember] public int Timeout { get; set; }
         [DataMember] public ProfibusDeviceAddress Address { get; set; }
     }

@@ -81,7 +81,6 @@ namespace Fdt.Communication.Profinet
     [DataContract]
     public class PnConnectRequest : ConnectRequest
     {
-        [DataMember] public Guid DtmSystemTag { get; set; }
         [DataMember] public PnDeviceAddress Address { get; set; }
         [DataMember] public ushort ManufacturerId { get; set; }
         [DataMember] public ushort DeviceTypeId { get; set; }
