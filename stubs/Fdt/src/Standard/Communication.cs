@@ -105,17 +105,22 @@ namespace Fdt.Communication
         bool UseSequentialCommunication { get; set; }
     }
 
+    /// <summary>
+    /// The outcome of the device type check. The protocol providers name their outcomes by match (Match, Yes, Ok;
+    /// NoMatch, No): these are the same values as Continue and Abort, and a match with minor differences is a
+    /// continue with mismatch.
+    /// </summary>
     public enum DeviceTypeCheckResult
     {
         Continue,
         ContinueWithDeviceTypeMismatch,
         Abort,
-        Match,
-        NoMatch,
-        Yes,
-        YesMinorDifferences,
-        No,
-        Ok,
+        Match = Continue,
+        NoMatch = Abort,
+        Yes = Continue,
+        YesMinorDifferences = ContinueWithDeviceTypeMismatch,
+        No = Abort,
+        Ok = Continue,
     }
 
     public interface ISubscription
