@@ -121,7 +121,20 @@ namespace ZenbeFen.DtmAdapter
             {
                 return this.AdapterEnv.DtmLanguage;
             }
+
+            set
+            {
+                this.AdapterEnv.DtmLanguage = value;
+            }
         }
+
+        /// <summary>
+        /// The FDT 2 DTM's component and its init data: the DTM's services set them when it is initialized and read
+        /// them from this environment.
+        /// </summary>
+        public IDtmComponent DtmComponent { get; set; }
+
+        public FdiDtm.Core.DtmInitData DtmInitData { get; set; }
 
         public FdiDtm.Common.EddGuid ActiveDeviceType
         {

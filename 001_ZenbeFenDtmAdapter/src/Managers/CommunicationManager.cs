@@ -701,6 +701,14 @@ namespace ZenbeFen.DtmAdapter.Managers
                 return protocols;
             }
         }
+        /// <summary>
+        /// The DTM's answer to the device type check of a connect. An FDT 1.2 frame has no call that takes it, so it is
+        /// only logged.
+        /// </summary>
+        public void SetDeviceTypeCheckResult(Fdt.Communication.DeviceTypeCheckResult deviceTypeCheckResult)
+        {
+            Logger.LogInfo(this, "Device type check result of the connected device: {0}", deviceTypeCheckResult);
+        }
         #endregion ICommunication
 
         internal bool CancelAction(string invokeId)

@@ -10,7 +10,7 @@ using ZenbeFen.DtmAdapter.Managers.FunctionManagement;
 using ZenbeFen.DtmAdapter.StateMaschine;
 using ZenbeFen.DtmAdapter.StateMaschine.Extensions;
 using ZenbeFen.DtmAdapter.Managers.LifetimeManagement;
-using ZenbeFen.DtmAdapter.Core.ExG;
+using static ZenbeFen.DtmAdapter.Core.ExG;
 using ZenbeFen.FdiDtm.Core;
 using ZenbeFen.FdiDtm.Core.Extensions;
 using ExGItems = ZenbeFen.DtmAdapter.Core.ExG.Core;

@@ -85,7 +85,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Fdt12Host
         /// <summary>
         /// ExecutionEngine
         /// </summary>
-        private ISyncCallExecution ExecutionEngine
+        private ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Threading.ExecutionEngine.Interfaces.Entry.ISyncCallExecution ExecutionEngine
         {
             get
             {

@@ -1,5 +1,5 @@
 using ZenbeFen.DtmAdapter.Core;
-using ZenbeFen.DtmAdapter.Core.ExG;
+using static ZenbeFen.DtmAdapter.Core.ExG;
 using ZenbeFen.Infrastructure.LightInject;
 using Fdt.Dtm.CommonComponent.Contract.DtmOperations;
 using Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations;

@@ -1,3 +1,4 @@
+using System;
 using ZenbeFen.FdiDtm.DatasetManagement.Persistence;
 using Fdt;
 using Fdt.Frame.Storage;

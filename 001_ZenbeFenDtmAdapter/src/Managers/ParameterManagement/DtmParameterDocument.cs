@@ -1,5 +1,6 @@
 namespace ZenbeFen.DtmAdapter.Managers.ParameterManagement
 {
+  using DatasetState = ZenbeFen.DtmAdapter.Managers.DatasetManagement.DatasetState;
   using System;
   using System.IO;
   using System.Text;

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 using System.Threading;
 
 using ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.DTMStateMachine.Signals;
-using ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.DTMStateMachine.Signals.FDTSignals;
+using static ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.DTMStateMachine.Signals.FDTSignals;
 using ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.Types;
 using ZenbeFen.DtmAdapter.BrinoLin.FDT12Host;
 using ZenbeFen.DtmAdapter.BrinoLin.Fdt12Host.Adaptions;

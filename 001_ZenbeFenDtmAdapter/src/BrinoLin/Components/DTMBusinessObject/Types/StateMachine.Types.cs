@@ -78,6 +78,21 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.Types
             this._ThreadMode = mode;
 		}//end SynchronousAttribute
 
+		/// <summary>
+		/// A call whose execution type is fixed (whatever the frame's filters choose) and its rank among the
+		/// synchronous calls of the host.
+		/// </summary>
+		public SynchronousAttribute(ExecutionType forcedType = ExecutionType.Synchronous, int rank = 0)
+		{
+            this._ThreadMode = ThreadModes.Default;
+            this.ForcedType = forcedType;
+            this.Rank = rank;
+		}
+
+		public ExecutionType ForcedType { get; }
+
+		public int Rank { get; }
+
 
         public ThreadModes ThreadMode
         {

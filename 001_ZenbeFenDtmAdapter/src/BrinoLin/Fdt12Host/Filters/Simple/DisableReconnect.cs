@@ -1,7 +1,7 @@
 namespace ZenbeFen.DtmAdapter.BrinoLin.Fdt12Host.Filters.Simple
 {
     using ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject;
-    using ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.DTMStateMachine.Signals.SignalParameter.FDTSignals.IFdtCommunicationDataContainer.Outgoing;
+    using static ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.DTMStateMachine.Signals.SignalParameter.FDTSignals.IFdtCommunicationDataContainer.Outgoing;
     using ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.Types;
     using ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Exceptions;
     using ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Logging;
