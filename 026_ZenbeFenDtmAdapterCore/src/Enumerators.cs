@@ -2,10 +2,19 @@ using System.Runtime.Serialization;
 
 namespace ZenbeFen.DtmAdapter.Core
 {
+	/// <summary>
+	/// Where the DTM's data stand: not yet set (IdleState), newly created, stored by the frame, modified since, or held
+	/// in the frame's data set.
+	/// </summary>
 	public enum StorageState
 	{
 		Transient,
-		Persistent
+		Persistent,
+		IdleState,
+		Created,
+		Stored,
+		Modified,
+		Dataset
 	}
 
 	/// <summary>

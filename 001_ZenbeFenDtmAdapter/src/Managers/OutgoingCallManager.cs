@@ -7,7 +7,6 @@ using ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.FDTOutgoingCallA
 using ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.Types.Interfaces;
 using Jigfdt.Fdt100;
 using ZenbeFen.DtmAdapter.Managers.LifetimeManagement;
-using IFdtOutgoingCallAdapter = ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.FDTOutgoingCallAdapter.IFdtOutgoingCallAdapter;
 using ZenbeFen.Infrastructure.LightInject;
 
 namespace ZenbeFen.DtmAdapter.Managers

@@ -20,6 +20,24 @@ namespace ZenbeFen.DtmAdapter.Managers.DatasetManagement
         /// Zombie is the dataset state alongside DtmState.Zombie.
         /// </summary>
         [EnumMember]
-        Zombie
+        Zombie,
+        /// <summary>
+        /// The states the user interface shows besides: no state yet, data not read, data differing from the
+        /// device or project (and where that was found), and data locked by another user.
+        /// </summary>
+        [EnumMember]
+        IdleState,
+        [EnumMember]
+        NotRead,
+        [EnumMember]
+        NotEquals,
+        [EnumMember]
+        NotEqualsCached,
+        [EnumMember]
+        NotEqualsFindProject,
+        [EnumMember]
+        NotEqualsReadProject,
+        [EnumMember]
+        OPLock
     }
 }

@@ -24,8 +24,8 @@ namespace Fdt.Transformers
         public bool Fdt120Compatibility { get; set; }
 
         /// <summary>
-        /// The parameter document: the root's storage state, a device type element (the adapter puts its own in its
-        /// place), and the DtmDevice with the device's tag, its modification states, the bus information of the active
+        /// The parameter document: the root's storage and data set states, a device type element (the adapter puts its
+        /// own in its place), and the DtmDevice with the device's tag, its modification states, the bus information of the active
         /// address and the exported variables.
         /// </summary>
         public string CreateParameterXml(DeviceTypeInfo deviceTypeInfo, ModificationInDtm modifiedInDtm, ModificationInDevice modifiedInDevice,
@@ -50,8 +50,9 @@ namespace Fdt.Transformers
 
             var root = new XElement(Ns + "FDT",
                 new XAttribute(XNamespace.Xmlns + "fdt", NsFdt.NamespaceName),
-                new XAttribute(NsFdt + "storageState", StorageState(modifiedInDtm)),
-                new XElement(Ns + "DtmDeviceType"),
+                new XAttribute(NsFdt + "storageState", "persistent"),
+                new XAttribute(NsFdt + "dataSetState", DataSetState(modifiedInDtm)),
+                new XElement(NsFdt + "DtmDeviceType"),
                 device);
             AddNamespaces(root);
             return Fdt121Xml.ToXml(root);
@@ -102,9 +103,22 @@ namespace Fdt.Transformers
             return property == null ? null : property.GetValue(address);
         }
 
-        /// <summary>A dataset that holds data (loaded or modified) is stored as such; otherwise the default state.</summary>
-        private static string StorageState(ModificationInDtm modifiedInDtm) =>
-            modifiedInDtm == ModificationInDtm.Default || modifiedInDtm == ModificationInDtm.NoModificationInDtm ? "default" : "dataset";
+        /// <summary>The FDT 1.2 state of the DTM's data set for the FDT 2 modification state.</summary>
+        private static string DataSetState(ModificationInDtm modifiedInDtm)
+        {
+            switch (modifiedInDtm)
+            {
+                case ModificationInDtm.NoModificationInDtm:
+                case ModificationInDtm.AllDataLoaded:
+                    return "allDataLoaded";
+                case ModificationInDtm.DataModifiedInDtm:
+                    return "modified";
+                case ModificationInDtm.ValidModified:
+                    return "validModified";
+                default:
+                    return "default";
+            }
+        }
     }
 
     /// <summary>

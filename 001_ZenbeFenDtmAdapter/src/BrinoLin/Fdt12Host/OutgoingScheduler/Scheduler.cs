@@ -15,6 +15,7 @@ using ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Threading.ExecutionEngine.Inte
 using ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Threading.ExecutionEngine.Interfaces.Exit;
 using ZenbeFen.DtmAdapter.BrinoLin.Services.Extension.Fdt.Application;
 using ZenbeFen.DtmAdapter.BrinoLin.Services.Extension.Fdt.Application.Topology;
+using DtmAccessService = ZenbeFen.DtmAdapter.BrinoLin.Services.Extension.Fdt.Application.Topology.DtmAccessService;
 using ZenbeFen.DtmAdapter.Core;
 
 using Fdt100 = Jigfdt.Fdt100;
@@ -293,7 +294,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Fdt12Host.OutgoingScheduler
         #region ISyncCallExecution Member
 
         /// <summary>
-        /// Only SignalTypeInformationIn signals are executed. Any other signal type fails the
+        /// Only FDT signals (calls to the frame) are executed. Any other signal type fails the
         /// contract and returns null.
         /// </summary>
         object ISyncCallExecution.Execute(ICallContainer outgoingCall)
@@ -302,7 +303,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Fdt12Host.OutgoingScheduler
             object returnValue = null;
 
             // FDT calls
-            if (info.DTMStateMachineSignal.GetSignalType() == HostSignal.HostSignalType.SignalTypeInformationIn)
+            if (info.DTMStateMachineSignal.GetSignalType() == HostSignalType.FDT)
             {
                 returnValue = ExecuteFdtCall(info);
             }

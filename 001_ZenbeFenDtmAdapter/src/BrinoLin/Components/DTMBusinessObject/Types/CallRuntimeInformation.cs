@@ -20,7 +20,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.Types
 	/// fresh identifier from a factory shared by all instances.
 	/// </summary>
 	[Serializable]
-	internal class CallRuntimeInformation : ISyncCallContainer, ICallContainer, IAsyncCallContainer
+	internal class CallRuntimeInformation : ISyncCallContainer, ICallContainer, IAsyncCallContainer, Interfaces.ICallRuntimeInformation
 	{
 		#region Definitions
 
@@ -575,6 +575,18 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.Types
                 "The call makes sense only for asynchronous functions");
 
             return _AsynchronousCallType;
+        }
+
+        /// <summary>The thread a call runs on (read by the host's filters).</summary>
+        public ThreadModes ThreadMode
+        {
+            get { return _ThreadMode; }
+        }
+
+        /// <summary>How an incoming call is executed (read by the host's filters).</summary>
+        public ExecutionModes ExecutionMode
+        {
+            get { return _ExecutionMode; }
         }
 
         public ThreadModes GetAsynchronousExecutionMode()

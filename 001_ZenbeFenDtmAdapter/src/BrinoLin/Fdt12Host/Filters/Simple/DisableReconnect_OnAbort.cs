@@ -1,5 +1,6 @@
 namespace ZenbeFen.DtmAdapter.BrinoLin.Fdt12Host.Filters.Simple
 {
+    using DTMStateMachine = ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.DTMStateMachine;
     using ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject;
     using static ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.DTMStateMachine.Signals.SignalParameter.FDTSignals.IFdtCommunicationDataContainer.Outgoing;
     using ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.Types;

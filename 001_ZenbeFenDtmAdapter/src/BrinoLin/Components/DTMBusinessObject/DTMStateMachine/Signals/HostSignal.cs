@@ -21,6 +21,11 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.DTMStateMach
 		private string					_SignalName;
 		private System.Type[]			_MethodArgumentsTypes;
 
+		/// <summary>
+		/// The id of no signal: every signal's id (which it converts to) compares above it.
+		/// </summary>
+		public const int None = ActiveIdentifiersStorage.InvalidIdentifier;
+
 		public abstract HostSignalType		GetSignalType();
 
 		/// <summary>
