@@ -129,6 +129,43 @@ namespace ZenbeFen.DtmAdapter.Managers
         }
 
         // -----------------------------------------------------------------------------------------------
+        /// <summary>
+        /// The frame asks to run one of the DTM's functions. Every function the DTM lists has a user interface, so a
+        /// known function is run by asking the frame to open its control; the frame learns the outcome through
+        /// OnInvokedFunctionFinished. An unknown or unreadable function call, or a refused transition, is not accepted.
+        /// </summary>
+        public bool InvokeFunctionRequest(string invokeId, string functionCall)
+        {
+            bool accepted = false;
+
+            DtmStateMachine.TryDoTransition(
+                DtmSignal.InvokeFunctionRequest,
+                () =>
+                {
+                    try
+                    {
+                        var function = new DtmFunctionCallDocument(functionCall);
+                        if (!function.HasParsingError && IsKnownFunction(function))
+                        {
+                            accepted = true;
+                            Start(nameof(FunctionManager) + "." + nameof(InvokeFunctionRequest), ExGItems.OutgoingEvents, (context) =>
+                            {
+                                bool opened = _OutgoingCallManager.Value.OpenActiveXControlRequest(function.ToXml());
+                                _OutgoingEventManager.Value.OnInvokedFunctionFinished(invokeId, opened);
+                            });
+                        }
+                    }
+                    catch (Exception e)
+                    {
+                        Logger.LogError(this, e, "Error by calling InvokeFunctionRequest()");
+                        accepted = false;
+                    }
+                });
+
+            return accepted;
+        }
+
+        // -----------------------------------------------------------------------------------------------
         public string GetActiveXGuid(string functionCall)
         {
             // Stays null when the transition is refused, the call document cannot be parsed, or
