@@ -62,7 +62,7 @@ namespace ZenbeFen.DtmAdapter
             switch (protocol)
             {
                 // A second call for Hart leaves the existing provider in place and throws.
-                case CommunicationProtocol.Hart:
+                case CommunicationProtocol.HART:
 
                     // Creating the provider only when the field is null prevents a second
                     // initialization with different bus categories.
@@ -180,7 +180,7 @@ namespace ZenbeFen.DtmAdapter
             switch (protocol)
             {
                 // Null until Hart has been initialized.
-                case CommunicationProtocol.Hart:
+                case CommunicationProtocol.HART:
                     // The stored provider, possibly null.
                     provider = _HartProtocolProvider;
                     // Leaves the switch with the value read from the field.

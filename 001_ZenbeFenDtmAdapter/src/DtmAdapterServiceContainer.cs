@@ -17,6 +17,8 @@ using ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.DTMStateMachine;
 using ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.FDTOutgoingCallAdapter;
 using ZenbeFen.DtmAdapter.Managers.DatasetManagement;
 using ZenbeFen.DtmAdapter.Managers.FunctionManagement;
+using FunctionManager = ZenbeFen.DtmAdapter.Managers.FunctionManager;
+using CommunicationManager = ZenbeFen.DtmAdapter.Managers.CommunicationManager;
 
 namespace ZenbeFen.DtmAdapter
 {

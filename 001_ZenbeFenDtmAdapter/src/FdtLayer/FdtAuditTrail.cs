@@ -144,7 +144,7 @@ namespace ZenbeFen.DtmAdapter.FdtLayer
                         writer.WriteAttributeString("fdt", "descriptor", null, description);
                     }
                     writer.WriteStartElement("AuditTrailFunctionEvent");
-                    writer.WriteAttributeString("fdt", "display", null, functionStartNotification.Name + " " + ZenbeFen.FdiDtm.Core.Extensions.ILocalizerExtensions.Loc("Start", alize));
+                    writer.WriteAttributeString("fdt", "display", null, functionStartNotification.FunctionName + " " + ZenbeFen.FdiDtm.Core.Extensions.ILocalizerExtensions.Loc("Start", alize));
                     writer.WriteEndElement(); //AuditTrailFunctionEvent
                     writer.WriteEndElement(); //AuditTrailEvent
                 }
@@ -158,7 +158,7 @@ namespace ZenbeFen.DtmAdapter.FdtLayer
                         writer.WriteAttributeString("fdt", "descriptor", null, description);
                     }
                     writer.WriteStartElement("AuditTrailFunctionEvent");
-                    writer.WriteAttributeString("fdt", "display", null, functionEndNotification.Name + " " + ZenbeFen.FdiDtm.Core.Extensions.ILocalizerExtensions.Loc("End", alize) + " (" + Extensions.LocalizationExtensions.Loc(functionEndNotification.ExecutionResult, alize) + ")");
+                    writer.WriteAttributeString("fdt", "display", null, functionEndNotification.FunctionName + " " + ZenbeFen.FdiDtm.Core.Extensions.ILocalizerExtensions.Loc("End", alize) + " (" + Extensions.LocalizationExtensions.Loc(functionEndNotification.ResultState, alize) + ")");
                     writer.WriteEndElement(); //AuditTrailFunctionEvent
                     writer.WriteEndElement(); //AuditTrailEvent
                 }

@@ -15,6 +15,7 @@ using Fdt;
 using Fdt.Communication;
 using Fdt.Dtm;
 using Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations;
+using ConnectMode = Fdt.Dtm.CommonComponent.Contract.ConnectMode;
 using Fdt.Exceptions;
 using ZenbeFen.DtmAdapter.Core;
 using Fdt.Frame;

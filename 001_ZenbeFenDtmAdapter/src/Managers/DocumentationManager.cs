@@ -7,6 +7,7 @@ namespace ZenbeFen.DtmAdapter.Managers
   using System.Xml.Linq;
   using System.Xml.XPath;
   using ZenbeFen.DtmAdapter.Managers.CatalogManagement;
+  using ZenbeFen.DtmAdapter.Managers.DocumentationManagement;
   using ZenbeFen.DtmAdapter.StateMaschine.Extensions;
   using ZenbeFen.DtmAdapter.Wrapper;
   using ZenbeFen.FdiDtm.Core;

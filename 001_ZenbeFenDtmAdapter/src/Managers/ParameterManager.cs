@@ -12,6 +12,7 @@ using ZenbeFen.DtmAdapter.StateMaschine;
 using ZenbeFen.DtmAdapter.StateMaschine.Extensions;
 using ZenbeFen.FdiDtm;
 using ZenbeFen.FdiDtm.Common;
+using ExG = ZenbeFen.DtmAdapter.Core.ExG;
 using ZenbeFen.Infrastructure.LightInject;
 using Fdt;
 using Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations;

@@ -15,7 +15,7 @@ namespace ZenbeFen.DtmAdapter.Managers.FunctionManagement.Messages
         static KnownAdapterMessages()
         {
             var dtmMessages = KnownMessages.GetMessageTypes(typeof(KnownAdapterMessages).Assembly);
-            var guiMessages = KnownMessages.GetMessageTypes(typeof(GuiFunctionIdentificationRequestMessage).Assembly);
+            var guiMessages = KnownMessages.GetMessageTypes(typeof(ZenbeFen.FdiDtm.FunctionManagement.Messages.EmbeddedWindowManagement.EmbeddedGuiFunctionIdentificationRequestMessage).Assembly);
 
             // Open generic types cannot be serialized, so they are dropped; duplicates across the
             // three sources are kept.
