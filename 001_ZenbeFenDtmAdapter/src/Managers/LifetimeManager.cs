@@ -177,9 +177,9 @@ namespace ZenbeFen.DtmAdapter.Managers
             }
 
             DtmState state = DtmStateMachine.CurrentState;
-            // While Initialized or Loaded the label is only stored, because DtmMain is not created
-            // yet; Config applies the stored value later through SetDtmSystemGuiLabel.
-            if (state == DtmState.Initialized || state == DtmState.Loaded)
+            // While new (InitNew and Environment done) or loaded the label is only stored, because
+            // DtmMain is not created yet; Config applies the stored value later through SetDtmSystemGuiLabel.
+            if (state == DtmState.NewEnabled || state == DtmState.ExistingCreated)
             {
                 return true;
             }

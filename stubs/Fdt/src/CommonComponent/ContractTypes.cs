@@ -186,7 +186,7 @@ namespace Fdt.Dtm.CommonComponent.Contract.Configuration
 
     /// <summary>A device type together with its category, communication capability and classification.</summary>
     [DataContract]
-    public class DeviceTypeConfiguration : TypeConfiguration
+    public partial class DeviceTypeConfiguration : TypeConfiguration
     {
         public DeviceTypeConfiguration(DeviceTypeCategory category, IdentityInfo identity, DatasetFormatId datasetFormatId, BusCategory busCategory,
             CommunicationCapability communicationCapability, Fdt.Dtm.DeviceClassification deviceClassification)

@@ -324,7 +324,7 @@ namespace Fdt.Dtm
     }
 
     [DataContract]
-    public class DeviceTypeInfo : FdtDatatype<DeviceTypeInfo>
+    public partial class DeviceTypeInfo : FdtDatatype<DeviceTypeInfo>
     {
     }
 
@@ -389,6 +389,12 @@ namespace Fdt.Dtm
         OnlineDifferences,
         OnlineMonitoringStarted,
         OnlineMonitoringStopped,
+        WaitingForOnline,
+        Connecting,
+        Online,
+        WaitingForOffline,
+        Disconnecting,
+        Disturbed,
     }
 
     public enum StatusFlag
@@ -489,12 +495,12 @@ namespace Fdt.Dtm
     }
 
     [DataContract]
-    public class DatasetFormats : FdtDatatype<DatasetFormats>
+    public partial class DatasetFormats : FdtDatatype<DatasetFormats>
     {
     }
 
     [DataContract]
-    public class DatasetFormat : FdtDatatype<DatasetFormat>
+    public partial class DatasetFormat : FdtDatatype<DatasetFormat>
     {
     }
 }
