@@ -1,0 +1,281 @@
+// Stands in for: FDT Common Components, Fdt.Dtm.CommonComponent.Core.DtmMain: the FDT 2 DTM as its frame sees it
+// (Fdt.Dtm.IDtm), hosting the DTM's device model (the class marked [DtmDeviceModel], e.g. 011's DeviceModel) and its
+// configuration (the class implementing IDtmConfiguration in the same assembly). It gives the device model its component
+// (runtime information, dataset, frame, parent channel, operation controller, function controller) and hands the
+// frame the device model's services. Written from its callers in the DTM adapter (001).
+namespace Fdt.Dtm.CommonComponent.Core
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using Fdt.Communication;
+    using Fdt.Dtm.CommonComponent.Contract;
+    using Fdt.Dtm.CommonComponent.Contract.Configuration;
+    using Fdt.Dtm.CommonComponent.Contract.DtmOperations;
+    using Fdt.Dtm.CommonComponent.Core.Managers;
+    using Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations;
+    using Fdt.Dtm.CommonComponent.Infrastructure.Logging;
+    using Fdt.Dtm.DataAccess;
+    using Fdt.Dtm.Functions;
+    using Fdt.Dtm.IO;
+    using Fdt.Dtm.Network;
+    using Fdt.Frame;
+    using Fdt.Frame.Storage;
+
+    public class DtmMain : IDtm, IDtmComponent, IDtmRuntimeInformation, IDtmCustomSettings, IFunctions, IFunctionController
+    {
+        private readonly DtmLogger _Logger = new DtmLogger();
+        private readonly DtmOperationManager _Operations;
+        private readonly DtmUiMessagingAdapter _UiMessaging;
+        private IDeviceModel _DeviceModel;
+        private IDtmConfiguration _Configuration;
+        private IFrame _Frame;
+        private IDataset _Dataset;
+        private bool _NewInstance;
+        private ICommunicationChannel _ParentChannel;
+        private DtmApplicationState _State = DtmApplicationState.Created;
+        private FunctionInfo _FunctionInfo;
+
+        public DtmMain()
+        {
+            _Operations = new DtmOperationManager(_Logger, null, false);
+            _UiMessaging = new DtmUiMessagingAdapter(this);
+        }
+
+        // ---- IDtm: lifetime ----
+
+        public Guid DtmSystemTag { get; private set; }
+
+        public string DtmSystemGuiLabel { get; set; }
+
+        public string DtmRootPath { get; private set; }
+
+        public string DtmInitData { get; private set; }
+
+        public UserInfo UserInfo { get; private set; }
+
+        public Guid ActiveDeviceType { get; private set; }
+
+        public event OnlineStateChangedEventHandler OnlineStateChanged;
+
+        /// <summary>Takes the frame's settings and creates the DTM's configuration from the device model's assembly.</summary>
+        public void Init(string dtmRootPath, string initData, Guid dtmSystemTag, UserInfo userInfo, IFrame frame)
+        {
+            DtmRootPath = dtmRootPath;
+            DtmInitData = initData;
+            DtmSystemTag = dtmSystemTag;
+            UserInfo = userInfo;
+            _Frame = frame;
+            var deviceModelType = FindDeviceModelType();
+            _Configuration = (IDtmConfiguration)Activator.CreateInstance(FindType(deviceModelType.Assembly.GetTypes(), typeof(IDtmConfiguration)));
+            _Configuration.Initialize(dtmRootPath, this, _Logger);
+            _DeviceModel = (IDeviceModel)Activator.CreateInstance(deviceModelType);
+        }
+
+        public void InitData(Guid deviceTypeId, IDataset dataset)
+        {
+            SetData(deviceTypeId, dataset, true);
+        }
+
+        public void LoadData(Guid deviceTypeId, IDataset dataset)
+        {
+            SetData(deviceTypeId, dataset, false);
+        }
+
+        /// <summary>Initializes the device model with this component and the state of its dataset.</summary>
+        public IAsyncResult BeginConfiguration(ProgressCallback progress, AsyncCallback callback, object asyncState)
+        {
+            return Start(nameof(BeginConfiguration), context =>
+            {
+                DeviceModel.Initialize(this, _NewInstance ? DatasetState.New : DatasetState.AllDataLoaded, null, progress);
+                _State = DtmApplicationState.Initialized;
+            }, callback, asyncState);
+        }
+
+        public void EndConfiguration(IAsyncResult asyncResult)
+        {
+            Infrastructure.DtmOperations.DtmOperation.End(asyncResult);
+        }
+
+        public void Run()
+        {
+            _State = DtmApplicationState.Running;
+        }
+
+        public IAsyncResult BeginRelease(bool deleteInstance, ProgressCallback progress, AsyncCallback callback, object asyncState)
+        {
+            _State = DtmApplicationState.Released;
+            return DeviceModel.BeginRelease(deleteInstance, progress, callback, asyncState);
+        }
+
+        public void EndRelease(IAsyncResult asyncResult)
+        {
+            DeviceModel.EndRelease(asyncResult);
+        }
+
+        // ---- IDtm: communication ----
+
+        /// <summary>The DTM communicates through the parent's channel from now on, connecting as the mode says.</summary>
+        public void EnableCommunication(ICommunicationChannel parentCommunicationChannel, ConnectMode connectMode)
+        {
+            _ParentChannel = parentCommunicationChannel;
+            DeviceModel.CommunicationController.StartCommunication(connectMode);
+        }
+
+        public void DisableCommunication()
+        {
+            _ParentChannel = null;
+        }
+
+        public IAsyncResult BeginStopCommunication(ProgressCallback progress, AsyncCallback callback, object asyncState)
+        {
+            return DeviceModel.CommunicationController.BeginStopCommunication(progress, callback, asyncState);
+        }
+
+        public void EndStopCommunication(IAsyncResult asyncResult)
+        {
+            DeviceModel.CommunicationController.EndStopCommunication(asyncResult);
+        }
+
+        // ---- IDtm: the device model's services ----
+
+        public IFunctions Functions => this;
+
+        public IReporting Reporting => DeviceModel.Reporting;
+
+        public IOnlineOperation OnlineOperations => DeviceModel.OnlineOperations;
+
+        public IInstanceData InstanceData => DeviceModel.InstanceData;
+
+        public IDeviceData DeviceData => DeviceModel.DeviceData;
+
+        public INetworkData NetworkData => DeviceModel.NetworkData;
+
+        public IProcessData ProcessData => DeviceModel.ProcessData;
+
+        public IDtmUiMessaging DtmUiMessaging => _UiMessaging;
+
+        // ---- IFunctions / IFunctionController: the device model publishes its functions, the frame reads them ----
+
+        public FunctionInfo FunctionInfo => _FunctionInfo;
+
+        public event FunctionsChangedEventHandler FunctionsChanged;
+
+        public void SetFunctions(FunctionInfo functionInfo)
+        {
+            _FunctionInfo = functionInfo;
+            FunctionsChanged?.Invoke(DtmSystemTag, functionInfo);
+        }
+
+        public void SendUiFunctionEvent(DtmEventMessage eventMessage)
+        {
+            _UiMessaging.RaiseEvent(eventMessage);
+        }
+
+        // ---- IDtmComponent / IDtmRuntimeInformation: what the device model gets ----
+
+        public IDtmRuntimeInformation RuntimeInformation => this;
+
+        public IDtmLogger Logger => _Logger;
+
+        public IDtmOperationController DtmOperation => _Operations;
+
+        public IDataset Dataset => _Dataset;
+
+        IFunctionController IDtmComponent.Functions => this;
+
+        public IFrame FrameApplication => _Frame;
+
+        public ICommunicationChannel ParentCommunicationChannel => _ParentChannel;
+
+        public IDtmCustomSettings CustomSettings => this;
+
+        public DtmApplicationState DtmState => _State;
+
+        public OnlineState DtmOnlineState { get; private set; } = OnlineState.Offline;
+
+        public ITypeConfiguration GetDeviceType(Guid deviceTypeId)
+        {
+            return _Configuration?.GetDeviceType(deviceTypeId) as ITypeConfiguration;
+        }
+
+        private IDeviceModel DeviceModel => _DeviceModel ?? throw new FdtInvalidStateException("The DTM is not initialized (Init was not called)");
+
+        private void SetData(Guid deviceTypeId, IDataset dataset, bool newInstance)
+        {
+            ActiveDeviceType = deviceTypeId;
+            _Dataset = dataset;
+            _NewInstance = newInstance;
+        }
+
+        private DtmOperation Start(string name, Action<DtmOperationContext> action, AsyncCallback callback, object asyncState)
+        {
+            var operation = new DtmOperation(nameof(DtmMain) + "." + name, action, callback, asyncState);
+            _Operations.Start(operation, DtmOperationExecutionType.Synchronous);
+            return operation;
+        }
+
+        /// <summary>The device model class of the DTM among the loaded assemblies (marked [DtmDeviceModel]).</summary>
+        private static Type FindDeviceModelType()
+        {
+            var types = AppDomain.CurrentDomain.GetAssemblies()
+                .Where(assembly => !assembly.IsDynamic)
+                .SelectMany(SafeTypes)
+                .Where(type => type.IsDefined(typeof(DtmDeviceModelAttribute), false));
+            return FindType(types, typeof(IDeviceModel));
+        }
+
+        private static Type FindType(IEnumerable<Type> types, Type service)
+        {
+            return types.FirstOrDefault(type => service.IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
+                   ?? throw new FdtConfigurationErrorException("No " + service.Name + " of the DTM is loaded");
+        }
+
+        private static IEnumerable<Type> SafeTypes(System.Reflection.Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (System.Reflection.ReflectionTypeLoadException ex)
+            {
+                return ex.Types.Where(type => type != null);
+            }
+        }
+
+        /// <summary>The DTM's user interface messaging: the frame's messages go to the device model's connector.</summary>
+        private sealed class DtmUiMessagingAdapter : IDtmUiMessaging
+        {
+            private readonly DtmMain _Main;
+
+            public DtmUiMessagingAdapter(DtmMain main)
+            {
+                _Main = main;
+            }
+
+            public DtmMessageTypes UiMessageTypes => new DtmMessageTypes();
+
+            public event DtmUiEventOccuredEventHandler DtmSpecificEventOccured;
+
+            public IAsyncResult BeginSendMessages(FdtList<DtmRequestMessage> requests, ProgressCallback<FdtList<DtmResponseMessage>> progress, AsyncCallback callback, object asyncState)
+            {
+                return _Main.DeviceModel.UserInterfaceConnector.BeginProcessMessages(requests, progress, callback, asyncState);
+            }
+
+            public FdtList<DtmResponseMessage> EndSendMessages(IAsyncResult asyncResult)
+            {
+                return new FdtList<DtmResponseMessage>(_Main.DeviceModel.UserInterfaceConnector.EndProcessMessages(asyncResult));
+            }
+
+            public void CancelSendMessages(IAsyncResult asyncResult)
+            {
+                _Main.DeviceModel.UserInterfaceConnector.CancelProcessMessages(asyncResult);
+            }
+
+            internal void RaiseEvent(DtmEventMessage eventMessage)
+            {
+                DtmSpecificEventOccured?.Invoke(_Main.DtmSystemTag, new FdtList<DtmEventMessage>(eventMessage));
+            }
+        }
+    }
+}
