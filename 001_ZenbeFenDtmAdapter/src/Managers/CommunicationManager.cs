@@ -683,6 +683,12 @@ namespace ZenbeFen.DtmAdapter.Managers
             get { return null; }
         }
 
+        /// <summary>
+        /// Set by the DTM when its requests must go to the channel one after the other; an FDT 1.2 channel is called
+        /// that way by the adapter anyway.
+        /// </summary>
+        public bool UseSequentialCommunication { get; set; }
+
         public Fdt.FdtList<Fdt.BusCategory> SupportedProtocols
         {
             get

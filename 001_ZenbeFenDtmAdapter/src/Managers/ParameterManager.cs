@@ -138,7 +138,7 @@ namespace ZenbeFen.DtmAdapter.Managers
             }
         }
 
-        internal void InstanceDataOnModifiedInDtmChanged(Guid dtmSystemTag, bool modifiedInDtm)
+        internal void InstanceDataOnModifiedInDtmChanged(Guid dtmSystemTag, Fdt.Dtm.DataAccess.ModificationInDtm modifiedInDtm)
         {
             Start("InstanceDataModified", ExG.Core.GetParameters, (context) =>
             {

@@ -33,6 +33,17 @@ namespace ZenbeFen.FdiDtm.Core.Extensions
             return obj == null ? obj : obj.DataContractToBytes().DataContractFromBytes<T>();
         }
 
+        /// <summary>The JSON text of a data contract (the form <see cref="DeserializeJsonToDataContract{T}"/> reads).</summary>
+        public static string SerializeDataContractToJson<T>(this T dataContract)
+        {
+            var serializer = new DataContractJsonSerializer(typeof(T));
+            using (var stream = new MemoryStream())
+            {
+                serializer.WriteObject(stream, dataContract);
+                return Encoding.UTF8.GetString(stream.ToArray());
+            }
+        }
+
         public static T DeserializeJsonToDataContract<T>(this string json)
         {
             var serializer = new DataContractJsonSerializer(typeof(T));

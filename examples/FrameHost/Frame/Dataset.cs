@@ -44,7 +44,7 @@ namespace FrameHost.Frame
         public void CommitTransaction()
         {
             Commits++;
-            TransactionCommitted?.Invoke();
+            TransactionCommitted?.Invoke(new Fdt.FdtList<DataSubsetInfo>());
         }
 
         public void CloseTransaction(bool commitData)

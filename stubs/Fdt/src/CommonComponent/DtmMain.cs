@@ -257,6 +257,25 @@ namespace Fdt.Dtm.CommonComponent.Core
 
             public event DtmUiEventOccuredEventHandler DtmSpecificEventOccured;
 
+            /// <summary>The user interfaces learn of the transactions on the DTM's dataset.</summary>
+            public event TransactionStartedEventHandler TransactionStarted
+            {
+                add { if (_Main._Dataset != null) _Main._Dataset.TransactionStarted += value; }
+                remove { if (_Main._Dataset != null) _Main._Dataset.TransactionStarted -= value; }
+            }
+
+            public event TransactionCommittedEventHandler TransactionCommitted
+            {
+                add { if (_Main._Dataset != null) _Main._Dataset.TransactionCommitted += value; }
+                remove { if (_Main._Dataset != null) _Main._Dataset.TransactionCommitted -= value; }
+            }
+
+            public event TransactionClosedEventHandler TransactionClosed
+            {
+                add { if (_Main._Dataset != null) _Main._Dataset.TransactionClosed += value; }
+                remove { if (_Main._Dataset != null) _Main._Dataset.TransactionClosed -= value; }
+            }
+
             public IAsyncResult BeginSendMessages(FdtList<DtmRequestMessage> requests, ProgressCallback<FdtList<DtmResponseMessage>> progress, AsyncCallback callback, object asyncState)
             {
                 return _Main.DeviceModel.UserInterfaceConnector.BeginProcessMessages(requests, progress, callback, asyncState);

@@ -366,6 +366,9 @@ namespace Fdt.Dtm
     {
         DtmMessageTypes UiMessageTypes { get; }
         event DtmUiEventOccuredEventHandler DtmSpecificEventOccured;
+        event Fdt.Frame.Storage.TransactionStartedEventHandler TransactionStarted;
+        event Fdt.Frame.Storage.TransactionCommittedEventHandler TransactionCommitted;
+        event Fdt.Frame.Storage.TransactionClosedEventHandler TransactionClosed;
         IAsyncResult BeginSendMessages(FdtList<DtmRequestMessage> requests, ProgressCallback<FdtList<DtmResponseMessage>> progress, AsyncCallback callback, object asyncState);
         FdtList<DtmResponseMessage> EndSendMessages(IAsyncResult asyncResult);
         void CancelSendMessages(IAsyncResult asyncResult);

@@ -146,7 +146,8 @@ namespace Fdt.Frame.Storage
 
     public delegate void TransactionStartedEventHandler();
 
-    public delegate void TransactionCommittedEventHandler();
+    /// <summary>A transaction on the dataset was committed; the subsets it changed.</summary>
+    public delegate void TransactionCommittedEventHandler(FdtList<DataSubsetInfo> subsetsChanged);
 
     public delegate void TransactionClosedEventHandler();
 
