@@ -28,10 +28,8 @@ namespace Fdi.Dtm.Ui
         [EnumMember]
         Help = 2,
 
-        [EnumMember]
-        Ok = 3,
-
-        [EnumMember]
-        Cancel = 4,
+        // Other names of Apply and Close (the UIP action area labels an Ok item Apply).
+        Ok = Apply,
+        Cancel = Close,
     }
 }
