@@ -110,7 +110,7 @@ namespace Fdi.Ui.Presentation
         /// </summary>
         private void OnRootLayoutUpdate(Fdi.DeviceAccess.StatusCode statusCode, MenuT updatedLayout)
         {
-            // all HART special status codes on menu layout (so reload/update)
+            // the Good codes of a menu layout (so reload/update)
             if (statusCode == Fdi.DeviceAccess.StatusCode.Good || statusCode == Fdi.DeviceAccess.StatusCode.Good_LocalOverride ||
                 statusCode == Fdi.DeviceAccess.StatusCode.Good_Edited ||
                 statusCode == Fdi.DeviceAccess.StatusCode.Good_PostActionFailed ||

@@ -113,8 +113,8 @@ namespace Fdi.Ui.ViewModel.Content
                     return false;
                 }
 
-                // Read-only access, of the parent layout or the action, disables the button only
-                // in the Nmt context.
+                // Online-only access, of the parent layout or the action, disables the button in
+                // the offline context.
                 if (_rendererState.Context == Dtm.Ui.Context.Offline)
                 {
                     if ((_parentLayoutViewModel is not null && _parentLayoutViewModel.Access == AccessT.ONLINE) ||

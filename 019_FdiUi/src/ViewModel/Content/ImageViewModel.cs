@@ -347,7 +347,7 @@ namespace Fdi.Ui.ViewModel.Content
             {
                 if (e.StatusCode != StatusCode.Bad_WaitingForInitialData)
                 {
-                    // Suppress since for the case where DeviceBusy is received, a subsequent data updated is published with correct value.
+                    // Suppress since for the case where Bad_WaitingForInitialData is received, a subsequent data updated is published with correct value.
                     Trace(Frame.TraceEventTypes.Warning, "null value received for image with status:{0}.", e.StatusCode);
                 }
                 return;

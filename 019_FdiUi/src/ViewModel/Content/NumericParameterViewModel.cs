@@ -372,7 +372,7 @@ namespace Fdi.Ui.ViewModel.Content
             }
             else if (DataItem != null)
             {
-                // Skip updating the display if value is Bad init value and the old display value is empty.
+                // Skip updating the display if value is the initial value and the old display value is empty.
                 if (DataItem.StatusCode == StatusCode.Uncertain_InitialValue && (_currentUnscaledValue == null))
                 {
                     return;

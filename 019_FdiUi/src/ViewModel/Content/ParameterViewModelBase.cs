@@ -1543,7 +1543,7 @@ namespace Fdi.Ui.ViewModel.Content
 
             if (_parentLayoutViewModel != null)
             {
-                // In offline mode a read-only parent layout locks its parameters. Online, the
+                // In offline mode an online-only parent layout locks its parameters. Online, the
                 // parent's Access does not affect the result here.
                 if (_rendererState.Context == Context.Offline && _parentLayoutViewModel.Access == AccessT.ONLINE)
                 {
