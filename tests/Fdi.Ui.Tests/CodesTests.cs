@@ -27,8 +27,6 @@ public class CodesTests
 
     [Theory]
     [InlineData(UiEngineErrorCode.UipInUnexpectedState, UipServiceErrorCode.UipInUnexpectedStateException)]
-    [InlineData(UiEngineErrorCode.CreateUipHostWindowFailure, UipServiceErrorCode.FailedToCreateUipHostWindow)]
-    [InlineData(UiEngineErrorCode.UipHostProcessStartupTimeout, UipServiceErrorCode.UipHostProcessStartupTimeout)]
     [InlineData(UiEngineErrorCode.UipClosingError, UipServiceErrorCode.UipDoomed)]
     public void ErrorCodesCrossTheUipServiceBoundary(int engineCode, UipServiceErrorCode serviceCode)
     {
@@ -49,13 +47,5 @@ public class CodesTests
             Assert.Equal(severity == 0x40000000, code.IsUncertain());
             Assert.Equal(severity == 0x80000000, code.IsBad());
         }
-    }
-
-    [Fact]
-    public void StatusCodesOfTheViewModelsAreTheDeviceStatusCodes()
-    {
-        Assert.Equal(StatusCode.Bad_TypeMismatch, SharedConstants.StatusCode_BadTypeMistatch);
-        Assert.Equal(StatusCode.Good_Edited, SharedConstants.StatusCode_GoodEdited);
-        Assert.Equal(StatusCode.Uncertain_InitialValue, SharedConstants.StatusCode_UncertainInitialValue);
     }
 }

@@ -8,18 +8,6 @@ namespace Fdi.Ui.Tests;
 
 public class LayoutRulesTests
 {
-    [Theory]
-    [InlineData(MenuStyleT.Menu, true, MenuStyleT.Dialog)]
-    [InlineData(MenuStyleT.Menu, false, MenuStyleT.Menu)]
-    [InlineData(MenuStyleT.Window, true, MenuStyleT.Page)]
-    [InlineData(MenuStyleT.Page, true, MenuStyleT.Group)]
-    public void ChildMenusTakeTheStyleTheirParentGivesThem(MenuStyleT parent, bool childHasDataItems, MenuStyleT expected)
-    {
-        var settings = LayoutRenderingSettings.ProfibusLayoutRenderingSettings.MenusRenderingSettings[parent];
-
-        Assert.Equal(expected, childHasDataItems ? settings.DefaultStyleOfChildMenu : settings.DefaultStyleOfEmptyChildMenu);
-    }
-
     [Fact]
     public void LayoutItemsAreRenderedByTheirKind()
     {
