@@ -13,6 +13,7 @@ using Fdi.Ui.Web;
 
 namespace Fdi.Ui.DefaultDeviceWindowFactory
 {
+    using Resources = Fdi.Ui.Resources.Resources;
     class DeviceWindowFactory : IDeviceWindowFactory
     {
         static readonly ResourceManager _resourceManager;
@@ -686,25 +687,25 @@ namespace Fdi.Ui.DefaultDeviceWindowFactory
             switch (kind)
             {
                 case MessageBoxKind.FailedToAcquireLock:
-                    return GetFormattedString(nameof(Fdi.Ui.Resources.Resources.RES_FAILEDTOLOCKDEVICE));
+                    return GetFormattedString(nameof(Resources.RES_FAILEDTOLOCKDEVICE));
                 case MessageBoxKind.UipCouldNotCloseProperly:
-                    return GetFormattedString(nameof(Fdi.Ui.Resources.Resources.RES_FAILEDTOCLOSEUIP));
+                    return GetFormattedString(nameof(Resources.RES_FAILEDTOCLOSEUIP));
                 case MessageBoxKind.FailedToModifyParameter:
-                    return GetFormattedString(nameof(Fdi.Ui.Resources.Resources.RES_FAILEDTOMODIFYPARAMETER), args);
+                    return GetFormattedString(nameof(Resources.RES_FAILEDTOMODIFYPARAMETER), args);
                 case MessageBoxKind.PreEditActionOfParameterFailed:
-                    return GetFormattedString(nameof(Fdi.Ui.Resources.Resources.RES_PARAMETERPREEDITACTIONFAILED), args);
+                    return GetFormattedString(nameof(Resources.RES_PARAMETERPREEDITACTIONFAILED), args);
                 case MessageBoxKind.PostEditActionOfParameterFailed:
-                    return GetFormattedString(nameof(Fdi.Ui.Resources.Resources.RES_PARAMETERPOSTEDITACTIONFAILED), args);
+                    return GetFormattedString(nameof(Resources.RES_PARAMETERPOSTEDITACTIONFAILED), args);
                 case MessageBoxKind.FailedToModifyWaveform:
-                    return GetFormattedString(nameof(Fdi.Ui.Resources.Resources.RES_FAILEDTOMODIFYWAVEFORM), args);
+                    return GetFormattedString(nameof(Resources.RES_FAILEDTOMODIFYWAVEFORM), args);
                 case MessageBoxKind.FailedToWriteZoomingValues:
-                    return GetFormattedString(nameof(Fdi.Ui.Resources.Resources.RES_FAILEDTOMODIFYZOOMINGVALUES), args);
+                    return GetFormattedString(nameof(Resources.RES_FAILEDTOMODIFYZOOMINGVALUES), args);
                 case MessageBoxKind.FailedToInitializeMenu:
-                    return GetFormattedString(nameof(Fdi.Ui.Resources.Resources.RES_FAILEDTOINITIALIZEMENU), args);
+                    return GetFormattedString(nameof(Resources.RES_FAILEDTOINITIALIZEMENU), args);
                 case MessageBoxKind.FailedToCreateEddWindow:
-                    return GetFormattedString(nameof(Fdi.Ui.Resources.Resources.RES_FAILEDTOCREATEEDDWINDOW));
+                    return GetFormattedString(nameof(Resources.RES_FAILEDTOCREATEEDDWINDOW));
                 case MessageBoxKind.FileOverwirtePrompt:
-                    return GetFormattedString(nameof(Fdi.Ui.Resources.Resources.RES_FILEOVERRITEPROMPT), args);
+                    return GetFormattedString(nameof(Resources.RES_FILEOVERRITEPROMPT), args);
                 default:
                     // Each new MessageBoxKind needs a case here. Otherwise BeginShowMessageBox
                     // throws before any dialog is shown.
