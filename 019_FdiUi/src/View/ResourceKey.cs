@@ -492,26 +492,6 @@ namespace Fdi.Ui.View
         /// <summary>
         /// An enum constant representing the edit graph text key option.
         /// </summary>
-        EditGraphTextKey,
-
-        /// <summary>
-        /// The heading of the label column of a table.
-        /// </summary>
-        LabelHeaderTextKey,
-
-        /// <summary>
-        /// The heading of the value column of a table.
-        /// </summary>
-        ValueHeaderTextKey,
-
-        /// <summary>
-        /// The heading of the unit column of a table.
-        /// </summary>
-        UnitHeaderTextKey,
-
-        /// <summary>
-        /// The heading of the status column of a table.
-        /// </summary>
-        StatusHeaderTextKey
+        EditGraphTextKey
     }
 }

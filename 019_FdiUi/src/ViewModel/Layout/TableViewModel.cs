@@ -67,13 +67,13 @@ namespace Fdi.Ui.ViewModel.Layout
 			ItemSelectedCommand = new DelegateCommand(parameter => ItemSelected());
 		}
 
-		public string LabelHeaderText => GetLocalizedString(ResourceKey.LabelHeaderTextKey);
+		public string LabelHeaderText => GetLocalizedString(ResourceKey.LabelTextKey);
 
-		public string ValueHeaderText => GetLocalizedString(ResourceKey.ValueHeaderTextKey);
+		public string ValueHeaderText => GetLocalizedString(ResourceKey.ValueTextKey);
 
-		public string UnitHeaderText => GetLocalizedString(ResourceKey.UnitHeaderTextKey);
+		public string UnitHeaderText => GetLocalizedString(ResourceKey.UnitTextKey);
 
-		public string StatusHeaderText => GetLocalizedString(ResourceKey.StatusHeaderTextKey);
+		public string StatusHeaderText => GetLocalizedString(ResourceKey.StatusTextKey);
 
 		public bool ActivateMenuOnInitialLayoutUpdateProcess { get; }
 
