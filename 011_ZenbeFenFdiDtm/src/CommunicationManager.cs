@@ -959,7 +959,7 @@ namespace ZenbeFen.FdiDtm
                 {
                     if (abortDetail != null)
                     {
-                        abortMessageBuilder.AppendFormat("{0} {1}", abortDetail.DtmSystemGuiLabel ?? "", abortDetail.Cause ?? "");
+                        abortMessageBuilder.AppendFormat("{0} {1}", abortDetail.DtmSystemGuiLabel ?? "", abortDetail.Message ?? "");
                     }
                 }
                 var abortCause = abortMessageBuilder.ToString();
@@ -1140,8 +1140,7 @@ namespace ZenbeFen.FdiDtm
                     _SyncCreateSubscriptionOnlineOperation =
                         StartManual("SyncCreateSubscriptionOnlineOperation",
                                     ExG.DeviceModelServices.SyncCreateSubscriptionOnline,
-                                    _ => { } /* just wait in this group until released */,
-                                    initialStepHasToCompleteSynchronously: true);
+                                    _ => { } /* just wait in this group until released */);
                 }
             }
         }
@@ -1674,7 +1673,7 @@ namespace ZenbeFen.FdiDtm
                 LocalizedDatasetNotLockedError = "Read data from device failed because the device could not be locked. Please try again later.".Loc(Alize),
                 LocalizedSuccessResult = "Read data from device succeeded".Loc(Alize),
                 LocalizedFailResult = "Read data from device failed".Loc(Alize),
-                EnqueueDmsDataTransferOperationFunc = () => JustForAnalyzerGetResult(Dms.StartUpload(this))
+                EnqueueDmsDataTransferOperationFunc = () => JustForAnalyzerGetResult(Dms.StartUpload(this, fdiUpDownloadDialog))
             };
 
             EnqueueTransferDeviceDataSequence(settings);
@@ -1704,7 +1703,7 @@ namespace ZenbeFen.FdiDtm
                 LocalizedDatasetNotLockedError = "Write data to device failed because the device could not be locked. Please try again later.".Loc(Alize),
                 LocalizedSuccessResult = "Write data to device succeeded".Loc(Alize),
                 LocalizedFailResult = "Write data to device failed".Loc(Alize),
-                EnqueueDmsDataTransferOperationFunc = () => JustForAnalyzerGetResult(Dms.StartDownload(this))
+                EnqueueDmsDataTransferOperationFunc = () => JustForAnalyzerGetResult(Dms.StartDownload(this, fdiUpDownloadDialog))
             };
 
             EnqueueTransferDeviceDataSequence(settings);
@@ -2337,8 +2336,8 @@ namespace ZenbeFen.FdiDtm
                 if(transactionResponse.Exists(response =>
                 {
                     var communicationError = response.ErrorInformation;
-                    return communicationError?.Error == CommunicationErrors.TimeOut ||
-                           communicationError?.Error == CommunicationErrors.AbortCommunication;
+                    return communicationError?.Error == CommunicationErrors.Timeout ||
+                           communicationError?.Error == CommunicationErrors.Aborted;
                 }))
                 {
                     _CancelUpDownloadDmsWorkaround = true;

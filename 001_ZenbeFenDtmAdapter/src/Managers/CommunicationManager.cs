@@ -15,6 +15,7 @@ using Fdt;
 using Fdt.Communication;
 using Fdt.Dtm;
 using Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations;
+using ConnectMode = Fdt.Dtm.CommonComponent.Contract.ConnectMode;
 using Fdt.Exceptions;
 using ZenbeFen.DtmAdapter.Core;
 using Fdt.Frame;
@@ -682,6 +683,12 @@ namespace ZenbeFen.DtmAdapter.Managers
             get { return null; }
         }
 
+        /// <summary>
+        /// Set by the DTM when its requests must go to the channel one after the other; an FDT 1.2 channel is called
+        /// that way by the adapter anyway.
+        /// </summary>
+        public bool UseSequentialCommunication { get; set; }
+
         public Fdt.FdtList<Fdt.BusCategory> SupportedProtocols
         {
             get
@@ -700,6 +707,14 @@ namespace ZenbeFen.DtmAdapter.Managers
                 }
                 return protocols;
             }
+        }
+        /// <summary>
+        /// The DTM's answer to the device type check of a connect. An FDT 1.2 frame has no call that takes it, so it is
+        /// only logged.
+        /// </summary>
+        public void SetDeviceTypeCheckResult(Fdt.Communication.DeviceTypeCheckResult deviceTypeCheckResult)
+        {
+            Logger.LogInfo(this, "Device type check result of the connected device: {0}", deviceTypeCheckResult);
         }
         #endregion ICommunication
 

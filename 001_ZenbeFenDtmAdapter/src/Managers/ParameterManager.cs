@@ -12,6 +12,7 @@ using ZenbeFen.DtmAdapter.StateMaschine;
 using ZenbeFen.DtmAdapter.StateMaschine.Extensions;
 using ZenbeFen.FdiDtm;
 using ZenbeFen.FdiDtm.Common;
+using ExG = ZenbeFen.DtmAdapter.Core.ExG;
 using ZenbeFen.Infrastructure.LightInject;
 using Fdt;
 using Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations;
@@ -137,7 +138,7 @@ namespace ZenbeFen.DtmAdapter.Managers
             }
         }
 
-        internal void InstanceDataOnModifiedInDtmChanged(Guid dtmSystemTag, bool modifiedInDtm)
+        internal void InstanceDataOnModifiedInDtmChanged(Guid dtmSystemTag, Fdt.Dtm.DataAccess.ModificationInDtm modifiedInDtm)
         {
             Start("InstanceDataModified", ExG.Core.GetParameters, (context) =>
             {

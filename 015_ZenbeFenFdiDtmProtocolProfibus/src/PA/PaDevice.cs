@@ -27,9 +27,10 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus.PA
 
         #region Fields
 
+        // Synchronous: the manufacturer id read needs the directory object read before it to have finished.
         private static readonly DtmOperationExecutionGroup ExgProfibusProtocolProvider = 
             new DtmOperationExecutionGroup("ProfibusProtocolProvider", 
-                DtmOperationExecutionType.Asynchronous,
+                DtmOperationExecutionType.Synchronous,
                 DtmOperationThreadType.Background);
 
         private readonly ICommunicationProvider _CommunicationProvider;
@@ -124,9 +125,9 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus.PA
                    var transactionResponses = _CommunicationProvider.EndTransaction(ar);
                    directoryObjectReader.SetResponses(transactionResponses);
 
-                   // Reading stops once the slot correlation is read; earlier states chain another
+                   // Reading stops once the reader has finished (or failed); earlier states chain another
                    // transaction from inside this callback.
-                   if (directoryObjectReader.CurrentState >= DirectoryObjectReader.ReaderState.SlotsCorrelationIsRead)
+                   if (directoryObjectReader.CurrentState >= DirectoryObjectReader.State.Finished)
                    {
                        // The directory object is stored before completion, so
                        // EnqueueReadManufacturerId can rely on it once this operation has

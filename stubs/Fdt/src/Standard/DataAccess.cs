@@ -38,6 +38,7 @@ namespace Fdt.Dtm.DataAccess
 
     public interface IDeviceData : IData
     {
+        ModificationInDevice ModifiedInDevice { get; }
         event ModifiedInDeviceChangedEventHandler ModifiedInDeviceChanged;
     }
 
@@ -66,7 +67,7 @@ namespace Fdt.Dtm.DataAccess
     }
 
     [DataContract]
-    public class ResponseInfo : FdtDatatype<ResponseInfo>
+    public partial class ResponseInfo : FdtDatatype<ResponseInfo>
     {
     }
 
@@ -87,7 +88,7 @@ namespace Fdt.Dtm.DataAccess
         ValidModified,
     }
 
-    public delegate void ModifiedInDeviceChangedEventHandler(Guid dtmSystemTag, ModificationInDevice modificationInDevice);
+    public delegate void ModifiedInDeviceChangedEventHandler(Guid dtmSystemTag, bool modifiedOnline);
 
     public delegate void ModifiedInDtmChangedEventHandler(Guid dtmSystemTag, ModificationInDtm modificationInDtm);
 

@@ -146,7 +146,8 @@ namespace Fdt.Frame.Storage
 
     public delegate void TransactionStartedEventHandler();
 
-    public delegate void TransactionCommittedEventHandler();
+    /// <summary>A transaction on the dataset was committed; the subsets it changed.</summary>
+    public delegate void TransactionCommittedEventHandler(FdtList<DataSubsetInfo> subsetsChanged);
 
     public delegate void TransactionClosedEventHandler();
 
@@ -160,17 +161,17 @@ namespace Fdt.Frame.AuditTrail
     }
 
     [DataContract]
-    public class FunctionStartNotification : AuditTrailNotification
+    public partial class FunctionStartNotification : AuditTrailNotification
     {
     }
 
     [DataContract]
-    public class FunctionEndNotification : AuditTrailNotification
+    public partial class FunctionEndNotification : AuditTrailNotification
     {
     }
 
     [DataContract]
-    public class GeneralNotification : AuditTrailNotification
+    public partial class GeneralNotification : AuditTrailNotification
     {
     }
 
@@ -179,6 +180,11 @@ namespace Fdt.Frame.AuditTrail
         Succeeded,
         Cancelled,
         Failed,
+        Successful,
+        Error,
+        Aborted,
+        Completed,
+        FailedException,
     }
 
     public enum ParameterFilter

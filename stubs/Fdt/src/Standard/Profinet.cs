@@ -1,13 +1,13 @@
 // Stands in for: FDT 2 .NET standard, the PROFINET protocol annex (Fdt.Profinet, Fdt.Dtm.Network.Profinet,
 // Fdt.Communication.Profinet, Fdt.Dtm.Profinet, Fdt.Datatypes.Profinet): protocol identifier, record transactions,
-// addresses, network data, scan and identification data. The protocol identifier is this stand-in's own.
+// addresses, network data, scan and identification data. The protocol identifier is the one the DTM parts name.
 namespace Fdt.Profinet
 {
     using System;
 
     public static class ProfinetInfo
     {
-        public static readonly Guid ProtocolId = Fdt.Hart.ProtocolIds.FromName("PROFINET IO");
+        public static readonly Guid ProtocolId = new Guid("DFC98364-DAB8-493B-BB92-23B3F92FEBCD");
         public const string ProtocolName = "PROFINET IO";
     }
 }
@@ -81,7 +81,6 @@ namespace Fdt.Communication.Profinet
     [DataContract]
     public class PnConnectRequest : ConnectRequest
     {
-        [DataMember] public Guid DtmSystemTag { get; set; }
         [DataMember] public PnDeviceAddress Address { get; set; }
         [DataMember] public ushort ManufacturerId { get; set; }
         [DataMember] public ushort DeviceTypeId { get; set; }

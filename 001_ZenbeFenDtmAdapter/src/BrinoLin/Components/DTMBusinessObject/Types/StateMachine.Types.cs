@@ -5,8 +5,6 @@ using ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.DTMStateMachine.
 using ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.DesignByContract;
 using ExecutionModes = ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Threading.ExecutionEngine.Types.ExecutionModes;
 using ThreadModes = ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Threading.ExecutionEngine.Types.ThreadModes;
-using OpenReturnValues = ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.DTMStateMachine.Signals.SignalParameter.FDTSignals.IFdtDialog.Open.OpenReturnValues;
-using CloseReturnValues = ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.DTMStateMachine.Signals.SignalParameter.FDTSignals.IFdtDialog.Close.CloseReturnValues;
 
 namespace ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.Types
 {
@@ -79,6 +77,21 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.Types
 		{
             this._ThreadMode = mode;
 		}//end SynchronousAttribute
+
+		/// <summary>
+		/// A call whose execution type is fixed (whatever the frame's filters choose) and its rank among the
+		/// synchronous calls of the host.
+		/// </summary>
+		public SynchronousAttribute(ExecutionType forcedType = ExecutionType.Synchronous, int rank = 0)
+		{
+            this._ThreadMode = ThreadModes.Default;
+            this.ForcedType = forcedType;
+            this.Rank = rank;
+		}
+
+		public ExecutionType ForcedType { get; }
+
+		public int Rank { get; }
 
 
         public ThreadModes ThreadMode

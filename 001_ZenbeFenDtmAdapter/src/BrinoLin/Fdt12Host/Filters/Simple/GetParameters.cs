@@ -1,5 +1,6 @@
 namespace ZenbeFen.DtmAdapter.BrinoLin.Fdt12Host.Filters.Simple
 {
+    using DTMStateMachine = ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.DTMStateMachine;
     using ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject;
     using ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.Types;
     using ZenbeFen.DtmAdapter.BrinoLin.Components.Types;
@@ -7,7 +8,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Fdt12Host.Filters.Simple
     using ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.DesignByContract.Infrastructure;
     using ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Logging;
 
-    using Dtm.CommonComponent.Infrastructure.DtmOperations;
+    using global::Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations;
 
     #region Definition
 	/// <summary>

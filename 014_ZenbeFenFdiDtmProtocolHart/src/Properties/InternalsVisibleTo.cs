@@ -1,0 +1,7 @@
+using System.Runtime.CompilerServices;
+
+// The DTM creates the internal protocol provider and transactions converter of this part (through its protocol
+// provider factory).
+[assembly: InternalsVisibleTo("ZenbeFen.FdiDtm")]
+[assembly: InternalsVisibleTo("ZenbeFen.FdiDtm.Protocols.Tests")]
+[assembly: InternalsVisibleTo("ZenbeFen.DtmAdapter.ProtocolHart")]
