@@ -10,7 +10,7 @@ using Fdt.Dtm;
 using Fdt.Dtm.CommonComponent.Contract.Configuration;
 using Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations;
 using Fdt.Dtm.Ui;
-using Syncfusion.Windows.Shared;
+using Fdi.Ui.Common;
 
 namespace ZenbeFen.FdiDtm.UserInterface
 {

@@ -1,5 +1,4 @@
 using System.Windows;
-using FdiStandard;
 using Fdi.Ui.View;
 using ZenbeFen.FdiDtm.UserInterface.ViewModel;
 

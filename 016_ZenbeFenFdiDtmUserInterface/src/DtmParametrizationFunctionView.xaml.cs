@@ -5,7 +5,6 @@ namespace ZenbeFen.FdiDtm.UserInterface
     using Fdi.Ui;
     using ZenbeFen.FdiDtm.UserInterface.ViewModel;
     using System.Windows.Controls;
-    using Syncfusion.Windows.Shared;
 
     /// <summary>
     /// Interaction logic for DtmParametrizationFunctionView.xaml

@@ -26,9 +26,9 @@ namespace ZenbeFen.FdiDtm.UserInterface.EmbeddedWindowManagement
         Dispatcher IGuiFunctionView.Dispatcher => Dispatcher;
 
         /// <summary>
-        /// Write-only, so the logic can turn the view on or off but cannot read its state.
+        /// Lets the logic turn the view on or off.
         /// </summary>
-        bool IGuiFunctionView.IsEnabled { set => IsEnabled = value; }
+        bool IGuiFunctionView.IsEnabled { get => IsEnabled; set => IsEnabled = value; }
         #endregion
 
     }

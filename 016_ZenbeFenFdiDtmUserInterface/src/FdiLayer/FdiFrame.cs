@@ -147,6 +147,20 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
             get { return FdiTechnology.Version; }
         }
 
+        IFrameUi IFrame.FrameUi => this;
+
+        ITrace IFrame.Trace => this;
+
+        IAuditTrail IFrame.AuditTrail => this;
+
+        Version IFrame.Version => FdiTechnology.Version;
+
+        /// <summary>
+        /// User settings belong to one UIP each (IUserSettings is resolved by the UIP id), so the frame has none of
+        /// its own.
+        /// </summary>
+        IUserSettings IFrame.UserSettings => throw new NotSupportedException();
+
         #endregion IFdiFrame
 
 

@@ -11,7 +11,7 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
     /// </summary>
     [SuppressMessage("Performance","HAA0302:Display class allocation to capture closure")]
     [SuppressMessage("Performance","HAA0301:Closure Allocation Source")]
-    internal interface IFdiFrame : ITrace, IAuditTrail, IFrameUi
+    internal partial interface IFdiFrame : ITrace, IAuditTrail, IFrameUi
     {
         IFrameUi FrameUi { get; }
         ITrace Trace { get; }

@@ -4,7 +4,7 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
     /// Groups the frame contract with the DTM service marker so that one object can be registered
     /// for both.
     /// </summary>
-    internal interface IFdiFrame : Fdi.Frame.IFrame, ZenbeFen.FdiDtm.Core.IDtmService
+    internal partial interface IFdiFrame : Fdi.Frame.IFrame, ZenbeFen.FdiDtm.Core.IDtmService
     {
     }
 }

@@ -24,7 +24,8 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Syncfusion.Windows.Shared;
+using ZenbeFen.FdiDtm.UserInterface.ViewModel.Extensions;
+using Fdi.Ui.Common;
 
 namespace ZenbeFen.FdiDtm.UserInterface.ViewModel
 {

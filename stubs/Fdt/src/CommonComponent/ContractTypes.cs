@@ -341,16 +341,16 @@ namespace Fdt.Dtm.CommonComponent.Contract.UserInterface
         void UnregisterUserInterface(Guid invokeId);
     }
 
-    public interface IUserInterfaceFunction
+    public partial interface IUserInterfaceFunction
     {
         object CreateControl();
     }
 
-    public interface IUserInterfaceFunctionComponent
+    public partial interface IUserInterfaceFunctionComponent
     {
     }
 
-    public interface IUserInterfaceFunctionController
+    public partial interface IUserInterfaceFunctionController
     {
     }
 

@@ -258,7 +258,7 @@ namespace Fdt.Dtm
     }
 
     [DataContract]
-    public class DeviceTypeInfo : FdtDatatype<DeviceTypeInfo>
+    public partial class DeviceTypeInfo : FdtDatatype<DeviceTypeInfo>
     {
     }
 
@@ -296,7 +296,7 @@ namespace Fdt.Dtm
         void CancelGenerateReport(IAsyncResult asyncResult);
     }
 
-    public interface IDtmUiMessaging
+    public partial interface IDtmUiMessaging
     {
         DtmMessageTypes UiMessageTypes { get; }
         event DtmUiEventOccuredEventHandler DtmSpecificEventOccured;
@@ -521,7 +521,7 @@ namespace Fdt.Dtm.Ui
         OfflineOnlyForDeviceConcern,
     }
 
-    public interface IDtmUiControlFunction
+    public partial interface IDtmUiControlFunction
     {
     }
 
@@ -529,11 +529,11 @@ namespace Fdt.Dtm.Ui
     {
     }
 
-    public interface IStandardActions
+    public partial interface IStandardActions
     {
     }
 
-    public interface IApplicationSpecificActions
+    public partial interface IApplicationSpecificActions
     {
     }
 }
