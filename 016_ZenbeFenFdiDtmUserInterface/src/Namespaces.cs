@@ -13,3 +13,8 @@ namespace ZenbeFen.FdiDtm.UserInterface.Views { internal static class NamespaceM
 namespace ZenbeFen.FdiDtm.UserInterface.Shell { internal static class NamespaceMarker { } }
 namespace ZenbeFen.FdiDtm.UserInterface.TestEnvironment { internal static class NamespaceMarker { } }
 namespace ZenbeFen.FdiDtm.UserInterface.Messages.EmbeddedWindowManagement { internal static class NamespaceMarker { } }
+namespace ZenbeFen.FdiDtm.UserInterface.Functions { internal static class NamespaceMarker { } }
+namespace ZenbeFen.FdiDtm.UserInterface.Ui { internal static class NamespaceMarker { } }
+namespace ZenbeFen.FdiDtm.Data.Utils { internal static class NamespaceMarker { } }
+namespace ZenbeFen.FdiDtm.Common.Services { internal static class NamespaceMarker { } }
+namespace ZenbeFen.FdiDtm.DataLayer { internal static class NamespaceMarker { } }

@@ -15,6 +15,20 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
 	using Fdi.DataTypes;
 	using Fdi.DeviceAccess;
 	using Fdi.DeviceModelServices.Managed;
+	// The EDD engine's API has types of the same names; the device access ones are meant here.
+	using AttributeType = Fdi.DeviceAccess.AttributeType;
+	using BrowseResult = Fdi.DeviceAccess.BrowseResult;
+	using ChangeNotificationData = Fdi.DeviceAccess.ChangeNotificationData;
+	using MonitoredItemId = Fdi.DeviceAccess.MonitoredItemId;
+	using MonitoredItemSpecifier = Fdi.DeviceAccess.MonitoredItemSpecifier;
+	using ReadResult = Fdi.DeviceAccess.ReadResult;
+	using ReadSpecifier = Fdi.DeviceAccess.ReadSpecifier;
+	using StatusCode = Fdi.DeviceAccess.StatusCode;
+	using SubscribeResult = Fdi.DeviceAccess.SubscribeResult;
+	using SubscriptionId = Fdi.DeviceAccess.SubscriptionId;
+	using UnsubscribeResult = Fdi.DeviceAccess.UnsubscribeResult;
+	using WriteResult = Fdi.DeviceAccess.WriteResult;
+	using WriteSpecifier = Fdi.DeviceAccess.WriteSpecifier;
 	using Fdi.Frame;
 	using Fdi.Ui;
 	using Fdi.Ui.View;

@@ -15,6 +15,8 @@ using Fdt;
 using Fdt.Dtm.CommonComponent.Contract;
 using Fdt.Dtm.CommonComponent.UserInterface;
 using ZenbeFen.FdiDtm.Common;
+// The FDT standard has an InvokeId of its own; the FDI one is meant here.
+using InvokeId = Fdi.InvokeId;
 
 namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
 {

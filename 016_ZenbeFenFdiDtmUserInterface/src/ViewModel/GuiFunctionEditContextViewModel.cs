@@ -1,6 +1,7 @@
 namespace ZenbeFen.FdiDtm.UserInterface.ViewModel
 {
     using System;
+    using Core;
     using Core.Extensions;
     using ZenbeFen.Infrastructure.LightInject;
     using Extensions;
