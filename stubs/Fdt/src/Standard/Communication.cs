@@ -27,10 +27,12 @@ namespace Fdt.Communication
     [DataContract]
     public class AbortMessage : FdtDatatype<AbortMessage>
     {
+        [DataMember] public Guid CommunicationReference { get; set; }
+        [DataMember] public FdtList<AbortDetails> Details { get; set; }
     }
 
     [DataContract]
-    public class ConnectRequest : FdtDatatype<ConnectRequest>
+    public partial class ConnectRequest : FdtDatatype<ConnectRequest>
     {
         [DataMember] public Guid ProtocolId { get; set; }
     }
@@ -38,6 +40,7 @@ namespace Fdt.Communication
     [DataContract]
     public class ConnectResponse : FdtDatatype<ConnectResponse>
     {
+        [DataMember] public Guid CommunicationReference { get; set; }
     }
 
     [DataContract]
@@ -49,6 +52,7 @@ namespace Fdt.Communication
     [DataContract]
     public class DisconnectResponse : FdtDatatype<DisconnectResponse>
     {
+        [DataMember] public Guid CommunicationReference { get; set; }
     }
 
     [DataContract]
@@ -74,6 +78,7 @@ namespace Fdt.Communication
         [DataMember] public CommunicationErrors Error { get; set; }
         [DataMember] public string ErrorCode { get; set; }
         [DataMember] public string ErrorDescriptor { get; set; }
+        [DataMember] public CommunicationError InnerError { get; set; }
     }
 
     /// <summary>Communication through a parent channel: connect, transactions, disconnect.</summary>

@@ -96,6 +96,10 @@ namespace Fdt
         OfflineParameterize,
         OnlineCompare,
         OnlineParameterize,
+        Default,
+        Offline,
+        Diagnostic,
+        ProcessVariables,
     }
 
     /// <summary>The user working with the frame.</summary>
@@ -106,6 +110,10 @@ namespace Fdt
         {
             User,
             Administrator,
+            Observer,
+            Operator,
+            Maintenance,
+            PlanningEngineer,
         }
 
         [DataMember] public string Name { get; set; }

@@ -110,7 +110,6 @@ namespace Fdt.Communication.Profibus
             Address = address;
         }
 
-        [DataMember] public Guid DtmSystemTag { get; set; }
         [DataMember] public int Timeout { get; set; }
         [DataMember] public ProfibusDeviceAddress Address { get; set; }
     }
@@ -118,6 +117,8 @@ namespace Fdt.Communication.Profibus
     [DataContract]
     public class Dpv1ConnectResponse : ConnectResponse
     {
+        [DataMember] public ProfibusDeviceAddress BusAddress { get; set; }
+        [DataMember] public int Api { get; set; }
     }
 
     [DataContract]
