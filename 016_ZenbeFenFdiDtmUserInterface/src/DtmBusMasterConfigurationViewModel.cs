@@ -103,7 +103,7 @@ namespace ZenbeFen.FdiDtm.UserInterface
                 return;
                 }
 
-            var request = new DtmSaveBusMasterParametersRequestMessage(CommunicationProtocol.FDT, uiParameterData);
+            var request = new DtmSaveBusMasterParametersRequestMessage(CommunicationProtocol.Profibus, uiParameterData);
 
             DtmUiMessaging.BeginSendMessages(new FdtList<DtmRequestMessage>() { request },
                 (progressInfo, state) => { },

@@ -98,9 +98,9 @@ namespace ZenbeFen.FdiDtm.UserInterface
             // asynchronous end close method calls the user interface implementation in order to execute suspend device actions and simultaneously
             // the window contents close is triggered by the EndClose method here.
             // Check if the device actions are still processed if the user interface window is about to be closed.
-            if (DeviceWindow.WindowType == UiEngineWindowType.ChildView || DeviceWindow.WindowType == UiEngineWindowType.FlyoutView)
+            if (DeviceWindow.WindowType == UiEngineWindowType.Action)
             {
-                // For child and flyout windows, pending device actions are drained first. Content
+                // For action windows, pending device actions are drained first. Content
                 // close starts only from the finally block of this callback, so it runs after
                 // EndClose whether that succeeds or fails.
                 this.DeviceWindow.PendingActionControl.BeginClose((handle) =>
@@ -367,9 +367,9 @@ namespace ZenbeFen.FdiDtm.UserInterface
         //***************************************************
         void IStatusUi.ShowStatus(StatusCode statusCode, params string[] arguments)
         {
-            // Udf0 clears the status text and skips logging. Every other code is shown by its enum
+            // None clears the status text and skips logging. Every other code is shown by its enum
             // name.
-            if (statusCode == StatusCode.Udf0)
+            if (statusCode == StatusCode.None)
             {
                 SetProperty(() => StatusText, string.Empty);
             }

@@ -1,7 +1,7 @@
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
-using ZenbeFen.FdiDtm.FdiLayer;
+using Fdi.Ui.DataModel;
 using Fdi.DeviceAccess;
 using Fdi.Ui;
 using ZenbeFen.FdiDtm.UserInterface.Models;

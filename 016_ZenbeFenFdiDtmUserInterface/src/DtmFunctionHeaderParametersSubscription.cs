@@ -3,7 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using ZenbeFen.FdiDtm.Core.Extensions;
 using ZenbeFen.FdiDtm.Data.Utils;
-using ZenbeFen.FdiDtm.FdiLayer;
+using Fdi.Ui.DataModel;
 using ZenbeFen.FdiDtm.UserInterface.Models;
 using ZenbeFen.Infrastructure;
 using ZenbeFen.Infrastructure.LightInject;
@@ -12,6 +12,9 @@ using Fdi.DeviceAccess;
 using Fdt.Dtm.CommonComponent.Contract.DtmOperations;
 using Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations;
 using Fdi.Ui;
+// The UI engine and the EDD engine have status codes and edit context references of their own; these are meant here.
+using StatusCode = Fdi.DeviceAccess.StatusCode;
+using EditContextReference = ZenbeFen.FdiDtm.FdiLayer.EditContextReference;
 
 namespace ZenbeFen.FdiDtm.UserInterface
 {
@@ -371,9 +374,9 @@ namespace ZenbeFen.FdiDtm.UserInterface
 
 				if (item is ParameterT parameterT)
 				{
-					// Enumeration parameters are subscribed through their Referencivity attribute
+					// Enumeration parameters are subscribed through their CurrentLabel attribute
 					// and all others through Value.
-					var attribute = parameterT.UITemplate.Item is EnumerationItemListT ? AttributeType.Referencivity : AttributeType.Value;
+					var attribute = parameterT.UITemplate.Item is EnumerationItemListT ? AttributeType.CurrentLabel : AttributeType.Value;
 					var parameterInfo = new ParameterInfo(parameterT.Label, parameterT.Unit, string.Empty, order);
 					var subscriptionItem = new ParameterSubscriptionItem(parameterT.NodePath, _IsOnline, attribute, ++clientHandle)
 					{

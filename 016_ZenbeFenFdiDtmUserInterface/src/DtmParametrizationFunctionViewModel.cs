@@ -191,12 +191,12 @@ namespace ZenbeFen.FdiDtm.UserInterface
                     var uiManager = IoC.GetInstance<Fdi.Ui.IDeviceInstanceUiManager>();
 
                     uiManager.BeginCreateUidRenderer(
-                        instanceEditContext: this.EditContext,
-                        locationPath: fullEntityPath.NodePath,
-                        traceEventType: Fdi.Frame.TraceEventTypes.Error,
-                        uiContext: context2,
-                        viewsFactory: default(ViewsFactory),
-                        callback: handle =>
+                        editContext: this.EditContext,
+                        nodePath: fullEntityPath.NodePath,
+                        traceLevel: Fdi.Frame.TraceEventTypes.Error,
+                        context: context2,
+                        customViewFactory: default(ViewsFactory),
+                        asyncCallback: handle =>
                         {
                             try
                             {
@@ -244,7 +244,8 @@ namespace ZenbeFen.FdiDtm.UserInterface
                                 // so the host is not left waiting.
                                 context.SetCompletedWithStateWorkaround();
                             }
-                        });
+                        },
+                        asyncState: null);
                 }
                 catch (Exception e)
                 {
@@ -291,11 +292,11 @@ namespace ZenbeFen.FdiDtm.UserInterface
                             {
                                 // A leaf is selected at once; a container node is instead retried
                                 // after its next layout update.
-                                if (itemViewModel.MenuItemKind == MenuItemKind.LeafNode)
+                                if (itemViewModel.MenuItemKind != MenuItemKind.Menu)
                                 {
                                     firstItem.IsSelected = true;
                                 }
-                                else if (itemViewModel.MenuItemKind == MenuItemKind.ContainerNode)
+                                else
                                 {
                                     // The handler refers to itself so it can detach from both view
                                     // models on its first call; whichever of the two raises

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Security;
 using ZenbeFen.FdiDtm.Common;
 using ZenbeFen.FdiDtm.Common.Extensions;
+using ZenbeFen.FdiDtm.Common.Constants;
 using ZenbeFen.FdiDtm.Core;
 using ZenbeFen.FdiDtm.Data;
 using ZenbeFen.FdiDtm.DeviceModelManagement;
@@ -58,11 +59,11 @@ namespace ZenbeFen.FdiDtm.UserInterface
             // so option changes show up in managers created later.
             serviceContainer.Register(factory => GetUipHostingSettings(factory.GetInstance<IGuiEnvironment>()));
 
-            serviceContainer.Register<IUipManager>(factory => UiEngine.CreateDefaultUipManager(factory.GetInstance<IDefaultUipManagerClientSite>(),
+            serviceContainer.Register<IUipManager>(factory => Fdi.Ui.UiEngine.CreateDefaultUipManager(factory.GetInstance<IDefaultUipManagerClientSite>(),
                                                                                                               factory.GetInstance<IDeviceWindowFactory>(),
                                                                                                               factory.GetInstance<Fdi.Ui.DefaultUipManager.UipHostingSettings>()));
 
-            serviceContainer.Register<IDeviceInstanceUiManager>(factory => UiEngine.CreateDeviceInstanceUiManager(factory.GetInstance<IDeviceInstanceUiManagerClientSite>(),
+            serviceContainer.Register<IDeviceInstanceUiManager>(factory => Fdi.Ui.UiEngine.CreateDeviceInstanceUiManager(factory.GetInstance<IDeviceInstanceUiManagerClientSite>(),
                                                                                                       GetUidSettings(factory),
                                                                                                       RegionInfo.CurrentRegion,
                                                                                                       CultureInfo.GetCultureInfo(factory.GetInstance<IGuiEnvironment>().DtmLanguage)));
@@ -113,7 +114,7 @@ namespace ZenbeFen.FdiDtm.UserInterface
             var uidLayoutSettings = protocol switch
                                     {
                                         CommunicationProtocol.Profibus => UidLayoutSettings.ProfibusLayoutSettings,
-                                        CommunicationProtocol.Hart => UidLayoutSettings.HartLayoutSettings,
+                                        CommunicationProtocol.HART => UidLayoutSettings.HartLayoutSettings,
                                         CommunicationProtocol.Profinet => UidLayoutSettings.ProfinetLayoutSettings,
                                         _ => UidLayoutSettings.GenericLayoutSettings,
                                     };

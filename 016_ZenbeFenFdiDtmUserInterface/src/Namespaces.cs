@@ -18,3 +18,4 @@ namespace ZenbeFen.FdiDtm.UserInterface.Ui { internal static class NamespaceMark
 namespace ZenbeFen.FdiDtm.Data.Utils { internal static class NamespaceMarker { } }
 namespace ZenbeFen.FdiDtm.Common.Services { internal static class NamespaceMarker { } }
 namespace ZenbeFen.FdiDtm.DataLayer { internal static class NamespaceMarker { } }
+namespace Fdi.Ui.View.MenuElements { internal static class NamespaceMarker { } }

@@ -87,7 +87,7 @@ namespace ZenbeFen.FdiDtm.UserInterface.EmbeddedWindowManagement
 		{
 			// Identifies this operation to the start and cancellation helpers.
 			const string OperationName = "Embedded" + nameof(HostDtmUiMessaging) + "." + nameof(BeginSendMessages);
-            return this.StartManual(
+            return this.StartManual<FdtList<DtmResponseMessage>>(
                 OperationName,
                 ExG.Ui.Exec,
                 (context, cancellationToken) =>
@@ -195,8 +195,8 @@ namespace ZenbeFen.FdiDtm.UserInterface.EmbeddedWindowManagement
                 },
                 callback,
                 asyncState,
-                forceDispatcher: requests.Contains(typeof(FdiDeviceModelBuiltinCompletionRequestMessage),
-                    typeof(FdiDeviceModelInvokeActionRequestMessage)));
+                threadType: requests.Contains(typeof(FdiDeviceModelBuiltinCompletionRequestMessage),
+                    typeof(FdiDeviceModelInvokeActionRequestMessage)) ? DtmOperationThreadType.UI : (DtmOperationThreadType?)null);
         }
 
 		public void CancelSendMessages(IAsyncResult asyncResult)

@@ -35,7 +35,7 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
       IEditContext editContextOfInvokingWindow, UidLayoutSettings layoutSettings, AsyncCallback asyncCallback, object asyncState)
     {
       return CreateDtmFunctionAsync<IEddWindow>(asyncCallback, asyncState,
-        FunctionManagement.UiEngineWindowType.EddWindow, nodePath, nodeLabel, nodeHelp, editContextOfInvokingWindow, layoutSettings);
+        FunctionManagement.UiEngineWindowType.Window, nodePath, nodeLabel, nodeHelp, editContextOfInvokingWindow, layoutSettings);
     }
 
     IEddWindow IDeviceWindowFactory.EndCreateEddWindow(IAsyncResult asyncResult)
@@ -47,7 +47,7 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
       IEditContext editContextOfInvokingWindow, UidLayoutSettings layoutSettings, AsyncCallback asyncCallback, object asyncState)
     {
       return CreateDtmFunctionAsync<IEddDialog>(asyncCallback, asyncState,
-        FunctionManagement.UiEngineWindowType.EddDialog, nodePath, nodeLabel, nodeHelp, editContextOfInvokingWindow, layoutSettings);
+        FunctionManagement.UiEngineWindowType.Dialog, nodePath, nodeLabel, nodeHelp, editContextOfInvokingWindow, layoutSettings);
     }
 
     IEddDialog IDeviceWindowFactory.EndCreateEddDialog(IAsyncResult asyncResult)
@@ -59,10 +59,8 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
       Fdi.Ui.Presentation.ActionType actionType, IPendingActionControl pendingActionControl,
       IEditContext editContextOfInvokingWindow, UidLayoutSettings layoutSettings, AsyncCallback asyncCallback, object asyncState)
     {
-      // Any action type other than Read is treated as a write action.
-      var uiEngineWindowType = actionType == Fdi.Ui.Presentation.ActionType.Read
-        ? FunctionManagement.UiEngineWindowType.ReadAction
-        : FunctionManagement.UiEngineWindowType.WriteAction;
+      // Every action type opens an action window of the DTM.
+      var uiEngineWindowType = FunctionManagement.UiEngineWindowType.Action;
       return CreateDtmFunctionAsync<IPendingActionDialog>(asyncCallback, asyncState,
         uiEngineWindowType, nodePath, nodeLabel, nodeHelp, editContextOfInvokingWindow, layoutSettings, pendingActionControl);
     }
@@ -76,9 +74,9 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
       AsyncCallback asyncCallback, object asyncState)
     {
       return StartManual(
-        rawOperationName: "IDeviceWindowFactory.BeginUipWindowOpened", 
-        execution: ExG.Ui.SyncUipWindowActions,
-        startAction: context =>
+        name: "IDeviceWindowFactory.BeginUipWindowOpened", 
+        group: ExG.Ui.SyncUipWindowActions,
+        beginAction: context =>
         {
           var uipInfo = uipWindow.UipInfo;
           var functionInvokeUid = GetUipFunctionInstanceId(uipInfo.InvokeId);
@@ -88,8 +86,8 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
           // Only the open message carries this factory's InstanceId; the close message below
           // leaves it out.
           var message = new UipProcessingRequestMessage(uipInfo.FunctionId, uipInfo.GetWindowType(),
-            FunctionManagement.UiEngineWindowAction.OpenWindow,
-            uipInfo.Context == Fdi.Dtm.Ui.Context.DeviceOffline,
+            FunctionManagement.UiEngineWindowAction.Opened,
+            uipInfo.Context == Fdi.Dtm.Ui.Context.Offline,
             functionInvokeUid, InstanceId);
           BeginSignal("IDeviceWindowFactory.BeginUipWindowOpened.BO", ExG.Ui.Exec, message,
             handle =>
@@ -130,7 +128,7 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
         },
         asyncCallback: null,
         asyncState: asyncState,
-        finalizeIfthereIsACallback: operation =>
+        preSchedule: operation =>
         {
           if (asyncCallback == null)
             return;
@@ -153,9 +151,9 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
       AsyncCallback asyncCallback, object asyncState)
     {
       return StartManual(
-        rawOperationName: "IDeviceWindowFactory.BeginUipWindowClosed",
-        execution: ExG.Ui.SyncUipWindowActions,
-        startAction: context =>
+        name: "IDeviceWindowFactory.BeginUipWindowClosed",
+        group: ExG.Ui.SyncUipWindowActions,
+        beginAction: context =>
         {
           var uipInfo = uipWindow.UipInfo;
           // This looks up the same Guid that was created when the window opened, so open and close
@@ -165,8 +163,8 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
           // the signal later fails.
           Env.UipWindowTracker.CloseWindow(uipWindow);
           var message = new UipProcessingRequestMessage(uipInfo.FunctionId, uipInfo.GetWindowType(),
-            FunctionManagement.UiEngineWindowAction.CloseWindow,
-            uipInfo.Context == Fdi.Dtm.Ui.Context.DeviceOffline,
+            FunctionManagement.UiEngineWindowAction.Closed,
+            uipInfo.Context == Fdi.Dtm.Ui.Context.Offline,
             functionInvokeUid);
           BeginSignal("IDeviceWindowFactory.BeginUipWindowClosed.BO", ExG.Ui.Exec, message,
             handle =>
@@ -198,7 +196,7 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
         },
         asyncCallback: null,
         asyncState: asyncState,
-        finalizeIfthereIsACallback: operation =>
+        preSchedule: operation =>
         {
           if (asyncCallback == null)
             return;
@@ -215,15 +213,15 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
       AsyncCallback asyncCallback, object asyncState)
     {
       return StartManual(
-        rawOperationName: "IDeviceWindowFactory.BeginMessageBoxOpened",
-        execution: ExG.Ui.SyncUipWindowActions,
-        startAction: context =>
+        name: "IDeviceWindowFactory.BeginMessageBoxOpened",
+        group: ExG.Ui.SyncUipWindowActions,
+        beginAction: context =>
         {
           // A message box has no function instance of its own. It is reported under the owner
           // window's function id and offline state.
           var uipInfo = owner.UipInfo;
-          var message = new UipProcessingRequestMessage(uipInfo.FunctionId, FunctionManagement.UiEngineWindowType.MessageBox,
-            FunctionManagement.UiEngineWindowAction.OpenWindow, uipInfo.Context == Fdi.Dtm.Ui.Context.DeviceOffline);
+          var message = new UipProcessingRequestMessage(uipInfo.FunctionId, FunctionManagement.UiEngineWindowType.UipMessageBox,
+            FunctionManagement.UiEngineWindowAction.Opened, uipInfo.Context == Fdi.Dtm.Ui.Context.Offline);
           BeginSignal("IDeviceWindowFactory.BeginMessageBoxOpened.BO", ExG.Ui.Exec, message, 
             handle =>
             {
@@ -254,7 +252,7 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
         },
         asyncCallback: null,
         asyncState: asyncState,
-        finalizeIfthereIsACallback: operation =>
+        preSchedule: operation =>
         {
           if (asyncCallback == null)
             return;
@@ -274,13 +272,13 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
       AsyncCallback asyncCallback, object asyncState)
     {
       return StartManual(
-        rawOperationName: "IDeviceWindowFactory.BeginMessageBoxClosed",
-        execution: ExG.Ui.SyncUipWindowActions,
-        startAction: context =>
+        name: "IDeviceWindowFactory.BeginMessageBoxClosed",
+        group: ExG.Ui.SyncUipWindowActions,
+        beginAction: context =>
         {
           var uipInfo = owner.UipInfo;
-          var message = new UipProcessingRequestMessage(uipInfo.FunctionId, FunctionManagement.UiEngineWindowType.MessageBox,
-            FunctionManagement.UiEngineWindowAction.CloseWindow, uipInfo.Context == Fdi.Dtm.Ui.Context.DeviceOffline);
+          var message = new UipProcessingRequestMessage(uipInfo.FunctionId, FunctionManagement.UiEngineWindowType.UipMessageBox,
+            FunctionManagement.UiEngineWindowAction.Closed, uipInfo.Context == Fdi.Dtm.Ui.Context.Offline);
           BeginSignal("IDeviceWindowFactory.BeginMessageBoxClosed.BO", ExG.Ui.Exec, message,
             handle =>
             {
@@ -310,7 +308,7 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
         },
         asyncCallback: null,
         asyncState: asyncState,
-        finalizeIfthereIsACallback: operation =>
+        preSchedule: operation =>
         {
           if (asyncCallback == null)
             return;
@@ -395,9 +393,9 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
     IAsyncResult IDeviceWindowFactory.BeginShowMessageBox(MessageBoxKind kind, MessageBoxImage icon, MessageBoxButton buttons, IEditContext editContextOfInvokingWindow, object[] args, AsyncCallback asyncCallback, object asyncState)
     {
       return Start<MessageBoxResult>(
-        rawOperationName: "IDeviceWindowFactory.BeginShowMessageBox", 
-        execution: ExG.Ui.Exec,
-        startAction: context => ShowMessageBox(kind, icon, buttons, args),
+        name: "IDeviceWindowFactory.BeginShowMessageBox", 
+        group: ExG.Ui.Exec,
+        function: context => ShowMessageBox(kind, icon, buttons, args),
         asyncCallback: asyncCallback,
         asyncState: asyncState);
     }
@@ -417,14 +415,14 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
       // The file dialog is produced entirely by the default factory. This only adapts its
       // Begin/End pair into a DtmOperation so the caller's callback runs on the WinForms thread.
       return StartManual<IFileDialog>(
-        rawOperationName: "IDeviceWindowFactory.BeginCreateImportFileDialog",
-        execution: ExG.Ui.Exec,
-        startAction: context => _FdiDefaultDeviceWindowFactory.BeginCreateImportFileDialog(
+        name: "IDeviceWindowFactory.BeginCreateImportFileDialog",
+        group: ExG.Ui.Exec,
+        beginAction: context => _FdiDefaultDeviceWindowFactory.BeginCreateImportFileDialog(
             owner, suggestedFileName, filter, suggestedFilterIndex, 
             ar => context.SetResult(_FdiDefaultDeviceWindowFactory.EndCreateImportFileDialog(ar)), null),
         asyncCallback: null,
         asyncState: asyncState,
-        finalizeIfthereIsACallback: operation =>
+        preSchedule: operation =>
         {
           if (asyncCallback == null)
             return;
@@ -441,14 +439,14 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
       int suggestedFilterIndex, AsyncCallback asyncCallback, object asyncState)
     {
       return StartManual<IFileDialog>(
-        rawOperationName: "IDeviceWindowFactory.BeginCreateExportFileDialog",
-        execution: ExG.Ui.Exec,
-        startAction: context => _FdiDefaultDeviceWindowFactory.BeginCreateExportFileDialog(
+        name: "IDeviceWindowFactory.BeginCreateExportFileDialog",
+        group: ExG.Ui.Exec,
+        beginAction: context => _FdiDefaultDeviceWindowFactory.BeginCreateExportFileDialog(
             owner, suggestedFileName, filter, suggestedFilterIndex, 
             ar => context.SetResult(_FdiDefaultDeviceWindowFactory.EndCreateExportFileDialog(ar)), null),
         asyncCallback: null,
         asyncState: asyncState,
-        finalizeIfthereIsACallback: operation =>
+        preSchedule: operation =>
         {
           if (asyncCallback == null)
             return;
@@ -477,7 +475,7 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
       // This captures the dispatcher of the constructing thread, so the factory must be created on
       // the UI thread whose dispatcher callers expect.
       _Dispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
-      _FdiDefaultDeviceWindowFactory = UiEngine.CreateDefaultDeviceWindowFactory(null, null, env.DtmSystemLabel, null);
+      _FdiDefaultDeviceWindowFactory = Fdi.Ui.UiEngine.CreateDefaultDeviceWindowFactory(null, null, env.DtmSystemLabel, null);
     }
 
     private Guid GetUipFunctionInstanceId(InvokeId invokeId)
@@ -509,13 +507,13 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
       // "IDeviceWindowFactory.BeginCreateEddReadAction" for a read action dialog.
       var rawOperationName = "IDeviceWindowFactory.BeginCreateEdd" + windowType;
       return StartManual<TFunctionWindow>(
-        rawOperationName: rawOperationName,
-        execution: ExG.Ui.Exec,
-        startAction: context =>
+        name: rawOperationName,
+        group: ExG.Ui.Exec,
+        beginAction: context =>
         {
-          // Only write actions are cancelled while the function view model is closing. Read
-          // actions and windows still open.
-          if (windowType == FunctionManagement.UiEngineWindowType.WriteAction && IoC.GetInstance<IGuiFunctionViewModel>().IsClosing)
+          // Actions are cancelled while the function view model is closing. Windows still
+          // open.
+          if (windowType == FunctionManagement.UiEngineWindowType.Action && IoC.GetInstance<IGuiFunctionViewModel>().IsClosing)
           {
             context.SetCancelled("Function window closing. Action execution cancelled.");
             return;
@@ -553,11 +551,11 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
                   context.SetException(e);
                 }
               }, null);
-            });
+            }, null);
         },
         asyncCallback: null,
         asyncState: asyncState,
-        finalizeIfthereIsACallback: operation =>
+        preSchedule: operation =>
         {
           if (asyncCallback == null)
             return;

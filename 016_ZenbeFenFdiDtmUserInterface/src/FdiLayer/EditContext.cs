@@ -650,7 +650,7 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
 				invokeActionInfo.InvokeId, EditContextReference, invokeActionInfo.Node);
 
 			return BeginSignal<DataValue>("FdiDeviceModel.BeginInvokeAction", ExG.Ui.Exec,
-				message, callback, asyncState, emitProgress: true);
+				message, callback, asyncState, true);
 		}
 
 		protected void CancelInvokeAction(IAsyncResult asyncResult)

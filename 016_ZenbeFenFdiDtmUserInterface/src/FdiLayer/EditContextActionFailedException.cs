@@ -50,7 +50,7 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
                                             foreach (var p in _FailedParameters)
                                             {
                                     
-                                                if (p.StatusCode == Fdi.DeviceAccess.StatusCode.PostWriteActionFailed)
+                                                if (p.StatusCode == Fdi.DeviceAccess.StatusCode.Good_PostActionFailed)
                                                 {
                                                     postWriteActionFailedParameters += p.Label + Environment.NewLine;
                                                     continue;
@@ -96,7 +96,7 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
                 foreach (var p in _FailedParameters)
                 {
 
-                    if (p.StatusCode == Fdi.DeviceAccess.StatusCode.PostWriteActionFailed)
+                    if (p.StatusCode == Fdi.DeviceAccess.StatusCode.Good_PostActionFailed)
                     {
                         postWriteActionFailedParameters.AppendParameter(p, alize);
                         continue;

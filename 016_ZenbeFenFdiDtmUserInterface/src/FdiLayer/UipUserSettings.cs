@@ -45,7 +45,7 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
             // The name includes the plugin id, for example
             // FdiDeviceModel.LoadUserSettings[<guid>], so that signals from different plugins can
             // be told apart.
-            var result = BeginSignal<FdiList<UserSetting>>(string.Format("FdiDeviceModel.LoadUserSettings[{0}]", _UipId), ExG.Ui.Exec, request);
+            var result = BeginSignal<FdiList<UserSetting>>(string.Format("FdiDeviceModel.LoadUserSettings[{0}]", _UipId), ExG.Ui.Exec, request, null, null);
             return EndSignal<FdiList<UserSetting>>(result);
         }
 
@@ -56,7 +56,7 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
         public void SaveUserSettings(FdiList<UserSetting> settings)
         {
             var request = new SaveUipUserSettingsRequestMessage(_UipId, settings);
-            var result = BeginSignal(string.Format("FdiDeviceModel.SaveUserSettings[{0}]", _UipId), ExG.Ui.Exec, request);
+            var result = BeginSignal(string.Format("FdiDeviceModel.SaveUserSettings[{0}]", _UipId), ExG.Ui.Exec, request, null, null);
             EndSignal(result);
         }
 

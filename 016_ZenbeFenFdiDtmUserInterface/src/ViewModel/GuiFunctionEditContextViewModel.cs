@@ -19,7 +19,7 @@ namespace ZenbeFen.FdiDtm.UserInterface.ViewModel
 
 	/// <summary>
 	/// Edit-mode base for function screens: owns one edit session per instance and exposes Apply,
-	/// Revert and Close through the action router, except in dialog and screenshot windows.
+	/// Revert and Close through the action router, except in dialog windows.
 	/// </summary>
 	public abstract class GuiFunctionEditContextViewModel : GuiFunctionViewModel
 	{
@@ -66,9 +66,9 @@ namespace ZenbeFen.FdiDtm.UserInterface.ViewModel
 
 					RegisterDtmEventMessageHandler<FdiDeviceModelDataChangeCallbackEventMessage>(EditContext.OnDataChangedCallbackEventMessage);
 
-					// Dialog and screenshot windows get no Apply, Revert or Close actions. Only
+					// Dialog windows get no Apply, Revert or Close actions. Only
 					// they handle builtin requests from the device model.
-					if (DeviceWindow.WindowType == UiEngineWindowType.Dialog || DeviceWindow.WindowType == UiEngineWindowType.ScreenShot)
+					if (DeviceWindow.WindowType == UiEngineWindowType.Dialog)
 					{
 						RegisterDtmEventMessageHandler<FdiDeviceModelBuiltinRequestEventMessage>(EditContext.OnBuiltinRequestEventMessage);
 					}
@@ -137,7 +137,7 @@ namespace ZenbeFen.FdiDtm.UserInterface.ViewModel
 		/// </summary>
 		private void UpdateActions()
 		{
-			if (DeviceWindow.WindowType == UiEngineWindowType.Dialog || DeviceWindow.WindowType == UiEngineWindowType.ScreenShot)
+			if (DeviceWindow.WindowType == UiEngineWindowType.Dialog)
 			{
 				return;
 			}

@@ -682,12 +682,9 @@ namespace ZenbeFen.FdiDtm.UserInterface.ViewModel
             this.SetProperty(() => IsGuiLocked,
                 dtmStateInformation.IsGuiLocked || dtmStateInformation.GuiLockLevel != this.Instance.GuiLockLevel);
 
-            // The offline overlay shows only for online functions in ordinary windows; flat and
-            // negotiation dialogs never get it.
+            // The offline overlay shows only for online functions.
             bool isOffline = (Instance.Function.IsOnline &&
-                              dtmStateInformation.DeviceConnectionState.IsOffline &&
-                              DeviceWindow.WindowType != UiEngineWindowType.FlatDialog &&
-                              DeviceWindow.WindowType != UiEngineWindowType.NegotiationDialog);
+                              dtmStateInformation.DeviceConnectionState.IsOffline);
 
             this.SetProperty(() => IsOnlineProtectorVisible, isOffline);
 

@@ -13,9 +13,9 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer.Extensions
             switch (uipInfo?.IsModal??true)
             {
                 case true:
-                    return UiEngineWindowType.ModalDialog;
+                    return UiEngineWindowType.UipDialog;
                 default:
-                    return UiEngineWindowType.ChildWindow;
+                    return UiEngineWindowType.UipWindow;
             }
         }
     }

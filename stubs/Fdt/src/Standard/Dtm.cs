@@ -380,7 +380,7 @@ namespace Fdt.Dtm
     {
     }
 
-    public delegate void DtmUiEventOccuredEventHandler(Guid dtmSystemTag, FdtList<DtmEventMessage> eventMessages);
+    public delegate void DtmUiEventOccuredEventHandler(FdtList<DtmEventMessage> eventMessages);
 
     public enum OnlineState
     {

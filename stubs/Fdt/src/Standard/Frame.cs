@@ -79,8 +79,8 @@ namespace Fdt.Frame.Ui
         System.Windows.MessageBoxResult ShowMessageBox(string messageBoxText, string caption, System.Windows.MessageBoxButton button, System.Windows.MessageBoxImage icon, System.Windows.MessageBoxResult defaultResult);
     }
 
-    /// <summary>Called when the user cancels the operation whose progress is shown.</summary>
-    public delegate void CancelEventHandler();
+    /// <summary>Called when the user cancels the operation whose progress is shown; true when the operation may be cancelled.</summary>
+    public delegate bool CancelEventHandler();
 
     public interface IProgressUi : IDisposable
     {

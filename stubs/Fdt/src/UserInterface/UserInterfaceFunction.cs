@@ -145,12 +145,16 @@ namespace Fdt.Dtm.CommonComponent.Contract.UserInterface.Messages
 
     /// <summary>Unregisters a closed user interface function from the DTM.</summary>
     [DataContract]
-    public class GuiFunctionUnregistrationRequestMessage : GuiFunctionRegistrationRequestMessage
+    public class GuiFunctionUnregistrationRequestMessage : DtmRequestMessage
     {
         public GuiFunctionUnregistrationRequestMessage(int functionId, Guid invokeId)
-            : base(functionId, invokeId)
         {
+            FunctionId = functionId;
+            InvokeId = invokeId;
         }
+
+        [DataMember] public int FunctionId { get; set; }
+        [DataMember] public Guid InvokeId { get; set; }
     }
 
     [DataContract]
