@@ -146,7 +146,7 @@ namespace Fdt.Frame.Storage
 
     public delegate void TransactionStartedEventHandler();
 
-    public delegate void TransactionCommittedEventHandler(FdtList<DataSubsetInfo> subsetsChanged);
+    public delegate void TransactionCommittedEventHandler(FdtList<DataSubsetInfo> subsetsChanged = null);
 
     public delegate void TransactionClosedEventHandler();
 

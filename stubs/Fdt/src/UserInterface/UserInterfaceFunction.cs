@@ -182,8 +182,8 @@ namespace Fdt.Dtm.CommonComponent.UserInterface
 {
     /// <summary>
     /// Runs one user interface function of a DTM for the frame: finds the class marked
-    /// [DtmUserInterfaceFunction(functionId)] among the loaded assemblies, creates it, registers it with the DTM and
-    /// initializes it; standard and application-specific actions go to it, and the actions it sets are offered to
+    /// [DtmUserInterfaceFunction(functionId)] among the loaded assemblies, creates it, initializes it and registers it
+    /// with the DTM; standard and application-specific actions go to it, and the actions it sets are offered to
     /// the frame through the events of <see cref="StandardActions"/> and <see cref="CustomActions"/>.
     /// </summary>
     public class UserInterfaceFunction : IDtmUiFunctionNonModal, IUserInterfaceFunctionComponent, IUserInterfaceFunctionController,
@@ -239,9 +239,11 @@ namespace Fdt.Dtm.CommonComponent.UserInterface
                                       .Cast<DtmUserInterfaceFunctionControlAttribute>().FirstOrDefault()?.ControlType;
             _Function = (IUserInterfaceFunction)Activator.CreateInstance(functionType);
 
+            // The function is initialized (and listens to the DTM's events) before it registers: the DTM answers the
+            // registration with the function's initialize event.
             return Chain(asyncState, callback,
-                next => SendMessage(new GuiFunctionRegistrationRequestMessage(functionId, invokeId), next),
-                next => _Function.BeginInitialize(this, progress, handle => next(() => _Function.EndInitialize(handle)), null));
+                next => _Function.BeginInitialize(this, progress, handle => next(() => _Function.EndInitialize(handle)), null),
+                next => SendMessage(new GuiFunctionRegistrationRequestMessage(functionId, invokeId), next));
         }
 
         public void EndInit(IAsyncResult asyncResult) => End(asyncResult);
