@@ -59,10 +59,12 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
       Fdi.Ui.Presentation.ActionType actionType, IPendingActionControl pendingActionControl,
       IEditContext editContextOfInvokingWindow, UidLayoutSettings layoutSettings, AsyncCallback asyncCallback, object asyncState)
     {
-      // Every action type opens an action window of the DTM.
+      // Every action opens an action window of the DTM; any action type other than Read is treated as a write
+      // action, which is cancelled while the function is closing.
       var uiEngineWindowType = FunctionManagement.UiEngineWindowType.Action;
       return CreateDtmFunctionAsync<IPendingActionDialog>(asyncCallback, asyncState,
-        uiEngineWindowType, nodePath, nodeLabel, nodeHelp, editContextOfInvokingWindow, layoutSettings, pendingActionControl);
+        uiEngineWindowType, nodePath, nodeLabel, nodeHelp, editContextOfInvokingWindow, layoutSettings, pendingActionControl,
+        isWriteAction: actionType != Fdi.Ui.Presentation.ActionType.Read);
     }
 
     IPendingActionDialog IDeviceWindowFactory.EndCreatePendingActionDialog(IAsyncResult asyncResult)
@@ -498,7 +500,8 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
 
     private IAsyncResult CreateDtmFunctionAsync<TFunctionWindow>(AsyncCallback asyncCallback, object asyncState,
       FunctionManagement.UiEngineWindowType windowType, string nodePath, string nodeLabel, string nodeHelp,
-      IEditContext editContextOfInvokingWindow, UidLayoutSettings layoutSettings = null, IPendingActionControl pendingActionControl = null)
+      IEditContext editContextOfInvokingWindow, UidLayoutSettings layoutSettings = null, IPendingActionControl pendingActionControl = null,
+      bool isWriteAction = false)
     {
       // This is a direct cast, so an edit context that is not an EditContext throws here, before
       // the operation starts, rather than inside it.
@@ -511,9 +514,9 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
         group: ExG.Ui.Exec,
         beginAction: context =>
         {
-          // Actions are cancelled while the function view model is closing. Windows still
-          // open.
-          if (windowType == FunctionManagement.UiEngineWindowType.Action && IoC.GetInstance<IGuiFunctionViewModel>().IsClosing)
+          // Only write actions are cancelled while the function view model is closing. Read
+          // actions and windows still open.
+          if (isWriteAction && IoC.GetInstance<IGuiFunctionViewModel>().IsClosing)
           {
             context.SetCancelled("Function window closing. Action execution cancelled.");
             return;

@@ -339,11 +339,21 @@ namespace Fdt.Dtm.CommonComponent.UserInterface
                     types = e.Types.Where(t => t != null).ToArray();
                 }
 
-                var type = types.FirstOrDefault(t => !t.IsAbstract && typeof(IUserInterfaceFunction).IsAssignableFrom(t)
-                    && t.GetCustomAttributes(typeof(DtmUserInterfaceFunctionAttribute), false).Cast<DtmUserInterfaceFunctionAttribute>().Any(a => a.FunctionId == functionId));
-                if (type != null)
+                foreach (var type in types)
                 {
-                    return type;
+                    try
+                    {
+                        if (!type.IsAbstract
+                            && type.GetCustomAttributes(typeof(DtmUserInterfaceFunctionAttribute), false).Cast<DtmUserInterfaceFunctionAttribute>().Any(a => a.FunctionId == functionId)
+                            && typeof(IUserInterfaceFunction).IsAssignableFrom(type))
+                        {
+                            return type;
+                        }
+                    }
+                    catch (Exception e) when (e is TypeLoadException || e is System.IO.FileNotFoundException || e is MissingMemberException)
+                    {
+                        // A type that cannot be loaded in this process is no function class that can run here.
+                    }
                 }
             }
 
