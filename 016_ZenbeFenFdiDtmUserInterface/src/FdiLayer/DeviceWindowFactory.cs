@@ -89,7 +89,7 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
           // leaves it out.
           var message = new UipProcessingRequestMessage(uipInfo.FunctionId, uipInfo.GetWindowType(),
             FunctionManagement.UiEngineWindowAction.Opened,
-            uipInfo.Context == Fdi.Dtm.Ui.Context.Offline,
+            uipInfo.Context != Fdi.Dtm.Ui.Context.Offline,
             functionInvokeUid, InstanceId);
           BeginSignal("IDeviceWindowFactory.BeginUipWindowOpened.BO", ExG.Ui.Exec, message,
             handle =>
@@ -166,7 +166,7 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
           Env.UipWindowTracker.CloseWindow(uipWindow);
           var message = new UipProcessingRequestMessage(uipInfo.FunctionId, uipInfo.GetWindowType(),
             FunctionManagement.UiEngineWindowAction.Closed,
-            uipInfo.Context == Fdi.Dtm.Ui.Context.Offline,
+            uipInfo.Context != Fdi.Dtm.Ui.Context.Offline,
             functionInvokeUid);
           BeginSignal("IDeviceWindowFactory.BeginUipWindowClosed.BO", ExG.Ui.Exec, message,
             handle =>
@@ -223,7 +223,7 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
           // window's function id and offline state.
           var uipInfo = owner.UipInfo;
           var message = new UipProcessingRequestMessage(uipInfo.FunctionId, FunctionManagement.UiEngineWindowType.UipMessageBox,
-            FunctionManagement.UiEngineWindowAction.Opened, uipInfo.Context == Fdi.Dtm.Ui.Context.Offline);
+            FunctionManagement.UiEngineWindowAction.Opened, uipInfo.Context != Fdi.Dtm.Ui.Context.Offline);
           BeginSignal("IDeviceWindowFactory.BeginMessageBoxOpened.BO", ExG.Ui.Exec, message, 
             handle =>
             {
@@ -280,7 +280,7 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
         {
           var uipInfo = owner.UipInfo;
           var message = new UipProcessingRequestMessage(uipInfo.FunctionId, FunctionManagement.UiEngineWindowType.UipMessageBox,
-            FunctionManagement.UiEngineWindowAction.Closed, uipInfo.Context == Fdi.Dtm.Ui.Context.Offline);
+            FunctionManagement.UiEngineWindowAction.Closed, uipInfo.Context != Fdi.Dtm.Ui.Context.Offline);
           BeginSignal("IDeviceWindowFactory.BeginMessageBoxClosed.BO", ExG.Ui.Exec, message,
             handle =>
             {
