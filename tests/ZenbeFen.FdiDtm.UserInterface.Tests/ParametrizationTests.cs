@@ -25,26 +25,35 @@ namespace ZenbeFen.FdiDtm.UserInterface.Tests
             return result.Value.Value;
         }
 
+        /// <summary>Opens a function and makes its edit context as a parametrization function does.</summary>
+        private static EditContext NewEditContext(DtmHost host)
+        {
+            IServiceContainer ioc = null;
+            GuiTestEnvironment.GetIoC = function => ioc = GuiServiceContainer.CreateNew();
+            var viewModel = UiFunctionTests.OpenAndInitialize(host, 1, Guid.NewGuid(), out _);
+            return ioc.GetInstance<Func<DtmFunctionInstanceInfo, EditContext, EditContext>>("Factory")(viewModel.Instance, null);
+        }
+
+        private static void Write(IDeviceModel deviceModel, string value)
+        {
+            var write = new FdiList<WriteSpecifier>(new[] { new WriteSpecifier(new NodeSpecifier(Tag, false), new StringValue(value), null) });
+            var written = Assert.Single(deviceModel.EndWrite(deviceModel.BeginWrite(write, false, null, null)));
+            Assert.Equal(StatusCode.Good, written.ResultCode);
+        }
+
         [Fact]
         public void ParameterWrittenInTheEditContextReachesTheDtmOnApply()
         {
             using (var host = new DtmHost())
             {
-                IServiceContainer ioc = null;
-                GuiTestEnvironment.GetIoC = function => ioc = GuiServiceContainer.CreateNew();
-                var viewModel = UiFunctionTests.OpenAndInitialize(host, 1, Guid.NewGuid(), out _);
-
-                var factory = ioc.GetInstance<Func<DtmFunctionInstanceInfo, EditContext, EditContext>>("Factory");
-                var editContext = factory(viewModel.Instance, null);
+                var editContext = NewEditContext(host);
                 var changes = 0;
                 editContext.Changed += (sender, args) => changes++;
                 IDeviceModel deviceModel = editContext;
                 var before = Read(editContext.DeviceAccess.DeviceModel);
 
-                var write = new FdiList<WriteSpecifier>(new[] { new WriteSpecifier(new NodeSpecifier(Tag, false), new StringValue("TT-201"), null) });
-                var written = Assert.Single(deviceModel.EndWrite(deviceModel.BeginWrite(write, false, null, null)));
+                Write(deviceModel, "TT-201");
 
-                Assert.Equal(StatusCode.Good, written.ResultCode);
                 Assert.True(editContext.HasChanges);
                 Assert.Equal(1, changes);
                 Assert.Equal("TT-201", Read(deviceModel));
@@ -56,6 +65,24 @@ namespace ZenbeFen.FdiDtm.UserInterface.Tests
 
                 Assert.False(editContext.HasChanges);
                 Assert.Equal("TT-201", Read(editContext.DeviceAccess.DeviceModel));
+            }
+        }
+
+        [Fact]
+        public void RevertDropsTheEditContextsChanges()
+        {
+            using (var host = new DtmHost())
+            {
+                var editContext = NewEditContext(host);
+                IDeviceModel deviceModel = editContext;
+                var before = Read(deviceModel);
+                Write(deviceModel, "TT-202");
+
+                editContext.EndRevert(editContext.BeginRevert(null, null));
+
+                Assert.False(editContext.HasChanges);
+                Assert.Equal(before, Read(deviceModel));
+                Assert.Equal(before, Read(editContext.DeviceAccess.DeviceModel));
             }
         }
     }
