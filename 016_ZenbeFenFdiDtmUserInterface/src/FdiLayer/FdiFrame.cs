@@ -15,6 +15,8 @@ using Fdt;
 using Fdt.Dtm.CommonComponent.Contract;
 using Fdt.Dtm.CommonComponent.UserInterface;
 using ZenbeFen.FdiDtm.Common;
+// The FDT standard has an InvokeId of its own; the FDI one is meant here.
+using InvokeId = Fdi.InvokeId;
 
 namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
 {
@@ -146,6 +148,20 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
         {
             get { return FdiTechnology.Version; }
         }
+
+        IFrameUi IFrame.FrameUi => this;
+
+        ITrace IFrame.Trace => this;
+
+        IAuditTrail IFrame.AuditTrail => this;
+
+        Version IFrame.Version => FdiTechnology.Version;
+
+        /// <summary>
+        /// User settings belong to one UIP each (IUserSettings is resolved by the UIP id), so the frame has none of
+        /// its own.
+        /// </summary>
+        IUserSettings IFrame.UserSettings => throw new NotSupportedException();
 
         #endregion IFdiFrame
 

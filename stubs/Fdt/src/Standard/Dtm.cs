@@ -362,7 +362,7 @@ namespace Fdt.Dtm
         void CancelGenerateReport(IAsyncResult asyncResult);
     }
 
-    public interface IDtmUiMessaging
+    public partial interface IDtmUiMessaging
     {
         DtmMessageTypes UiMessageTypes { get; }
         event DtmUiEventOccuredEventHandler DtmSpecificEventOccured;
@@ -383,7 +383,7 @@ namespace Fdt.Dtm
     {
     }
 
-    public delegate void DtmUiEventOccuredEventHandler(Guid dtmSystemTag, FdtList<DtmEventMessage> eventMessages);
+    public delegate void DtmUiEventOccuredEventHandler(FdtList<DtmEventMessage> eventMessages);
 
     public enum OnlineState
     {
@@ -604,7 +604,7 @@ namespace Fdt.Dtm.Ui
         OfflineOnlyForDeviceConcern,
     }
 
-    public interface IDtmUiControlFunction
+    public partial interface IDtmUiControlFunction
     {
     }
 
@@ -612,11 +612,11 @@ namespace Fdt.Dtm.Ui
     {
     }
 
-    public interface IStandardActions
+    public partial interface IStandardActions
     {
     }
 
-    public interface IApplicationSpecificActions
+    public partial interface IApplicationSpecificActions
     {
     }
 }
