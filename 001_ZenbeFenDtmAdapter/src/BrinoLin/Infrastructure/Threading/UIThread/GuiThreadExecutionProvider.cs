@@ -53,9 +53,9 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Threading.UIThread
         /// <remarks>Used by the <see cref="GuiThreadExecutionManager"/> class.</remarks>
         internal GuiThreadExecutionProvider(int guiThreadId, string clientIdentifier)
         {
-            // Zero and negative thread ids are rejected, since InvokeRequired compares against
-            // this value.
-            DbC.Require(this, guiThreadId > 0, "Invalid GUI thread identifier.");
+            // Zero (no thread) is rejected, since InvokeRequired compares against this value. A
+            // valid id may be negative: Mono gives the native thread identifier cut to an int.
+            DbC.Require(this, guiThreadId != 0, "Invalid GUI thread identifier.");
             _GuiThreadId = guiThreadId;
             _ClientIdentifier = clientIdentifier;
             // These bytes are written to the pipe on every BeginInvoke, so the receiver gets the

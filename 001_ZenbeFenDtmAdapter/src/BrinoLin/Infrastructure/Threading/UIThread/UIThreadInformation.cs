@@ -22,8 +22,8 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Threading.UIThread
         /// <param name="threadId">Identifier of the UI thread.</param>
         public static void AddUIThread(IDtmLogger logger, int threadId)
         {
-            // precondition: UI thread identifier must be great then 0
-            DbC.Require(typeof(UIThreadInformation), threadId > 0, "Invalid UI thread identifier.");
+            // precondition: a UI thread identifier (not 0; Mono's may be negative, the native id cut to an int)
+            DbC.Require(typeof(UIThreadInformation), threadId != 0, "Invalid UI thread identifier.");
 
             // if UI thread identifier is not already added to the storage
             if (_UIThreadIdentifiers.Contains(threadId) == false)
