@@ -39,6 +39,8 @@ namespace FrameHost
                 Console.WriteLine("  refused: " + Describe(exception));
             }
 
+            Fdt12Frame.Run(rootPath);
+
             Console.WriteLine("DTM instance: DeviceModel");
             var device = new HartDevice(0x26, 0x10, 1);
             // The device type a frame picks for this device (from the DTM's catalog, or after a scan).
