@@ -1,11 +1,14 @@
 using System;
 using System.Xml;
 using Fdt;
+using Fdt.Communication;
+using Fdt.Communication.Hart;
 using Fdt.Dtm;
 using Fdt.Dtm.Functions;
 using Fdt.Dtm.Reporting;
 using Fdt.Hart;
 using Xunit;
+using ZenbeFen.DtmAdapter.FdtLayer;
 using ZenbeFen.DtmAdapter.Managers.FunctionManagement;
 using ZenbeFen.DtmAdapter.Managers.ParameterManagement;
 using ZenbeFen.DtmAdapter.ProtocolHart;
@@ -42,6 +45,25 @@ public class DtmDocumentTests
         Assert.Equal("2", plain.GetAttribute("functionId"));
         Assert.Equal("0", plain.GetAttribute("printable"));
         Assert.Equal(DtmFunctionDocument.EmptyXmlDocument, DtmFunctionDocument.ToXml(new FunctionInfo(), "/dtm/icon.ico"));
+    }
+
+    [Fact]
+    public void TransactionsGoOutWithTheChannelsSpellingOfTheCommunicationReference()
+    {
+        var provider = new ProtocolProviderHart(new[] { HartBasicInfo.CreateBusCategory(BusCategory.CategoryType.Device) }, new NullLogger());
+        var reference = Guid.NewGuid();
+        var channelSpelling = reference.ToString().ToUpperInvariant();
+        var connectFrame = "<FDT xmlns=\"x-schema:FDTHARTCommunicationSchema.xml\" xmlns:fdt=\"x-schema:FDTDataTypesSchema.xml\">" +
+                           "<ConnectResponse fdt:communicationReference=\"" + channelSpelling + "\"/></FDT>";
+
+        var connected = provider.ConvertToFdt2ConnectResponse(connectFrame);
+        var kept = CommunicationReferenceHelper.FromConnectResponse(connectFrame, connected);
+        var request = provider.BuildFdt1TransactionRequest(new FdtList<TransactionRequest>(new HartTransactionRequest(0) { CommunicationData = new byte[0] }), connected.CommunicationReference);
+        var sent = CommunicationReferenceHelper.Replace(request, kept);
+
+        Assert.Equal(channelSpelling, kept);
+        Assert.Contains(channelSpelling, sent);
+        Assert.DoesNotContain(reference.ToString(), sent);
     }
 
     [Fact]
