@@ -87,7 +87,7 @@ public sealed class PersistenceTests : IDisposable
         "<FDT xmlns=\"x-schema:DTMDeviceTypeSchema.xml\" xmlns:fdt=\"x-schema:FDTDataTypesSchema.xml\"><fdt:DtmDeviceType fdt:id=\"" + deviceType + "\"/></FDT>";
 
     /// <summary>The DTM type's catalog: one device type.</summary>
-    private sealed class DeviceTypes : IDtmConfiguration
+    internal sealed class DeviceTypes : IDtmConfiguration
     {
         private readonly DeviceTypeConfiguration _Type;
 
@@ -103,7 +103,7 @@ public sealed class PersistenceTests : IDisposable
         public TypeConfiguration GetDeviceType(Guid identifier) => identifier == _Type.Identity.Id ? _Type : null;
     }
 
-    private sealed class Frame : IFdtContainer, IDtmEvents
+    internal sealed class Frame : IFdtContainer, IDtmEvents
     {
         public bool SaveRequest(string systemTag) => true;
         public bool LockDataSet(string systemTag) => true;
