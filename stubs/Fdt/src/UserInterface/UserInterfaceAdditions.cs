@@ -6,9 +6,6 @@ namespace Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations
 
     public partial class DtmOperation : IDisposable
     {
-        /// <summary>True once the operation ended with an exception (not cancelled).</summary>
-        public bool IsFailed => Status == DtmOperationStatus.Failed;
-
         /// <summary>
         /// Releases the operation's wait handle once it has completed; an operation still pending keeps it for those
         /// who wait on it.
