@@ -23,14 +23,10 @@ namespace ZenbeFen.FdiDtm
             return operation;
         }
 
-        /// <summary>
-        /// Takes the device communication from the services again. Online subscriptions wait (gate closed) until
-        /// the next start.
-        /// </summary>
+        /// <summary>Takes the device communication from the services again.</summary>
         private void BeginStopDmsCommunication(DisableReason disableReason)
         {
             IsDmsStarted = false;
-            EnqueueSyncCreateSubscriptionOnlineOperation();
             DeviceModelManager.StartDmsCall(ExG.DeviceModelServices.StartStopCommunication, Dms.StartDisableCommunication).ContinueWith((operation, _) =>
             {
                 if (!operation.TryGetResult(out Exception exception))

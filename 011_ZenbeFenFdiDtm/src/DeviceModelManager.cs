@@ -349,8 +349,11 @@ namespace ZenbeFen.FdiDtm
             {
                 PackageLock.Release(this._PackageLock);
                 // Both release groups are excluded by name. Adding another group that runs during
-                // release needs the same exclusion here, or this wait never returns.
-                AsyncOperation.WaitAll(i => i != ExG.DeviceModel.Release.Name && i != ExG.DeviceModel.SyncDmsRelease.Name);
+                // release needs the same exclusion here, or this wait never returns: so is the
+                // online-subscription gate, which waits until the communication manager's release
+                // when the device was never online.
+                AsyncOperation.WaitAll(i => i != ExG.DeviceModel.Release.Name && i != ExG.DeviceModel.SyncDmsRelease.Name
+                                            && i != ExG.DeviceModelServices.SyncCreateSubscriptionOnline.Name);
                 this.Release();
                 operation.SetCompletedWithStateWorkaround();
             }

@@ -9,10 +9,10 @@ namespace Fdt.Dtm.CommonComponent.Contract.DtmOperations
         Synchronous,
         /// <summary>All at once.</summary>
         Asynchronous,
-        /// <summary>One after another.</summary>
-        Sequentially,
-        /// <summary>One after another.</summary>
-        DtmSequential,
+        /// <summary>One after another (the same value as Synchronous: the parts name it either way).</summary>
+        Sequentially = Synchronous,
+        /// <summary>One after another (the same value as Synchronous).</summary>
+        DtmSequential = Synchronous,
         /// <summary>All at once.</summary>
         DtmParallel,
         /// <summary>All at once, without tracking of the caller.</summary>
