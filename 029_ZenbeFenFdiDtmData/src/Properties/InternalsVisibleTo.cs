@@ -12,3 +12,4 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("ZenbeFen.FdiDtm.UserInterface")]
 [assembly: InternalsVisibleTo("ZenbeFen.FdiDtm.Data.Tests")]
 [assembly: InternalsVisibleTo("ZenbeFen.FdiDtm.Protocols.Tests")]
+[assembly: InternalsVisibleTo("ZenbeFen.FdiDtm.Tests")]
