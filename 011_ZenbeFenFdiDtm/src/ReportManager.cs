@@ -58,7 +58,7 @@ namespace ZenbeFen.FdiDtm
                     context.SetException(new FdtInvalidArgumentException($"Unknown report {reportId}"));
                     return;
                 }
-                var progressConnector = new ProgressConnector(progress, asyncState);
+                var progressConnector = progress == null ? null : new ProgressConnector(progress, asyncState);
                 _DtmAuditTrail.Value.StartPrint(ParameterReportTitle, reportId, false);
                 var browse = DeviceModelManager.StartDmsCall(ExG.Report.ReadSync, Dms.StartBrowse, DmsResult.Type<IEnumerable<BrowseResult>>(), EditContext.OfflineRoot, ParameterSet);
                 browse.ContinueWith((browseOperation, _) =>
@@ -69,7 +69,7 @@ namespace ZenbeFen.FdiDtm
                         return;
                     }
                     var nodeList = nodes.ToList();
-                    progressConnector.Update(50, ParameterReportTitle);
+                    progressConnector?.Update(50, ParameterReportTitle);
                     var specifiers = nodeList.Select(n => new ReadSpecifier(n.NodePath, AttributeType.Value)).ToList();
                     var read = DeviceModelManager.StartDmsCall(ExG.Report.ReadSync, Dms.StartRead, DmsResult.Type<IEnumerable<ReadResult>>(), EditContext.OfflineRoot, (IEnumerable<ReadSpecifier>)specifiers);
                     read.ContinueWith((readOperation, __) =>
@@ -82,7 +82,7 @@ namespace ZenbeFen.FdiDtm
                                 return;
                             }
                             var file = WriteParameterReport(directoryPath, nodeList, values.ToList());
-                            progressConnector.Update(100, ParameterReportTitle);
+                            progressConnector?.Update(100, ParameterReportTitle);
                             _DtmAuditTrail.Value.FinishPrint(ParameterReportTitle, reportId, false, FunctionExecutionResultState.Successful, null);
                             context.SetResult(file);
                         }
