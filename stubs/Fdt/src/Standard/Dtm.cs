@@ -324,7 +324,7 @@ namespace Fdt.Dtm
     }
 
     [DataContract]
-    public class DeviceTypeInfo : FdtDatatype<DeviceTypeInfo>
+    public partial class DeviceTypeInfo : FdtDatatype<DeviceTypeInfo>
     {
     }
 
@@ -366,6 +366,9 @@ namespace Fdt.Dtm
     {
         DtmMessageTypes UiMessageTypes { get; }
         event DtmUiEventOccuredEventHandler DtmSpecificEventOccured;
+        event Fdt.Frame.Storage.TransactionStartedEventHandler TransactionStarted;
+        event Fdt.Frame.Storage.TransactionCommittedEventHandler TransactionCommitted;
+        event Fdt.Frame.Storage.TransactionClosedEventHandler TransactionClosed;
         IAsyncResult BeginSendMessages(FdtList<DtmRequestMessage> requests, ProgressCallback<FdtList<DtmResponseMessage>> progress, AsyncCallback callback, object asyncState);
         FdtList<DtmResponseMessage> EndSendMessages(IAsyncResult asyncResult);
         void CancelSendMessages(IAsyncResult asyncResult);
@@ -389,6 +392,12 @@ namespace Fdt.Dtm
         OnlineDifferences,
         OnlineMonitoringStarted,
         OnlineMonitoringStopped,
+        WaitingForOnline,
+        Connecting,
+        Online,
+        WaitingForOffline,
+        Disconnecting,
+        Disturbed,
     }
 
     public enum StatusFlag
@@ -489,12 +498,12 @@ namespace Fdt.Dtm
     }
 
     [DataContract]
-    public class DatasetFormats : FdtDatatype<DatasetFormats>
+    public partial class DatasetFormats : FdtDatatype<DatasetFormats>
     {
     }
 
     [DataContract]
-    public class DatasetFormat : FdtDatatype<DatasetFormat>
+    public partial class DatasetFormat : FdtDatatype<DatasetFormat>
     {
     }
 }
