@@ -17,7 +17,7 @@ namespace ZenbeFen.FdiDtm.Tests
                 var configuration = dtm.NewConfiguration();
 
                 // The licence check stays in force: no key resource, no signed ProductSettings.idtml.
-                Assert.ThrowsAny<Exception>(() => configuration.Initialize(dtm.RootPath, null, dtm.Logger));
+                Assert.Throws<TypeInitializationException>(() => configuration.Initialize(dtm.RootPath, null, dtm.Logger));
             }
         }
 
