@@ -66,6 +66,28 @@ namespace ZenbeFen.FdiDtm.Tests
         }
 
         [Fact]
+        public void Unreachable_device_leaves_the_dtm_offline_with_the_reason()
+        {
+            using (var dtm = new Dtm())
+            {
+                var component = dtm.NewComponent();
+                component.Channel.Unreachable = true;
+                var deviceModel = dtm.NewInstance(component);
+                var manager = (CommunicationManager)((FdtLayer.CommunicationControllerProxy)deviceModel.CommunicationController).CommunicationController;
+
+                deviceModel.CommunicationController.StartCommunication(ConnectMode.AutoConnectOnDemand);
+                var monitor = manager.OpenDeviceConnectionMonitor();
+
+                Assert.True(Dtm.WaitFor(() => monitor.State.OfflineReason?.ReasonType == CommunicationManagement.OfflineReasonType.CommunicationErrors));
+                Assert.True(monitor.State.IsOffline);
+                var read = Dtm.Send<FdiList<ReadResult>>(deviceModel, new FdiDeviceModelReadRequestMessage(EditContextReference.OnlineParameters, Read("/ParameterSet/tag", true), false, 0));
+                Assert.NotEqual(StatusCode.Good, Assert.Single(read).StatusCode);
+                manager.CloseDeviceConnectionMonitor(monitor);
+                Dtm.Release(deviceModel);
+            }
+        }
+
+        [Fact]
         public void Online_parameters_are_read_and_written_on_the_device()
         {
             using (var dtm = new Dtm())
