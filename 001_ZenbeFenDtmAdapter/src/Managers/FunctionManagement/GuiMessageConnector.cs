@@ -464,7 +464,7 @@ namespace ZenbeFen.DtmAdapter.Managers.FunctionManagement
     /// The extra message is appended to the caller's list, so the change is visible to whoever
     /// passed eventMessages in.
     /// </summary>
-    private void OnDtmSpecificEventOccured(Guid dtmSystemTag, FdtList<DtmEventMessage> eventMessages)
+    private void OnDtmSpecificEventOccured(FdtList<DtmEventMessage> eventMessages)
     {
       //HACK: Send the nFdi client a private dialog enabled message before it closes so that we can determine the calling DTM from the close method.
       if (eventMessages.Any(e => e is DtmFunctionInitializeEventMessage))
@@ -546,7 +546,7 @@ namespace ZenbeFen.DtmAdapter.Managers.FunctionManagement
       // the private dialog enabled addition.
       FdtList<DtmEventMessage> messages = new FdtList<DtmEventMessage>(message);
 
-      OnDtmSpecificEventOccured(Env.DtmSystemTag, messages);
+      OnDtmSpecificEventOccured(messages);
     }
 
     public bool HasClients()

@@ -293,7 +293,7 @@ namespace Fdt.Dtm.CommonComponent.Core
 
             internal void RaiseEvent(DtmEventMessage eventMessage)
             {
-                DtmSpecificEventOccured?.Invoke(_Main.DtmSystemTag, new FdtList<DtmEventMessage>(eventMessage));
+                DtmSpecificEventOccured?.Invoke(new FdtList<DtmEventMessage>(eventMessage));
             }
         }
     }

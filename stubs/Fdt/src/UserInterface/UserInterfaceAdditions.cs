@@ -1,14 +1,11 @@
 // Stands in for: FDT Common Components and FDT 2 .NET standard: members the DTM's user interface (part 016) reads
-// on types declared elsewhere in this stand-in (operation state and disposal).
+// on types declared elsewhere in this stand-in (disposal of an operation).
 namespace Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations
 {
     using System;
 
     public partial class DtmOperation : IDisposable
     {
-        /// <summary>True once the operation ended with an exception (not cancelled).</summary>
-        public bool IsFailed => Status == DtmOperationStatus.Failed;
-
         /// <summary>
         /// Releases the operation's wait handle once it has completed; an operation still pending keeps it for those
         /// who wait on it.

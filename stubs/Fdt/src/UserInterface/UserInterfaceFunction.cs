@@ -36,16 +36,6 @@ namespace Fdt.Dtm
         {
             Id = id;
         }
-
-        /// <summary>The device type's identifier (for an FDI DTM its EDD GUID).</summary>
-        [DataMember] public Guid Id { get; set; }
-    }
-
-    public partial interface IDtmUiMessaging
-    {
-        event TransactionStartedEventHandler TransactionStarted;
-        event TransactionCommittedEventHandler TransactionCommitted;
-        event TransactionClosedEventHandler TransactionClosed;
     }
 }
 
