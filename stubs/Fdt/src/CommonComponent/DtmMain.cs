@@ -276,13 +276,52 @@ namespace Fdt.Dtm.CommonComponent.Core
                 remove { if (_Main._Dataset != null) _Main._Dataset.TransactionClosed -= value; }
             }
 
+            /// <summary>
+            /// A user interface function's (un)registration goes to the connector's (Un)RegisterUserInterface and is
+            /// answered here; other messages are processed by the connector.
+            /// </summary>
             public IAsyncResult BeginSendMessages(FdtList<DtmRequestMessage> requests, ProgressCallback<FdtList<DtmResponseMessage>> progress, AsyncCallback callback, object asyncState)
             {
+                if (requests.Count > 0 && requests.All(request => request is Contract.UserInterface.Messages.GuiFunctionRegistrationRequestMessage
+                                                                  || request is Contract.UserInterface.Messages.GuiFunctionUnregistrationRequestMessage))
+                {
+                    var registered = new System.Threading.Tasks.TaskCompletionSource<FdtList<DtmResponseMessage>>(asyncState);
+                    try
+                    {
+                        var responses = new FdtList<DtmResponseMessage>();
+                        foreach (var request in requests)
+                        {
+                            if (request is Contract.UserInterface.Messages.GuiFunctionRegistrationRequestMessage registration)
+                            {
+                                _Main.DeviceModel.UserInterfaceConnector.RegisterUserInterface(registration.FunctionId, registration.InvokeId);
+                                responses.Add(new Contract.UserInterface.Messages.GuiFunctionRegistrationResponseMessage());
+                            }
+                            else
+                            {
+                                _Main.DeviceModel.UserInterfaceConnector.UnregisterUserInterface(((Contract.UserInterface.Messages.GuiFunctionUnregistrationRequestMessage)request).InvokeId);
+                                responses.Add(new Contract.UserInterface.Messages.GuiFunctionUnregistrationResponseMessage());
+                            }
+                        }
+                        registered.SetResult(responses);
+                    }
+                    catch (Exception exception)
+                    {
+                        registered.SetException(exception);
+                    }
+                    callback?.Invoke(registered.Task);
+                    return registered.Task;
+                }
+
                 return _Main.DeviceModel.UserInterfaceConnector.BeginProcessMessages(requests, progress, callback, asyncState);
             }
 
             public FdtList<DtmResponseMessage> EndSendMessages(IAsyncResult asyncResult)
             {
+                if (asyncResult is System.Threading.Tasks.Task<FdtList<DtmResponseMessage>> registered)
+                {
+                    return registered.GetAwaiter().GetResult();
+                }
+
                 return new FdtList<DtmResponseMessage>(_Main.DeviceModel.UserInterfaceConnector.EndProcessMessages(asyncResult));
             }
 
