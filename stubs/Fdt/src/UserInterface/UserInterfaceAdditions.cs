@@ -1,5 +1,5 @@
 // Stands in for: FDT Common Components and FDT 2 .NET standard: members the DTM's user interface (part 016) reads
-// on types declared elsewhere in this stand-in (operation state and disposal).
+// on types declared elsewhere in this stand-in (disposal of an operation).
 namespace Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations
 {
     using System;

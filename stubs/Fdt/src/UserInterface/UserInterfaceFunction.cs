@@ -36,7 +36,6 @@ namespace Fdt.Dtm
         {
             Id = id;
         }
-
     }
 }
 
