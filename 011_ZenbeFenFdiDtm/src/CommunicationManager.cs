@@ -959,7 +959,7 @@ namespace ZenbeFen.FdiDtm
                 {
                     if (abortDetail != null)
                     {
-                        abortMessageBuilder.AppendFormat("{0} {1}", abortDetail.DtmSystemGuiLabel ?? "", abortDetail.Message ?? "");
+                        abortMessageBuilder.AppendFormat("{0} {1}", abortDetail.DtmSystemGuiLabel ?? "", abortDetail.Cause ?? "");
                     }
                 }
                 var abortCause = abortMessageBuilder.ToString();
@@ -1140,7 +1140,8 @@ namespace ZenbeFen.FdiDtm
                     _SyncCreateSubscriptionOnlineOperation =
                         StartManual("SyncCreateSubscriptionOnlineOperation",
                                     ExG.DeviceModelServices.SyncCreateSubscriptionOnline,
-                                    _ => { } /* just wait in this group until released */);
+                                    _ => { } /* just wait in this group until released */,
+                                    initialStepHasToCompleteSynchronously: true);
                 }
             }
         }

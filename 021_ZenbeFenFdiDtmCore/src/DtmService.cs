@@ -310,8 +310,9 @@ namespace ZenbeFen.FdiDtm.Core
         /// <param name="threadType">Optional. Use <see cref="DtmOperationThreadType.Any"/> when operation result doesn't depend on the thread-specific variables or state.</param>
         /// <param name="executionType">Optional, overrides the <paramref name="group"/>'s <see cref="DtmOperationExecutionGroup.ExecutionType"/>.</param>
         /// <param name="disableDeadlockDetection">Optional. By default a deadlock detection is installed on the manual operations. May be set to <c>true</c> in order to use the manual operations as background operations taking undetermined amount of time to complete.</param>
+        /// <param name="initialStepHasToCompleteSynchronously">Optional. When <c>true</c>, returns only after <paramref name="beginAction"/> has run (or the operation has ended).</param>
         /// <returns>Uncancelable manual invokable object, already started in the requested group.</returns>
-        public ManualDtmOperation StartManual(string name, DtmOperationExecutionGroup group, Action<ManualDtmOperation> beginAction, AsyncCallback asyncCallback = null, object asyncState = null, Action<ManualDtmOperation> preSchedule = null, DtmOperationThreadType? threadType = null, DtmOperationExecutionType? executionType = null, bool disableDeadlockDetection = false)
+        public ManualDtmOperation StartManual(string name, DtmOperationExecutionGroup group, Action<ManualDtmOperation> beginAction, AsyncCallback asyncCallback = null, object asyncState = null, Action<ManualDtmOperation> preSchedule = null, DtmOperationThreadType? threadType = null, DtmOperationExecutionType? executionType = null, bool disableDeadlockDetection = false, bool initialStepHasToCompleteSynchronously = false)
         {
             var asyncOperationName = CreateAsyncOperationName(name, group);
 
@@ -320,7 +321,9 @@ namespace ZenbeFen.FdiDtm.Core
 
             // Both branches are assigned to a variable of type ManualDtmOperation; the
             // deadlockless type is chosen only when detection is disabled.
-            var dtmOperation = disableDeadlockDetection ? new DeadlocklessManualDtmOperation(asyncOperationName, beginAction, asyncCallback, asyncState) : new ManualDtmOperation(asyncOperationName, beginAction, asyncCallback, asyncState);
+            var initialStepDone = initialStepHasToCompleteSynchronously ? new System.Threading.ManualResetEvent(false) : null;
+            Action<ManualDtmOperation> action = initialStepDone == null ? beginAction : operation => { try { beginAction(operation); } finally { initialStepDone.Set(); } };
+            var dtmOperation = disableDeadlockDetection ? new DeadlocklessManualDtmOperation(asyncOperationName, action, asyncCallback, asyncState) : new ManualDtmOperation(asyncOperationName, action, asyncCallback, asyncState);
             if (preSchedule != null)
             {
                 try
@@ -335,6 +338,10 @@ namespace ZenbeFen.FdiDtm.Core
 
             // The explicit cast picks the controller overload that takes a DtmOperation.
             AsyncOperation.Start(group.Name, dtmOperation as DtmOperation, type, dtmOperationThreadType);
+            if (initialStepDone != null)
+            {
+                System.Threading.WaitHandle.WaitAny(new[] { initialStepDone, dtmOperation.AsyncWaitHandle });
+            }
             return dtmOperation;
         }
 

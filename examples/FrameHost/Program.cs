@@ -18,7 +18,7 @@ namespace FrameHost
         public static int Main(string[] args)
         {
             // The DTM's root path: where a frame finds the DTM (…/FDT/DTMs/<product>); its data folder is
-            // <CommonApplicationData>/iDTM-Products/<product>, or the folder given as the first argument.
+            // <CommonApplicationData>/iDTM-Products/<product>.
             var rootPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FDT", "DTMs", "iDTM-FDI");
             Directory.CreateDirectory(rootPath);
             var logger = new ConsoleLogger();

@@ -10,11 +10,11 @@ namespace Fdt.Communication
     {
         public AbortDetails(string message, string dtmSystemGuiLabel)
         {
-            Message = message;
+            Cause = message;
             DtmSystemGuiLabel = dtmSystemGuiLabel;
         }
 
-        [DataMember] public string Message { get; set; }
+        [DataMember] public string Cause { get; set; }
         [DataMember] public string DtmSystemGuiLabel { get; set; }
     }
 }
