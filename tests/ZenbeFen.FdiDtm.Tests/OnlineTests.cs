@@ -274,6 +274,7 @@ namespace ZenbeFen.FdiDtm.Tests
                 var text = File.ReadAllText(file);
                 Assert.Contains("/ParameterSet/damping", text);
                 Assert.Contains("Damping", text);
+                Assert.Contains("<td>100</td>", text);
                 Assert.ThrowsAny<Exception>(() => deviceModel.Reporting.EndGenerateReport(deviceModel.Reporting.BeginGenerateReport(reportId + 1, new Uri(folder), (p, s) => { }, null, null)));
                 Dtm.Release(deviceModel);
             }
