@@ -81,24 +81,11 @@ namespace ZenbeFen.FdiDtm
         /// <summary>Answers the UI with what <paramref name="convert"/> makes of the DMS result, or with the failure.</summary>
         private static void Respond<TDms, TSignal>(ManualDtmOperation<DtmResponseMessage> context, DtmOperation dmsOperation, Func<TDms, TSignal> convert, Action<TDms> finished = null)
         {
-            dmsOperation.ContinueWith((previousOperation, _) =>
+            dmsOperation.StartAndContinueWith(context, previousOperation =>
             {
-                try
-                {
-                    if (previousOperation.TryGetResult(out TDms result, out Exception exception))
-                    {
-                        finished?.Invoke(result);
-                        context.SetResult(new FdiDeviceModelSignalResponseMessage<TSignal>(convert(result)));
-                    }
-                    else
-                    {
-                        context.SetException(exception);
-                    }
-                }
-                catch (Exception exception)
-                {
-                    context.SetException(exception);
-                }
+                var result = previousOperation.GetResult<TDms>();
+                finished?.Invoke(result);
+                return new FdiDeviceModelSignalResponseMessage<TSignal>(convert(result));
             });
         }
 
