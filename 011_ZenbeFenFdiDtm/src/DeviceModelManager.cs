@@ -338,8 +338,8 @@ namespace ZenbeFen.FdiDtm
 
         /// <summary>
         /// The package lock is released first. The method then waits for every other operation
-        /// except this release and the synchronous DMS release; waiting on those two would make the
-        /// release wait for itself.
+        /// except this release, the synchronous DMS release and the online-subscription gate; waiting
+        /// on those would make the release wait for itself.
         /// </summary>
         public IAsyncResult BeginRelease(IProgressConnector progressConnector, AsyncCallback callback, object asyncState)
         {
@@ -349,9 +349,9 @@ namespace ZenbeFen.FdiDtm
             {
                 PackageLock.Release(this._PackageLock);
                 // Both release groups are excluded by name. Adding another group that runs during
-                // release needs the same exclusion here, or this wait never returns: so is the
-                // online-subscription gate, which waits until the communication manager's release
-                // when the device was never online.
+                // release needs the same exclusion here, or this wait never returns. The
+                // online-subscription gate is one: unless DMS communication started, only the
+                // communication manager's release (below) opens it.
                 AsyncOperation.WaitAll(i => i != ExG.DeviceModel.Release.Name && i != ExG.DeviceModel.SyncDmsRelease.Name
                                             && i != ExG.DeviceModelServices.SyncCreateSubscriptionOnline.Name);
                 this.Release();
