@@ -79,7 +79,7 @@ namespace Fdi.Ui.ViewModel.Layout
 
 		public ReadOnlyObservableCollection<IViewModelBase> Children { get; }
 
-		public MenuItemKind MenuItemKind => MenuItemKind.Menu;
+		public MenuItemKind MenuItemKind => MenuItemKind.ParameterGroup;
 
 		public ICommand ItemSelectedCommand { get; }
 
