@@ -4,3 +4,4 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("ZenbeFen.DtmAdapter")]
 [assembly: InternalsVisibleTo("ZenbeFen.DtmAdapter.UserInterface")]
 [assembly: InternalsVisibleTo("ZenbeFen.FdiDtm.Tests")]
+[assembly: InternalsVisibleTo("ZenbeFen.FdiDtm.UserInterface.Tests")]
