@@ -86,8 +86,8 @@ public sealed class PersistenceTests : IDisposable
     private static string DeviceTypeDocument(Guid deviceType) =>
         "<FDT xmlns=\"x-schema:DTMDeviceTypeSchema.xml\" xmlns:fdt=\"x-schema:FDTDataTypesSchema.xml\"><fdt:DtmDeviceType fdt:id=\"" + deviceType + "\"/></FDT>";
 
-    /// <summary>The DTM type's catalog: one device type.</summary>
-    internal sealed class DeviceTypes : IDtmConfiguration
+    /// <summary>The DTM type's catalog: one device type, without icons or bitmaps.</summary>
+    internal sealed class DeviceTypes : IDtmConfiguration, IDtmResources
     {
         private readonly DeviceTypeConfiguration _Type;
 
@@ -101,10 +101,17 @@ public sealed class PersistenceTests : IDisposable
         public void Initialize(string dtmRootPath, IDtmCustomSettings customSettings, IDtmLogger logger) { }
         public IEnumerable<TypeConfiguration> GetDeviceTypes(ProgressCallback progressCallback) => new TypeConfiguration[] { _Type };
         public TypeConfiguration GetDeviceType(Guid identifier) => identifier == _Type.Identity.Id ? _Type : null;
+        public IEnumerable<FdtBitmapInfo> GetFdtBitmaps(Guid deviceTypeId) => new FdtBitmapInfo[0];
+        public IEnumerable<FdtIconInfo> GetFdtIcons(Guid deviceTypeId) => new FdtIconInfo[0];
+        public System.Drawing.Icon GetIcon(string iconId) => null;
+        public System.Drawing.Bitmap GetBitmap(string bitmapId) => null;
     }
 
     internal sealed class Frame : IFdtContainer, IDtmEvents
     {
+        /// <summary>Set when the DTM tells the frame that its functions changed.</summary>
+        public System.Threading.ManualResetEventSlim FunctionsChanged { get; } = new System.Threading.ManualResetEventSlim();
+
         public bool SaveRequest(string systemTag) => true;
         public bool LockDataSet(string systemTag) => true;
         public bool UnlockDataSet(string systemTag) => true;
@@ -116,7 +123,7 @@ public sealed class PersistenceTests : IDisposable
         public void OnUploadFinished(string invokeId, bool success) { }
         public void OnDownloadFinished(string invokeId, bool success) { }
         public void OnApplicationClosed(string invokeId) { }
-        public void OnFunctionChanged(string systemTag) { }
+        public void OnFunctionChanged(string systemTag) => FunctionsChanged.Set();
         public void OnChannelFunctionChanged(string systemTag, string channelPath) { }
         public void OnPrint(string systemTag, string functionCall) { }
         public void OnNavigation(string systemTag) { }

@@ -1,0 +1,123 @@
+using System;
+using System.Threading;
+using Fdt;
+using Fdt.Communication;
+using Fdt.Dtm;
+using Fdt.Dtm.CommonComponent.Contract;
+using Fdt.Dtm.DataAccess;
+using Fdt.Dtm.Functions;
+using Fdt.Dtm.IO;
+using Fdt.Dtm.Network;
+using Fdt.Dtm.Network.Hart;
+using Fdt.Dtm.Reporting;
+using Fdt.Frame;
+using Fdt.Frame.Storage;
+using Fdt.Hart;
+
+namespace ZenbeFen.DtmAdapter.Tests;
+
+/// <summary>
+/// Test stand-in for the FDT 2 DTM that the adapter is the frame of (in the product: 011's DTM hosted by the Common
+/// Components' DtmMain, which stays behind the licence check). It keeps what the adapter hands it and answers from
+/// fixed test data: HART as active protocol with polling address 3, two UI functions, one report type.
+/// </summary>
+internal sealed class Fdt2DtmStandIn : Fdt.Dtm.IDtm, INetworkData, IProcessData, IFunctions, IReporting, IInstanceData, IDeviceData
+{
+    public string InitializedWithRootPath { get; private set; }
+    public Guid InitializedDeviceType { get; private set; }
+    public bool Configured { get; private set; }
+    public bool Running { get; private set; }
+
+    public FdtList<BusCategory> ActiveProtocols { get; set; } = new FdtList<BusCategory>(HartBasicInfo.CreateBusCategory(BusCategory.CategoryType.Device));
+
+    /// <summary>The device's address: HART polling address 3 until the frame sets another.</summary>
+    public AddressInfo Address { get; private set; } = new AddressInfo(HartBasicInfo.ProtocolId)
+    {
+        DeviceAddresses = new FdtList<DeviceAddress>(new DeviceAddress<HartDeviceAddress>(1, new HartDeviceAddress(3, "TT", "TT101"))),
+    };
+
+    public FunctionInfo FunctionInfo { get; } = new FunctionInfo
+    {
+        FunctionItems = new FdtList<FunctionItem>(
+            new UiFunction(1, "Configuration", true, false) { ApplicationId = Fdt.ApplicationId.Configuration },
+            new UiFunction(2, "Diagnosis", false, false)),
+    };
+
+    public ReportInfo Reports { get; } = new ReportInfo { ReportTypes = new FdtList<ReportTypeInfo>(new ReportTypeInfo(1, "Configuration report")) };
+
+    public Guid DtmSystemTag => Guid.Empty;
+    public string DtmSystemGuiLabel { get; set; }
+    public IFunctions Functions => this;
+    public IReporting Reporting => this;
+    public IInstanceData InstanceData => this;
+    public IDeviceData DeviceData => this;
+    public INetworkData NetworkData => this;
+    public IProcessData ProcessData => this;
+    public IOnlineOperation OnlineOperations => null;
+    public IDtmUiMessaging DtmUiMessaging => null;
+    public ModificationInDtm ModifiedInDtm => ModificationInDtm.AllDataLoaded;
+    public ModificationInDevice ModifiedInDevice => ModificationInDevice.NoModificationInDevice;
+
+    public void Init(string dtmRootPath, string initData, Guid dtmSystemTag, UserInfo userInfo, IFrame frame) => InitializedWithRootPath = dtmRootPath;
+    public void InitData(Guid deviceTypeId, IDataset dataset) => InitializedDeviceType = deviceTypeId;
+    public void LoadData(Guid deviceTypeId, IDataset dataset) => InitializedDeviceType = deviceTypeId;
+    public IAsyncResult BeginConfiguration(ProgressCallback progress, AsyncCallback callback, object asyncState) => Done(callback, asyncState);
+    public void EndConfiguration(IAsyncResult asyncResult) => Configured = true;
+    public void Run() => Running = true;
+    public IAsyncResult BeginRelease(bool deleteInstance, ProgressCallback progress, AsyncCallback callback, object asyncState) => Done(callback, asyncState);
+    public void EndRelease(IAsyncResult asyncResult) => Running = false;
+
+    public AddressInfo GetAddressInfo(Guid protocolId) => Address;
+    public void SetAddressInfo(AddressInfo deviceAddresses) => Address = deviceAddresses;
+    public NetworkDataInfo GetNetworkDataInfo(Guid protocolId) => new NetworkDataInfo { ProtocolId = protocolId, NetworkDataItems = new FdtList<NetworkDataItem>() };
+    public void SetNetworkData(NetworkData networkData) { }
+
+    public IAsyncResult BeginGetProcessData(Guid protocolId, AsyncCallback callback, object asyncState) => Done(callback, asyncState);
+
+    public ProcessDataInfo EndGetProcessData(IAsyncResult asyncResult) =>
+        new ProcessDataInfo { ProcessDataItems = new FdtList<ProcessDataItem>(new ProcessDataItem { Id = "PV" }) };
+
+    public event OnlineStateChangedEventHandler OnlineStateChanged { add { } remove { } }
+    public event AddressInfoChangedEventHandler AddressInfoChanged { add { } remove { } }
+    public event NetworkDataInfoChangedEventHandler NetworkDataInfoChanged { add { } remove { } }
+    public event ProcessDataChangedEventHandler ProcessDataChanged { add { } remove { } }
+    public event FunctionsChangedEventHandler FunctionsChanged { add { } remove { } }
+    public event DataInfoChangedEventHandler DataInfoChanged { add { } remove { } }
+    public event ModifiedInDtmChangedEventHandler ModifiedInDtmChanged { add { } remove { } }
+    public event DataInfoChangedEventHandler DataValueChanged { add { } remove { } }
+    public event ModifiedInDeviceChangedEventHandler ModifiedInDeviceChanged { add { } remove { } }
+
+    public void EnableCommunication(ICommunicationChannel parentCommunicationChannel, ConnectMode connectMode) => throw new NotSupportedException();
+    public void DisableCommunication() => throw new NotSupportedException();
+    public IAsyncResult BeginStopCommunication(ProgressCallback progress, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
+    public void EndStopCommunication(IAsyncResult asyncResult) => throw new NotSupportedException();
+    public void SetIOSignalInfo(Guid protocolId, string id, string frameApplicationTag, bool isLocked) => throw new NotSupportedException();
+    public IAsyncResult BeginGenerateReport(int reportId, Uri directoryPath, ProgressCallback progress, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
+    public string EndGenerateReport(IAsyncResult asyncResult) => throw new NotSupportedException();
+    public void CancelGenerateReport(IAsyncResult asyncResult) => throw new NotSupportedException();
+    public IAsyncResult BeginGetDataInfo(ProgressCallback progress, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
+    public DataInfo EndGetDataInfo(IAsyncResult asyncResult) => throw new NotSupportedException();
+    public void CancelGetDataInfo(IAsyncResult asyncResult) => throw new NotSupportedException();
+    public IAsyncResult BeginRead(FdtList<ReadRequest> readRequests, ProgressCallback<FdtList<ResponseInfo>> progress, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
+    public FdtList<ResponseInfo> EndRead(IAsyncResult asyncResult) => throw new NotSupportedException();
+    public void CancelRead(IAsyncResult asyncResult) => throw new NotSupportedException();
+    public IAsyncResult BeginWrite(FdtList<WriteRequest> writeRequests, ProgressCallback<FdtList<ResponseInfo>> progress, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
+    public FdtList<ResponseInfo> EndWrite(IAsyncResult asyncResult) => throw new NotSupportedException();
+    public void CancelWrite(IAsyncResult asyncResult) => throw new NotSupportedException();
+
+    private static IAsyncResult Done(AsyncCallback callback, object asyncState)
+    {
+        var result = new Completed(asyncState);
+        callback?.Invoke(result);
+        return result;
+    }
+
+    private sealed class Completed : IAsyncResult
+    {
+        public Completed(object asyncState) { AsyncState = asyncState; }
+        public object AsyncState { get; }
+        public WaitHandle AsyncWaitHandle { get; } = new ManualResetEvent(true);
+        public bool CompletedSynchronously => true;
+        public bool IsCompleted => true;
+    }
+}

@@ -1,0 +1,121 @@
+using System;
+using System.Xml;
+using Fdt;
+using Fdt.Dtm;
+using Fdt.Dtm.CommonComponent.Contract;
+using Fdt.Dtm.CommonComponent.Contract.Configuration;
+using Fdt.Dtm.Network;
+using Fdt.Dtm.Network.Hart;
+using Fdt.Hart;
+using Jigfdt.Fdt100;
+using LightInject;
+using Xunit;
+using ZenbeFen.FdiDtm.Common;
+
+namespace ZenbeFen.DtmAdapter.Tests;
+
+/// <summary>
+/// The jobs of a running FDT 1.2 DTM: Config starts the FDT 2 DTM (Init, InitData, configuration, Run, the active
+/// protocol) and tells the frame its functions; then GetFunctions, GetParameters and SetParameters.
+/// Behind the licence check: the DTM object gets its container through its test hooks, with the stand-in catalog of
+/// <see cref="PersistenceTests"/> and the stand-in FDT 2 DTM (<see cref="Fdt2DtmStandIn"/>) in place of 011's DTM in
+/// DtmMain. The test thread is the frame's GUI thread and does what 017's message window does for it: it runs the
+/// DTM's calls queued for that thread (<see cref="DtmMainAdapter.GuiThreadCallback"/>).
+/// </summary>
+[Collection("DtmAdapterTestEnvironment")]
+public sealed class RunningDtmTests : IDisposable
+{
+    private const string PlanningEngineer = "<FDT><FDTUserInformation userName=\"tester\" userLevel=\"planningEngineer\" projectName=\"plant\"/></FDT>";
+    private const string DataTypes = "x-schema:FDTDataTypesSchema.xml";
+    private static readonly EddGuid DeviceType = new EddGuid(0x26, 0x1234, 1, EddGuidType.TechnologySpecific, CommunicationProtocol.HART, 1, 1);
+
+    private readonly CatalogFolder _Folder = new CatalogFolder();
+    private readonly Fdt2DtmStandIn _Fdt2Dtm = new Fdt2DtmStandIn();
+    private readonly PersistenceTests.Frame _Frame = new PersistenceTests.Frame();
+    private IServiceContainer _Container;
+
+    public RunningDtmTests()
+    {
+        var configuration = new DeviceTypeConfiguration(DeviceTypeCategory.Device, new IdentityInfo((Guid)DeviceType, "Transmitter", "Vendor", "1.0"),
+            new DatasetFormatId(Guid.NewGuid()), HartBasicInfo.CreateBusCategory(BusCategory.CategoryType.Device), CommunicationCapability.Online, new DeviceClassification("SENSOR"));
+        DtmAdapterTestEnvironment.GetIoC = id =>
+        {
+            _Container = DtmAdapterServiceContainer.CreateNew();
+            _Container.RegisterInstance<IDtmConfiguration>(new PersistenceTests.DeviceTypes(configuration));
+            _Container.Register<Fdt.Dtm.IDtm>(factory => _Fdt2Dtm);
+            return _Container;
+        };
+    }
+
+    public void Dispose()
+    {
+        DtmAdapterTestEnvironment.Cleanup();
+        _Folder.Dispose();
+    }
+
+    [Fact]
+    public void ConfigStartsTheFdt2DtmAndGetFunctionsListsItsFunctions()
+    {
+        var dtm = ConfiguredDtm();
+
+        Assert.Equal(_Folder.Path, _Fdt2Dtm.InitializedWithRootPath);
+        Assert.Equal((Guid)DeviceType, _Fdt2Dtm.InitializedDeviceType);
+        Assert.True(_Fdt2Dtm.Configured && _Fdt2Dtm.Running);
+        Assert.Equal(HartBasicInfo.ProtocolId, _Fdt2Dtm.ActiveProtocols[0].ProtocolId);
+        Assert.Equal("Transmitter", _Fdt2Dtm.DtmSystemGuiLabel);
+        var functions = Load(((Jigfdt.Fdt100.IDtm)dtm).GetFunctions("<FDT operationPhase=\"engineering\"/>"));
+        Assert.Equal("1", functions.SelectSingleNode("//*[local-name()='StandardFunction']/@functionId")?.Value);
+        Assert.Equal("2", functions.SelectSingleNode("//*[local-name()='Function']/@functionId")?.Value);
+    }
+
+    [Fact]
+    public void GetParametersOfTheRunningDtmGivesTagAddressAndDeviceType()
+    {
+        var dtm = ConfiguredDtm();
+
+        var parameters = Load(((IDtmParameter)dtm).GetParameters(""));
+
+        Assert.Equal("Transmitter", parameters.SelectSingleNode("//*[local-name()='DtmDevice']/@*[local-name()='tag']")?.Value);
+        Assert.Equal("3", parameters.SelectSingleNode("//*[local-name()='SlaveAddress']/@slaveAddress")?.Value);
+        Assert.Contains(((Guid)DeviceType).ToString(), parameters.OuterXml, StringComparison.OrdinalIgnoreCase);
+    }
+
+    [Fact]
+    public void SetParametersGivesTheFramesAddressToTheFdt2Dtm()
+    {
+        var dtm = ConfiguredDtm();
+
+        Assert.True(((IDtmParameter)dtm).SetParameters("", "<?xml version=\"1.0\"?><FDT xmlns=\"x-schema:DTMParameterSchema.xml\" xmlns:fdt=\"" + DataTypes + "\">" +
+            "<DtmDevice fdt:tag=\"TT101\"><BusInformation><SlaveAddress slaveAddress=\"7\"/></BusInformation></DtmDevice></FDT>"));
+
+        var address = ((DeviceAddress<HartDeviceAddress>)_Fdt2Dtm.Address.DeviceAddresses[0]).ProtocolSpecificDeviceAddress;
+        Assert.Equal(7, address.ShortAddress);
+    }
+
+    /// <summary>A new instance of the device type after Config, once the frame has heard of its functions.</summary>
+    private DtmMainAdapter ConfiguredDtm()
+    {
+        var dtm = new DtmMainAdapter();
+        var environment = _Container.GetInstance<IDtmAdapterEnvironment>();
+        environment.DtmRootPath = _Folder.Path;
+        environment.DtmDataPath = _Folder.Path;
+        Assert.True(dtm.EnvironmentFdtFrame("TT101", _Frame));
+        Assert.True(((Jigfdt.Fdt100.IDtm)dtm).InitNew("<FDT xmlns=\"x-schema:DTMDeviceTypeSchema.xml\" xmlns:fdt=\"" + DataTypes + "\"><fdt:DtmDeviceType fdt:id=\"" + (Guid)DeviceType + "\"/></FDT>"));
+        Assert.True(((Jigfdt.Fdt100.IDtm)dtm).Config(PlanningEngineer));
+        for (var i = 0; i < 500 && !_Frame.FunctionsChanged.Wait(10); i++)
+        {
+            dtm.GuiThreadCallback();
+        }
+
+        Assert.True(_Frame.FunctionsChanged.IsSet);
+        return dtm;
+    }
+
+    private static XmlDocument Load(string xml)
+    {
+        Assert.NotNull(xml);
+        var document = new XmlDocument();
+        document.LoadXml(xml);
+        return document;
+    }
+}
