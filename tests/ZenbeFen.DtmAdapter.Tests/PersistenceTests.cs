@@ -112,13 +112,16 @@ public sealed class PersistenceTests : IDisposable
         /// <summary>Set when the DTM tells the frame that its functions changed.</summary>
         public System.Threading.ManualResetEventSlim FunctionsChanged { get; } = new System.Threading.ManualResetEventSlim();
 
+        /// <summary>The error messages the DTM sent the frame.</summary>
+        public List<string> ErrorMessages { get; } = new List<string>();
+
         public bool SaveRequest(string systemTag) => true;
         public bool LockDataSet(string systemTag) => true;
         public bool UnlockDataSet(string systemTag) => true;
         public string GetXmlSchemaPath() => AppDomain.CurrentDomain.BaseDirectory;
         public void OnPreparedToRelease(string systemTag) { }
         public void OnParameterChanged(string systemTag, string parameter) { }
-        public void OnErrorMessage(string systemTag, string errorMessage) { }
+        public void OnErrorMessage(string systemTag, string errorMessage) => ErrorMessages.Add(errorMessage);
         public void OnProgress(string systemTag, string title, short percent, bool show) { }
         public void OnUploadFinished(string invokeId, bool success) { }
         public void OnDownloadFinished(string invokeId, bool success) { }

@@ -16,7 +16,8 @@ namespace ZenbeFen.DtmAdapter.Tests;
 
 /// <summary>
 /// The jobs of a running FDT 1.2 DTM: Config starts the FDT 2 DTM (Init, InitData, configuration, Run, the active
-/// protocol) and tells the frame its functions; then GetFunctions, GetParameters and SetParameters.
+/// protocol) and tells the frame its functions; then GetFunctions, GetParameters and SetParameters; with the product's
+/// FDT 2 DTM, Config is refused without the licence key and the frame is told.
 /// Behind the licence check: the DTM object gets its container through its test hooks, with the stand-in catalog of
 /// <see cref="PersistenceTests"/> and the stand-in FDT 2 DTM (<see cref="Fdt2DtmStandIn"/>) in place of 011's DTM in
 /// DtmMain. The test thread is the frame's GUI thread and does what 017's message window does for it: it runs the
@@ -33,10 +34,11 @@ public sealed class RunningDtmTests : IDisposable
     private readonly Fdt2DtmStandIn _Fdt2Dtm = new Fdt2DtmStandIn();
     private readonly PersistenceTests.Frame _Frame = new PersistenceTests.Frame();
     private IServiceContainer _Container;
+    private readonly DeviceTypeConfiguration _Configuration;
 
     public RunningDtmTests()
     {
-        var configuration = new DeviceTypeConfiguration(DeviceTypeCategory.Device, new IdentityInfo((Guid)DeviceType, "Transmitter", "Vendor", "1.0"),
+        var configuration = _Configuration = new DeviceTypeConfiguration(DeviceTypeCategory.Device, new IdentityInfo((Guid)DeviceType, "Transmitter", "Vendor", "1.0"),
             new DatasetFormatId(Guid.NewGuid()), HartBasicInfo.CreateBusCategory(BusCategory.CategoryType.Device), CommunicationCapability.Online, new DeviceClassification("SENSOR"));
         DtmAdapterTestEnvironment.GetIoC = id =>
         {
@@ -90,6 +92,34 @@ public sealed class RunningDtmTests : IDisposable
 
         var address = ((DeviceAddress<HartDeviceAddress>)_Fdt2Dtm.Address.DeviceAddresses[0]).ProtocolSpecificDeviceAddress;
         Assert.Equal(7, address.ShortAddress);
+    }
+
+    /// <summary>Without the stand-in, DtmMain runs the product's FDT 2 DTM (011), which refuses without the licence key.</summary>
+    [Fact]
+    public void ConfigWithTheProductsDtmIsRefusedWithoutTheLicenceKeyAndTheFrameIsTold()
+    {
+        DtmAdapterTestEnvironment.GetIoC = id =>
+        {
+            _Container = DtmAdapterServiceContainer.CreateNew();
+            _Container.RegisterInstance<IDtmConfiguration>(new PersistenceTests.DeviceTypes(_Configuration));
+            return _Container;
+        };
+        var dtm = new DtmMainAdapter();
+        var environment = _Container.GetInstance<IDtmAdapterEnvironment>();
+        environment.DtmRootPath = System.IO.Path.Combine(_Folder.Path, "FDT", "DTMs", "Product");
+        environment.DtmDataPath = _Folder.Path;
+        Assert.True(dtm.EnvironmentFdtFrame("TT101", _Frame));
+        Assert.True(((Jigfdt.Fdt100.IDtm)dtm).InitNew("<FDT xmlns=\"x-schema:DTMDeviceTypeSchema.xml\" xmlns:fdt=\"" + DataTypes + "\"><fdt:DtmDeviceType fdt:id=\"" + (Guid)DeviceType + "\"/></FDT>"));
+
+        Assert.False(((Jigfdt.Fdt100.IDtm)dtm).Config(PlanningEngineer));
+        for (var i = 0; i < 300 && _Frame.ErrorMessages.Count == 0; i++)
+        {
+            dtm.GuiThreadCallback();
+            System.Threading.Thread.Sleep(10);
+        }
+
+        // 011's DTM type reads the product settings, whose licence key stays missing.
+        Assert.Contains(_Frame.ErrorMessages, message => message.Contains("DtmLicenseReaderBase"));
     }
 
     /// <summary>A new instance of the device type after Config, once the frame has heard of its functions.</summary>
