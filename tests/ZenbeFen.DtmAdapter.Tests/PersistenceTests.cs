@@ -107,13 +107,27 @@ public sealed class PersistenceTests : IDisposable
         public System.Drawing.Bitmap GetBitmap(string bitmapId) => null;
     }
 
-    internal sealed class Frame : IFdtContainer, IDtmEvents
+    internal sealed class Frame : IFdtContainer, IDtmEvents, IFdtActiveX
     {
         /// <summary>Set when the DTM tells the frame that its functions changed.</summary>
         public System.Threading.ManualResetEventSlim FunctionsChanged { get; } = new System.Threading.ManualResetEventSlim();
 
         /// <summary>The error messages the DTM sent the frame.</summary>
         public List<string> ErrorMessages { get; } = new List<string>();
+
+        /// <summary>The function calls whose control the DTM asked the frame to open.</summary>
+        public List<string> OpenedControls { get; } = new List<string>();
+
+        /// <summary>The invoked functions the DTM reported finished, with their outcome.</summary>
+        public List<(string InvokeId, bool Success)> FinishedFunctions { get; } = new List<(string, bool)>();
+
+        public bool OpenActiveXControlRequest(string systemTag, string functionCall)
+        {
+            OpenedControls.Add(functionCall);
+            return true;
+        }
+
+        public bool CloseActiveXControlRequest(string invokeId) => true;
 
         public bool SaveRequest(string systemTag) => true;
         public bool LockDataSet(string systemTag) => true;
@@ -132,7 +146,7 @@ public sealed class PersistenceTests : IDisposable
         public void OnNavigation(string systemTag) { }
         public void OnOnlineStateChanged(string systemTag, bool onlineState) { }
         public void OnPreparedToReleaseCommunication(string systemTag) { }
-        public void OnInvokedFunctionFinished(string invokeId, bool success) { }
+        public void OnInvokedFunctionFinished(string invokeId, bool success) => FinishedFunctions.Add((invokeId, success));
         public void OnScanResponse(string invokeId, string response) { }
     }
 }

@@ -16,8 +16,8 @@ namespace ZenbeFen.DtmAdapter.Tests;
 
 /// <summary>
 /// The jobs of a running FDT 1.2 DTM: Config starts the FDT 2 DTM (Init, InitData, configuration, Run, the active
-/// protocol) and tells the frame its functions; then GetFunctions, GetParameters and SetParameters; with the product's
-/// FDT 2 DTM, Config is refused without the licence key and the frame is told.
+/// protocol) and tells the frame its functions; then GetFunctions, InvokeFunctionRequest, GetParameters and
+/// SetParameters; with the product's FDT 2 DTM, Config is refused without the licence key and the frame is told.
 /// Behind the licence check: the DTM object gets its container through its test hooks, with the stand-in catalog of
 /// <see cref="PersistenceTests"/> and the stand-in FDT 2 DTM (<see cref="Fdt2DtmStandIn"/>) in place of 011's DTM in
 /// DtmMain. The test thread is the frame's GUI thread and does what 017's message window does for it: it runs the
@@ -92,6 +92,24 @@ public sealed class RunningDtmTests : IDisposable
 
         var address = ((DeviceAddress<HartDeviceAddress>)_Fdt2Dtm.Address.DeviceAddresses[0]).ProtocolSpecificDeviceAddress;
         Assert.Equal(7, address.ShortAddress);
+    }
+
+    [Fact]
+    public void InvokeFunctionRequestAsksTheFrameToOpenTheFunctionsControl()
+    {
+        var dtm = ConfiguredDtm();
+        const string Call = "<FDT xmlns=\"x-schema:DTMFunctionCallSchema.xml\" xmlns:func=\"x-schema:DTMFunctionsSchema.xml\"><FDTFunctionCall func:functionId=\"{0}\"/></FDT>";
+
+        Assert.False(((Jigfdt.Fdt100.IDtm)dtm).InvokeFunctionRequest("inv-9", string.Format(Call, 9)));
+        Assert.True(((Jigfdt.Fdt100.IDtm)dtm).InvokeFunctionRequest("inv-1", string.Format(Call, 1)));
+        for (var i = 0; i < 300 && _Frame.FinishedFunctions.Count == 0; i++)
+        {
+            dtm.GuiThreadCallback();
+            System.Threading.Thread.Sleep(10);
+        }
+
+        Assert.Equal(("inv-1", true), Assert.Single(_Frame.FinishedFunctions));
+        Assert.Contains("functionId=\"1\"", Assert.Single(_Frame.OpenedControls));
     }
 
     /// <summary>Without the stand-in, DtmMain runs the product's FDT 2 DTM (011), which refuses without the licence key.</summary>
