@@ -24,6 +24,8 @@ namespace ZenbeFen.DtmAdapter.Tests;
 internal sealed class Fdt2DtmStandIn : Fdt.Dtm.IDtm, INetworkData, IProcessData, IFunctions, IReporting, IInstanceData, IDeviceData
 {
     public string InitializedWithRootPath { get; private set; }
+    public string InitializedWithInitData { get; private set; }
+    public int Releases { get; private set; }
     public Guid InitializedDeviceType { get; private set; }
     public bool Configured { get; private set; }
     public bool Running { get; private set; }
@@ -58,14 +60,23 @@ internal sealed class Fdt2DtmStandIn : Fdt.Dtm.IDtm, INetworkData, IProcessData,
     public ModificationInDtm ModifiedInDtm => ModificationInDtm.AllDataLoaded;
     public ModificationInDevice ModifiedInDevice => ModificationInDevice.NoModificationInDevice;
 
-    public void Init(string dtmRootPath, string initData, Guid dtmSystemTag, UserInfo userInfo, IFrame frame) => InitializedWithRootPath = dtmRootPath;
+    public void Init(string dtmRootPath, string initData, Guid dtmSystemTag, UserInfo userInfo, IFrame frame)
+    {
+        InitializedWithRootPath = dtmRootPath;
+        InitializedWithInitData = initData;
+    }
+
     public void InitData(Guid deviceTypeId, IDataset dataset) => InitializedDeviceType = deviceTypeId;
     public void LoadData(Guid deviceTypeId, IDataset dataset) => InitializedDeviceType = deviceTypeId;
     public IAsyncResult BeginConfiguration(ProgressCallback progress, AsyncCallback callback, object asyncState) => Done(callback, asyncState);
     public void EndConfiguration(IAsyncResult asyncResult) => Configured = true;
     public void Run() => Running = true;
     public IAsyncResult BeginRelease(bool deleteInstance, ProgressCallback progress, AsyncCallback callback, object asyncState) => Done(callback, asyncState);
-    public void EndRelease(IAsyncResult asyncResult) => Running = false;
+    public void EndRelease(IAsyncResult asyncResult)
+    {
+        Running = false;
+        Releases++;
+    }
 
     public AddressInfo GetAddressInfo(Guid protocolId) => Address;
     public void SetAddressInfo(AddressInfo deviceAddresses) => Address = deviceAddresses;
