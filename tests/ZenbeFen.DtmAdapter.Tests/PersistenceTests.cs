@@ -115,6 +115,9 @@ public sealed class PersistenceTests : IDisposable
         /// <summary>The error messages the DTM sent the frame.</summary>
         public List<string> ErrorMessages { get; } = new List<string>();
 
+        /// <summary>The system tags the DTM reported prepared to release.</summary>
+        public List<string> PreparedToRelease { get; } = new List<string>();
+
         /// <summary>The function calls whose control the DTM asked the frame to open.</summary>
         public List<string> OpenedControls { get; } = new List<string>();
 
@@ -133,7 +136,7 @@ public sealed class PersistenceTests : IDisposable
         public bool LockDataSet(string systemTag) => true;
         public bool UnlockDataSet(string systemTag) => true;
         public string GetXmlSchemaPath() => AppDomain.CurrentDomain.BaseDirectory;
-        public void OnPreparedToRelease(string systemTag) { }
+        public void OnPreparedToRelease(string systemTag) => PreparedToRelease.Add(systemTag);
         public void OnParameterChanged(string systemTag, string parameter) { }
         public void OnErrorMessage(string systemTag, string errorMessage) => ErrorMessages.Add(errorMessage);
         public void OnProgress(string systemTag, string title, short percent, bool show) { }

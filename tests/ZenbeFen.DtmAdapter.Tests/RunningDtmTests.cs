@@ -16,9 +16,9 @@ namespace ZenbeFen.DtmAdapter.Tests;
 
 /// <summary>
 /// The jobs of a running FDT 1.2 DTM: Config starts the FDT 2 DTM (Init, InitData, configuration, Run, the active
-/// protocol) and tells the frame its functions; then GetFunctions, InvokeFunctionRequest, GetParameters, SetParameters
-/// and SetLanguage (which restarts the FDT 2 DTM in the new language); with the product's FDT 2 DTM, Config is
-/// refused without the licence key and the frame is told.
+/// protocol) and tells the frame its functions; then GetFunctions, InvokeFunctionRequest, GetParameters, SetParameters,
+/// SetLanguage (which restarts the FDT 2 DTM in the new language) and PrepareToRelease; with the product's FDT 2 DTM,
+/// Config is refused without the licence key and the frame is told.
 /// Behind the licence check: the DTM object gets its container through its test hooks, with the stand-in catalog of
 /// <see cref="PersistenceTests"/> and the stand-in FDT 2 DTM (<see cref="Fdt2DtmStandIn"/>) in place of 011's DTM in
 /// DtmMain. The test thread is the frame's GUI thread and does what 017's message window does for it: it runs the
@@ -124,6 +124,23 @@ public sealed class RunningDtmTests : IDisposable
         Assert.Equal(1, _Fdt2Dtm.Releases);
         Assert.Contains("\"dtmLanguage\":\"en-US\"", _Fdt2Dtm.InitializedWithInitData);
         Assert.True(_Fdt2Dtm.Configured);
+    }
+
+    [Fact]
+    public void PrepareToReleaseReleasesTheFdt2DtmAndTellsTheFrame()
+    {
+        var dtm = ConfiguredDtm();
+
+        Assert.True(((Jigfdt.Fdt100.IDtm)dtm).PrepareToRelease());
+        for (var i = 0; i < 300 && _Frame.PreparedToRelease.Count == 0; i++)
+        {
+            dtm.GuiThreadCallback();
+            System.Threading.Thread.Sleep(10);
+        }
+
+        Assert.Equal("TT101", Assert.Single(_Frame.PreparedToRelease));
+        Assert.Equal(1, _Fdt2Dtm.Releases);
+        Assert.False(_Fdt2Dtm.Running);
     }
 
     /// <summary>Without the stand-in, DtmMain runs the product's FDT 2 DTM (011), which refuses without the licence key.</summary>
