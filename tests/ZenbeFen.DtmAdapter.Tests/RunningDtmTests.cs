@@ -1,6 +1,7 @@
 using System;
 using System.Xml;
 using Fdt;
+using Fdt.Datatypes.Hart;
 using Fdt.Dtm;
 using Fdt.Dtm.CommonComponent.Contract;
 using Fdt.Dtm.CommonComponent.Contract.Configuration;
@@ -18,7 +19,8 @@ namespace ZenbeFen.DtmAdapter.Tests;
 /// The jobs of a running FDT 1.2 DTM: Config starts the FDT 2 DTM (Init, InitData, configuration, Run, the active
 /// protocol) and tells the frame its functions; then GetFunctions, InvokeFunctionRequest, GetParameters, SetParameters,
 /// SetLanguage (which restarts the FDT 2 DTM in the new language) and PrepareToRelease; with the product's FDT 2 DTM,
-/// Config is refused without the licence key and the frame is told.
+/// Config is refused without the licence key and the frame is told. GetDeviceIdentificationInformation of a started
+/// DTM describes the device type on its protocol.
 /// Behind the licence check: the DTM object gets its container through its test hooks, with the stand-in catalog of
 /// <see cref="PersistenceTests"/> and the stand-in FDT 2 DTM (<see cref="Fdt2DtmStandIn"/>) in place of 011's DTM in
 /// DtmMain. The test thread is the frame's GUI thread and does what 017's message window does for it: it runs the
@@ -35,12 +37,17 @@ public sealed class RunningDtmTests : IDisposable
     private readonly Fdt2DtmStandIn _Fdt2Dtm = new Fdt2DtmStandIn();
     private readonly PersistenceTests.Frame _Frame = new PersistenceTests.Frame();
     private IServiceContainer _Container;
+
+    private static string DeviceTypeDocument =>
+        "<FDT xmlns=\"x-schema:DTMDeviceTypeSchema.xml\" xmlns:fdt=\"" + DataTypes + "\"><fdt:DtmDeviceType fdt:id=\"" + (Guid)DeviceType + "\"/></FDT>";
     private readonly DeviceTypeConfiguration _Configuration;
 
     public RunningDtmTests()
     {
         var configuration = _Configuration = new DeviceTypeConfiguration(DeviceTypeCategory.Device, new IdentityInfo((Guid)DeviceType, "Transmitter", "Vendor", "1.0"),
             new DatasetFormatId(Guid.NewGuid()), HartBasicInfo.CreateBusCategory(BusCategory.CategoryType.Device), CommunicationCapability.Online, new DeviceClassification("SENSOR"));
+        configuration.AddDeviceIdentInfo(configuration.BusCategories[0], new DeviceIdentInfo<HartDeviceIdentInfo>(DeviceSupportLevel.SpecificSupport,
+            new HartDeviceIdentInfo(HartBasicInfo.ProtocolId, new DeviceIdentValue<int?>(0x26), new DeviceIdentValue<int?>(0x1234), null, null, null, null, null, null, null)));
         DtmAdapterTestEnvironment.GetIoC = id =>
         {
             _Container = DtmAdapterServiceContainer.CreateNew();
@@ -143,6 +150,23 @@ public sealed class RunningDtmTests : IDisposable
         Assert.False(_Fdt2Dtm.Running);
     }
 
+    [Fact]
+    public void GetDeviceIdentificationInformationDescribesTheDeviceTypeOnItsProtocol()
+    {
+        var dtm = new DtmMainAdapter();
+        var environment = _Container.GetInstance<IDtmAdapterEnvironment>();
+        environment.DtmRootPath = _Folder.Path;
+        environment.DtmDataPath = _Folder.Path;
+        Assert.True(dtm.EnvironmentFdtFrame("TT101", _Frame));
+
+        var xml = ((IDtmInformation2)dtm).GetDeviceIdentificationInformation(DeviceTypeDocument, HartBasicInfo.ProtocolId.ToString("B"));
+
+        var identification = Load(xml);
+        Assert.Equal("x-schema:FDTHARTDeviceTypeIdentSchema.xml", identification.DocumentElement.NamespaceURI);
+        Assert.Equal("38", identification.SelectSingleNode("//*[local-name()='IdManufacturer']/@*[local-name()='manufacturerIdentificationCode']")?.Value);
+        Assert.Equal("4660", identification.SelectSingleNode("//*[local-name()='IdTypeID']/@*[local-name()='deviceTypeID']")?.Value);
+    }
+
     /// <summary>Without the stand-in, DtmMain runs the product's FDT 2 DTM (011), which refuses without the licence key.</summary>
     [Fact]
     public void ConfigWithTheProductsDtmIsRefusedWithoutTheLicenceKeyAndTheFrameIsTold()
@@ -158,7 +182,7 @@ public sealed class RunningDtmTests : IDisposable
         environment.DtmRootPath = System.IO.Path.Combine(_Folder.Path, "FDT", "DTMs", "Product");
         environment.DtmDataPath = _Folder.Path;
         Assert.True(dtm.EnvironmentFdtFrame("TT101", _Frame));
-        Assert.True(((Jigfdt.Fdt100.IDtm)dtm).InitNew("<FDT xmlns=\"x-schema:DTMDeviceTypeSchema.xml\" xmlns:fdt=\"" + DataTypes + "\"><fdt:DtmDeviceType fdt:id=\"" + (Guid)DeviceType + "\"/></FDT>"));
+        Assert.True(((Jigfdt.Fdt100.IDtm)dtm).InitNew(DeviceTypeDocument));
 
         Assert.False(((Jigfdt.Fdt100.IDtm)dtm).Config(PlanningEngineer));
         for (var i = 0; i < 300 && _Frame.ErrorMessages.Count == 0; i++)
@@ -179,7 +203,7 @@ public sealed class RunningDtmTests : IDisposable
         environment.DtmRootPath = _Folder.Path;
         environment.DtmDataPath = _Folder.Path;
         Assert.True(dtm.EnvironmentFdtFrame("TT101", _Frame));
-        Assert.True(((Jigfdt.Fdt100.IDtm)dtm).InitNew("<FDT xmlns=\"x-schema:DTMDeviceTypeSchema.xml\" xmlns:fdt=\"" + DataTypes + "\"><fdt:DtmDeviceType fdt:id=\"" + (Guid)DeviceType + "\"/></FDT>"));
+        Assert.True(((Jigfdt.Fdt100.IDtm)dtm).InitNew(DeviceTypeDocument));
         Assert.True(((Jigfdt.Fdt100.IDtm)dtm).Config(PlanningEngineer));
         for (var i = 0; i < 500 && !_Frame.FunctionsChanged.Wait(10); i++)
         {
