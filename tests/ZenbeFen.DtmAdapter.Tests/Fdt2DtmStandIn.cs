@@ -83,6 +83,11 @@ internal sealed class Fdt2DtmStandIn : Fdt.Dtm.IDtm, INetworkData, IProcessData,
     public NetworkDataInfo GetNetworkDataInfo(Guid protocolId) => new NetworkDataInfo { ProtocolId = protocolId, NetworkDataItems = new FdtList<NetworkDataItem>() };
     public void SetNetworkData(NetworkData networkData) { }
 
+    /// <summary>The communication channel the frame (the adapter) gave the DTM.</summary>
+    public ICommunicationChannel Channel { get; private set; }
+
+    public void EnableCommunication(ICommunicationChannel parentCommunicationChannel, ConnectMode connectMode) => Channel = parentCommunicationChannel;
+
     public IAsyncResult BeginGetProcessData(Guid protocolId, AsyncCallback callback, object asyncState) => Done(callback, asyncState);
 
     public ProcessDataInfo EndGetProcessData(IAsyncResult asyncResult) =>
@@ -98,7 +103,6 @@ internal sealed class Fdt2DtmStandIn : Fdt.Dtm.IDtm, INetworkData, IProcessData,
     public event DataInfoChangedEventHandler DataValueChanged { add { } remove { } }
     public event ModifiedInDeviceChangedEventHandler ModifiedInDeviceChanged { add { } remove { } }
 
-    public void EnableCommunication(ICommunicationChannel parentCommunicationChannel, ConnectMode connectMode) => throw new NotSupportedException();
     public void DisableCommunication() => throw new NotSupportedException();
     public IAsyncResult BeginStopCommunication(ProgressCallback progress, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
     public void EndStopCommunication(IAsyncResult asyncResult) => throw new NotSupportedException();

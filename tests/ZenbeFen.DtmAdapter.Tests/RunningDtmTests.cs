@@ -1,6 +1,8 @@
 using System;
 using System.Xml;
 using Fdt;
+using Fdt.Communication;
+using Fdt.Communication.Hart;
 using Fdt.Datatypes.Hart;
 using Fdt.Dtm;
 using Fdt.Dtm.CommonComponent.Contract;
@@ -18,7 +20,8 @@ namespace ZenbeFen.DtmAdapter.Tests;
 /// <summary>
 /// The jobs of a running FDT 1.2 DTM: Config starts the FDT 2 DTM (Init, InitData, configuration, Run, the active
 /// protocol) and tells the frame its functions; then GetFunctions, InvokeFunctionRequest, GetParameters, SetParameters,
-/// SetLanguage (which restarts the FDT 2 DTM in the new language) and PrepareToRelease; with the product's FDT 2 DTM,
+/// SetLanguage (which restarts the FDT 2 DTM in the new language), SetCommunication with the FDT 2 DTM's connect and
+/// transaction through the frame's channel, and PrepareToRelease; with the product's FDT 2 DTM,
 /// Config is refused without the licence key and the frame is told. GetDeviceIdentificationInformation of a started
 /// DTM describes the device type on its protocol.
 /// Behind the licence check: the DTM object gets its container through its test hooks, with the stand-in catalog of
@@ -165,6 +168,86 @@ public sealed class RunningDtmTests : IDisposable
         Assert.Equal("x-schema:FDTHARTDeviceTypeIdentSchema.xml", identification.DocumentElement.NamespaceURI);
         Assert.Equal("38", identification.SelectSingleNode("//*[local-name()='IdManufacturer']/@*[local-name()='manufacturerIdentificationCode']")?.Value);
         Assert.Equal("4660", identification.SelectSingleNode("//*[local-name()='IdTypeID']/@*[local-name()='deviceTypeID']")?.Value);
+    }
+
+    [Fact]
+    public void ConnectAndTransactionOfTheFdt2DtmGoThroughTheFramesChannel()
+    {
+        var dtm = ConfiguredDtm();
+        var channel = new FrameChannel();
+        Assert.True(((Jigfdt.Fdt100.IDtm)dtm).SetCommunication(channel));
+        var communication = _Fdt2Dtm.Channel.Communication;
+
+        var connecting = communication.BeginConnect(new HartConnectRequest(HartBasicInfo.ProtocolId, Guid.NewGuid(), new HartDeviceAddress(3, "TT", "TT101")), null, null, null, null);
+        ServeGuiThreadUntil(dtm, channel, connecting);
+        var connected = communication.EndConnect(connecting);
+
+        var request = new HartTransactionRequest(3) { Id = "req-1", CommunicationData = new byte[] { 0x01 } };
+        var exchanging = communication.BeginCommunicationRequest(new FdtList<TransactionRequest>(request), connected.CommunicationReference, null, null, null);
+        ServeGuiThreadUntil(dtm, channel, exchanging);
+        var answer = Assert.IsType<HartTransactionResponse>(Assert.Single(communication.EndCommunicationRequest(exchanging)));
+
+        Assert.Equal(FrameChannel.Reference, connected.CommunicationReference);
+        Assert.Contains("slaveAddress=\"3\"", channel.Frames[0]);
+        Assert.Contains("commandNumber=\"3\"", channel.Frames[1]);
+        Assert.Equal("req-1", answer.Id);
+        Assert.Equal(new byte[] { 0x0A, 0x0B }, answer.CommunicationData);
+    }
+
+    /// <summary>Runs the DTM's calls queued for the frame's GUI thread and the channel's answers until the call ends.</summary>
+    private static void ServeGuiThreadUntil(DtmMainAdapter dtm, FrameChannel channel, IAsyncResult call)
+    {
+        for (var i = 0; i < 500 && !call.IsCompleted; i++)
+        {
+            dtm.GuiThreadCallback();
+            channel.Answer();
+            System.Threading.Thread.Sleep(10);
+        }
+    }
+
+    /// <summary>
+    /// The frame's HART channel: it takes the DTM's connect and transaction frames and answers them on the frame's
+    /// thread, as a frame's channel does after the call returned.
+    /// </summary>
+    private sealed class FrameChannel : IFdtCommunication
+    {
+        public static readonly Guid Reference = Guid.NewGuid();
+        private const string Hart = "<FDT xmlns=\"x-schema:FDTHARTCommunicationSchema.xml\" xmlns:fdt=\"" + DataTypes + "\">{0}</FDT>";
+        private readonly System.Collections.Generic.Queue<Action> _Answers = new System.Collections.Generic.Queue<Action>();
+        private IFdtCommunicationEvents _Callback;
+
+        public System.Collections.Generic.List<string> Frames { get; } = new System.Collections.Generic.List<string>();
+
+        public void Answer()
+        {
+            while (_Answers.Count > 0)
+            {
+                _Answers.Dequeue()();
+            }
+        }
+
+        public bool ConnectRequest(IFdtCommunicationEvents callBack, string invokeId, string protocolId, string fieldbusFrame)
+        {
+            _Callback = callBack;
+            Frames.Add(fieldbusFrame);
+            _Answers.Enqueue(() => _Callback.OnConnectResponse(invokeId, string.Format(Hart, "<ConnectResponse fdt:communicationReference=\"" + Reference + "\"/>")));
+            return true;
+        }
+
+        public bool TransactionRequest(string invokeId, string fieldbusFrame)
+        {
+            Frames.Add(fieldbusFrame);
+            _Answers.Enqueue(() => _Callback.OnTransactionResponse(invokeId, string.Format(Hart,
+                "<TransactionResponse fdt:communicationReference=\"" + Reference + "\" commandNumber=\"3\" responseCode=\"0\" deviceStatus=\"0\"><CommunicationData byteArray=\"0A0B\"/></TransactionResponse>")));
+            return true;
+        }
+
+        public bool DisconnectRequest(string invokeId, string fieldbusFrame) => throw new NotSupportedException();
+        public void Abort(string fieldbusFrame) { }
+        public string GetSupportedProtocols() => throw new NotSupportedException();
+        public bool SequenceBegin(string fieldbusFrame) => throw new NotSupportedException();
+        public bool SequenceStart(string fieldbusFrame) => throw new NotSupportedException();
+        public bool SequenceEnd(string fieldbusFrame) => throw new NotSupportedException();
     }
 
     /// <summary>Without the stand-in, DtmMain runs the product's FDT 2 DTM (011), which refuses without the licence key.</summary>
