@@ -21,7 +21,7 @@ namespace ZenbeFen.DtmAdapter.Tests;
 /// Components' DtmMain, which stays behind the licence check). It keeps what the adapter hands it and answers from
 /// fixed test data: HART as active protocol with polling address 3, two UI functions, one report type.
 /// </summary>
-internal sealed class Fdt2DtmStandIn : Fdt.Dtm.IDtm, INetworkData, IProcessData, IFunctions, IReporting, IInstanceData, IDeviceData
+internal sealed class Fdt2DtmStandIn : Fdt.Dtm.IDtm, INetworkData, IProcessData, IFunctions, IReporting, IInstanceData, IDeviceData, IOnlineOperation
 {
     public string InitializedWithRootPath { get; private set; }
     public string InitializedWithInitData { get; private set; }
@@ -55,7 +55,8 @@ internal sealed class Fdt2DtmStandIn : Fdt.Dtm.IDtm, INetworkData, IProcessData,
     public IDeviceData DeviceData => this;
     public INetworkData NetworkData => this;
     public IProcessData ProcessData => this;
-    public IOnlineOperation OnlineOperations => null;
+    public IOnlineOperation OnlineOperations => this;
+    public int Uploads { get; private set; }
     public IDtmUiMessaging DtmUiMessaging => null;
     public ModificationInDtm ModifiedInDtm => ModificationInDtm.AllDataLoaded;
     public ModificationInDevice ModifiedInDevice => ModificationInDevice.NoModificationInDevice;
@@ -87,6 +88,17 @@ internal sealed class Fdt2DtmStandIn : Fdt.Dtm.IDtm, INetworkData, IProcessData,
     public ICommunicationChannel Channel { get; private set; }
 
     public void EnableCommunication(ICommunicationChannel parentCommunicationChannel, ConnectMode connectMode) => Channel = parentCommunicationChannel;
+
+    public IAsyncResult BeginReadDataFromDevice(ProgressCallback progress, AsyncCallback callback, object asyncState) => Done(callback, asyncState);
+    public void EndReadDataFromDevice(IAsyncResult asyncResult) => Uploads++;
+    public SupportedTransfer SupportedTransfers => throw new NotSupportedException();
+    public event DeviceStatusChangedEventHandler DeviceStatusChanged { add { } remove { } }
+    public void CancelReadDataFromDevice(IAsyncResult asyncResult) => throw new NotSupportedException();
+    public IAsyncResult BeginWriteDataToDevice(ProgressCallback progress, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
+    public void EndWriteDataToDevice(IAsyncResult asyncResult) => throw new NotSupportedException();
+    public void CancelWriteDataToDevice(IAsyncResult asyncResult) => throw new NotSupportedException();
+    public IAsyncResult BeginReadDeviceStatus(ProgressCallback progress, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
+    public DeviceStatus EndReadDeviceStatus(IAsyncResult asyncResult) => throw new NotSupportedException();
 
     public IAsyncResult BeginGetProcessData(Guid protocolId, AsyncCallback callback, object asyncState) => Done(callback, asyncState);
 

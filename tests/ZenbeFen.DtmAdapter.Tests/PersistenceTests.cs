@@ -121,7 +121,7 @@ public sealed class PersistenceTests : IDisposable
         /// <summary>The function calls whose control the DTM asked the frame to open.</summary>
         public List<string> OpenedControls { get; } = new List<string>();
 
-        /// <summary>The invoked functions the DTM reported finished, with their outcome.</summary>
+        /// <summary>The invoked functions and uploads the DTM reported finished, with their outcome.</summary>
         public List<(string InvokeId, bool Success)> FinishedFunctions { get; } = new List<(string, bool)>();
 
         public bool OpenActiveXControlRequest(string systemTag, string functionCall)
@@ -140,7 +140,7 @@ public sealed class PersistenceTests : IDisposable
         public void OnParameterChanged(string systemTag, string parameter) { }
         public void OnErrorMessage(string systemTag, string errorMessage) => ErrorMessages.Add(errorMessage);
         public void OnProgress(string systemTag, string title, short percent, bool show) { }
-        public void OnUploadFinished(string invokeId, bool success) { }
+        public void OnUploadFinished(string invokeId, bool success) => FinishedFunctions.Add((invokeId, success));
         public void OnDownloadFinished(string invokeId, bool success) { }
         public void OnApplicationClosed(string invokeId) { }
         public void OnFunctionChanged(string systemTag) => FunctionsChanged.Set();

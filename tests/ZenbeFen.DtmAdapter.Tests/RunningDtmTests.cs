@@ -21,7 +21,7 @@ namespace ZenbeFen.DtmAdapter.Tests;
 /// The jobs of a running FDT 1.2 DTM: Config starts the FDT 2 DTM (Init, InitData, configuration, Run, the active
 /// protocol) and tells the frame its functions; then GetFunctions, InvokeFunctionRequest, GetParameters, SetParameters,
 /// SetLanguage (which restarts the FDT 2 DTM in the new language), SetCommunication with the FDT 2 DTM's connect and
-/// transaction through the frame's channel, and PrepareToRelease; with the product's FDT 2 DTM,
+/// transaction through the frame's channel, UploadRequest, and PrepareToRelease; with the product's FDT 2 DTM,
 /// Config is refused without the licence key and the frame is told. GetDeviceIdentificationInformation of a started
 /// DTM describes the device type on its protocol.
 /// Behind the licence check: the DTM object gets its container through its test hooks, with the stand-in catalog of
@@ -192,6 +192,23 @@ public sealed class RunningDtmTests : IDisposable
         Assert.Contains("commandNumber=\"3\"", channel.Frames[1]);
         Assert.Equal("req-1", answer.Id);
         Assert.Equal(new byte[] { 0x0A, 0x0B }, answer.CommunicationData);
+    }
+
+    [Fact]
+    public void UploadRequestReadsTheDeviceThroughTheFdt2DtmAndTellsTheFrame()
+    {
+        var dtm = ConfiguredDtm();
+        Assert.True(((Jigfdt.Fdt100.IDtm)dtm).SetCommunication(new FrameChannel()));
+
+        Assert.True(((IDtmOnlineParameter)dtm).UploadRequest("up-1", ""));
+        for (var i = 0; i < 300 && _Frame.FinishedFunctions.Count == 0; i++)
+        {
+            dtm.GuiThreadCallback();
+            System.Threading.Thread.Sleep(10);
+        }
+
+        Assert.Equal(("up-1", true), Assert.Single(_Frame.FinishedFunctions));
+        Assert.Equal(1, _Fdt2Dtm.Uploads);
     }
 
     /// <summary>Runs the DTM's calls queued for the frame's GUI thread and the channel's answers until the call ends.</summary>
