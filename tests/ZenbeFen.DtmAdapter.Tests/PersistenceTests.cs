@@ -86,8 +86,8 @@ public sealed class PersistenceTests : IDisposable
     private static string DeviceTypeDocument(Guid deviceType) =>
         "<FDT xmlns=\"x-schema:DTMDeviceTypeSchema.xml\" xmlns:fdt=\"x-schema:FDTDataTypesSchema.xml\"><fdt:DtmDeviceType fdt:id=\"" + deviceType + "\"/></FDT>";
 
-    /// <summary>The DTM type's catalog: one device type.</summary>
-    internal sealed class DeviceTypes : IDtmConfiguration
+    /// <summary>The DTM type's catalog: one device type, without icons or bitmaps.</summary>
+    internal sealed class DeviceTypes : IDtmConfiguration, IDtmResources
     {
         private readonly DeviceTypeConfiguration _Type;
 
@@ -101,28 +101,55 @@ public sealed class PersistenceTests : IDisposable
         public void Initialize(string dtmRootPath, IDtmCustomSettings customSettings, IDtmLogger logger) { }
         public IEnumerable<TypeConfiguration> GetDeviceTypes(ProgressCallback progressCallback) => new TypeConfiguration[] { _Type };
         public TypeConfiguration GetDeviceType(Guid identifier) => identifier == _Type.Identity.Id ? _Type : null;
+        public IEnumerable<FdtBitmapInfo> GetFdtBitmaps(Guid deviceTypeId) => new FdtBitmapInfo[0];
+        public IEnumerable<FdtIconInfo> GetFdtIcons(Guid deviceTypeId) => new FdtIconInfo[0];
+        public System.Drawing.Icon GetIcon(string iconId) => null;
+        public System.Drawing.Bitmap GetBitmap(string bitmapId) => null;
     }
 
-    internal sealed class Frame : IFdtContainer, IDtmEvents
+    internal sealed class Frame : IFdtContainer, IDtmEvents, IFdtActiveX
     {
+        /// <summary>Set when the DTM tells the frame that its functions changed.</summary>
+        public System.Threading.ManualResetEventSlim FunctionsChanged { get; } = new System.Threading.ManualResetEventSlim();
+
+        /// <summary>The error messages the DTM sent the frame.</summary>
+        public List<string> ErrorMessages { get; } = new List<string>();
+
+        /// <summary>The system tags the DTM reported prepared to release.</summary>
+        public List<string> PreparedToRelease { get; } = new List<string>();
+
+        /// <summary>The function calls whose control the DTM asked the frame to open.</summary>
+        public List<string> OpenedControls { get; } = new List<string>();
+
+        /// <summary>The invoked functions and uploads the DTM reported finished, with their outcome.</summary>
+        public List<(string InvokeId, bool Success)> FinishedFunctions { get; } = new List<(string, bool)>();
+
+        public bool OpenActiveXControlRequest(string systemTag, string functionCall)
+        {
+            OpenedControls.Add(functionCall);
+            return true;
+        }
+
+        public bool CloseActiveXControlRequest(string invokeId) => true;
+
         public bool SaveRequest(string systemTag) => true;
         public bool LockDataSet(string systemTag) => true;
         public bool UnlockDataSet(string systemTag) => true;
         public string GetXmlSchemaPath() => AppDomain.CurrentDomain.BaseDirectory;
-        public void OnPreparedToRelease(string systemTag) { }
+        public void OnPreparedToRelease(string systemTag) => PreparedToRelease.Add(systemTag);
         public void OnParameterChanged(string systemTag, string parameter) { }
-        public void OnErrorMessage(string systemTag, string errorMessage) { }
+        public void OnErrorMessage(string systemTag, string errorMessage) => ErrorMessages.Add(errorMessage);
         public void OnProgress(string systemTag, string title, short percent, bool show) { }
-        public void OnUploadFinished(string invokeId, bool success) { }
+        public void OnUploadFinished(string invokeId, bool success) => FinishedFunctions.Add((invokeId, success));
         public void OnDownloadFinished(string invokeId, bool success) { }
         public void OnApplicationClosed(string invokeId) { }
-        public void OnFunctionChanged(string systemTag) { }
+        public void OnFunctionChanged(string systemTag) => FunctionsChanged.Set();
         public void OnChannelFunctionChanged(string systemTag, string channelPath) { }
         public void OnPrint(string systemTag, string functionCall) { }
         public void OnNavigation(string systemTag) { }
         public void OnOnlineStateChanged(string systemTag, bool onlineState) { }
         public void OnPreparedToReleaseCommunication(string systemTag) { }
-        public void OnInvokedFunctionFinished(string invokeId, bool success) { }
+        public void OnInvokedFunctionFinished(string invokeId, bool success) => FinishedFunctions.Add((invokeId, success));
         public void OnScanResponse(string invokeId, string response) { }
     }
 }

@@ -1,0 +1,324 @@
+using System;
+using System.Xml;
+using Fdt;
+using Fdt.Communication;
+using Fdt.Communication.Hart;
+using Fdt.Datatypes.Hart;
+using Fdt.Dtm;
+using Fdt.Dtm.CommonComponent.Contract;
+using Fdt.Dtm.CommonComponent.Contract.Configuration;
+using Fdt.Dtm.Network;
+using Fdt.Dtm.Network.Hart;
+using Fdt.Hart;
+using Jigfdt.Fdt100;
+using LightInject;
+using Xunit;
+using ZenbeFen.FdiDtm.Common;
+
+namespace ZenbeFen.DtmAdapter.Tests;
+
+/// <summary>
+/// The jobs of a running FDT 1.2 DTM: Config starts the FDT 2 DTM (Init, InitData, configuration, Run, the active
+/// protocol) and tells the frame its functions; then GetFunctions, InvokeFunctionRequest, GetParameters, SetParameters,
+/// SetLanguage (which restarts the FDT 2 DTM in the new language), SetCommunication with the FDT 2 DTM's connect and
+/// transaction through the frame's channel, UploadRequest, and PrepareToRelease; with the product's FDT 2 DTM,
+/// Config is refused without the licence key and the frame is told. GetDeviceIdentificationInformation of a started
+/// DTM describes the device type on its protocol.
+/// Behind the licence check: the DTM object gets its container through its test hooks, with the stand-in catalog of
+/// <see cref="PersistenceTests"/> and the stand-in FDT 2 DTM (<see cref="Fdt2DtmStandIn"/>) in place of 011's DTM in
+/// DtmMain. The test thread is the frame's GUI thread and does what 017's message window does for it: it runs the
+/// DTM's calls queued for that thread (<see cref="DtmMainAdapter.GuiThreadCallback"/>).
+/// </summary>
+[Collection("DtmAdapterTestEnvironment")]
+public sealed class RunningDtmTests : IDisposable
+{
+    private const string PlanningEngineer = "<FDT><FDTUserInformation userName=\"tester\" userLevel=\"planningEngineer\" projectName=\"plant\"/></FDT>";
+    private const string DataTypes = "x-schema:FDTDataTypesSchema.xml";
+    private static readonly EddGuid DeviceType = new EddGuid(0x26, 0x1234, 1, EddGuidType.TechnologySpecific, CommunicationProtocol.HART, 1, 1);
+
+    private readonly CatalogFolder _Folder = new CatalogFolder();
+    private readonly Fdt2DtmStandIn _Fdt2Dtm = new Fdt2DtmStandIn();
+    private readonly PersistenceTests.Frame _Frame = new PersistenceTests.Frame();
+    private IServiceContainer _Container;
+
+    private static string DeviceTypeDocument =>
+        "<FDT xmlns=\"x-schema:DTMDeviceTypeSchema.xml\" xmlns:fdt=\"" + DataTypes + "\"><fdt:DtmDeviceType fdt:id=\"" + (Guid)DeviceType + "\"/></FDT>";
+    private readonly DeviceTypeConfiguration _Configuration;
+
+    public RunningDtmTests()
+    {
+        var configuration = _Configuration = new DeviceTypeConfiguration(DeviceTypeCategory.Device, new IdentityInfo((Guid)DeviceType, "Transmitter", "Vendor", "1.0"),
+            new DatasetFormatId(Guid.NewGuid()), HartBasicInfo.CreateBusCategory(BusCategory.CategoryType.Device), CommunicationCapability.Online, new DeviceClassification("SENSOR"));
+        configuration.AddDeviceIdentInfo(configuration.BusCategories[0], new DeviceIdentInfo<HartDeviceIdentInfo>(DeviceSupportLevel.SpecificSupport,
+            new HartDeviceIdentInfo(HartBasicInfo.ProtocolId, new DeviceIdentValue<int?>(0x26), new DeviceIdentValue<int?>(0x1234), null, null, null, null, null, null, null)));
+        DtmAdapterTestEnvironment.GetIoC = id =>
+        {
+            _Container = DtmAdapterServiceContainer.CreateNew();
+            _Container.RegisterInstance<IDtmConfiguration>(new PersistenceTests.DeviceTypes(configuration));
+            _Container.Register<Fdt.Dtm.IDtm>(factory => _Fdt2Dtm);
+            return _Container;
+        };
+    }
+
+    public void Dispose()
+    {
+        DtmAdapterTestEnvironment.Cleanup();
+        _Folder.Dispose();
+    }
+
+    [Fact]
+    public void ConfigStartsTheFdt2DtmAndGetFunctionsListsItsFunctions()
+    {
+        var dtm = ConfiguredDtm();
+
+        Assert.Equal(_Folder.Path, _Fdt2Dtm.InitializedWithRootPath);
+        Assert.Equal((Guid)DeviceType, _Fdt2Dtm.InitializedDeviceType);
+        Assert.True(_Fdt2Dtm.Configured && _Fdt2Dtm.Running);
+        Assert.Equal(HartBasicInfo.ProtocolId, _Fdt2Dtm.ActiveProtocols[0].ProtocolId);
+        Assert.Equal("Transmitter", _Fdt2Dtm.DtmSystemGuiLabel);
+        var functions = Load(((Jigfdt.Fdt100.IDtm)dtm).GetFunctions("<FDT operationPhase=\"engineering\"/>"));
+        Assert.Equal("1", functions.SelectSingleNode("//*[local-name()='StandardFunction']/@functionId")?.Value);
+        Assert.Equal("2", functions.SelectSingleNode("//*[local-name()='Function']/@functionId")?.Value);
+    }
+
+    [Fact]
+    public void GetParametersOfTheRunningDtmGivesTagAddressAndDeviceType()
+    {
+        var dtm = ConfiguredDtm();
+
+        var parameters = Load(((IDtmParameter)dtm).GetParameters(""));
+
+        Assert.Equal("Transmitter", parameters.SelectSingleNode("//*[local-name()='DtmDevice']/@*[local-name()='tag']")?.Value);
+        Assert.Equal("3", parameters.SelectSingleNode("//*[local-name()='SlaveAddress']/@slaveAddress")?.Value);
+        Assert.Contains(((Guid)DeviceType).ToString(), parameters.OuterXml, StringComparison.OrdinalIgnoreCase);
+    }
+
+    [Fact]
+    public void SetParametersGivesTheFramesAddressToTheFdt2Dtm()
+    {
+        var dtm = ConfiguredDtm();
+
+        Assert.True(((IDtmParameter)dtm).SetParameters("", "<?xml version=\"1.0\"?><FDT xmlns=\"x-schema:DTMParameterSchema.xml\" xmlns:fdt=\"" + DataTypes + "\">" +
+            "<DtmDevice fdt:tag=\"TT101\"><BusInformation><SlaveAddress slaveAddress=\"7\"/></BusInformation></DtmDevice></FDT>"));
+
+        var address = ((DeviceAddress<HartDeviceAddress>)_Fdt2Dtm.Address.DeviceAddresses[0]).ProtocolSpecificDeviceAddress;
+        Assert.Equal(7, address.ShortAddress);
+    }
+
+    [Fact]
+    public void InvokeFunctionRequestAsksTheFrameToOpenTheFunctionsControl()
+    {
+        var dtm = ConfiguredDtm();
+        const string Call = "<FDT xmlns=\"x-schema:DTMFunctionCallSchema.xml\" xmlns:func=\"x-schema:DTMFunctionsSchema.xml\"><FDTFunctionCall func:functionId=\"{0}\"/></FDT>";
+
+        Assert.False(((Jigfdt.Fdt100.IDtm)dtm).InvokeFunctionRequest("inv-9", string.Format(Call, 9)));
+        Assert.True(((Jigfdt.Fdt100.IDtm)dtm).InvokeFunctionRequest("inv-1", string.Format(Call, 1)));
+        for (var i = 0; i < 300 && _Frame.FinishedFunctions.Count == 0; i++)
+        {
+            dtm.GuiThreadCallback();
+            System.Threading.Thread.Sleep(10);
+        }
+
+        Assert.Equal(("inv-1", true), Assert.Single(_Frame.FinishedFunctions));
+        Assert.Contains("functionId=\"1\"", Assert.Single(_Frame.OpenedControls));
+    }
+
+    [Fact]
+    public void SetLanguageRestartsTheFdt2DtmInTheFramesLanguage()
+    {
+        var dtm = ConfiguredDtm();
+        Assert.DoesNotContain("en-US", _Fdt2Dtm.InitializedWithInitData);
+
+        Assert.True(((Jigfdt.Fdt100.IDtm)dtm).SetLanguage(1033));
+
+        Assert.Equal(1, _Fdt2Dtm.Releases);
+        Assert.Contains("\"dtmLanguage\":\"en-US\"", _Fdt2Dtm.InitializedWithInitData);
+        Assert.True(_Fdt2Dtm.Configured);
+    }
+
+    [Fact]
+    public void PrepareToReleaseReleasesTheFdt2DtmAndTellsTheFrame()
+    {
+        var dtm = ConfiguredDtm();
+
+        Assert.True(((Jigfdt.Fdt100.IDtm)dtm).PrepareToRelease());
+        for (var i = 0; i < 300 && _Frame.PreparedToRelease.Count == 0; i++)
+        {
+            dtm.GuiThreadCallback();
+            System.Threading.Thread.Sleep(10);
+        }
+
+        Assert.Equal("TT101", Assert.Single(_Frame.PreparedToRelease));
+        Assert.Equal(1, _Fdt2Dtm.Releases);
+        Assert.False(_Fdt2Dtm.Running);
+    }
+
+    [Fact]
+    public void GetDeviceIdentificationInformationDescribesTheDeviceTypeOnItsProtocol()
+    {
+        var dtm = new DtmMainAdapter();
+        var environment = _Container.GetInstance<IDtmAdapterEnvironment>();
+        environment.DtmRootPath = _Folder.Path;
+        environment.DtmDataPath = _Folder.Path;
+        Assert.True(dtm.EnvironmentFdtFrame("TT101", _Frame));
+
+        var xml = ((IDtmInformation2)dtm).GetDeviceIdentificationInformation(DeviceTypeDocument, HartBasicInfo.ProtocolId.ToString("B"));
+
+        var identification = Load(xml);
+        Assert.Equal("x-schema:FDTHARTDeviceTypeIdentSchema.xml", identification.DocumentElement.NamespaceURI);
+        Assert.Equal("38", identification.SelectSingleNode("//*[local-name()='IdManufacturer']/@*[local-name()='manufacturerIdentificationCode']")?.Value);
+        Assert.Equal("4660", identification.SelectSingleNode("//*[local-name()='IdTypeID']/@*[local-name()='deviceTypeID']")?.Value);
+    }
+
+    [Fact]
+    public void ConnectAndTransactionOfTheFdt2DtmGoThroughTheFramesChannel()
+    {
+        var dtm = ConfiguredDtm();
+        var channel = new FrameChannel();
+        Assert.True(((Jigfdt.Fdt100.IDtm)dtm).SetCommunication(channel));
+        var communication = _Fdt2Dtm.Channel.Communication;
+
+        var connecting = communication.BeginConnect(new HartConnectRequest(HartBasicInfo.ProtocolId, Guid.NewGuid(), new HartDeviceAddress(3, "TT", "TT101")), null, null, null, null);
+        ServeGuiThreadUntil(dtm, channel, connecting);
+        var connected = communication.EndConnect(connecting);
+
+        var request = new HartTransactionRequest(3) { Id = "req-1", CommunicationData = new byte[] { 0x01 } };
+        var exchanging = communication.BeginCommunicationRequest(new FdtList<TransactionRequest>(request), connected.CommunicationReference, null, null, null);
+        ServeGuiThreadUntil(dtm, channel, exchanging);
+        var answer = Assert.IsType<HartTransactionResponse>(Assert.Single(communication.EndCommunicationRequest(exchanging)));
+
+        Assert.Equal(FrameChannel.Reference, connected.CommunicationReference);
+        Assert.Contains("slaveAddress=\"3\"", channel.Frames[0]);
+        Assert.Contains("commandNumber=\"3\"", channel.Frames[1]);
+        Assert.Equal("req-1", answer.Id);
+        Assert.Equal(new byte[] { 0x0A, 0x0B }, answer.CommunicationData);
+    }
+
+    [Fact]
+    public void UploadRequestReadsTheDeviceThroughTheFdt2DtmAndTellsTheFrame()
+    {
+        var dtm = ConfiguredDtm();
+        Assert.True(((Jigfdt.Fdt100.IDtm)dtm).SetCommunication(new FrameChannel()));
+
+        Assert.True(((IDtmOnlineParameter)dtm).UploadRequest("up-1", ""));
+        for (var i = 0; i < 300 && _Frame.FinishedFunctions.Count == 0; i++)
+        {
+            dtm.GuiThreadCallback();
+            System.Threading.Thread.Sleep(10);
+        }
+
+        Assert.Equal(("up-1", true), Assert.Single(_Frame.FinishedFunctions));
+        Assert.Equal(1, _Fdt2Dtm.Uploads);
+    }
+
+    /// <summary>Runs the DTM's calls queued for the frame's GUI thread and the channel's answers until the call ends.</summary>
+    private static void ServeGuiThreadUntil(DtmMainAdapter dtm, FrameChannel channel, IAsyncResult call)
+    {
+        for (var i = 0; i < 500 && !call.IsCompleted; i++)
+        {
+            dtm.GuiThreadCallback();
+            channel.Answer();
+            System.Threading.Thread.Sleep(10);
+        }
+    }
+
+    /// <summary>
+    /// The frame's HART channel: it takes the DTM's connect and transaction frames and answers them on the frame's
+    /// thread, as a frame's channel does after the call returned.
+    /// </summary>
+    private sealed class FrameChannel : IFdtCommunication
+    {
+        public static readonly Guid Reference = Guid.NewGuid();
+        private const string Hart = "<FDT xmlns=\"x-schema:FDTHARTCommunicationSchema.xml\" xmlns:fdt=\"" + DataTypes + "\">{0}</FDT>";
+        private readonly System.Collections.Generic.Queue<Action> _Answers = new System.Collections.Generic.Queue<Action>();
+        private IFdtCommunicationEvents _Callback;
+
+        public System.Collections.Generic.List<string> Frames { get; } = new System.Collections.Generic.List<string>();
+
+        public void Answer()
+        {
+            while (_Answers.Count > 0)
+            {
+                _Answers.Dequeue()();
+            }
+        }
+
+        public bool ConnectRequest(IFdtCommunicationEvents callBack, string invokeId, string protocolId, string fieldbusFrame)
+        {
+            _Callback = callBack;
+            Frames.Add(fieldbusFrame);
+            _Answers.Enqueue(() => _Callback.OnConnectResponse(invokeId, string.Format(Hart, "<ConnectResponse fdt:communicationReference=\"" + Reference + "\"/>")));
+            return true;
+        }
+
+        public bool TransactionRequest(string invokeId, string fieldbusFrame)
+        {
+            Frames.Add(fieldbusFrame);
+            _Answers.Enqueue(() => _Callback.OnTransactionResponse(invokeId, string.Format(Hart,
+                "<TransactionResponse fdt:communicationReference=\"" + Reference + "\" commandNumber=\"3\" responseCode=\"0\" deviceStatus=\"0\"><CommunicationData byteArray=\"0A0B\"/></TransactionResponse>")));
+            return true;
+        }
+
+        public bool DisconnectRequest(string invokeId, string fieldbusFrame) => throw new NotSupportedException();
+        public void Abort(string fieldbusFrame) { }
+        public string GetSupportedProtocols() => throw new NotSupportedException();
+        public bool SequenceBegin(string fieldbusFrame) => throw new NotSupportedException();
+        public bool SequenceStart(string fieldbusFrame) => throw new NotSupportedException();
+        public bool SequenceEnd(string fieldbusFrame) => throw new NotSupportedException();
+    }
+
+    /// <summary>Without the stand-in, DtmMain runs the product's FDT 2 DTM (011), which refuses without the licence key.</summary>
+    [Fact]
+    public void ConfigWithTheProductsDtmIsRefusedWithoutTheLicenceKeyAndTheFrameIsTold()
+    {
+        DtmAdapterTestEnvironment.GetIoC = id =>
+        {
+            _Container = DtmAdapterServiceContainer.CreateNew();
+            _Container.RegisterInstance<IDtmConfiguration>(new PersistenceTests.DeviceTypes(_Configuration));
+            return _Container;
+        };
+        var dtm = new DtmMainAdapter();
+        var environment = _Container.GetInstance<IDtmAdapterEnvironment>();
+        environment.DtmRootPath = System.IO.Path.Combine(_Folder.Path, "FDT", "DTMs", "Product");
+        environment.DtmDataPath = _Folder.Path;
+        Assert.True(dtm.EnvironmentFdtFrame("TT101", _Frame));
+        Assert.True(((Jigfdt.Fdt100.IDtm)dtm).InitNew(DeviceTypeDocument));
+
+        Assert.False(((Jigfdt.Fdt100.IDtm)dtm).Config(PlanningEngineer));
+        for (var i = 0; i < 300 && _Frame.ErrorMessages.Count == 0; i++)
+        {
+            dtm.GuiThreadCallback();
+            System.Threading.Thread.Sleep(10);
+        }
+
+        // 011's DTM type reads the product settings, whose licence key stays missing.
+        Assert.Contains(_Frame.ErrorMessages, message => message.Contains("DtmLicenseReaderBase"));
+    }
+
+    /// <summary>A new instance of the device type after Config, once the frame has heard of its functions.</summary>
+    private DtmMainAdapter ConfiguredDtm()
+    {
+        var dtm = new DtmMainAdapter();
+        var environment = _Container.GetInstance<IDtmAdapterEnvironment>();
+        environment.DtmRootPath = _Folder.Path;
+        environment.DtmDataPath = _Folder.Path;
+        Assert.True(dtm.EnvironmentFdtFrame("TT101", _Frame));
+        Assert.True(((Jigfdt.Fdt100.IDtm)dtm).InitNew(DeviceTypeDocument));
+        Assert.True(((Jigfdt.Fdt100.IDtm)dtm).Config(PlanningEngineer));
+        for (var i = 0; i < 500 && !_Frame.FunctionsChanged.Wait(10); i++)
+        {
+            dtm.GuiThreadCallback();
+        }
+
+        Assert.True(_Frame.FunctionsChanged.IsSet);
+        return dtm;
+    }
+
+    private static XmlDocument Load(string xml)
+    {
+        Assert.NotNull(xml);
+        var document = new XmlDocument();
+        document.LoadXml(xml);
+        return document;
+    }
+}
