@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows;
 using System.Windows.Controls;
 using Fdi.Ui.ViewModel;
 
@@ -7,23 +8,54 @@ namespace Fdi.Ui.View.LayoutViews
 {
     /// <summary>
     /// Brings the child items of the root menu tree (the tree view and its items) from the prior layout update to the
-    /// menu's current layout: reused items keep their views, new items get a view from the view
-    /// model, items no longer in the menu are removed and their view models released.
+    /// menu's current layout.
     /// </summary>
-    internal sealed class RootMenuUpdateHandler : LayoutUpdateHandlerBase
+    internal sealed class RootMenuUpdateHandler : MenuUpdateHandler
     {
+        public RootMenuUpdateHandler(ItemsControl itemsControl, IRootMenuViewModel viewModel, IEnumerable<RenderedItem> itemsRenderedInPriorLayoutUpdates)
+            : base(itemsControl, viewModel, viewModel.CreateChildViewModelAndView, viewModel.RemoveChildViewModel, itemsRenderedInPriorLayoutUpdates)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Brings the child items of a menu shown in a layout (the menu bar and its items) from the prior layout update to
+    /// the menu's current layout.
+    /// </summary>
+    internal sealed class InLayoutMenuUpdateHandler : MenuUpdateHandler
+    {
+        public InLayoutMenuUpdateHandler(ItemsControl itemsControl, IInLayoutMenuViewModel viewModel, IEnumerable<RenderedItem> itemsRenderedInPriorLayoutUpdates)
+            : base(itemsControl, viewModel, viewModel.CreateChildViewModelAndView, viewModel.RemoveChildViewModel, itemsRenderedInPriorLayoutUpdates)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Brings the child items of a menu from the prior layout update to the menu's current layout: reused items keep
+    /// their views, new items get a view from the view model, items no longer in the menu are removed and their view
+    /// models released.
+    /// </summary>
+    internal abstract class MenuUpdateHandler : LayoutUpdateHandlerBase
+    {
+        internal delegate void CreateChild(object newLayoutItem, out IMenuItemViewModel viewModel, out UIElement view);
+
         private readonly ItemsControl _itemsControl;
-        private readonly IRootMenuViewModel _viewModel;
+        private readonly ILayoutViewModelBase _viewModel;
+        private readonly CreateChild _createChildViewModelAndView;
+        private readonly System.Action<IMenuItemViewModel> _removeChildViewModel;
         private readonly IEnumerable<RenderedItem> _itemsRenderedInPriorLayoutUpdates;
 
         private List<LayoutItemToRender> _layoutItemsToRender;
         private IEnumerator<LayoutItemToRender> _layoutItemsToRenderEnumerator;
         private IEnumerator<RenderedItem> _itemsRenderedInPriorLayoutUpdatesEnumerator;
 
-        public RootMenuUpdateHandler(ItemsControl itemsControl, IRootMenuViewModel viewModel, IEnumerable<RenderedItem> itemsRenderedInPriorLayoutUpdates)
+        protected MenuUpdateHandler(ItemsControl itemsControl, ILayoutViewModelBase viewModel, CreateChild createChildViewModelAndView,
+            System.Action<IMenuItemViewModel> removeChildViewModel, IEnumerable<RenderedItem> itemsRenderedInPriorLayoutUpdates)
         {
             _itemsControl = itemsControl;
             _viewModel = viewModel;
+            _createChildViewModelAndView = createChildViewModelAndView;
+            _removeChildViewModel = removeChildViewModel;
             _itemsRenderedInPriorLayoutUpdates = itemsRenderedInPriorLayoutUpdates;
         }
 
@@ -46,7 +78,7 @@ namespace Fdi.Ui.View.LayoutViews
                     continue;
                 }
 
-                _viewModel.CreateChildViewModelAndView(layoutUpdateItem.NewLayoutItem, out var viewModel, out var view);
+                _createChildViewModelAndView(layoutUpdateItem.NewLayoutItem, out var viewModel, out var view);
                 if (view != null)
                 {
                     _layoutItemsToRender.Add(new LayoutItemToRender(nodePath, null, null, viewModel, view));
@@ -91,7 +123,7 @@ namespace Fdi.Ui.View.LayoutViews
             _itemsControl.Items.Remove(currentRenderedItem.View);
             if (disposeViewModelAndView && currentRenderedItem.ViewModel is IMenuItemViewModel menuItemViewModel)
             {
-                _viewModel.RemoveChildViewModel(menuItemViewModel);
+                _removeChildViewModel(menuItemViewModel);
             }
         }
 
