@@ -62,7 +62,7 @@ namespace ZenbeFen.DtmAdapter.UserInterface
             // Only the offline flag is cleared here; IsOnline is left as it is, so the two flags
             // may both read false until UpdateOnlineState sets them as a pair.
             SetProperty(() => IsOffline, false);
-            SetProperty(() => DtmConnectionState, DtmConnectionState.Unknown);
+            SetProperty(() => DtmConnectionState, DtmConnectionState.Standby);
 
             var communicationProgressImageUri = "Dynamic_value.gif".ToResourceUri();
             SetProperty(() => CommunicationProgressImageUri, communicationProgressImageUri);
@@ -72,7 +72,7 @@ namespace ZenbeFen.DtmAdapter.UserInterface
             // The null has to be cast to the nullable enum so that T is inferred as
             // UiFunctionDataSource? and the value is accepted.
             SetProperty(() => UiFunctionDataSource, null as UiFunctionDataSource?);
-            SetProperty(() => DeviceHealth, Managers.FunctionManagement.DeviceHealth.Unknown);
+            SetProperty(() => DeviceHealth, Managers.FunctionManagement.DeviceHealth.Passive);
             // Reads the user level from Env, so the environment must already be set by the base
             // constructor before this runs.
             SetProperty(() => UserLevel, Env.UserInformation.UserLevel);
@@ -190,23 +190,22 @@ namespace ZenbeFen.DtmAdapter.UserInterface
         public void UpdateUiFunctionDataSource(FdiDtm.DatasetManagement.DatasetTransactionState datasetTransactionState)
         {
             // the UiFunctionDataSource can be only offline-offline, offline-online, online-offline and online-online
-            if (datasetTransactionState == FdiDtm.DatasetManagement.DatasetTransactionState.Read)
+            if (datasetTransactionState == FdiDtm.DatasetManagement.DatasetTransactionState.Started)
             {
-                // A read dataset combined with online state yields the two-way source; the same
-                // dataset offline yields device-to-editor only.
+                // A started transaction locks the source: the device when online, the dataset when offline.
                 SetProperty(() => UiFunctionDataSource,
                             IsOnline
-                                ? Managers.DatasetManagement.UiFunctionDataSource.DeviceToEditorAndEditorToDevice
-                                : Managers.DatasetManagement.UiFunctionDataSource.DeviceToEditor);
+                                ? Managers.DatasetManagement.UiFunctionDataSource.DeviceLocked
+                                : Managers.DatasetManagement.UiFunctionDataSource.DatasetLocked);
             }
             else
             {
-                // Any state other than Read gives editor-to-device when online and plain offline
-                // otherwise, which makes four possible outcomes.
+                // Otherwise the source is the device when online and the dataset when offline, which
+                // makes four possible outcomes.
                 SetProperty(() => UiFunctionDataSource,
                             IsOnline
-                                ? Managers.DatasetManagement.UiFunctionDataSource.EditorToDevice
-                                : Managers.DatasetManagement.UiFunctionDataSource.Offline);
+                                ? Managers.DatasetManagement.UiFunctionDataSource.Device
+                                : Managers.DatasetManagement.UiFunctionDataSource.Dataset);
             }
         }
 

@@ -216,7 +216,7 @@ namespace ZenbeFen.DtmAdapter.UserInterface
           {
             // The control is created on the DTM main thread, because it sets WPF content.
             Start($"IDtmActiveXControl.{nameof(Init)}-Exec-FDT2-{nameof(CreateControl)}", ExG.Gui.InitSequence, 
-              CreateControl, DtmOperationThreadType.DtmMainThread);
+              CreateControl, threadType: DtmOperationThreadType.DtmMainThread);
             Start($"IDtmActiveXControl.{nameof(Init)}-Exec-FDT2-{nameof(ControlLoaded)}", ExG.Gui.InitSequence, 
               ControlLoaded);
           }
@@ -323,7 +323,7 @@ namespace ZenbeFen.DtmAdapter.UserInterface
         EnableDelayClosingEditContext);
 
       var closeUi = StartManual<string>($"IDtmActiveXControl.{nameof(PrepareToRelease)}-Exec-FDT2-{nameof(GuiFunction.BeginClose)}", ExG.Gui.ReleaseSequence,
-        CloseUserInterface, DtmOperationThreadType.DtmMainThread);
+        CloseUserInterface, threadType: DtmOperationThreadType.DtmMainThread);
 
       StartManual($"IDtmActiveXControl.{nameof(PrepareToRelease)}-Delay-closing-EditContext-Off", ExG.Gui.ReleaseSequence,
         DisableDelayClosingEditContext);
@@ -665,17 +665,17 @@ namespace ZenbeFen.DtmAdapter.UserInterface
 
     public void UpdateStatusBar(Int32 dtmConnectionState, Int32 datasetState, Int32 deviceHealth)
     {
-      DtmConnectionState connectionState = DtmConnectionState.Offline;
+      DtmConnectionState connectionState = DtmConnectionState.Standby;
       // Casting an Int32 to an enum does not check range, so out-of-range values pass through; the
       // defaults only apply if the cast throws.
       try { connectionState = (DtmConnectionState)dtmConnectionState; } catch (Exception) { }
       GuiFunctionAdapterViewModel.UpdateConnectionState(connectionState);
 
-      DatasetState dataSetState = DatasetState.OPLock;
-      try { dataSetState = (DatasetState)datasetState; } catch (Exception) { }
+      Managers.DatasetManagement.DatasetState dataSetState = Managers.DatasetManagement.DatasetState.OPLock;
+      try { dataSetState = (Managers.DatasetManagement.DatasetState)datasetState; } catch (Exception) { }
       GuiFunctionAdapterViewModel.UpdateStateOfInstanceDataSet(dataSetState);
 
-      DeviceHealth devicehealth = DeviceHealth.Class5;
+      DeviceHealth devicehealth = DeviceHealth.Passive;
       try { devicehealth = (DeviceHealth)deviceHealth; } catch (Exception) { }
       GuiFunctionAdapterViewModel.UpdateDeviceHealth(devicehealth);
     }

@@ -79,13 +79,13 @@ namespace ZenbeFen.DtmAdapter.UserInterface.Converters
         }
 
         /// <summary>
-        /// The Passive state is shown as "Standby", not by its enum name.
+        /// Each state is shown by its localized name.
         /// </summary>
         private string LocalizeEnumValueDtmConnectionState(DtmConnectionState value, ILocalizer alize)
         {
             switch (value)
             {
-                case DtmConnectionState.Passive:
+                case DtmConnectionState.Standby:
                     return "Standby".Loc(alize);
                 case DtmConnectionState.Connecting:
                     return "Connecting".Loc(alize);
@@ -108,11 +108,11 @@ namespace ZenbeFen.DtmAdapter.UserInterface.Converters
         {
             switch (value)
             {
-                case UiFunctionDataSource.Database:
+                case UiFunctionDataSource.Dataset:
                     return "Dataset".Loc(alize);
                 case UiFunctionDataSource.Device:
                     return "Device".Loc(alize);
-                case UiFunctionDataSource.DatabaseLocked:
+                case UiFunctionDataSource.DatasetLocked:
                     return "Dataset Locked".Loc(alize);
                 case UiFunctionDataSource.DeviceLocked:
                     return "Device Locked".Loc(alize);
@@ -122,24 +122,24 @@ namespace ZenbeFen.DtmAdapter.UserInterface.Converters
         }
 
         /// <summary>
-        /// The captions differ from the member names, for example DeviceFailure is shown as
-        /// "Invalid" and DeviceUnderTest as "Function Check".
+        /// The captions are the member names in words, for example FunctionCheck is shown as
+        /// "Function Check".
         /// </summary>
         private string LocalizeEnumValueDeviceHealth(DeviceHealth value, ILocalizer alize)
         {
             switch (value)
             {
-                case DeviceHealth.DeviceOk:
+                case DeviceHealth.Ok:
                     return "Ok".Loc(alize);
-                case DeviceHealth.DeviceUnderTest:
+                case DeviceHealth.FunctionCheck:
                     return "Function Check".Loc(alize);
-                case DeviceHealth.DeviceOutOfSpecification:
+                case DeviceHealth.OutOfSpecification:
                     return "Out of Specification".Loc(alize);
-                case DeviceHealth.DeviceMaintenanceRequired:
+                case DeviceHealth.MaintenanceRequired:
                     return "Maintenance Required".Loc(alize);
-                case DeviceHealth.DeviceFailure:
+                case DeviceHealth.Invalid:
                     return "Invalid".Loc(alize);
-                case DeviceHealth.DiagnosticPassive:
+                case DeviceHealth.Passive:
                     return "Passive".Loc(alize);
                 // Unlike the icon lookup, which returns null for an unknown value, this throws for
                 // a health value without a case.

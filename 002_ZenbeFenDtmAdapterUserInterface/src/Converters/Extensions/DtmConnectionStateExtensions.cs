@@ -32,7 +32,7 @@ namespace ZenbeFen.DtmAdapter.UserInterface.Converters.Extensions
                     break;
                 case DtmConnectionState.Disconnected:
                 // Passive shares the disconnected icon even though its caption reads "Standby".
-                case DtmConnectionState.Passive:
+                case DtmConnectionState.Standby:
                     resourceName = "Disconnected.gif";
                     break;
                 case DtmConnectionState.Disturbed:

@@ -150,6 +150,14 @@ namespace Fdt.Dtm.CommonComponent.Contract.UserInterface.Messages
     [DataContract]
     public class GuiFunctionIdentificationRequestMessage : DtmRequestMessage
     {
+        public GuiFunctionIdentificationRequestMessage(int functionId, Guid invokeId)
+        {
+            FunctionId = functionId;
+            InvokeId = invokeId;
+        }
+
+        [DataMember] public int FunctionId { get; set; }
+        [DataMember] public Guid InvokeId { get; set; }
     }
 
     [DataContract]

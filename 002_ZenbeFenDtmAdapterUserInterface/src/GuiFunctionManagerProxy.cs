@@ -1,0 +1,48 @@
+using System;
+using System.AddIn.Contract;
+using System.AddIn.Pipeline;
+using ZenbeFen.InterpreterDtm.UserInterface.Interop;
+
+namespace ZenbeFen.DtmAdapter.UserInterface;
+
+/// <summary>
+/// Runs the <see cref="GuiFunctionManager"/> of one <see cref="GuiAdapter"/> in its own AppDomain and hands its view
+/// out as a System.AddIn contract.
+/// </summary>
+internal sealed class GuiFunctionManagerProxy : MarshalByRefObject
+{
+    public static GuiFunctionManagerProxy Create()
+    {
+        var domain = AppDomain.CreateDomain($"{nameof(GuiAdapter)}-{Guid.NewGuid()}", null, AppDomain.CurrentDomain.SetupInformation);
+        return (GuiFunctionManagerProxy)domain.CreateInstanceAndUnwrap(typeof(GuiFunctionManagerProxy).Assembly.FullName,
+            typeof(GuiFunctionManagerProxy).FullName);
+    }
+
+    readonly LightInject.IServiceContainer _IoC;
+    readonly GuiFunctionManager _Manager;
+
+    public GuiFunctionManagerProxy()
+    {
+        _IoC = GuiAdapterServiceContainer.CreateNew();
+        _Manager = _IoC.GetInstance<GuiFunctionManager>();
+        FunctionControl = FrameworkElementAdapters.ViewToContractAdapter(_IoC.GetInstance<GuiAdapterHost>().AdapterView);
+    }
+
+    public INativeHandleContract FunctionControl { get; }
+
+    public override object InitializeLifetimeService() => null;
+
+    public bool DtmActiveXControlInit(string invokeId, string functionCall, IGuiMessageConnector guiMessageConnector) =>
+        _Manager.DtmActiveXControlInit(invokeId, functionCall, guiMessageConnector);
+
+    public bool DtmActiveXControlPrepareToRelease() => _Manager.DtmActiveXControlPrepareToRelease();
+
+    public void FdiDtmUserControlRemove() => _Manager.FdiDtmUserControlRemove();
+
+    public void Release()
+    {
+        _Manager.Release();
+        _IoC.Dispose();
+        AppDomain.Unload(AppDomain.CurrentDomain);
+    }
+}
