@@ -71,7 +71,7 @@ namespace ZenbeFen.DtmAdapter.UserInterface
             // this container resolves the same frame objects.
             ioc.Register<Fdt.Frame.IFrame, FdtFrame>(new PerContainerLifetime());
             ioc.Register<Fdt.Frame.Ui.IFrameUi, FrameUi>(new PerContainerLifetime());
-            ioc.Register<Fdt.Frame.IAuditTrail, FdtAuditTrail>(new PerContainerLifetime());
+            ioc.Register<Fdt.Frame.IAuditTrail, FrameAuditTrailStub>(new PerContainerLifetime());
             ioc.Register<Fdt.Frame.ITrace, FrameTraceStub>(new PerContainerLifetime());
             ioc.Register<Fdt.Frame.ITopology, FrameTopologyStub>(new PerContainerLifetime());
 
