@@ -18,14 +18,14 @@ internal sealed class GuiFunctionManagerProxy : MarshalByRefObject
             typeof(GuiFunctionManagerProxy).FullName);
     }
 
-    readonly LightInject.IServiceContainer _IoC;
+    readonly IGuiAdapterEnvironment _Env;
     readonly GuiFunctionManager _Manager;
 
     public GuiFunctionManagerProxy()
     {
-        _IoC = GuiAdapterServiceContainer.CreateNew();
-        _Manager = _IoC.GetInstance<GuiFunctionManager>();
-        FunctionControl = FrameworkElementAdapters.ViewToContractAdapter(_IoC.GetInstance<GuiAdapterHost>().AdapterView);
+        _Env = GuiAdapterEnvironment.NewInstance(this);
+        _Manager = _Env.IoC.GetInstance<GuiFunctionManager>();
+        FunctionControl = FrameworkElementAdapters.ViewToContractAdapter(_Env.IoC.GetInstance<GuiAdapterHost>().AdapterView);
     }
 
     public INativeHandleContract FunctionControl { get; }
@@ -42,7 +42,7 @@ internal sealed class GuiFunctionManagerProxy : MarshalByRefObject
     public void Release()
     {
         _Manager.Release();
-        _IoC.Dispose();
+        _Env.Release();
         AppDomain.Unload(AppDomain.CurrentDomain);
     }
 }
