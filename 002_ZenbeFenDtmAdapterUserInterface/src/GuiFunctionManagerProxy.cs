@@ -1,6 +1,7 @@
 using System;
 using System.AddIn.Contract;
 using System.AddIn.Pipeline;
+using System.IO;
 using ZenbeFen.InterpreterDtm.UserInterface.Interop;
 
 namespace ZenbeFen.DtmAdapter.UserInterface;
@@ -13,7 +14,9 @@ internal sealed class GuiFunctionManagerProxy : MarshalByRefObject
 {
     public static GuiFunctionManagerProxy Create()
     {
-        var domain = AppDomain.CreateDomain($"{nameof(GuiAdapter)}-{Guid.NewGuid()}", null, AppDomain.CurrentDomain.SetupInformation);
+        // The frame process loads this assembly by its COM CodeBase, so the new domain looks for assemblies beside it.
+        var setup = new AppDomainSetup { ApplicationBase = Path.GetDirectoryName(typeof(GuiFunctionManagerProxy).Assembly.Location) };
+        var domain = AppDomain.CreateDomain($"{nameof(GuiAdapter)}-{Guid.NewGuid()}", null, setup);
         return (GuiFunctionManagerProxy)domain.CreateInstanceAndUnwrap(typeof(GuiFunctionManagerProxy).Assembly.FullName,
             typeof(GuiFunctionManagerProxy).FullName);
     }
