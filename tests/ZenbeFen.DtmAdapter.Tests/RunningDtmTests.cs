@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Xml;
 using Fdt;
 using Fdt.Communication;
@@ -18,7 +19,7 @@ using ZenbeFen.FdiDtm.Common;
 namespace ZenbeFen.DtmAdapter.Tests;
 
 /// <summary>
-/// The jobs of a running FDT 1.2 DTM: Config starts the FDT 2 DTM (Init, InitData, configuration, Run, the active
+/// The jobs of a running FDT 1.2 DTM: GetChannels lists the FDT 2 DTM's process data items as channels; Config starts the FDT 2 DTM (Init, InitData, configuration, Run, the active
 /// protocol) and tells the frame its functions; then GetFunctions, InvokeFunctionRequest, GetParameters, SetParameters,
 /// SetLanguage (which restarts the FDT 2 DTM in the new language), SetCommunication with the FDT 2 DTM's connect and
 /// transaction through the frame's channel, UploadRequest, and PrepareToRelease; with the product's FDT 2 DTM,
@@ -77,8 +78,29 @@ public sealed class RunningDtmTests : IDisposable
         Assert.Equal(HartBasicInfo.ProtocolId, _Fdt2Dtm.ActiveProtocols[0].ProtocolId);
         Assert.Equal("Transmitter", _Fdt2Dtm.DtmSystemGuiLabel);
         var functions = Load(((Jigfdt.Fdt100.IDtm)dtm).GetFunctions("<FDT operationPhase=\"engineering\"/>"));
-        Assert.Equal("1", functions.SelectSingleNode("//*[local-name()='StandardFunction']/@functionId")?.Value);
-        Assert.Equal("2", functions.SelectSingleNode("//*[local-name()='Function']/@functionId")?.Value);
+        var standard = (XmlElement)functions.SelectSingleNode("//*[local-name()='StandardFunction']");
+        var plain = (XmlElement)functions.SelectSingleNode("//*[local-name()='Function']");
+        Assert.Equal("1", standard.GetAttribute("functionId"));
+        Assert.Equal("fdtConfiguration", standard.SelectSingleNode("*[local-name()='ApplicationId']/@applicationId")?.Value);
+        Assert.Equal("1", standard.GetAttribute("printableStandardFunction"));
+        Assert.Equal("2", plain.GetAttribute("functionId"));
+        Assert.Equal("0", plain.GetAttribute("printable"));
+    }
+
+    [Fact]
+    public void GetChannelsListsTheProcessDataOfTheFdt2DtmAsChannels()
+    {
+        var dtm = new DtmMainAdapter();
+        var environment = _Container.GetInstance<IDtmAdapterEnvironment>();
+        environment.DtmRootPath = _Folder.Path;
+        environment.DtmDataPath = _Folder.Path;
+        Assert.True(dtm.EnvironmentFdtFrame("TT101", _Frame));
+        Assert.True(((Jigfdt.Fdt100.IDtm)dtm).InitNew(DeviceTypeDocument));
+
+        var channels = ((IDtmChannel)dtm).GetChannels();
+
+        var channel = Assert.Single(((System.Collections.IEnumerable)channels).Cast<System.Collections.DictionaryEntry>());
+        Assert.Equal("TT101/PV", ((IFdtChannel)channel.Value).GetChannelPath());
     }
 
     [Fact]
