@@ -20,8 +20,8 @@ using ZenbeFen.FdiDtm.ProtocolSupport;
 namespace ZenbeFen.DtmAdapter.Tests;
 
 /// <summary>
-/// The HART protocol provider turns the FDT 2 DTM's communication and parameters into the FDT 1.2 documents a frame's
-/// HART channel and the frame itself speak, and back (the adapter's connect/transaction and Get/SetParameters jobs).
+/// The HART protocol provider's rules under the adapter's transaction and Get/SetParameters jobs: the channel's error
+/// answers, the address forms and active protocol of the parameter document, and its missing slave address.
 /// </summary>
 public class HartProtocolProviderTests
 {
@@ -29,32 +29,11 @@ public class HartProtocolProviderTests
         new ProtocolProviderHart(categories.Length == 0 ? new[] { HartBasicInfo.CreateBusCategory(BusCategory.CategoryType.Device) } : categories, new NullLogger());
 
     [Fact]
-    public void ConnectAndTransactionGoOutAsFdt12FramesAndTheChannelsAnswersComeBack()
+    public void ChannelsCommunicationErrorComesBackAsErrorResponseAndAnUnknownAnswerFails()
     {
         var provider = Provider();
         var reference = Guid.NewGuid();
-
-        var connect = provider.BuildFdt1ConnectRequest(new HartConnectRequest(HartBasicInfo.ProtocolId, HartBasicInfo.ProtocolId, new HartDeviceAddress(3, "TT101", "long")));
-        var connectFrame = new XmlDocument();
-        connectFrame.LoadXml(connect);
-        Assert.Equal("3", connectFrame.SelectSingleNode("//*[local-name()='ShortAddress']/@slaveAddress")?.Value);
-
-        var connected = provider.ConvertToFdt2ConnectResponse(Frame($"<ConnectResponse fdt:communicationReference=\"{reference.ToString().ToUpperInvariant()}\"/>"));
-        Assert.Equal(reference, connected.CommunicationReference);
-
         var request = new HartTransactionRequest(3) { Id = "req-1", CommunicationData = new byte[] { 0x01, 0xAB } };
-        var transaction = provider.BuildFdt1TransactionRequest(new FdtList<TransactionRequest>(request), reference);
-        Assert.Contains(reference.ToString(), transaction);
-        Assert.Contains("commandNumber=\"3\"", transaction);
-        Assert.Contains("byteArray=\"01AB\"", transaction);
-
-        var answer = provider.ConvertToFdt2TransactionResponse(
-            Frame($"<TransactionResponse fdt:communicationReference=\"{reference}\" commandNumber=\"3\" responseCode=\"0\" deviceStatus=\"64\"><CommunicationData byteArray=\"0A0B0C\"/></TransactionResponse>"),
-            new FdtList<TransactionRequest>(request), reference).Single();
-        var hart = Assert.IsType<HartTransactionResponse>(answer);
-        Assert.Equal("req-1", hart.Id);
-        Assert.Equal(new byte[] { 0x0A, 0x0B, 0x0C }, hart.CommunicationData);
-        Assert.Equal(64, hart.Status.DeviceStatus);
 
         var failed = provider.ConvertToFdt2TransactionResponse(
             Frame("<CommunicationError errorCode=\"Timeout\" errorDescriptor=\"no answer\"/>"),
@@ -106,23 +85,6 @@ public class HartProtocolProviderTests
         Assert.Contains("SlaveAddress", errors);
         Assert.Empty(addresses);
         Assert.Equal(HartBasicInfo.ProtocolId, activeProtocol);
-    }
-
-    [Fact]
-    public void DeviceIdentificationDocumentNamesManufacturerDeviceTypeAndPatterns()
-    {
-        var ident = new DeviceIdentInfo<HartDeviceIdentInfo>(DeviceSupportLevel.SpecificSupport,
-            new HartDeviceIdentInfo(HartBasicInfo.ProtocolId, new DeviceIdentValue<int?>(26), new DeviceIdentValue<int?>(0x2A), null, null, null,
-                new DeviceIdentValue<int?>(new FdtList<RegularExpression>(new RegularExpression("[3-5]"))), null, null, null));
-
-        var xml = ((ZenbeFen.DtmAdapter.ProtocolSupport.IDtmAdapterCommunicationProtocolProvider)Provider()).BuildFdt1DeviceIdentificiationInformation(ident);
-
-        var document = new XmlDocument();
-        document.LoadXml(xml);
-        Assert.Equal("x-schema:FDTHARTDeviceTypeIdentSchema.xml", document.DocumentElement.NamespaceURI);
-        Assert.Equal("26", document.SelectSingleNode("//*[local-name()='IdManufacturer']/@*[local-name()='manufacturerIdentificationCode']")?.Value);
-        Assert.Equal("42", document.SelectSingleNode("//*[local-name()='IdTypeID']/@*[local-name()='deviceTypeID']")?.Value);
-        Assert.Equal("specificSupport", document.SelectSingleNode("//*[local-name()='DeviceIdentification']/@*[local-name()='idDTMSupportLevel']")?.Value);
     }
 
     private static string Frame(string body) =>

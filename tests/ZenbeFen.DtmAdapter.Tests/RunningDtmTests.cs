@@ -190,6 +190,7 @@ public sealed class RunningDtmTests : IDisposable
         Assert.Equal("x-schema:FDTHARTDeviceTypeIdentSchema.xml", identification.DocumentElement.NamespaceURI);
         Assert.Equal("38", identification.SelectSingleNode("//*[local-name()='IdManufacturer']/@*[local-name()='manufacturerIdentificationCode']")?.Value);
         Assert.Equal("4660", identification.SelectSingleNode("//*[local-name()='IdTypeID']/@*[local-name()='deviceTypeID']")?.Value);
+        Assert.Equal("specificSupport", identification.SelectSingleNode("//*[local-name()='DeviceIdentification']/@*[local-name()='idDTMSupportLevel']")?.Value);
     }
 
     [Fact]
@@ -212,8 +213,10 @@ public sealed class RunningDtmTests : IDisposable
         Assert.Equal(FrameChannel.Reference, connected.CommunicationReference);
         Assert.Contains("slaveAddress=\"3\"", channel.Frames[0]);
         Assert.Contains("commandNumber=\"3\"", channel.Frames[1]);
+        Assert.Contains("byteArray=\"01\"", channel.Frames[1]);
         Assert.Equal("req-1", answer.Id);
         Assert.Equal(new byte[] { 0x0A, 0x0B }, answer.CommunicationData);
+        Assert.Equal(64, answer.Status.DeviceStatus);
     }
 
     [Fact]
@@ -277,7 +280,7 @@ public sealed class RunningDtmTests : IDisposable
         {
             Frames.Add(fieldbusFrame);
             _Answers.Enqueue(() => _Callback.OnTransactionResponse(invokeId, string.Format(Hart,
-                "<TransactionResponse fdt:communicationReference=\"" + Reference + "\" commandNumber=\"3\" responseCode=\"0\" deviceStatus=\"0\"><CommunicationData byteArray=\"0A0B\"/></TransactionResponse>")));
+                "<TransactionResponse fdt:communicationReference=\"" + Reference + "\" commandNumber=\"3\" responseCode=\"0\" deviceStatus=\"64\"><CommunicationData byteArray=\"0A0B\"/></TransactionResponse>")));
             return true;
         }
 
