@@ -37,17 +37,8 @@ namespace ZenbeFen.DtmAdapter.FdtLayer
         /// FDT 1.2 frames open controls only side by side with the frame: a modal function is opened the same way, and
         /// the result tells that it was opened.
         /// </summary>
-        IAsyncResult IFrameUi.BeginOpenDtmUiModal(UiFunction function, AsyncCallback callback, object asyncState)
-        {
-            void ExecDelegate(ManualDtmOperation context) => OpenUiFunctionAsync(context, function);
-
-            return StartManual(
-                nameof(IFrameUi) + "." + nameof(IFrameUi.BeginOpenDtmUiModal),
-                ExG.Core.Exec,
-                ExecDelegate,
-                callback,
-                asyncState);
-        }
+        IAsyncResult IFrameUi.BeginOpenDtmUiModal(UiFunction function, AsyncCallback callback, object asyncState) =>
+            ((IFrameUi)this).BeginOpenDtmUi(function, callback, asyncState);
 
         FunctionResult IFrameUi.EndOpenDtmUiModal(IAsyncResult asyncResult)
         {
