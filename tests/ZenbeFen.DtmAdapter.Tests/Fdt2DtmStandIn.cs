@@ -19,7 +19,7 @@ namespace ZenbeFen.DtmAdapter.Tests;
 /// <summary>
 /// Test stand-in for the FDT 2 DTM that the adapter is the frame of (in the product: 011's DTM hosted by the Common
 /// Components' DtmMain, which stays behind the licence check). It keeps what the adapter hands it and answers from
-/// fixed test data: HART as active protocol with polling address 3, two UI functions, one report type.
+/// fixed test data: HART as active protocol with polling address 3, two UI functions, one report type and its report.
 /// </summary>
 internal sealed class Fdt2DtmStandIn : Fdt.Dtm.IDtm, INetworkData, IProcessData, IFunctions, IReporting, IInstanceData, IDeviceData, IOnlineOperation
 {
@@ -119,8 +119,18 @@ internal sealed class Fdt2DtmStandIn : Fdt.Dtm.IDtm, INetworkData, IProcessData,
     public IAsyncResult BeginStopCommunication(ProgressCallback progress, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
     public void EndStopCommunication(IAsyncResult asyncResult) => throw new NotSupportedException();
     public void SetIOSignalInfo(Guid protocolId, string id, string frameApplicationTag, bool isLocked) => throw new NotSupportedException();
-    public IAsyncResult BeginGenerateReport(int reportId, Uri directoryPath, ProgressCallback progress, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
-    public string EndGenerateReport(IAsyncResult asyncResult) => throw new NotSupportedException();
+
+    /// <summary>Report 1 as the FDT 2 DTM writes it: an XHTML file in the given folder, one menu with one variable.</summary>
+    public IAsyncResult BeginGenerateReport(int reportId, Uri directoryPath, ProgressCallback progress, AsyncCallback callback, object asyncState)
+    {
+        System.IO.File.WriteAllText(System.IO.Path.Combine(directoryPath.LocalPath, "report" + reportId + ".html"),
+            "<html xmlns=\"http://www.w3.org/1999/xhtml\"><body><h1>Transmitter</h1><ul><li><!--MENU:process--><span title=\"label\">Process</span><ul>" +
+            "<li><!--VARIABLE:pv:EDD_VT_FLOAT--><span title=\"label\">Primary value</span><table><tr><td>12.5</td><td>mbar</td></tr></table>" +
+            "<table><tr><td>Pressure</td></tr></table></li></ul></li></ul></body></html>");
+        return Done(callback, reportId);
+    }
+
+    public string EndGenerateReport(IAsyncResult asyncResult) => "report" + asyncResult.AsyncState + ".html";
     public void CancelGenerateReport(IAsyncResult asyncResult) => throw new NotSupportedException();
     public IAsyncResult BeginGetDataInfo(ProgressCallback progress, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
     public DataInfo EndGetDataInfo(IAsyncResult asyncResult) => throw new NotSupportedException();

@@ -22,7 +22,7 @@ namespace ZenbeFen.DtmAdapter.Tests;
 /// The jobs of a running FDT 1.2 DTM: GetChannels lists the FDT 2 DTM's process data items as channels; Config starts the FDT 2 DTM (Init, InitData, configuration, Run, the active
 /// protocol) and tells the frame its functions; then GetFunctions, InvokeFunctionRequest, GetParameters, SetParameters,
 /// SetLanguage (which restarts the FDT 2 DTM in the new language), SetCommunication with the FDT 2 DTM's connect and
-/// transaction through the frame's channel, UploadRequest, and PrepareToRelease; with the product's FDT 2 DTM,
+/// transaction through the frame's channel, UploadRequest, GetDocumentation, and PrepareToRelease; with the product's FDT 2 DTM,
 /// Config is refused without the licence key and the frame is told. GetDeviceIdentificationInformation of a started
 /// DTM describes the device type on its protocol.
 /// Behind the licence check: the DTM object gets its container through its test hooks, with the stand-in catalog of
@@ -49,7 +49,10 @@ public sealed class RunningDtmTests : IDisposable
     public RunningDtmTests()
     {
         var configuration = _Configuration = new DeviceTypeConfiguration(DeviceTypeCategory.Device, new IdentityInfo((Guid)DeviceType, "Transmitter", "Vendor", "1.0"),
-            new DatasetFormatId(Guid.NewGuid()), HartBasicInfo.CreateBusCategory(BusCategory.CategoryType.Device), CommunicationCapability.Online, new DeviceClassification("SENSOR"));
+            new DatasetFormatId(Guid.NewGuid()), HartBasicInfo.CreateBusCategory(BusCategory.CategoryType.Device), CommunicationCapability.Online, new DeviceClassification("SENSOR"))
+        {
+            Descriptor = "Pressure transmitter",
+        };
         configuration.AddDeviceIdentInfo(configuration.BusCategories[0], new DeviceIdentInfo<HartDeviceIdentInfo>(DeviceSupportLevel.SpecificSupport,
             new HartDeviceIdentInfo(HartBasicInfo.ProtocolId, new DeviceIdentValue<int?>(0x26), new DeviceIdentValue<int?>(0x1234), null, null, null, null, null, null, null)));
         DtmAdapterTestEnvironment.GetIoC = id =>
@@ -234,6 +237,30 @@ public sealed class RunningDtmTests : IDisposable
 
         Assert.Equal(("up-1", true), Assert.Single(_Frame.FinishedFunctions));
         Assert.Equal(1, _Fdt2Dtm.Uploads);
+    }
+
+    /// <summary>
+    /// The host runs GetDocumentation, called on the frame's GUI thread, in its DoEvents mode (Windows Forms message
+    /// pump; under Mono it needs an X display, e.g. Xvfb).
+    /// </summary>
+    [Fact]
+    public void GetDocumentationTurnsTheFdt2DtmsReportIntoTheDocumentationDocument()
+    {
+        var dtm = ConfiguredDtm();
+
+        var documentation = Load(((IDtmDocumentation)dtm).GetDocumentation("<FDT xmlns=\"x-schema:DTMFunctionCallSchema.xml\" " +
+            "xmlns:func=\"x-schema:DTMFunctionsSchema.xml\"><FDTFunctionCall func:functionId=\"1\"/></FDT>"));
+
+        var root = documentation.DocumentElement;
+        Assert.Equal("x-schema:DTMDocumentationSchema.xml", root.NamespaceURI);
+        Assert.Equal("Transmitter", root.GetAttribute("title"));
+        Assert.Equal("Pressure transmitter", root.SelectSingleNode("*[local-name()='VersionInformation']/@descriptor")?.Value);
+        var variable = (XmlElement)root.SelectSingleNode("*[local-name()='DocumentVariables']/*[local-name()='DocumentVariables']/*[local-name()='DocumentVariable']");
+        Assert.Equal("Process", ((XmlElement)variable.ParentNode).GetAttribute("name", DataTypes));
+        Assert.Equal("Primary value", variable.GetAttribute("name", DataTypes));
+        Assert.Equal("12.5", variable.GetAttribute("display", DataTypes));
+        Assert.Equal("Pressure", variable.GetAttribute("descriptor", DataTypes));
+        Assert.Equal("mbar", variable.SelectSingleNode(".//*[local-name()='EnumeratorEntry']/@name")?.Value);
     }
 
     /// <summary>Runs the DTM's calls queued for the frame's GUI thread and the channel's answers until the call ends.</summary>
