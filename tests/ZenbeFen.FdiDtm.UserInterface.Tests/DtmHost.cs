@@ -21,6 +21,7 @@ using FrameHost.Frame;
 using ZenbeFen.FdiDtm.Common;
 using ZenbeFen.FdiDtm.Common.Constants;
 using ZenbeFen.FdiDtm.Core;
+using ZenbeFen.FdiDtm.Tests;
 
 namespace ZenbeFen.FdiDtm.UserInterface.Tests
 {
@@ -36,22 +37,18 @@ namespace ZenbeFen.FdiDtm.UserInterface.Tests
     internal sealed class DtmHost : IDtmComponent, IDtmRuntimeInformation, IDtmCustomSettings, IFunctionController, IDtmUiMessaging,
         IFrame, IFrameUi, IDisposable
     {
-        public const byte Manufacturer = 0x26;
-        public const byte DeviceTypeCode = 0x10;
+        public const byte Manufacturer = Dtm.Manufacturer;
+        public const byte DeviceTypeCode = Dtm.DeviceTypeCode;
 
+        private readonly Dtm _Dtm = new Dtm();
         private readonly Dictionary<Guid, ITypeConfiguration> _DeviceTypes = new Dictionary<Guid, ITypeConfiguration>();
         private readonly List<UiFunction> _OpenRequests = new List<UiFunction>();
 
         public DtmHost()
         {
-            Directory.CreateDirectory(Path.Combine(DataPath, "Core"));
-            Directory.CreateDirectory(Path.Combine(DataPath, "Catalog", "0001"));
-            Directory.CreateDirectory(DtmRootPath);
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, DatabaseConstants.DatabaseName), Path.Combine(DataPath, "Core", DatabaseConstants.DatabaseName));
-            DeviceType = new EddGuid(Manufacturer, DeviceTypeCode, 1, EddGuidType.TechnologySpecific, CommunicationProtocol.HART, 1, 1);
-            AddDeviceType();
-            DtmTestEnvironment.GetIoC = id => NewDtmContainer();
-            DtmTestEnvironment.GetDtmDataPath = id => DataPath;
+            // Header colours: settings a signed ProductSettings.idtml would carry, set here past their protected setter.
+            typeof(IDtmLicenseV4).GetProperty(nameof(IDtmLicenseV4.DtmHeaderSettings))
+                .SetValue(Settings, "#FFFFFF;#000000;#EEEEEE;#111111;#0078D7;#DDDDDD;#CCCCCC;#BBBBBB;#AAAAAA;false");
             GuiTestEnvironment.GetDtmDataPath = component => DataPath;
 
             Logger = new ConsoleLogger { Level = 1 };
@@ -66,27 +63,16 @@ namespace ZenbeFen.FdiDtm.UserInterface.Tests
             DeviceModel.Initialize(this, DatasetState.New, null, null);
         }
 
-        public string DataPath { get; } = Path.Combine(Path.GetTempPath(), "fdidtm-ui-test-" + Guid.NewGuid().ToString("N"));
+        public string DataPath => _Dtm.DataPath;
 
-        public string DtmRootPath => Path.Combine(DataPath, "FDT", "DTMs", "iDTM-FDI");
+        public string DtmRootPath => _Dtm.RootPath;
 
-        public EddGuid DeviceType { get; }
+        public EddGuid DeviceType => _Dtm.DeviceType;
 
         public IDeviceModel DeviceModel { get; }
 
-        /// <summary>
-        /// The product settings the DTM objects get: every device type licensed, any host application, the header colours
-        /// (settings a signed ProductSettings.idtml would carry, set here past their protected setters).
-        /// </summary>
-        public ProductSettings Settings { get; } = NewSettings();
-
-        private static ProductSettings NewSettings()
-        {
-            var settings = new ProductSettings { DeviceTypeLicense = "any" };
-            typeof(IDtmLicenseV4).GetProperty(nameof(IDtmLicenseV4.DtmHeaderSettings))
-                .SetValue(settings, "#FFFFFF;#000000;#EEEEEE;#111111;#0078D7;#DDDDDD;#CCCCCC;#BBBBBB;#AAAAAA;false");
-            return settings;
-        }
+        /// <summary>The product settings the DTM objects get: every device type licensed, any host application, the header colours.</summary>
+        public ProductSettings Settings => _Dtm.Settings;
 
         /// <summary>The DTM's own frame (message boxes, audit trail).</summary>
         public FrameApplication DtmFrame { get; } = new FrameApplication { Quiet = true };
@@ -106,16 +92,8 @@ namespace ZenbeFen.FdiDtm.UserInterface.Tests
         public void Dispose()
         {
             DeviceModel.EndRelease(DeviceModel.BeginRelease(false, null, null, null));
-            DtmTestEnvironment.Cleanup();
             GuiTestEnvironment.Cleanup();
-            SQLiteConnection.ClearAllPools();
-            try
-            {
-                Directory.Delete(DataPath, true);
-            }
-            catch (IOException)
-            {
-            }
+            _Dtm.Dispose();
         }
 
         #region The DTM's component (IDtmComponent, runtime information, function controller)
@@ -237,75 +215,5 @@ namespace ZenbeFen.FdiDtm.UserInterface.Tests
         public MessageBoxResult ShowMessageBox(string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon, MessageBoxResult defaultResult) => DtmFrame.ShowMessageBox(messageBoxText, caption, button, icon, defaultResult);
 
         #endregion
-
-        private IServiceContainer NewDtmContainer()
-        {
-            var ioc = DtmServiceContainer.CreateNew();
-            ioc.Register<IDtmEnvironment, Environment>(new PerContainerLifetime());
-            ioc.RegisterInstance(Settings);
-            return ioc;
-        }
-
-        /// <summary>Stores the HART device type as a package import does (parameterized SQL).</summary>
-        private void AddDeviceType()
-        {
-            using (var connection = new SQLiteConnection(DatabaseConnectionStringProvider.GetConnectionString(false, true, Path.Combine(DataPath, "Core", DatabaseConstants.DatabaseName))))
-            {
-                connection.Open();
-                Execute(connection, "INSERT INTO DeviceManufacturer (idManufacturer, ManufacturerCode, ManufacturerName, idProtocol) VALUES (1, @Code, 'Test Manufacturer', 1)", ("@Code", (int)Manufacturer));
-                Execute(connection, "INSERT INTO Package (idPackage, idPackageType, PackageVersion) VALUES (1, 1, '1.0.0')");
-                Execute(connection, @"INSERT INTO DeviceType (idDeviceType, idManufacturer, DeviceTypeCode, DeviceTypeGuid, DeviceTypeName, DeviceTypeDate, idDeviceClassification, DeploymentLocation, idPackage)
-                    VALUES (1, 1, @Code, @Guid, 'Test Transmitter', @Date, 1, '0001', 1)", ("@Code", (int)DeviceTypeCode), ("@Guid", DeviceType.ToString().ToUpperInvariant()), ("@Date", DateTime.UtcNow));
-                Execute(connection, "INSERT INTO DeviceTypeRevision (idDeviceType, DeviceTypeRevision) VALUES (1, '1.0')");
-                Execute(connection, "INSERT INTO CommunicationProfile (idCommunicationProfile, CommunicationProfileName, idProtocol) VALUES (1, 'hart_fsk', 1)");
-                Execute(connection, "INSERT INTO CommunicationInterface (Version, idDeviceType, idCommunicationProfile) VALUES ('7.0', 1, 1)");
-            }
-        }
-
-        private static void Execute(SQLiteConnection connection, string sql, params (string Name, object Value)[] parameters)
-        {
-            using (var command = new SQLiteCommand(sql, connection))
-            {
-                foreach (var (name, value) in parameters)
-                {
-                    command.Parameters.AddWithValue(name, value);
-                }
-                command.ExecuteNonQuery();
-            }
-        }
-
-        /// <summary>The DTM's environment in a test: as the DTM's own, but the product settings come from the container.</summary>
-        private sealed class Environment : DtmServiceEnvironment, IDtmEnvironment
-        {
-            private IDtmComponent _DtmComponent;
-
-            public Environment([ZenbeFen.Infrastructure.LightInject.Inject] IServiceContainer ioc) : base(ioc)
-            {
-                Logger = new ConsoleLogger { Level = 1 };
-            }
-
-            public DtmInitData DtmInitData { get; set; }
-
-            public EddGuid ActiveDeviceType { get; private set; }
-
-            public ITypeConfiguration ActiveDeviceTypeInfo { get; private set; }
-
-            public IDtmComponent DtmComponent
-            {
-                get => _DtmComponent;
-                set
-                {
-                    _DtmComponent = value;
-                    DtmSystemTag = value.RuntimeInformation.DtmSystemTag;
-                    DtmRootPath = value.RuntimeInformation.DtmRootPath;
-                    Logger = value.Logger;
-                    AsyncOperation = value.DtmOperation;
-                    DtmInitData = DtmInitData.Parse(value.RuntimeInformation.CustomSettings);
-                    ActiveDeviceType = (EddGuid)value.RuntimeInformation.ActiveDeviceType;
-                    DtmLanguage = "en-US";
-                    ActiveDeviceTypeInfo = value.RuntimeInformation.GetDeviceType(ActiveDeviceType);
-                }
-            }
-        }
     }
 }
