@@ -23,9 +23,9 @@ namespace ZenbeFen.DtmManager.Interfaces.TransferObjects
         CatalogStorage = BralaTiasStorage,
         CatalogPath = 6,
         UipRepositoryPath,
-        DevicePkgs = BralaTias,
-        Package = Uips,
-        LicenseInfo = Licenses,
-        LicenseDeviceTypeStorage = 8
+        LicenseDeviceTypeStorage = 8,
+        DevicePkgs = CatalogStorage,
+        Package = UipStorage,
+        LicenseInfo = LicenseDeviceTypeStorage
     }
 }

@@ -166,14 +166,13 @@ namespace ZenbeFen.DtmManager.View.ViewModels.Options.ImportSession.Steps
 
         /// <summary>
         /// Each report replaces the count for its category and shows it; other entry types are
-        /// ignored. The counts are those the backup service reports of the catalog database after a
-        /// save or restore: packages, UIPs and licensed device types.
+        /// ignored.
         /// </summary>
         public void OnProgressChanged(BackupProgressItem backupProgressItem)
         {
             switch (backupProgressItem.BackupEntryType)
             {
-                case BackupEntryType.CatalogStorage:
+                case BackupEntryType.DevicePkgs:
                     {
                         this.BralaTiasCount = backupProgressItem.Count;
                         this.BralaTiasCountActive = true;
@@ -181,7 +180,7 @@ namespace ZenbeFen.DtmManager.View.ViewModels.Options.ImportSession.Steps
                         break;
                     }
 
-                case BackupEntryType.UipStorage:
+                case BackupEntryType.Package:
                     {
                         this.UipsCount = backupProgressItem.Count;
                         this.UipsCountActive = true;
@@ -189,7 +188,7 @@ namespace ZenbeFen.DtmManager.View.ViewModels.Options.ImportSession.Steps
                         break;
                     }
 
-                case BackupEntryType.LicenseDeviceTypeStorage:
+                case BackupEntryType.LicenseInfo:
                     {
                         this.LicensesCount = backupProgressItem.Count;
                         this.LicensesCountActive = true;
