@@ -14,6 +14,7 @@ namespace ZenbeFen.DtmManager.View.Views.Login
         {
             InitializeComponent();
             DataContext = viewModel;
+            ShowPasswordButton.Style = MainStyles.GetResource<Style>("EyeButtonStyle");
             IsVisibleChanged += EnterPasswordView_IsVisibleChanged;
         }
 

@@ -14,6 +14,9 @@ namespace ZenbeFen.DtmManager.View.Views.Options
         {
             InitializeComponent();
             DataContext = viewModel;
+            PasswordGrid.SetBinding(IsEnabledProperty, "IsPasswordUsed");
+            PasswordBox1.SetBinding(CustomPasswordBox.PasswordProperty, "Password");
+            PasswordBox2.SetBinding(CustomPasswordBox.PasswordProperty, "PasswordConfirmation");
             IsVisibleChanged += SettingsView_IsVisibleChanged;
             PasswordGrid.IsEnabledChanged += PasswordGrid_IsEnabledChanged;
         }
