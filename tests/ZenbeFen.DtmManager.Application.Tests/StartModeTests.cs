@@ -60,7 +60,7 @@ namespace ZenbeFen.DtmManager.Application.Tests
         public void TheProgramsCompositionNeedsItsArguments()
         {
             using (var container = new ServiceContainer())
-                Assert.ThrowsAny<Exception>(() => new CompositionRoot().Compose(container));
+                Assert.Equal("Application arguments not found", Assert.Throws<Exception>(() => new CompositionRoot().Compose(container)).Message);
         }
 
         [Fact]

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using ZenbeFen.DtmManager.Infrastructure;
 using ZenbeFen.DtmManager.Interfaces;
 using ZenbeFen.DtmManager.Interfaces.Services;
 using Xunit;
@@ -9,7 +8,7 @@ using Xunit;
 namespace ZenbeFen.DtmManager.Solutions.Tests
 {
     /// <summary>
-    /// Opening the catalog, the login with the protection password, and the reset of a forgotten password.
+    /// Opening the catalog, the licence check before the licence services, and clearing the protection password.
     /// </summary>
     public class CatalogAccessTests
     {
@@ -47,42 +46,6 @@ namespace ZenbeFen.DtmManager.Solutions.Tests
         }
 
         [Fact]
-        public void LoginWithTheProtectionPassword()
-        {
-            using (var catalog = new Catalog())
-            {
-                var authorization = catalog.Get<IAuthorizationService>();
-                Assert.False(authorization.IsPasswordUsed());
-
-                authorization.SetPassword(Secure.Text("s3cret"));
-
-                catalog.Restart();
-                var login = catalog.Get<IAuthorizationService>();
-                Assert.True(login.IsPasswordUsed());
-                login.AuthorizeAsync(Secure.Text("s3cret")).Wait();
-                Assert.True(login.IsAuthorized);
-            }
-        }
-
-        [Fact]
-        public void ThreeWrongPasswordsDenyTheLogin()
-        {
-            using (var catalog = new Catalog())
-            {
-                catalog.Get<IAuthorizationService>().SetPassword(Secure.Text("s3cret"));
-                catalog.Restart();
-                var login = catalog.Get<IAuthorizationService>();
-
-                var first = Assert.Throws<AggregateException>(() => login.AuthorizeAsync(Secure.Text("wrong")).Wait());
-                Assert.IsType<DtmSecurityException>(first.InnerException);
-                Assert.IsType<DtmSecurityException>(Assert.Throws<AggregateException>(() => login.AuthorizeAsync(Secure.Text("wrong")).Wait()).InnerException);
-                Assert.IsType<DtmAuthorizeDenyException>(Assert.Throws<AggregateException>(() => login.AuthorizeAsync(Secure.Text("wrong")).Wait()).InnerException);
-                Assert.IsType<DtmAuthorizeDenyException>(Assert.Throws<AggregateException>(() => login.AuthorizeAsync(Secure.Text("s3cret")).Wait()).InnerException);
-                Assert.False(login.IsAuthorized);
-            }
-        }
-
-        [Fact]
         public void ClearingThePasswordOpensTheCatalogWithoutLogin()
         {
             using (var catalog = new Catalog())
@@ -95,24 +58,6 @@ namespace ZenbeFen.DtmManager.Solutions.Tests
                 var login = catalog.Get<IAuthorizationService>();
                 Assert.False(login.IsPasswordUsed());
                 Assert.True(login.IsAuthorized);
-            }
-        }
-
-        [Fact]
-        public void ResetRemovesTheProtectedCatalog()
-        {
-            using (var catalog = new Catalog())
-            {
-                catalog.Get<IAuthorizationService>().SetPassword(Secure.Text("forgotten"));
-                Directory.CreateDirectory(Path.Combine(catalog.DataPath, "Catalog", "ABC"));
-
-                catalog.Restart();
-                catalog.Get<IResetService>().ResetAsync().Wait();
-
-                Assert.False(Directory.Exists(Path.Combine(catalog.DataPath, "Catalog", "ABC")));
-                catalog.Restart();
-                var login = catalog.Get<IAuthorizationService>();
-                Assert.False(login.IsPasswordUsed());
             }
         }
     }

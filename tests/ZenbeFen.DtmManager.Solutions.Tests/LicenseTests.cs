@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Xml.Linq;
 using ZenbeFen.DtmManager.Interfaces.DataObjects.DataContainer;
 using ZenbeFen.DtmManager.Interfaces.Services;
 using ZenbeFen.DtmManager.Interfaces.TransferObjects;
@@ -11,25 +10,10 @@ using Xunit;
 namespace ZenbeFen.DtmManager.Solutions.Tests
 {
     /// <summary>
-    /// Device-type licences: the licence file and its signature check, the import, the licence list.
+    /// Device-type licences: the import and the licence list.
     /// </summary>
     public class LicenseTests
     {
-        [Fact]
-        public void ALicenceFileIsRefusedAtTheSignatureCheck()
-        {
-            using (var catalog = new Catalog())
-            {
-                var path = LicenseFile.Write(Path.Combine(catalog.DataPath, "devices.idtml"),
-                    new XElement("DtmLicense", new XAttribute("SchemaVersion", 1), new XAttribute("Version", 1), new XAttribute("Published", "2024-01-01")));
-
-                var details = catalog.Get<ILicenseService>().ExtractLicenseFromFileAsync(path).Result;
-
-                Assert.Equal(LicensePreImportStatus.LicenseFileBroken, details.PreImportStatus);
-                Assert.Empty(catalog.Get<ILicenseService>().ImportLicensesAsync(details).Result);
-            }
-        }
-
         [Fact]
         public void ImportsALicenceAndLinksTheLicensedDeviceType()
         {

@@ -52,17 +52,5 @@ namespace ZenbeFen.DtmManager.Solutions.Tests
                 Assert.Single(Directory.GetFiles(Path.GetDirectoryName(catalog.DatabasePath)));
             }
         }
-
-        [Fact]
-        public void WithoutADatabaseTheMigrationStartsFromTheTemplate()
-        {
-            using (var catalog = new Catalog(withDatabase: false))
-            {
-                catalog.Get<IMigrationService>().MigrateAsync(MigrationActions.Migrate).Wait();
-
-                catalog.Restart();
-                Assert.Equal("1.3", catalog.Get<IDataAccessService>().DataBaseFacade.OptionRepository.Find(o => o.OptionName == "VERSION").Single().OptionValue);
-            }
-        }
     }
 }

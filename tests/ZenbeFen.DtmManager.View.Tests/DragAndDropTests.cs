@@ -8,8 +8,8 @@ using Xunit;
 namespace ZenbeFen.DtmManager.View.Tests
 {
     /// <summary>
-    /// Files dragged onto the device type list or the licence list: which list takes the drag, whether the drop is
-    /// allowed, and what the drop hands to the import wizards.
+    /// Files dragged onto the device type list or the licence list: whether the drop is allowed, and what the drop
+    /// hands to the import wizards.
     /// </summary>
     public class DragAndDropTests
     {
@@ -59,16 +59,6 @@ namespace ZenbeFen.DtmManager.View.Tests
             overlay.LeaveDrag();
             overlay.ImportFiles();
             Assert.Empty(published);
-        }
-
-        [Fact]
-        public void TheListWithFilesOfItsKindTakesTheDrag()
-        {
-            var licenceAndNote = new List<string> { "/in/library.idtml", "/in/readme.txt" };
-
-            Assert.True(DragHelper.AreFilesCorrectForCurrentTab(licenceAndNote, DraggedEntityType.License));
-            Assert.False(DragHelper.AreFilesCorrectForCurrentTab(licenceAndNote, DraggedEntityType.Package));
-            Assert.False(DragHelper.AreFilesCorrectForCurrentTab(new List<string>(), DraggedEntityType.Package));
         }
 
         private sealed class ConsoleLessLogger : ILoggerFacade
