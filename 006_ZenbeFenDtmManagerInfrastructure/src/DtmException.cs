@@ -48,6 +48,4 @@ namespace ZenbeFen.DtmManager.Infrastructure
             : base(message, exception)
         { }
     }
-
-    // BrokenCatalogException and PackageLockedException: the copies in this part (own files) are built.
 }

@@ -1,22 +1,10 @@
 // Own replacement for System.Windows.Interactivity.Behavior<T> (Blend SDK, not served on NuGet): the base of the
-// behaviors in Behaviors/, attached to an element through Attach/Detach.
+// behaviors in Behaviors/ (their element and the two overridable steps); nothing attaches them.
 namespace System.Windows.Interactivity
 {
     public abstract class Behavior<T> : DependencyObject where T : DependencyObject
     {
-        protected T AssociatedObject { get; private set; }
-
-        public void Attach(DependencyObject dependencyObject)
-        {
-            AssociatedObject = (T)dependencyObject;
-            OnAttached();
-        }
-
-        public void Detach()
-        {
-            OnDetaching();
-            AssociatedObject = null;
-        }
+        protected T AssociatedObject { get; }
 
         protected virtual void OnAttached()
         {
