@@ -2,7 +2,8 @@
 // (Fdt.Dtm.IDtm), hosting the DTM's device model (the class marked [DtmDeviceModel], e.g. 011's DeviceModel) and its
 // configuration (the class implementing IDtmConfiguration in the same assembly). It gives the device model its component
 // (runtime information, dataset, frame, parent channel, operation controller, function controller) and hands the
-// frame the device model's services. Written from its callers in the DTM adapter (001).
+// frame the device model's services; it follows the DTM's connection through the parent channel for its online state.
+// Written from its callers in the DTM adapter (001).
 namespace Fdt.Dtm.CommonComponent.Core
 {
     using System;
@@ -115,10 +116,13 @@ namespace Fdt.Dtm.CommonComponent.Core
 
         // ---- IDtm: communication ----
 
-        /// <summary>The DTM communicates through the parent's channel from now on, connecting as the mode says.</summary>
+        /// <summary>
+        /// The DTM communicates through the parent's channel from now on, connecting as the mode says. It gets the channel
+        /// through <see cref="ParentChannel"/>, which follows its connect, disconnect and abort for the online state.
+        /// </summary>
         public void EnableCommunication(ICommunicationChannel parentCommunicationChannel, ConnectMode connectMode)
         {
-            _ParentChannel = parentCommunicationChannel;
+            _ParentChannel = new ParentChannel(this, parentCommunicationChannel);
             DeviceModel.CommunicationController.StartCommunication(connectMode);
         }
 
@@ -194,6 +198,13 @@ namespace Fdt.Dtm.CommonComponent.Core
 
         public OnlineState DtmOnlineState { get; private set; } = OnlineState.Offline;
 
+        /// <summary>Sets the online state and tells the frame.</summary>
+        private void ChangeOnlineState(OnlineState onlineState)
+        {
+            DtmOnlineState = onlineState;
+            OnlineStateChanged?.Invoke(DtmSystemTag, onlineState, null);
+        }
+
         public ITypeConfiguration GetDeviceType(Guid deviceTypeId)
         {
             return _Configuration?.GetDeviceType(deviceTypeId) as ITypeConfiguration;
@@ -240,6 +251,89 @@ namespace Fdt.Dtm.CommonComponent.Core
             catch (System.Reflection.ReflectionTypeLoadException ex)
             {
                 return ex.Types.Where(type => type != null);
+            }
+        }
+
+        /// <summary>
+        /// The parent's channel as the DTM gets it: a finished connect puts the DTM online (monitoring started), a finished
+        /// disconnect or the parent's abort of the connection puts it offline; everything else goes to the parent's channel.
+        /// </summary>
+        private sealed class ParentChannel : ICommunicationChannel, ICommunication
+        {
+            private readonly DtmMain _Main;
+            private readonly ICommunicationChannel _Channel;
+
+            public ParentChannel(DtmMain main, ICommunicationChannel channel)
+            {
+                _Main = main;
+                _Channel = channel;
+            }
+
+            public ICommunication Communication => this;
+
+            public ISubscription Subscription => _Channel.Subscription;
+
+            public IScanning Scanning => _Channel.Scanning;
+
+            public FdtList<BusCategory> SupportedProtocols => _Channel.SupportedProtocols;
+
+            public bool UseSequentialCommunication
+            {
+                get => _Channel.UseSequentialCommunication;
+                set => _Channel.UseSequentialCommunication = value;
+            }
+
+            public IAsyncResult BeginConnect(ConnectRequest request, AbortCallback abortCallback, ProgressCallback progress, AsyncCallback callback, object asyncState)
+            {
+                return _Channel.Communication.BeginConnect(request, abortMessage =>
+                {
+                    _Main.ChangeOnlineState(OnlineState.Offline);
+                    abortCallback?.Invoke(abortMessage);
+                }, progress, callback, asyncState);
+            }
+
+            public void CancelConnect(IAsyncResult asyncResult)
+            {
+                _Channel.Communication.CancelConnect(asyncResult);
+            }
+
+            public ConnectResponse EndConnect(IAsyncResult asyncResult)
+            {
+                var response = _Channel.Communication.EndConnect(asyncResult);
+                _Main.ChangeOnlineState(OnlineState.OnlineMonitoringStarted);
+                return response;
+            }
+
+            public IAsyncResult BeginCommunicationRequest(FdtList<TransactionRequest> request, Guid communicationReference, ProgressCallback<FdtList<TransactionResponse>> progress, AsyncCallback callback, object asyncState)
+            {
+                return _Channel.Communication.BeginCommunicationRequest(request, communicationReference, progress, callback, asyncState);
+            }
+
+            public void CancelCommunicationRequest(IAsyncResult asyncResult)
+            {
+                _Channel.Communication.CancelCommunicationRequest(asyncResult);
+            }
+
+            public FdtList<TransactionResponse> EndCommunicationRequest(IAsyncResult asyncResult)
+            {
+                return _Channel.Communication.EndCommunicationRequest(asyncResult);
+            }
+
+            public IAsyncResult BeginDisconnect(DisconnectRequest request, ProgressCallback progress, AsyncCallback callback, object asyncState)
+            {
+                return _Channel.Communication.BeginDisconnect(request, progress, callback, asyncState);
+            }
+
+            public DisconnectResponse EndDisconnect(IAsyncResult asyncResult)
+            {
+                var response = _Channel.Communication.EndDisconnect(asyncResult);
+                _Main.ChangeOnlineState(OnlineState.Offline);
+                return response;
+            }
+
+            public void SetDeviceTypeCheckResult(DeviceTypeCheckResult deviceTypeCheckResult)
+            {
+                _Channel.Communication.SetDeviceTypeCheckResult(deviceTypeCheckResult);
             }
         }
 
