@@ -177,9 +177,9 @@ namespace ZenbeFen.DtmAdapter.Managers
             }
 
             DtmState state = DtmStateMachine.CurrentState;
-            // While new (InitNew and Environment done) or loaded the label is only stored, because
-            // DtmMain is not created yet; Config applies the stored value later through SetDtmSystemGuiLabel.
-            if (state == DtmState.NewEnabled || state == DtmState.ExistingCreated)
+            // Before Config (Running: after InitNew, or after Load and Environment) the label is only
+            // stored; Config starts DtmMain and applies the stored value through SetDtmSystemGuiLabel.
+            if (state == DtmState.Running)
             {
                 return true;
             }
