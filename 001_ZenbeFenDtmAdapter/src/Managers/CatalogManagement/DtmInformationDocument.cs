@@ -7,8 +7,8 @@ namespace ZenbeFen.DtmAdapter.Managers.CatalogManagement
     using Fdt.Dtm.CommonComponent.Contract.Configuration;
 
     /// <summary>
-    /// The FDT 1.2 DTMInformation document (IDtmInformation.GetInformation): the DTM's own version information and
-    /// the device types it supports.
+    /// The FDT 1.2 DTMInformation document (IDtmInformation.GetInformation): the DTM's identity (name, vendor and
+    /// version of the DTM type's configuration) and the device types it supports.
     /// </summary>
     internal static class DtmInformationDocument
     {
@@ -25,11 +25,12 @@ namespace ZenbeFen.DtmAdapter.Managers.CatalogManagement
                     writer.WriteStartElement("FDT", "x-schema:DTMInformationSchema.xml");
                     writer.WriteAttributeString("xmlns", "fdt", null, FdtNamespace);
 
-                    var assembly = typeof(DtmInformationDocument).Assembly.GetName();
+                    var identity = env.IoC.GetInstance<IDtmConfiguration>().DtmIdentity;
                     writer.WriteStartElement("DtmInfo", "x-schema:DTMInformationSchema.xml");
                     writer.WriteStartElement("fdt", "VersionInformation", FdtNamespace);
-                    writer.WriteAttributeString("name", assembly.Name);
-                    writer.WriteAttributeString("version", assembly.Version.ToString());
+                    writer.WriteAttributeString("name", identity.Name ?? string.Empty);
+                    writer.WriteAttributeString("vendor", identity.Vendor ?? string.Empty);
+                    writer.WriteAttributeString("version", identity.Version ?? string.Empty);
                     writer.WriteEndElement();
                     writer.WriteEndElement();
 
