@@ -55,7 +55,7 @@ namespace ZenbeFen.DtmAdapter.UserInterface
         #region methods
         /// <summary>
         /// Resets every status bar field to its starting value. The constructor calls it, and later
-        /// calls bring the bar back to the offline, unknown state.
+        /// calls bring the bar back to standby, dataset not read, no data source and passive health.
         /// </summary>
         public void InitializeStatusBar()
         {

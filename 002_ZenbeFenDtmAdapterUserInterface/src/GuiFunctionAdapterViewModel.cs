@@ -29,9 +29,15 @@ internal sealed class GuiFunctionAdapterViewModel : GuiAdapterViewModel
 
         // A changed action set replaces the buttons, on the thread that owns the view.
         if (function.StandardActions != null)
+        {
             function.StandardActions.StandardActionItemSetChanged += (_, _) => UpdateActions();
+        }
+
         if (function.CustomActions != null)
+        {
             function.CustomActions.ApplicationSpecificActionItemSetChanged += (_, _) => UpdateActions();
+        }
+
         FillActions();
     }
 
@@ -45,12 +51,19 @@ internal sealed class GuiFunctionAdapterViewModel : GuiAdapterViewModel
         var function = _GuiFunction.Value;
         var actions = Actions;
         if (actions == null)
+        {
             return;
+        }
 
         actions.Clear();
         foreach (var item in function.StandardActions?.StandardActionItems ?? Enumerable.Empty<StandardActionItem>())
+        {
             actions.Add(new StandardCommand(function.StandardActions, item, ILocalizerExtensions.Loc(item.ActionId.ToString(), Alize), Logger));
+        }
+
         foreach (var item in function.CustomActions?.ApplicationSpecificActionItems ?? Enumerable.Empty<ApplicationSpecificActionItem>())
+        {
             actions.Add(new CustomCommand(function.CustomActions, item, item.Label, Logger));
+        }
     }
 }

@@ -17,7 +17,8 @@ namespace ZenbeFen.DtmAdapter.Managers
 		}
 
 		/// <summary>
-		/// Sequences of transactions are not used by the adapter: the frame is told none is started.
+		/// The sequence calls only fill IFdtCommunication, which this class implements; nothing calls them. Each
+		/// answers false.
 		/// </summary>
 		public bool SequenceBegin(string fieldbusFrame)
 		{

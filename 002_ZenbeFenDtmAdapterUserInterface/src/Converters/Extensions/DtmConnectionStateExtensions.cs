@@ -31,7 +31,7 @@ namespace ZenbeFen.DtmAdapter.UserInterface.Converters.Extensions
                     resourceName = "Disconnecting.gif";
                     break;
                 case DtmConnectionState.Disconnected:
-                // Passive shares the disconnected icon even though its caption reads "Standby".
+                // Standby shares the disconnected icon.
                 case DtmConnectionState.Standby:
                     resourceName = "Disconnected.gif";
                     break;

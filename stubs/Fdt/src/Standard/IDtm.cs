@@ -1,6 +1,5 @@
 // Stands in for: FDT 2 .NET standard, Fdt.Dtm.IDtm (the interface of an FDT 2 DTM as a frame sees it) and Fdt.BusGuids.
-// Declared partial and empty: its members come with the Common Components' DtmMain, which implements it and which this
-// stand-in does not hold (only the DTM adapter parts 001, 002, 022, 024, 031, 032, outside the build, use it).
+// Declared partial: its members are in IDtm.Members.cs.
 namespace Fdt.Dtm
 {
     public partial interface IDtm
