@@ -27,11 +27,6 @@ namespace ZenbeFen.DtmTransparentProxy.DynamicProxy
             return new DynamicDTMTransparentProxy();
         }
 
-        public DTMTransparentProxy Proxy
-        {
-            get { return _Proxy; }
-        }
-
         // IDynamicProxyInterface
         public void Initialize()
         {

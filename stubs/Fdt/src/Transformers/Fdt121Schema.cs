@@ -101,8 +101,6 @@ namespace Fdt.Transformers
             return value;
         }
 
-        internal static bool ReadBool(string text) => text == "1" || string.Equals(text, "true", StringComparison.OrdinalIgnoreCase);
-
         /// <summary>Two hex digits per byte, no separators ("0AFF").</summary>
         internal static string ToHex(byte[] bytes)
         {
