@@ -87,7 +87,27 @@ internal sealed class Fdt2DtmStandIn : Fdt.Dtm.IDtm, INetworkData, IProcessData,
     /// <summary>The communication channel the frame (the adapter) gave the DTM.</summary>
     public ICommunicationChannel Channel { get; private set; }
 
-    public void EnableCommunication(ICommunicationChannel parentCommunicationChannel, ConnectMode connectMode) => Channel = parentCommunicationChannel;
+    /// <summary>Takes the frame's channel and, as DtmMain does once the device model publishes them, tells of its functions.</summary>
+    public void EnableCommunication(ICommunicationChannel parentCommunicationChannel, ConnectMode connectMode)
+    {
+        Channel = parentCommunicationChannel;
+        FunctionsChanged?.Invoke(DtmSystemTag, FunctionInfo);
+    }
+
+    /// <summary>Ends the DTM's connect through the frame's channel: the DTM is online.</summary>
+    public ConnectResponse EndConnect(IAsyncResult connecting)
+    {
+        var response = Channel.Communication.EndConnect(connecting);
+        OnlineStateChanged?.Invoke(DtmSystemTag, OnlineState.OnlineMonitoringStarted, null);
+        return response;
+    }
+
+    /// <summary>Ends the DTM's disconnect through the frame's channel: the DTM is offline.</summary>
+    public void EndDisconnect(IAsyncResult disconnecting)
+    {
+        Channel.Communication.EndDisconnect(disconnecting);
+        OnlineStateChanged?.Invoke(DtmSystemTag, OnlineState.Offline, null);
+    }
 
     public IAsyncResult BeginReadDataFromDevice(ProgressCallback progress, AsyncCallback callback, object asyncState) => Done(callback, asyncState);
     public void EndReadDataFromDevice(IAsyncResult asyncResult) => Uploads++;
@@ -105,11 +125,11 @@ internal sealed class Fdt2DtmStandIn : Fdt.Dtm.IDtm, INetworkData, IProcessData,
     public ProcessDataInfo EndGetProcessData(IAsyncResult asyncResult) =>
         new ProcessDataInfo { ProcessDataItems = new FdtList<ProcessDataItem>(new ProcessDataItem { Id = "PV" }) };
 
-    public event OnlineStateChangedEventHandler OnlineStateChanged { add { } remove { } }
+    public event OnlineStateChangedEventHandler OnlineStateChanged;
     public event AddressInfoChangedEventHandler AddressInfoChanged { add { } remove { } }
     public event NetworkDataInfoChangedEventHandler NetworkDataInfoChanged { add { } remove { } }
     public event ProcessDataChangedEventHandler ProcessDataChanged { add { } remove { } }
-    public event FunctionsChangedEventHandler FunctionsChanged { add { } remove { } }
+    public event FunctionsChangedEventHandler FunctionsChanged;
     public event DataInfoChangedEventHandler DataInfoChanged { add { } remove { } }
     public event ModifiedInDtmChangedEventHandler ModifiedInDtmChanged { add { } remove { } }
     public event DataInfoChangedEventHandler DataValueChanged { add { } remove { } }

@@ -96,7 +96,7 @@ public sealed class PersistenceTests : IDisposable
             _Type = type;
         }
 
-        public IdentityInfo DtmIdentity => new IdentityInfo(Guid.Empty, "DTM", "Vendor", "1.0");
+        public IdentityInfo DtmIdentity => new IdentityInfo(Guid.Empty, "Transmitter DTM", "DTM Vendor", "2.1");
         public IEnumerable<CompatibleDatasetFormat> CompatibleDatasetFormats => new CompatibleDatasetFormat[0];
         public void Initialize(string dtmRootPath, IDtmCustomSettings customSettings, IDtmLogger logger) { }
         public IEnumerable<TypeConfiguration> GetDeviceTypes(ProgressCallback progressCallback) => new TypeConfiguration[] { _Type };
@@ -121,6 +121,12 @@ public sealed class PersistenceTests : IDisposable
         /// <summary>The function calls whose control the DTM asked the frame to open.</summary>
         public List<string> OpenedControls { get; } = new List<string>();
 
+        /// <summary>The online states the DTM reported.</summary>
+        public List<bool> OnlineStates { get; } = new List<bool>();
+
+        /// <summary>The folder of the frame's FDT schema files.</summary>
+        public string SchemaPath { get; set; } = AppDomain.CurrentDomain.BaseDirectory;
+
         /// <summary>The invoked functions and uploads the DTM reported finished, with their outcome.</summary>
         public List<(string InvokeId, bool Success)> FinishedFunctions { get; } = new List<(string, bool)>();
 
@@ -135,7 +141,7 @@ public sealed class PersistenceTests : IDisposable
         public bool SaveRequest(string systemTag) => true;
         public bool LockDataSet(string systemTag) => true;
         public bool UnlockDataSet(string systemTag) => true;
-        public string GetXmlSchemaPath() => AppDomain.CurrentDomain.BaseDirectory;
+        public string GetXmlSchemaPath() => SchemaPath;
         public void OnPreparedToRelease(string systemTag) => PreparedToRelease.Add(systemTag);
         public void OnParameterChanged(string systemTag, string parameter) { }
         public void OnErrorMessage(string systemTag, string errorMessage) => ErrorMessages.Add(errorMessage);
@@ -147,7 +153,7 @@ public sealed class PersistenceTests : IDisposable
         public void OnChannelFunctionChanged(string systemTag, string channelPath) { }
         public void OnPrint(string systemTag, string functionCall) { }
         public void OnNavigation(string systemTag) { }
-        public void OnOnlineStateChanged(string systemTag, bool onlineState) { }
+        public void OnOnlineStateChanged(string systemTag, bool onlineState) => OnlineStates.Add(onlineState);
         public void OnPreparedToReleaseCommunication(string systemTag) { }
         public void OnInvokedFunctionFinished(string invokeId, bool success) => FinishedFunctions.Add((invokeId, success));
         public void OnScanResponse(string invokeId, string response) { }

@@ -19,10 +19,12 @@ using ZenbeFen.FdiDtm.Common;
 namespace ZenbeFen.DtmAdapter.Tests;
 
 /// <summary>
-/// The jobs of a running FDT 1.2 DTM: GetChannels lists the FDT 2 DTM's process data items as channels; Config starts the FDT 2 DTM (Init, InitData, configuration, Run, the active
-/// protocol) and tells the frame its functions; then GetFunctions, InvokeFunctionRequest, GetParameters, SetParameters,
-/// SetLanguage (which restarts the FDT 2 DTM in the new language), SetCommunication with the FDT 2 DTM's connect and
-/// transaction through the frame's channel, UploadRequest, GetDocumentation, and PrepareToRelease; with the product's FDT 2 DTM,
+/// The jobs of a running FDT 1.2 DTM: Config starts the FDT 2 DTM (Init, InitData, configuration, Run, the active
+/// protocol) and tells the frame its functions; then GetChannels lists the FDT 2 DTM's process data items as channels (a
+/// channel call with a document outside the frame's schema is refused), GetInformation, GetFunctions,
+/// InvokeFunctionRequest, GetParameters, SetParameters, SetLanguage (which restarts the FDT 2 DTM in the new language),
+/// SetCommunication with the FDT 2 DTM's connect, transaction and disconnect through the frame's channel and its online
+/// state, UploadRequest, GetDocumentation, and PrepareToRelease; with the product's FDT 2 DTM,
 /// Config is refused without the licence key and the frame is told. GetDeviceIdentificationInformation of a started
 /// DTM describes the device type on its protocol.
 /// Behind the licence check: the DTM object gets its container through its test hooks, with the stand-in catalog of
@@ -93,17 +95,47 @@ public sealed class RunningDtmTests : IDisposable
     [Fact]
     public void GetChannelsListsTheProcessDataOfTheFdt2DtmAsChannels()
     {
-        var dtm = new DtmMainAdapter();
-        var environment = _Container.GetInstance<IDtmAdapterEnvironment>();
-        environment.DtmRootPath = _Folder.Path;
-        environment.DtmDataPath = _Folder.Path;
-        Assert.True(dtm.EnvironmentFdtFrame("TT101", _Frame));
-        Assert.True(((Jigfdt.Fdt100.IDtm)dtm).InitNew(DeviceTypeDocument));
+        var dtm = ConfiguredDtm();
 
-        var channels = ((IDtmChannel)dtm).GetChannels();
+        var channel = SingleChannel(dtm);
 
-        var channel = Assert.Single(((System.Collections.IEnumerable)channels).Cast<System.Collections.DictionaryEntry>());
-        Assert.Equal("TT101/PV", ((IFdtChannel)channel.Value).GetChannelPath());
+        Assert.Equal("TT101/PV", channel.GetChannelPath());
+    }
+
+    /// <summary>
+    /// The frame's schema file for the operation phase document is a W3C schema requiring the operationPhase attribute;
+    /// a document in the schema's namespace without it is refused.
+    /// </summary>
+    [Fact]
+    public void ADocumentOutsideItsSchemaIsRefusedAndTheFrameIsTold()
+    {
+        System.IO.File.WriteAllText(System.IO.Path.Combine(_Folder.Path, "FDTOperationPhaseSchema.xml"),
+            "<xs:schema xmlns:xs=\"http://www.w3.org/2001/XMLSchema\" targetNamespace=\"x-schema:FDTOperationPhaseSchema.xml\">" +
+            "<xs:element name=\"FDT\"><xs:complexType><xs:attribute name=\"operationPhase\" type=\"xs:string\" use=\"required\"/></xs:complexType></xs:element></xs:schema>");
+        _Frame.SchemaPath = _Folder.Path;
+        var channel = (IFdtChannelActiveXInformation)SingleChannel(ConfiguredDtm());
+
+        channel.GetChannelFunctions("<FDT xmlns=\"x-schema:FDTOperationPhaseSchema.xml\"/>");
+
+        var error = Assert.Single(_Frame.ErrorMessages);
+        Assert.StartsWith("XML Document validation error", error);
+        Assert.Contains("operationPhase", error);
+    }
+
+    [Fact]
+    public void GetInformationOfTheRunningDtmListsItsDeviceTypeWithTheDtmsIdentity()
+    {
+        var dtm = ConfiguredDtm();
+
+        var information = Load(((IDtmInformation)dtm).GetInformation());
+
+        var dtmInfo = information.SelectSingleNode("//*[local-name()='DtmInfo']/*[local-name()='VersionInformation']");
+        Assert.Equal("Transmitter DTM", dtmInfo.Attributes["name"]?.Value);
+        Assert.Equal("DTM Vendor", dtmInfo.Attributes["vendor"]?.Value);
+        Assert.Equal("2.1", dtmInfo.Attributes["version"]?.Value);
+        var deviceType = (XmlElement)Assert.Single(information.SelectNodes("//*[local-name()='DtmDeviceType']").Cast<XmlNode>());
+        Assert.Equal(((Guid)DeviceType).ToString(), deviceType.GetAttribute("id", DataTypes));
+        Assert.Equal("Transmitter", deviceType.SelectSingleNode("*[local-name()='VersionInformation']/@name")?.Value);
     }
 
     [Fact]
@@ -197,7 +229,7 @@ public sealed class RunningDtmTests : IDisposable
     }
 
     [Fact]
-    public void ConnectAndTransactionOfTheFdt2DtmGoThroughTheFramesChannel()
+    public void ConnectTransactionAndDisconnectOfTheFdt2DtmGoThroughTheFramesChannelAndTheFrameHearsItsOnlineState()
     {
         var dtm = ConfiguredDtm();
         var channel = new FrameChannel();
@@ -206,13 +238,20 @@ public sealed class RunningDtmTests : IDisposable
 
         var connecting = communication.BeginConnect(new HartConnectRequest(HartBasicInfo.ProtocolId, Guid.NewGuid(), new HartDeviceAddress(3, "TT", "TT101")), null, null, null, null);
         ServeGuiThreadUntil(dtm, channel, connecting);
-        var connected = communication.EndConnect(connecting);
+        var connected = _Fdt2Dtm.EndConnect(connecting);
+        ServeGuiThreadUntil(dtm, channel, () => _Frame.OnlineStates.Count == 1);
 
         var request = new HartTransactionRequest(3) { Id = "req-1", CommunicationData = new byte[] { 0x01 } };
         var exchanging = communication.BeginCommunicationRequest(new FdtList<TransactionRequest>(request), connected.CommunicationReference, null, null, null);
         ServeGuiThreadUntil(dtm, channel, exchanging);
         var answer = Assert.IsType<HartTransactionResponse>(Assert.Single(communication.EndCommunicationRequest(exchanging)));
 
+        var disconnecting = communication.BeginDisconnect(new HartDisconnectRequest(connected.CommunicationReference), null, null, null);
+        ServeGuiThreadUntil(dtm, channel, disconnecting);
+        _Fdt2Dtm.EndDisconnect(disconnecting);
+        ServeGuiThreadUntil(dtm, channel, () => _Frame.OnlineStates.Count == 2);
+
+        Assert.Equal(new[] { true, false }, _Frame.OnlineStates);
         Assert.Equal(FrameChannel.Reference, connected.CommunicationReference);
         Assert.Contains("slaveAddress=\"3\"", channel.Frames[0]);
         Assert.Contains("commandNumber=\"3\"", channel.Frames[1]);
@@ -264,9 +303,11 @@ public sealed class RunningDtmTests : IDisposable
     }
 
     /// <summary>Runs the DTM's calls queued for the frame's GUI thread and the channel's answers until the call ends.</summary>
-    private static void ServeGuiThreadUntil(DtmMainAdapter dtm, FrameChannel channel, IAsyncResult call)
+    private static void ServeGuiThreadUntil(DtmMainAdapter dtm, FrameChannel channel, IAsyncResult call) => ServeGuiThreadUntil(dtm, channel, () => call.IsCompleted);
+
+    private static void ServeGuiThreadUntil(DtmMainAdapter dtm, FrameChannel channel, Func<bool> done)
     {
-        for (var i = 0; i < 500 && !call.IsCompleted; i++)
+        for (var i = 0; i < 500 && !done(); i++)
         {
             dtm.GuiThreadCallback();
             channel.Answer();
@@ -311,7 +352,13 @@ public sealed class RunningDtmTests : IDisposable
             return true;
         }
 
-        public bool DisconnectRequest(string invokeId, string fieldbusFrame) => throw new NotSupportedException();
+        public bool DisconnectRequest(string invokeId, string fieldbusFrame)
+        {
+            Frames.Add(fieldbusFrame);
+            _Answers.Enqueue(() => _Callback.OnDisconnectResponse(invokeId, string.Format(Hart, "<DisconnectResponse fdt:communicationReference=\"" + Reference + "\"/>")));
+            return true;
+        }
+
         public void Abort(string fieldbusFrame) { }
         public string GetSupportedProtocols() => throw new NotSupportedException();
         public bool SequenceBegin(string fieldbusFrame) => throw new NotSupportedException();
@@ -345,6 +392,13 @@ public sealed class RunningDtmTests : IDisposable
 
         // 011's DTM type reads the product settings, whose licence key stays missing.
         Assert.Contains(_Frame.ErrorMessages, message => message.Contains("DtmLicenseReaderBase"));
+    }
+
+    /// <summary>The single channel of the DTM.</summary>
+    private static IFdtChannel SingleChannel(DtmMainAdapter dtm)
+    {
+        var channels = ((IDtmChannel)dtm).GetChannels();
+        return (IFdtChannel)Assert.Single(((System.Collections.IEnumerable)channels).Cast<System.Collections.DictionaryEntry>()).Value;
     }
 
     /// <summary>A new instance of the device type after Config, once the frame has heard of its functions.</summary>
