@@ -133,6 +133,7 @@ namespace ZenbeFen.FdiDtm
             DatasetLockController.Release();
             AsyncOperation.WaitAll(ExG.Dataset.DatasetTransactionSync);
             ReportManager.Release();
+            ReleaseCommunication();
             // _BuiltinDialogSupport is dereferenced here without a check, so Release assumes the
             // DMS initialisation has already assigned it.
             _BuiltinDialogSupport.ReleaseDtmService();

@@ -5,6 +5,7 @@ using Fdi.DeviceAccess;
 using Fdt.Dtm.CommonComponent.Contract;
 using Fdt.Dtm.Functions;
 using Xunit;
+using ZenbeFen.FdiDtm.Core;
 using ZenbeFen.FdiDtm.FdiLayer;
 using ZenbeFen.FdiDtm.FunctionManagement.Messages;
 
@@ -18,6 +19,9 @@ namespace ZenbeFen.FdiDtm.Tests
         {
             using (var dtm = new Dtm())
             {
+                IServiceContainer ioc = null;
+                var newContainer = DtmTestEnvironment.GetIoC;
+                DtmTestEnvironment.GetIoC = id => ioc = newContainer(id);
                 var component = dtm.NewComponent();
                 var deviceModel = dtm.NewInstance(component);
 
@@ -25,7 +29,10 @@ namespace ZenbeFen.FdiDtm.Tests
                 Assert.True(visible.Count > 1);
                 Assert.Empty(component.Frame.MessageBoxes);
 
+                var providers = (DtmService)(object)ioc.GetInstance<DatasetManager>().CommunicationProtocolProviderFactory;
                 Dtm.Release(deviceModel);
+                // The release reached the communication: the protocol providers (and their factory) are released.
+                Assert.Null(providers.ServiceEnv);
             }
         }
 

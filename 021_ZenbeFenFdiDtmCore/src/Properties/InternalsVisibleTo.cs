@@ -11,3 +11,4 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("ZenbeFen.FdiDtm.ProtocolProfinet")]
 [assembly: InternalsVisibleTo("ZenbeFen.FdiDtm.UserInterface")]
 [assembly: InternalsVisibleTo("ZenbeFen.FdiDtm.Core.Tests")]
+[assembly: InternalsVisibleTo("ZenbeFen.FdiDtm.Tests")]
