@@ -1,3 +1,3 @@
-// Namespaces of this assembly that the parts import (using directives) without calling a type from them
-// yet; each holds a marker so that the import resolves.
+// Namespaces of this assembly that the parts import (using directives) without calling a type from
+// them; each holds a marker so that the import resolves.
 namespace ZenbeFen.FdiDtm.Common.Interfaces { internal static class NamespaceMarker { } }

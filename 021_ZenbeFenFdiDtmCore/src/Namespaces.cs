@@ -1,5 +1,5 @@
-// Namespaces of this assembly that the parts import (using directives) without calling a type from them
-// yet; each holds a marker so that the import resolves.
+// Namespaces of this assembly that the parts import (using directives) without calling a type from
+// them; each holds a marker so that the import resolves.
 namespace ZenbeFen.FdiDtm.Core.DtmServices { internal static class NamespaceMarker { } }
 namespace ZenbeFen.FdiDtm.Core.Exceptions { internal static class NamespaceMarker { } }
 namespace ZenbeFen.FdiDtm.Core.Extensions.Extensions { internal static class NamespaceMarker { } }

@@ -232,9 +232,6 @@ namespace ZenbeFen.FdiDtm.DeviceModelManagement
     }
 
     /// <summary>
-    /// Currently returns the node path unchanged.
-    /// </summary>
-    /// <summary>
     /// Before a commit: the parameters the edit context changed, each as a notification "node = value"; none
     /// (null) when the changes are dropped.
     /// </summary>
@@ -253,6 +250,9 @@ namespace ZenbeFen.FdiDtm.DeviceModelManagement
         });
     }
 
+    /// <summary>
+    /// Currently returns the node path unchanged.
+    /// </summary>
     private string GetNameFromNode(string nodePath)
     {
       return nodePath;

@@ -1,5 +1,5 @@
 // Stands in for: namespaces of the FDT 2 .NET standard and the FDT Common Components that the DTM parts import
-// (using directives) without calling a type from them yet; each holds a marker so that the import resolves.
+// (using directives) without calling a type from them; each holds a marker so that the import resolves.
 namespace Fdt.Align { internal static class NamespaceMarker { } }
 namespace Fdt.Attributes { internal static class NamespaceMarker { } }
 namespace Fdt.Datatypes.Profibus.DPV1 { internal static class NamespaceMarker { } }

@@ -71,13 +71,9 @@ namespace Fdt.Dtm.CommonComponent.Infrastructure.StateMachines
             }
         }
 
-        /// <summary>Ends a parallel transition.</summary>
+        /// <summary>Ends a parallel transition; it holds nothing, so nothing is left to do.</summary>
         public void Wait()
         {
-            if (IsParallel && Interlocked.Exchange(ref _Ended, 1) == 0)
-            {
-                _Machine.EndParallel();
-            }
         }
     }
 
@@ -86,16 +82,12 @@ namespace Fdt.Dtm.CommonComponent.Infrastructure.StateMachines
     {
         private readonly Dictionary<TState, StateConfiguration<TState, TSignal>> _Configurations = new Dictionary<TState, StateConfiguration<TState, TSignal>>();
         private readonly SemaphoreSlim _Exclusive = new SemaphoreSlim(1, 1);
-        private int _ParallelCount;
         private TState _CurrentState;
 
         public string Name { get; set; }
         public IDtmLogger Logger { get; set; }
         public Action<TState> CurrentStateChanged { get; set; }
         public TState CurrentState => _CurrentState;
-
-        /// <summary>Number of parallel transitions running.</summary>
-        public int ParallelTransitions => Volatile.Read(ref _ParallelCount);
 
         public StateConfiguration<TState, TSignal> Configure(TState state)
         {
@@ -119,7 +111,6 @@ namespace Fdt.Dtm.CommonComponent.Infrastructure.StateMachines
             _Configurations.TryGetValue(_CurrentState, out var configuration);
             if (configuration != null && configuration.Parallel.Contains(signal))
             {
-                Interlocked.Increment(ref _ParallelCount);
                 _Exclusive.Release();
                 return new Transition<TState, TSignal>(this, signal, true, true, _CurrentState);
             }
@@ -153,11 +144,6 @@ namespace Fdt.Dtm.CommonComponent.Infrastructure.StateMachines
             }
             Logger?.LogVerbose(this, "[{0}] {1} ==> {2}", Name, previous, state);
             CurrentStateChanged?.Invoke(state);
-        }
-
-        internal void EndParallel()
-        {
-            Interlocked.Decrement(ref _ParallelCount);
         }
     }
 }

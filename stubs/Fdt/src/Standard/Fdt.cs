@@ -30,8 +30,6 @@ namespace Fdt
             : base(percentComplete)
         {
         }
-
-        [DataMember] public T PartialResult { get; set; }
     }
 
     /// <summary>A protocol (bus category) a DTM supports.</summary>
