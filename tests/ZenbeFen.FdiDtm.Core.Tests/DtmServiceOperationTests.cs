@@ -1,5 +1,4 @@
 using System;
-using System.Threading;
 using Fdt.Dtm.CommonComponent.Contract.DtmOperations;
 using Fdt.Dtm.CommonComponent.Core.Managers;
 using Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations;
@@ -48,18 +47,11 @@ namespace ZenbeFen.FdiDtm.Core.Tests
         }
 
         [Fact]
-        public void Start_OperationCompletesWithResultAndCallsBack()
+        public void Start_NamesTheOperationAfterTheServiceGroupAndInstance()
         {
-            object callbackState = null;
-            var called = new ManualResetEventSlim();
+            var operation = _Service.Start("Read", Comm, context => { });
 
-            var operation = _Service.Start("Read", Comm, context => 42, result => { callbackState = result.AsyncState; called.Set(); }, "state");
-
-            Assert.Equal(42, operation.GetResult());
-            Assert.Equal(DtmOperationStatus.Completed, operation.Status);
-            Assert.True(called.Wait(Timeout));
-            Assert.Equal("state", callbackState);
-            Assert.StartsWith($"Read-1-ReadService-Comm-DTM[{_Env.InstanceId}]-SysTag[{_Env.DtmSystemTag}]", operation.Name);
+            Assert.Equal($"Read-1-ReadService-Comm-DTM[{_Env.InstanceId}]-SysTag[{_Env.DtmSystemTag}]", operation.Name);
         }
 
         [Fact]

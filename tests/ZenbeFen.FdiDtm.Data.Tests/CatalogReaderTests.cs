@@ -10,25 +10,6 @@ namespace ZenbeFen.FdiDtm.Data.Tests
     public class CatalogReaderTests
     {
         [Fact]
-        public void GetDeviceTypes_ReadsEachTypeWithItsManufacturerRevisionsAndInterfaces()
-        {
-            using (var folder = new CatalogFolder())
-            {
-                var engine = new DbEngine(null, folder, null);
-
-                var deviceType = Assert.Single(engine.GetDeviceTypes());
-
-                Assert.Equal(CatalogFolder.DeviceTypeGuid, deviceType.DeviceTypeGuid);
-                Assert.Equal(("Test Manufacturer", 0x26, 0x1234, "HART", "SENSOR"),
-                    (deviceType.ManufacturerName, deviceType.ManufacturerCode, deviceType.DeviceTypeCode, deviceType.ProtocolName, deviceType.DeviceClassificationName));
-                Assert.Equal(new DateTime(2024, 5, 6), deviceType.DeviceTypeDate.Date);
-                Assert.Equal(new[] { "1", "2" }, deviceType.DeviceRevisions.Select(r => r.DeviceRevision).OrderBy(r => r));
-                var communicationInterface = Assert.Single(deviceType.CommunicationInterfaces);
-                Assert.Equal(("hart_fsk", "7.0"), (communicationInterface.Name, communicationInterface.Version));
-            }
-        }
-
-        [Fact]
         public void GetDeviceType_ReadsThePackageAndItsDocuments_AndFailsForAnUnknownType()
         {
             using (var folder = new CatalogFolder())

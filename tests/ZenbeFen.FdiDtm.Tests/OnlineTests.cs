@@ -51,8 +51,6 @@ namespace ZenbeFen.FdiDtm.Tests
         {
             using (var dtm = new Dtm())
             {
-                var component = dtm.NewComponent();
-                component.Channel.Device.GetType();
                 var other = new FrameHost.Frame.FrameComponent(dtm.RootPath, (Guid)dtm.DeviceType, new FrameHost.Frame.ParentChannel(new FrameHost.Frame.HartDevice(0x26, 0x11, 1)), dtm.Logger);
                 other.Frame.Quiet = true;
                 other.AddDeviceTypes(dtm.NewConfiguration().GetDeviceTypes(null));
