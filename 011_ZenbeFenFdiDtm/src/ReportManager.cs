@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Text;
+using System.Xml.Linq;
 using ZenbeFen.FdiDtm.Core;
-using ZenbeFen.FdiDtm.Core.Extensions;
 using ZenbeFen.FdiDtm.DeviceModelManagement;
-using ZenbeFen.FdiDtm.FdiLayer.Extensions;
+using ZenbeFen.FdiDtm.FunctionManagement;
 using ZenbeFen.Infrastructure.LightInject;
 using Fdi.DeviceModelServices.Managed;
 using Fdt;
@@ -16,17 +13,25 @@ using Fdt.Dtm;
 using Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations;
 using Fdt.Dtm.Reporting;
 using Fdt.Frame.AuditTrail;
+using static ZenbeFen.FdiDtm.ReportManagement.ReportDocument;
 
 namespace ZenbeFen.FdiDtm
 {
     /// <summary>
-    /// The DTM's reports (FDT IReporting): the parameter report lists the device parameters of the offline data
-    /// set (label, node, value) as an HTML document written into the folder the frame names.
+    /// The DTM's reports (FDT IReporting): one per function that shows a menu of the device model, with the
+    /// function's id and label. A report is an XHTML document written into the folder the frame names: under the
+    /// device type's name (h1), the function's menu as nested lists. Each item starts with a comment "MENU:name" or
+    /// "VARIABLE:name" and holds its label (span title="label"); a menu holds the list of its items, a variable a
+    /// table of its value in the offline data set and its unit.
     /// </summary>
     internal sealed class ReportManager : DtmServiceComponent, IReporting
     {
-        internal const int ParameterReportId = 1;
-        private const string ParameterSet = "/ParameterSet";
+        /// <summary>The functions that show a menu of the device model (registered only when the device has it).</summary>
+        private static readonly int[] MenuFunctionIds =
+        {
+            KnownFunction.Id.OnlineParametrization, KnownFunction.Id.ProcessVariables, KnownFunction.Id.Diagnostic,
+            KnownFunction.Id.Maintenance, KnownFunction.Id.OfflineParametrization,
+        };
 
         private readonly Lazy<DeviceModelManager> _DeviceModelManager;
         private readonly Lazy<IDtmAuditTrail> _DtmAuditTrail;
@@ -42,56 +47,45 @@ namespace ZenbeFen.FdiDtm
 
         private IDeviceModelServices Dms => DeviceModelManager.Dms;
 
-        private string ParameterReportTitle => "Device parameters".Loc(Alize);
+        private IEnumerable<DtmFunction> PrintableFunctions => MenuFunctionIds.Select(DeviceModelManager.FunctionManager.GetFunctionById).Where(f => f != null);
 
         public ReportInfo Reports => new ReportInfo
         {
-            ReportTypes = new FdtList<ReportTypeInfo> { new ReportTypeInfo(ParameterReportId, ParameterReportTitle) },
+            ReportTypes = new FdtList<ReportTypeInfo>(PrintableFunctions.Select(f => new ReportTypeInfo(f.Id, f.Label.Loc(Alize)))),
         };
 
         public IAsyncResult BeginGenerateReport(int reportId, Uri directoryPath, ProgressCallback progress, AsyncCallback callback, object asyncState)
         {
-            return StartManual<string>("GenerateReport", ExG.Report.GenerateSync, (context, cancellationToken) =>
+            return Start<string>("GenerateReport", ExG.Report.GenerateSync, context =>
             {
-                if (reportId != ParameterReportId)
+                var function = PrintableFunctions.FirstOrDefault(f => f.Id == reportId) ?? throw new FdtInvalidArgumentException($"Unknown report {reportId}");
+                var title = function.Label.Loc(Alize);
+                _DtmAuditTrail.Value.StartPrint(title, reportId, false);
+                try
                 {
-                    context.SetException(new FdtInvalidArgumentException($"Unknown report {reportId}"));
-                    return;
-                }
-                var progressConnector = progress == null ? null : new ProgressConnector(progress, asyncState);
-                _DtmAuditTrail.Value.StartPrint(ParameterReportTitle, reportId, false);
-                var browse = DeviceModelManager.StartDmsCall(ExG.Report.ReadSync, Dms.StartBrowse, DmsResult.Type<IEnumerable<BrowseResult>>(), EditContext.OfflineRoot, ParameterSet);
-                browse.ContinueWith((browseOperation, _) =>
-                {
-                    if (!browseOperation.TryGetResult(out IEnumerable<BrowseResult> nodes, out Exception browseException))
+                    var menu = Browse(string.Empty).First(node => string.Equals(node.NodePath, function.EntityName, StringComparison.OrdinalIgnoreCase));
+                    var document = new XDocument(new XElement(Xhtml + "html",
+                        new XElement(Xhtml + "head", new XElement(Xhtml + "title", title)),
+                        new XElement(Xhtml + "body",
+                            new XElement(Xhtml + "h1", Env.ActiveDeviceTypeInfo?.Identity?.Name),
+                            new XElement(Xhtml + "ul", MenuItem(menu)))));
+
+                    var folder = directoryPath.IsAbsoluteUri ? directoryPath.LocalPath : directoryPath.OriginalString;
+                    Directory.CreateDirectory(folder);
+                    var file = Path.Combine(folder, $"Report_{reportId}_{((IDtmServiceEnvironment)Env).DtmSystemTag:N}.html");
+                    document.Save(file);
+                    if (progress != null)
                     {
-                        Fail(context, reportId, browseException);
-                        return;
+                        new ProgressConnector(progress, asyncState).Update(100, title);
                     }
-                    var nodeList = nodes.ToList();
-                    progressConnector?.Update(50, ParameterReportTitle);
-                    var specifiers = nodeList.Select(n => new ReadSpecifier(n.NodePath, AttributeType.Value)).ToList();
-                    var read = DeviceModelManager.StartDmsCall(ExG.Report.ReadSync, Dms.StartRead, DmsResult.Type<IEnumerable<ReadResult>>(), EditContext.OfflineRoot, (IEnumerable<ReadSpecifier>)specifiers);
-                    read.ContinueWith((readOperation, __) =>
-                    {
-                        try
-                        {
-                            if (!readOperation.TryGetResult(out IEnumerable<ReadResult> values, out Exception readException))
-                            {
-                                Fail(context, reportId, readException);
-                                return;
-                            }
-                            var file = WriteParameterReport(directoryPath, nodeList, values.ToList());
-                            progressConnector?.Update(100, ParameterReportTitle);
-                            _DtmAuditTrail.Value.FinishPrint(ParameterReportTitle, reportId, false, FunctionExecutionResultState.Successful, null);
-                            context.SetResult(file);
-                        }
-                        catch (Exception exception)
-                        {
-                            Fail(context, reportId, exception);
-                        }
-                    });
-                });
+                    _DtmAuditTrail.Value.FinishPrint(title, reportId, false, FunctionExecutionResultState.Successful, null);
+                    return file;
+                }
+                catch (Exception exception)
+                {
+                    _DtmAuditTrail.Value.FinishPrint(title, reportId, false, FunctionExecutionResultState.Error, exception.Message);
+                    throw;
+                }
             }, callback, asyncState);
         }
 
@@ -105,35 +99,39 @@ namespace ZenbeFen.FdiDtm
             DtmOperation.Cancel(asyncResult);
         }
 
-        private void Fail(ManualDtmOperation<string> context, int reportId, Exception exception)
+        /// <summary>
+        /// A menu with its items: an item whose value reads from the offline data set is a variable (with its value
+        /// and unit), any other a menu of its own.
+        /// </summary>
+        private XElement MenuItem(BrowseResult menu)
         {
-            _DtmAuditTrail.Value.FinishPrint(ParameterReportTitle, reportId, false, FunctionExecutionResultState.Error, exception?.Message);
-            context.SetException(exception);
+            var items = Browse(menu.NodePath).ToList();
+            var specifiers = items.SelectMany(item => new[]
+            {
+                new ReadSpecifier(item.NodePath, AttributeType.Value),
+                new ReadSpecifier(item.NodePath, Fdi.DeviceAccess.AttributeType.EngineeringUnits),
+            });
+            var values = DeviceModelManager.StartDmsCall(ExG.Report.ReadSync, Dms.StartRead, DmsResult.Type<IEnumerable<ReadResult>>(), EditContext.OfflineRoot, specifiers).GetResult().ToList();
+            var list = new XElement(Xhtml + "ul");
+            for (var i = 0; i < items.Count; i++)
+            {
+                var value = values[2 * i];
+                list.Add(value?.StatusCode == Fdi.DeviceAccess.StatusCode.Good
+                    ? Item("VARIABLE", items[i], new XElement(Xhtml + "table", new XElement(Xhtml + "tr",
+                        new XElement(Xhtml + "td", value.Value?.ToString()), new XElement(Xhtml + "td", values[2 * i + 1]?.Value?.ToString()))))
+                    : MenuItem(items[i]));
+            }
+            return Item("MENU", menu, list);
         }
 
-        /// <summary>Writes the report file and gives its full path.</summary>
-        private string WriteParameterReport(Uri directoryPath, List<BrowseResult> nodes, List<ReadResult> values)
+        private static XElement Item(string type, BrowseResult node, XElement content)
         {
-            var deviceType = Env.ActiveDeviceTypeInfo?.Identity;
-            var html = new StringBuilder();
-            html.AppendLine("<!DOCTYPE html>");
-            html.AppendLine("<html><head><meta charset=\"utf-8\"/><title>" + WebUtility.HtmlEncode(ParameterReportTitle) + "</title></head><body>");
-            html.AppendLine("<h1>" + WebUtility.HtmlEncode(ParameterReportTitle) + "</h1>");
-            html.AppendLine("<p>" + WebUtility.HtmlEncode($"{deviceType?.Vendor} {deviceType?.Name}") + "<br/>"
-                + WebUtility.HtmlEncode(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)) + "</p>");
-            html.AppendLine("<table border=\"1\"><tr><th>" + WebUtility.HtmlEncode("Parameter".Loc(Alize)) + "</th><th>" + WebUtility.HtmlEncode("Node".Loc(Alize)) + "</th><th>" + WebUtility.HtmlEncode("Value".Loc(Alize)) + "</th></tr>");
-            for (var i = 0; i < nodes.Count; i++)
-            {
-                var value = i < values.Count ? values[i]?.Value?.ToString() : null;
-                html.AppendLine("<tr><td>" + WebUtility.HtmlEncode(nodes[i].Label) + "</td><td>" + WebUtility.HtmlEncode(nodes[i].NodePath) + "</td><td>" + WebUtility.HtmlEncode(value ?? string.Empty) + "</td></tr>");
-            }
-            html.AppendLine("</table></body></html>");
+            return new XElement(Xhtml + "li", new XComment(type + ":" + node.Name), new XElement(Xhtml + "span", new XAttribute("title", "label"), node.Label), content);
+        }
 
-            var folder = directoryPath.IsAbsoluteUri ? directoryPath.LocalPath : directoryPath.OriginalString;
-            Directory.CreateDirectory(folder);
-            var file = Path.Combine(folder, $"ParameterReport_{((IDtmServiceEnvironment)Env).DtmSystemTag:N}.html");
-            File.WriteAllText(file, html.ToString(), Encoding.UTF8);
-            return file;
+        private IEnumerable<BrowseResult> Browse(string nodePath)
+        {
+            return DeviceModelManager.StartDmsCall(ExG.Report.ReadSync, Dms.StartBrowse, DmsResult.Type<IEnumerable<BrowseResult>>(), EditContext.OfflineRoot, nodePath).GetResult();
         }
     }
 }

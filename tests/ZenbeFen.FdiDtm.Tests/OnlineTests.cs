@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using Fdi;
 using Fdi.DataTypes;
 using Fdi.DeviceAccess;
@@ -258,24 +259,34 @@ namespace ZenbeFen.FdiDtm.Tests
         }
 
         [Fact]
-        public void Parameter_report_lists_the_offline_values()
+        public void Report_of_each_menu_function_shows_its_menu_with_the_offline_values()
         {
             using (var dtm = new Dtm())
             {
                 var component = dtm.NewComponent();
                 var deviceModel = dtm.NewInstance(component);
-                var reportId = deviceModel.Reporting.Reports.ReportTypes.Single().Id;
                 var folder = Path.Combine(dtm.DataPath, "reports");
+                Dtm.Send<FdiList<WriteResult>>(deviceModel, new FdiDeviceModelWriteRequestMessage(EditContextReference.OfflineParameters, Write("/ParameterSet/damping", false, new DoubleValue(2.5)), false));
 
-                var file = deviceModel.Reporting.EndGenerateReport(deviceModel.Reporting.BeginGenerateReport(reportId, new Uri(folder + Path.DirectorySeparatorChar), (p, s) => { }, null, null));
+                // One report per function that shows a device menu, under the function's id (About has none).
+                var functionIds = component.Frame.Functions.FunctionItems.OfType<Fdt.Dtm.Functions.UiFunction>().Where(f => !f.Hidden).Select(f => f.FunctionId);
+                Assert.Equal(functionIds.Where(id => id != 1).OrderBy(id => id), deviceModel.Reporting.Reports.ReportTypes.Select(r => r.Id).OrderBy(id => id));
+                var file = deviceModel.Reporting.EndGenerateReport(deviceModel.Reporting.BeginGenerateReport(6, new Uri(folder + Path.DirectorySeparatorChar), (p, s) => { }, null, null));
 
-                var text = File.ReadAllText(file);
-                Assert.Contains("/ParameterSet/damping", text);
-                Assert.Contains("Damping", text);
-                Assert.Contains("<td>100</td>", text);
-                Assert.ThrowsAny<Exception>(() => deviceModel.Reporting.EndGenerateReport(deviceModel.Reporting.BeginGenerateReport(reportId + 1, new Uri(folder), (p, s) => { }, null, null)));
+                XNamespace xhtml = "http://www.w3.org/1999/xhtml";
+                var body = XDocument.Load(file).Root.Element(xhtml + "body");
+                Assert.Equal("Test Transmitter", body.Element(xhtml + "h1").Value);
+                var menu = body.Element(xhtml + "ul").Element(xhtml + "li");
+                Assert.Equal("MENU:offline_root_menu", menu.Nodes().OfType<XComment>().First().Value);
+                Assert.Equal("Offline", Label(menu));
+                var damping = menu.Element(xhtml + "ul").Elements(xhtml + "li").Single(li => li.Nodes().OfType<XComment>().First().Value == "VARIABLE:damping");
+                Assert.Equal("Damping", Label(damping));
+                Assert.Equal(new[] { "2.5", "s" }, damping.Element(xhtml + "table").Element(xhtml + "tr").Elements(xhtml + "td").Select(td => td.Value));
+                Assert.ThrowsAny<Exception>(() => deviceModel.Reporting.EndGenerateReport(deviceModel.Reporting.BeginGenerateReport(1, new Uri(folder), (p, s) => { }, null, null)));
                 Dtm.Release(deviceModel);
             }
+
+            string Label(XElement item) => (string)item.Elements("{http://www.w3.org/1999/xhtml}span").Single(span => (string)span.Attribute("title") == "label");
         }
     }
 }

@@ -23,6 +23,8 @@ namespace Fdi.DeviceModelServices.Managed.Engine
         public Func<Value, Func<string, Value>, byte[]> Encode { get; set; }
         public bool Upload { get; set; }
         public bool Download { get; set; }
+        /// <summary>The parameter's unit; null when it has none.</summary>
+        public EUInfo Unit { get; set; }
         public string Name => NodePath.Substring(NodePath.LastIndexOf('/') + 1);
     }
 
@@ -81,7 +83,7 @@ namespace Fdi.DeviceModelServices.Managed.Engine
                 NodePath = ParameterSet + "/damping", Label = "Damping", InitialValue = new FloatValue(0f),
                 ReadCommand = 15, Decode = data => new FloatValue(ToFloat(data, 11)),
                 WriteCommand = 34, Encode = (value, _) => FromFloat(ToFloat(value)),
-                Upload = true, Download = true,
+                Upload = true, Download = true, Unit = new EUInfo(51, "s"),
             },
         };
 
@@ -108,6 +110,15 @@ namespace Fdi.DeviceModelServices.Managed.Engine
             ["/offline_root_menu"] = "Offline",
             ["/diagnostic_root_menu"] = "Diagnostics",
             ["/process_variables_root_menu"] = "Process variables",
+        };
+
+        /// <summary>The parameters each root menu shows.</summary>
+        public static readonly IReadOnlyDictionary<string, string[]> MenuItems = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase)
+        {
+            ["/device_root_menu"] = new[] { "tag", "PV", "PV_unit", "upper_range_value", "lower_range_value", "damping" },
+            ["/offline_root_menu"] = new[] { "tag", "PV_unit", "upper_range_value", "lower_range_value", "damping" },
+            ["/diagnostic_root_menu"] = new string[0],
+            ["/process_variables_root_menu"] = new[] { "PV", "PV_unit" },
         };
 
         public static ParameterDefinition FindParameter(string nodePath) => Parameters.FirstOrDefault(p => string.Equals(p.NodePath, nodePath, StringComparison.OrdinalIgnoreCase));

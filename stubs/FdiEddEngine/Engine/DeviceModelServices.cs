@@ -197,6 +197,10 @@ namespace Fdi.DeviceModelServices.Managed.Engine
                 {
                     children = HartDeviceModel.Actions.Select(a => new BrowseResult(a.NodePath, a.NodePath.Substring(a.NodePath.LastIndexOf('/') + 1), a.Label));
                 }
+                else if (HartDeviceModel.MenuItems.TryGetValue(path, out var items))
+                {
+                    children = items.Select(name => HartDeviceModel.FindParameter(HartDeviceModel.ParameterSet + "/" + name)).Select(p => new BrowseResult(p.NodePath, p.Name, p.Label));
+                }
                 else if (HartDeviceModel.FindParameter(path) != null || HartDeviceModel.FindAction(path) != null)
                 {
                     children = Enumerable.Empty<BrowseResult>();
@@ -403,6 +407,10 @@ namespace Fdi.DeviceModelServices.Managed.Engine
             if (attribute == AttributeType.Label)
             {
                 return new ReadResult(new StringValue(definition.Label), FdiStatusCode.Good, DateTime.Now, null);
+            }
+            if (attribute == Fdi.DeviceAccess.AttributeType.EngineeringUnits)
+            {
+                return new ReadResult(definition.Unit == null ? null : new EUInfoValue(definition.Unit), FdiStatusCode.Good, DateTime.Now, null);
             }
             try
             {
