@@ -25,5 +25,22 @@ namespace Fdi.Ui.ViewModel
 		Visible,
 		Octets,
 		HexDecimal,
+
+		// The names the grid's cell template selector (034) gives these types; Null is none the
+		// parser gives.
+		Null,
+		Enumerated = Enumeration,
+		TimeDuration = Duration,
+		PixelCoordinate = DateTime,
+		PixelDimensions = TimeValue,
+		String = Visible,
+		AsciiString = Ascii,
+		RGBString = PackedAscii,
+		BooleanString = Euc,
+		Octet = Octets,
+		Float = FloatingPoint,
+		Integer = SignedInteger,
+		UnsignedInteger = UnSignedInteger,
+		Default = Double,
 	}
 }

@@ -27,7 +27,7 @@ namespace Fdi.Ui.View.TemplateSelectors
       {
         switch (parameterViewModel.UiTemplateType)
         {
-          case Fdi.Ui.ViewModel.UiTemplateType.Enumeration:
+          case Fdi.Ui.ViewModel.UiTemplateType.Enumerated:
             // FindResource throws ResourceNotFoundException if the key is not in the container's
             // resource scope; the key strings must match the XAML keys exactly, including the
             // spelling Paramter.
@@ -49,9 +49,9 @@ namespace Fdi.Ui.View.TemplateSelectors
 
           case Fdi.Ui.ViewModel.UiTemplateType.Date:
           case Fdi.Ui.ViewModel.UiTemplateType.Time:
-          case Fdi.Ui.ViewModel.UiTemplateType.DateTime:
-          case Fdi.Ui.ViewModel.UiTemplateType.Duration:
-          case Fdi.Ui.ViewModel.UiTemplateType.TimeValue:
+          case Fdi.Ui.ViewModel.UiTemplateType.TimeDuration:
+          case Fdi.Ui.ViewModel.UiTemplateType.PixelCoordinate:
+          case Fdi.Ui.ViewModel.UiTemplateType.PixelDimensions:
             if (!parameterViewModel.IsEnabled) return element.FindResource("DateTimeParamterCellDataTemplate") as DataTemplate;
             return element.FindResource("DateTimeParamterCellEditDataTemplate") as DataTemplate;
 
@@ -64,11 +64,12 @@ namespace Fdi.Ui.View.TemplateSelectors
             if (!parameterViewModel.IsEnabled) return element.FindResource("BooleanParameterCellDataTemplate") as DataTemplate;
             return element.FindResource("BooleanParameterCellEditDataTemplate") as DataTemplate;
 
-          case Fdi.Ui.ViewModel.UiTemplateType.Visible:
-          case Fdi.Ui.ViewModel.UiTemplateType.Ascii:
-          case Fdi.Ui.ViewModel.UiTemplateType.PackedAscii:
+          case Fdi.Ui.ViewModel.UiTemplateType.String:
+          case Fdi.Ui.ViewModel.UiTemplateType.AsciiString:
+          case Fdi.Ui.ViewModel.UiTemplateType.RGBString:
           case Fdi.Ui.ViewModel.UiTemplateType.BitString:
-          case Fdi.Ui.ViewModel.UiTemplateType.Euc:
+          case Fdi.Ui.ViewModel.UiTemplateType.BooleanString:
+          case Fdi.Ui.ViewModel.UiTemplateType.Null:
             // A template type from this group on a view model that is not a string parameter
             // returns null, and WPF then uses no template.
             if (parameterViewModel is IStringParameterViewModel stringParameter)
@@ -79,7 +80,7 @@ namespace Fdi.Ui.View.TemplateSelectors
               return GetStringOrNumericParameterDataTemplate(selectTemplateWithOptions, element);
             }
             return null;
-          case Fdi.Ui.ViewModel.UiTemplateType.Octets:
+          case Fdi.Ui.ViewModel.UiTemplateType.Octet:
             if (parameterViewModel is IOctetParameterViewModel)
             {
               //Octet parameters are not allowed to have options
@@ -87,11 +88,10 @@ namespace Fdi.Ui.View.TemplateSelectors
               return GetStringOrNumericParameterDataTemplate(selectTemplateWithOptions, element);
             }
             return null;
-          case Fdi.Ui.ViewModel.UiTemplateType.FloatingPoint:
-          case Fdi.Ui.ViewModel.UiTemplateType.Double:
-          case Fdi.Ui.ViewModel.UiTemplateType.SignedInteger:
-          case Fdi.Ui.ViewModel.UiTemplateType.UnSignedInteger:
-          case Fdi.Ui.ViewModel.UiTemplateType.HexDecimal:
+          case Fdi.Ui.ViewModel.UiTemplateType.Float:
+          case Fdi.Ui.ViewModel.UiTemplateType.Integer:
+          case Fdi.Ui.ViewModel.UiTemplateType.UnsignedInteger:
+          case Fdi.Ui.ViewModel.UiTemplateType.Default:
             // Default goes through the numeric path too, and needs an INumericParameterViewModel
             // or the result is null.
             if (parameterViewModel is INumericParameterViewModel numericParameter)
