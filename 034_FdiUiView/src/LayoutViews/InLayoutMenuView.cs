@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Windows.Controls;
 using Fdi.Ui.ViewModel;
 
@@ -11,49 +10,18 @@ namespace Fdi.Ui.View.LayoutViews
     /// </summary>
     internal sealed class InLayoutMenuView : Menu, IDisposable
     {
-        private readonly IInLayoutMenuViewModel _viewModel;
-        private IEnumerable<LayoutUpdateHandlerBase.RenderedItem> _renderedItems;
-        private EventHandler _layoutUpdatedEventHandler;
-        private bool _disposed;
+        private readonly MenuViewItems _items;
 
         public InLayoutMenuView(IInLayoutMenuViewModel viewModel)
         {
             SetResourceReference(StyleProperty, typeof(Menu));
-            _viewModel = viewModel;
-            _renderedItems = new LayoutUpdateHandlerBase.RenderedItem[0];
-            _layoutUpdatedEventHandler = (sender, args) => ProcessLayoutUpdate();
-            viewModel.LayoutUpdated += _layoutUpdatedEventHandler;
-            DataContext = viewModel;
-            SetBinding(VisibilityProperty, nameof(ILayoutViewModelBase.Visibility));
+            _items = new MenuViewItems(this, viewModel, renderedItems => new InLayoutMenuUpdateHandler(this, viewModel, renderedItems).Execute());
             SetBinding(IsEnabledProperty, nameof(ILayoutViewModelBase.IsEnabled));
-        }
-
-        private void ProcessLayoutUpdate()
-        {
-            if (_viewModel.CurrentLayout == null || _disposed)
-            {
-                return;
-            }
-
-            _renderedItems = new InLayoutMenuUpdateHandler(this, _viewModel, _renderedItems).Execute();
         }
 
         public void Dispose()
         {
-            if (_disposed)
-            {
-                return;
-            }
-
-            _disposed = true;
-            _viewModel.LayoutUpdated -= _layoutUpdatedEventHandler;
-            Items.Clear();
-            foreach (var renderedItem in _renderedItems)
-            {
-                _viewModel.DisposeObject(renderedItem.View);
-            }
-
-            _renderedItems = new LayoutUpdateHandlerBase.RenderedItem[0];
+            _items.Dispose();
         }
     }
 }
