@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
-using System.Windows.Threading;
-using Fdi.Frame;
-using Fdi.Ui.Common;
 using Fdi.Ui.DataModel;
 using Fdi.Ui.Presentation;
 using Fdi.Ui.ViewModel.Layout;
@@ -18,44 +15,20 @@ namespace Fdi.Ui.ViewModel.Chart
     /// chart's init, refresh and exit actions, and raises ChartRefreshed once per cycle so that
     /// a trend view takes a sample.
     /// </summary>
-    internal sealed class ChartViewModel : ViewModelBase, IChartViewModel
+    internal sealed class ChartViewModel : ChartViewModelBase<ChartParameterViewModel>, IChartViewModel
     {
-        private readonly IUidRendererState _rendererState;
-        private readonly DeviceContext _deviceContext;
-        private readonly LayoutViewModelBase _parentViewModel;
-        private readonly List<AxisViewModel> _axes = new List<AxisViewModel>();
         private readonly ObservableCollection<IChartSourceViewModel> _sources = new ObservableCollection<IChartSourceViewModel>();
         private ChartT _chart;
-        private DataItemStore _dataItemStore;
-        private DispatcherTimer _refreshTimer;
-        private bool _initialized;
-        private bool _disposed;
-        private bool _isEnabled = true;
 
         internal ChartViewModel(IUidRendererState rendererState, DeviceContext deviceContext, ChartT chart, LayoutViewModelBase parentViewModel)
-            : base(rendererState)
+            : base(rendererState, deviceContext, parentViewModel)
         {
-            _rendererState = rendererState;
-            _deviceContext = deviceContext;
-            _parentViewModel = parentViewModel;
             Sources = new ReadOnlyObservableCollection<IChartSourceViewModel>(_sources);
 
             UpdateChart(chart, out _);
 
-            _dataItemStore = new DataItemStore(
-                deviceContext.EditContext.DeviceModel,
-                rendererState.Trace,
-                rendererState.Dispatcher,
-                rendererState.Context == Dtm.Ui.Context.Online,
-                CycleTime,
-                OnDataItemStoreCreated);
+            CreateDataItemStore();
         }
-
-        internal DataItemStore DataItemStore => _dataItemStore;
-
-        internal DeviceContext DeviceContext => _deviceContext;
-
-        public ILayoutViewModelBase ParentViewModel => _parentViewModel;
 
         public bool IsVisible => !_chart.VisibilitySpecified || _chart.Visibility;
 
@@ -69,21 +42,11 @@ namespace Fdi.Ui.ViewModel.Chart
 
         public SizeT Height => _chart.HeightSpecified ? _chart.Height : SizeT.MEDIUM;
 
-        public bool IsEnabled
-        {
-            get => _isEnabled;
-            private set
-            {
-                _isEnabled = value;
-                OnPropertyChanged(nameof(IsEnabled));
-            }
-        }
-
         /// <summary>
         /// The chart's cycle time (ms): the layout's, but not below the protocol's minimum; the
         /// protocol's default when the layout gives none.
         /// </summary>
-        public uint CycleTime => GetCycleTime(LayoutSettings, _chart.CycleTimeSpecified, _chart.CycleTime);
+        public override uint CycleTime => GetCycleTime(LayoutSettings, _chart.CycleTimeSpecified, _chart.CycleTime);
 
         /// <summary>
         /// The shown time span (ms): the layout's, or the protocol's default.
@@ -168,25 +131,7 @@ namespace Fdi.Ui.ViewModel.Chart
             Help = chart.Help;
             changes = new ParameterChanges();
 
-            // Axes are matched by name and keep their view model (and zoom) across layouts.
-            var axes = chart.AxisList?.Axis ?? new AxisT[0];
-            foreach (var axisViewModel in _axes.Where(a => axes.All(axis => axis.Name != a.Name)).ToList())
-            {
-                _axes.Remove(axisViewModel);
-                DisposeObject(axisViewModel);
-            }
-            foreach (var axis in axes.Where(axis => axis != null))
-            {
-                var axisViewModel = FindAxisByName(axis.Name);
-                if (axisViewModel == null)
-                {
-                    _axes.Add(new AxisViewModel(_rendererState, _deviceContext, axis));
-                }
-                else
-                {
-                    axisViewModel.Update(axis);
-                }
-            }
+            UpdateAxes(chart.AxisList?.Axis);
 
             // Sources are matched by name as well.
             var sources = chart.SourceList?.Source ?? new ChartSourceT[0];
@@ -214,71 +159,24 @@ namespace Fdi.Ui.ViewModel.Chart
             OnPropertyChanged(nameof(Type));
         }
 
-        private IEnumerable<ChartParameterViewModel> AllParameters =>
+        protected override string Kind => "chart";
+
+        protected override UiElementSizeableT Layout => _chart;
+
+        protected override ActionListT InitActionList => _chart.InitActionList;
+
+        protected override ActionListT ExitActionList => _chart.ExitActionList;
+
+        protected override IEnumerable<ChartParameterViewModel> Items =>
             _sources.Cast<ChartSourceViewModel>().SelectMany(source => source.ParameterViewModels).ToList();
 
-        private void OnDataItemStoreCreated(Exception exception)
+        protected override void OnInitialized()
         {
-            if (_disposed)
-            {
-                return;
-            }
-
-            if (exception != null)
-            {
-                TraceException(exception);
-                IsEnabled = false;
-                return;
-            }
-
-            _deviceContext.ExecuteActionList(_chart.InitActionList, succeeded =>
-            {
-                if (!succeeded)
-                {
-                    Trace(TraceEventTypes.Warning, "Init actions of chart {0} failed.", _chart.NodePath);
-                }
-                InitializeParameters();
-                return null;
-            });
-        }
-
-        private void InitializeParameters()
-        {
-            var parameters = AllParameters.ToList();
-            int pending = parameters.Count;
-            if (pending == 0)
-            {
-                InitializationCompleted();
-                return;
-            }
-
-            foreach (var parameter in parameters)
-            {
-                AsyncInitializeObject(parameter, exception =>
-                {
-                    TraceException(exception);
-                    if (--pending == 0)
-                    {
-                        InitializationCompleted();
-                    }
-                });
-            }
-        }
-
-        private void InitializationCompleted()
-        {
-            if (_disposed)
-            {
-                return;
-            }
-
-            _initialized = true;
-            _refreshTimer = new DispatcherTimer(TimeSpan.FromMilliseconds(CycleTime), DispatcherPriority.Background, OnRefreshTimer, OwnerThread);
             _refreshTimer.Start();
             RaiseChartUpdated();
         }
 
-        private void OnRefreshTimer(object sender, EventArgs e)
+        protected override void OnRefreshTimer(object sender, EventArgs e)
         {
             if (_disposed)
             {
@@ -315,74 +213,11 @@ namespace Fdi.Ui.ViewModel.Chart
             RaiseLayoutUpdatedEvent();
         }
 
-        protected override void Dispose(bool disposing)
+        protected override void DisposeItems()
         {
-            if (_disposed)
-            {
-                return;
-            }
-            _disposed = true;
-
-            _refreshTimer?.Stop();
-            _refreshTimer = null;
-
-            var parameters = AllParameters.ToList();
-            var dataItemStore = _dataItemStore;
-            var wasInitialized = _initialized;
-            _initialized = false;
-
-            void releaseStore()
-            {
-                dataItemStore?.Uninitialize(exception => TraceException(exception));
-            }
-
-            if (wasInitialized)
-            {
-                int pending = parameters.Count;
-                void parameterReleased(Exception exception)
-                {
-                    TraceException(exception);
-                    if (--pending <= 0)
-                    {
-                        _deviceContext.ExecuteActionList(_chart.ExitActionList, succeeded =>
-                        {
-                            releaseStore();
-                            return null;
-                        });
-                    }
-                }
-
-                if (pending == 0)
-                {
-                    parameterReleased(null);
-                }
-                foreach (var parameter in parameters)
-                {
-                    AsyncUninitializeObject(parameter, parameterReleased);
-                }
-            }
-            else
-            {
-                releaseStore();
-            }
-
             foreach (var source in _sources.ToList())
             {
                 DisposeObject(source);
-            }
-            foreach (var axis in _axes)
-            {
-                DisposeObject(axis);
-            }
-
-            base.Dispose(disposing);
-        }
-
-        private void TraceException(Exception exception)
-        {
-            if (exception != null)
-            {
-                Trace(TraceEventTypes.Warning, "{0}", exception.Message);
             }
         }
     }

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using System.Windows;
-using System.Windows.Threading;
 using Fdi.Frame;
 using Fdi.Ui.Common;
 using Fdi.Ui.DataModel;
@@ -20,51 +19,27 @@ namespace Fdi.Ui.ViewModel.Chart
     /// applied together (one GraphRefreshed per batch). While a waveform is being edited the
     /// graph holds back updates and refreshes, and applies them when the edit ends.
     /// </summary>
-    internal sealed class GraphViewModel : ViewModelBase, IGraphViewModel
+    internal sealed class GraphViewModel : ChartViewModelBase<WaveformViewModel>, IGraphViewModel
     {
-        private readonly IUidRendererState _rendererState;
-        private readonly DeviceContext _deviceContext;
-        private readonly LayoutViewModelBase _parentViewModel;
-        private readonly List<AxisViewModel> _axes = new List<AxisViewModel>();
         private readonly ObservableCollection<IWaveformViewModel> _waveforms = new ObservableCollection<IWaveformViewModel>();
         private readonly ObservableCollection<IWaveformViewModel> _visibleWaveforms = new ObservableCollection<IWaveformViewModel>();
         private GraphT _graph;
         private AxisViewModel _horizontalAxis;
-        private DataItemStore _dataItemStore;
-        private DispatcherTimer _refreshTimer;
-        private bool _initialized;
-        private bool _disposed;
-        private bool _isEnabled = true;
         private bool _modificationPending;
         private bool _dataUpdatePending;
         private bool _dataUpdateScheduled;
         private bool _refreshRunning;
 
         internal GraphViewModel(IUidRendererState rendererState, DeviceContext deviceContext, GraphT graph, LayoutViewModelBase parentViewModel)
-            : base(rendererState)
+            : base(rendererState, deviceContext, parentViewModel)
         {
-            _rendererState = rendererState;
-            _deviceContext = deviceContext;
-            _parentViewModel = parentViewModel;
             Waveforms = new ReadOnlyObservableCollection<IWaveformViewModel>(_waveforms);
             VisibleWaveforms = new ReadOnlyObservableCollection<IWaveformViewModel>(_visibleWaveforms);
 
             UpdateGraph(graph, out _, out _);
 
-            _dataItemStore = new DataItemStore(
-                deviceContext.EditContext.DeviceModel,
-                rendererState.Trace,
-                rendererState.Dispatcher,
-                rendererState.Context == Dtm.Ui.Context.Online,
-                CycleTime,
-                OnDataItemStoreCreated);
+            CreateDataItemStore();
         }
-
-        internal DataItemStore DataItemStore => _dataItemStore;
-
-        internal DeviceContext DeviceContext => _deviceContext;
-
-        public ILayoutViewModelBase ParentViewModel => _parentViewModel;
 
         public bool IsVisible => !_graph.VisibilitySpecified || _graph.Visibility;
 
@@ -77,21 +52,7 @@ namespace Fdi.Ui.ViewModel.Chart
         /// <summary>
         /// Cycle time (ms) of the graph's subscriptions and refresh actions.
         /// </summary>
-        internal uint CycleTime => ChartViewModel.GetCycleTime(LayoutSettings, _graph.CycleTimeSpecified, _graph.CycleTime);
-
-        public bool IsEnabled
-        {
-            get => _isEnabled;
-            set
-            {
-                if (_isEnabled == value)
-                {
-                    return;
-                }
-                _isEnabled = value;
-                OnPropertyChanged(nameof(IsEnabled));
-            }
-        }
+        public override uint CycleTime => ChartViewModel.GetCycleTime(LayoutSettings, _graph.CycleTimeSpecified, _graph.CycleTime);
 
         public ReadOnlyObservableCollection<IWaveformViewModel> Waveforms { get; }
 
@@ -287,25 +248,7 @@ namespace Fdi.Ui.ViewModel.Chart
             Label = graph.Label;
             Help = graph.Help;
 
-            // Axes are matched by name and keep their view model (and zoom) across layouts.
-            var axes = graph.AxisList?.Axis?.Where(axis => axis != null).ToArray() ?? new AxisT[0];
-            foreach (var axisViewModel in _axes.Where(a => axes.All(axis => axis.Name != a.Name)).ToList())
-            {
-                _axes.Remove(axisViewModel);
-                DisposeObject(axisViewModel);
-            }
-            foreach (var axis in axes)
-            {
-                var axisViewModel = _axes.FirstOrDefault(a => a.Name == axis.Name);
-                if (axisViewModel == null)
-                {
-                    _axes.Add(new AxisViewModel(_rendererState, _deviceContext, axis));
-                }
-                else
-                {
-                    axisViewModel.Update(axis);
-                }
-            }
+            UpdateAxes(graph.AxisList?.Axis);
 
             if (graph.HorizontalAxis == null)
             {
@@ -373,60 +316,18 @@ namespace Fdi.Ui.ViewModel.Chart
             }
         }
 
-        private void OnDataItemStoreCreated(Exception exception)
+        protected override string Kind => "graph";
+
+        protected override UiElementSizeableT Layout => _graph;
+
+        protected override ActionListT InitActionList => _graph.InitActionList;
+
+        protected override ActionListT ExitActionList => _graph.ExitActionList;
+
+        protected override IEnumerable<WaveformViewModel> Items => _waveforms.Cast<WaveformViewModel>().ToList();
+
+        protected override void OnInitialized()
         {
-            if (_disposed)
-            {
-                return;
-            }
-
-            if (exception != null)
-            {
-                TraceException(exception);
-                IsEnabled = false;
-                return;
-            }
-
-            _deviceContext.ExecuteActionList(_graph.InitActionList, succeeded =>
-            {
-                if (!succeeded)
-                {
-                    Trace(TraceEventTypes.Warning, "Init actions of graph {0} failed.", _graph.NodePath);
-                }
-                InitializeWaveforms();
-                return null;
-            });
-        }
-
-        private void InitializeWaveforms()
-        {
-            var waveforms = _waveforms.Cast<WaveformViewModel>().ToList();
-            int pending = waveforms.Count + 1;
-            void completed(Exception exception)
-            {
-                TraceException(exception);
-                if (--pending == 0)
-                {
-                    InitializationCompleted();
-                }
-            }
-
-            foreach (var waveform in waveforms)
-            {
-                AsyncInitializeObject(waveform, completed);
-            }
-            completed(null);
-        }
-
-        private void InitializationCompleted()
-        {
-            if (_disposed)
-            {
-                return;
-            }
-
-            _initialized = true;
-            _refreshTimer = new DispatcherTimer(TimeSpan.FromMilliseconds(CycleTime), DispatcherPriority.Background, OnRefreshTimer, OwnerThread);
             if (!_modificationPending)
             {
                 _refreshTimer.Start();
@@ -439,7 +340,7 @@ namespace Fdi.Ui.ViewModel.Chart
         /// Runs the refresh actions of the graph and of its waveforms, one after the other, in
         /// one action sequence.
         /// </summary>
-        private void OnRefreshTimer(object sender, EventArgs e)
+        protected override void OnRefreshTimer(object sender, EventArgs e)
         {
             if (_disposed || _modificationPending || _refreshRunning)
             {
@@ -468,74 +369,14 @@ namespace Fdi.Ui.ViewModel.Chart
             _deviceContext.ExecuteActionList(_graph.RefreshActionList, succeeded => next(0)(graphHasRefreshActions));
         }
 
-        protected override void Dispose(bool disposing)
+        protected override void DisposeItems()
         {
-            if (_disposed)
-            {
-                return;
-            }
-            _disposed = true;
-
-            _refreshTimer?.Stop();
-            _refreshTimer = null;
-
-            var waveforms = _waveforms.Cast<WaveformViewModel>().ToList();
-            var dataItemStore = _dataItemStore;
-            var wasInitialized = _initialized;
-            _initialized = false;
-
-            void releaseStore()
-            {
-                dataItemStore?.Uninitialize(TraceException);
-            }
-
-            if (wasInitialized)
-            {
-                int pending = waveforms.Count + 1;
-                void waveformReleased(Exception exception)
-                {
-                    TraceException(exception);
-                    if (--pending == 0)
-                    {
-                        _deviceContext.ExecuteActionList(_graph.ExitActionList, succeeded =>
-                        {
-                            releaseStore();
-                            return null;
-                        });
-                    }
-                }
-
-                foreach (var waveform in waveforms)
-                {
-                    AsyncUninitializeObject(waveform, waveformReleased);
-                }
-                waveformReleased(null);
-            }
-            else
-            {
-                releaseStore();
-            }
-
-            foreach (var waveform in waveforms)
+            foreach (var waveform in _waveforms.Cast<WaveformViewModel>().ToList())
             {
                 waveform.PropertyChanged -= OnWaveformPropertyChanged;
                 DisposeObject(waveform);
             }
-            foreach (var axis in _axes)
-            {
-                DisposeObject(axis);
-            }
             DisposeObject(_horizontalAxis);
-
-            base.Dispose(disposing);
-        }
-
-        private void TraceException(Exception exception)
-        {
-            if (exception != null)
-            {
-                Trace(TraceEventTypes.Warning, "{0}", exception.Message);
-            }
         }
     }
 }
