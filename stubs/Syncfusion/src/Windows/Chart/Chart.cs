@@ -37,8 +37,6 @@ namespace Syncfusion.Windows.Chart
         public double Start { get; }
 
         public double End { get; }
-
-        public double Delta => End - Start;
     }
 
     /// <summary>The chart: a list of areas, each with its axes and series.</summary>

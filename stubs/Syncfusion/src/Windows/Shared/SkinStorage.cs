@@ -14,10 +14,5 @@ namespace Syncfusion.Windows.Shared
         {
             obj.SetValue(VisualStyleProperty, value);
         }
-
-        public static string GetVisualStyle(DependencyObject obj)
-        {
-            return (string)obj.GetValue(VisualStyleProperty);
-        }
     }
 }

@@ -22,8 +22,6 @@ namespace Syncfusion.UI.Xaml.Charts
         public double Start { get; }
 
         public double End { get; }
-
-        public double Delta => End - Start;
     }
 
     public enum EdgeLabelsDrawingMode { Center, Shift, Fit, Hide }
@@ -114,22 +112,9 @@ namespace Syncfusion.UI.Xaml.Charts
     /// <summary>What ActualRangeChanged reports: the range the axis now shows.</summary>
     public class ActualRangeChangedEventArgs : EventArgs
     {
-        public ActualRangeChangedEventArgs(object actualMinimum, object actualMaximum, object visibleMinimum, object visibleMaximum, bool isScrolling)
-        {
-            ActualMinimum = actualMinimum;
-            ActualMaximum = actualMaximum;
-            VisibleMinimum = visibleMinimum;
-            VisibleMaximum = visibleMaximum;
-            IsScrolling = isScrolling;
-        }
-
-        public object ActualMinimum { get; set; }
-
-        public object ActualMaximum { get; set; }
+        public object ActualMaximum { get; }
 
         public object VisibleMinimum { get; set; }
-
-        public object VisibleMaximum { get; set; }
 
         public bool IsScrolling { get; }
     }
