@@ -16,10 +16,5 @@ namespace Fdi.Ui.ViewModel
         /// Gets the (scaled) Y value.
         /// </summary>
         double Y { get; }
-
-        /// <summary>
-        /// Gets whether the point is a key point.
-        /// </summary>
-        bool IsKeyPoint { get; }
     }
 }

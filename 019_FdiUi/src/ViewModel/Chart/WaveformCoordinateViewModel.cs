@@ -5,11 +5,11 @@ namespace Fdi.Ui.ViewModel.Chart
 {
     /// <summary>
     /// One point of a waveform: a data point of an XY or YT waveform, or a key point. X and Y are
-    /// kept as the device holds them (unscaled) and shown scaled by their element.
+    /// kept as the device holds them (unscaled) and shown scaled by their element. A row of the
+    /// graph's data grid, where either coordinate can be edited.
     /// </summary>
-    internal sealed class WaveformCoordinateViewModel : ViewModelBase, IWaveformCoordinateViewModel
+    internal sealed class WaveformCoordinateViewModel : WaveformValueViewModelBase, IWaveformCoordinateViewModel, IWaveformDataSeriesView
     {
-        private readonly WaveformViewModel _waveform;
         private readonly bool _isKeyPoint;
         private WaveformVectorElementT _xElement;
         private WaveformVectorElementT _yElement;
@@ -17,17 +17,12 @@ namespace Fdi.Ui.ViewModel.Chart
         private double _unscaledYValue;
 
         internal WaveformCoordinateViewModel(WaveformVectorElementT xElement, WaveformVectorElementT yElement, WaveformViewModel waveform, bool isKeyPoint, IUidRendererState rendererState)
-            : base(rendererState)
+            : base(waveform, rendererState)
         {
             _xElement = xElement;
             _yElement = yElement;
-            _waveform = waveform;
             _isKeyPoint = isKeyPoint;
         }
-
-        internal WaveformViewModel Waveform => _waveform;
-
-        public bool IsKeyPoint => _isKeyPoint;
 
         internal double UnscaledXValue => _unscaledXValue;
 
@@ -37,9 +32,13 @@ namespace Fdi.Ui.ViewModel.Chart
 
         public double Y => WaveformScaling.Scale(_yElement, _unscaledYValue);
 
-        internal bool IsXReadOnly => _waveform.IsReadOnly || _xElement == null || _xElement.Handling == HandlingT.ro;
+        public string XDisplayValue => X.ToString(CurrentCulture);
 
-        internal bool IsYReadOnly => _waveform.IsReadOnly || _yElement == null || _yElement.Handling == HandlingT.ro;
+        public string YDisplayValue => Y.ToString(CurrentCulture);
+
+        public bool IsXReadOnly => Waveform.IsReadOnly || _xElement == null || _xElement.Handling == HandlingT.ro;
+
+        public bool IsYReadOnly => Waveform.IsReadOnly || _yElement == null || _yElement.Handling == HandlingT.ro;
 
         /// <summary>
         /// Takes a new layout of the point's elements.
@@ -48,20 +47,35 @@ namespace Fdi.Ui.ViewModel.Chart
         {
             _xElement = xElement;
             _yElement = yElement;
-            OnPropertyChanged(nameof(X));
-            OnPropertyChanged(nameof(Y));
+            OnValueChanged(nameof(X), nameof(Y), nameof(XDisplayValue), nameof(YDisplayValue));
         }
 
         internal void UpdateXValue(double unscaledValue)
         {
             _unscaledXValue = unscaledValue;
-            OnPropertyChanged(nameof(X));
+            OnValueChanged(nameof(X), nameof(XDisplayValue));
         }
 
         internal void UpdateYValue(double unscaledValue)
         {
             _unscaledYValue = unscaledValue;
-            OnPropertyChanged(nameof(Y));
+            OnValueChanged(nameof(Y), nameof(YDisplayValue));
+        }
+
+        /// <summary>
+        /// X goes to the X array (of the data points or of the key points), any other coordinate
+        /// to the Y array.
+        /// </summary>
+        protected override ValuesIndex SetEditedValue(Coordinate coordinate, double scaledValue)
+        {
+            if (coordinate == Coordinate.X)
+            {
+                UpdateXValue(WaveformScaling.Unscale(_xElement, scaledValue));
+                return _isKeyPoint ? ValuesIndex.KeypointX : ValuesIndex.FirstIndex;
+            }
+
+            UpdateYValue(WaveformScaling.Unscale(_yElement, scaledValue));
+            return _isKeyPoint ? ValuesIndex.KeypointY : ValuesIndex.Y;
         }
     }
 }

@@ -5,31 +5,26 @@ namespace Fdi.Ui.ViewModel.Chart
 {
     /// <summary>
     /// One value of a horizontal (Y) or vertical (X) waveform: the value as the device holds it
-    /// (unscaled) and as it is shown (multiplied by the element's scaling factor).
+    /// (unscaled) and as it is shown (multiplied by the element's scaling factor). A row of the
+    /// graph's data grid, where the value can be edited.
     /// </summary>
-    internal sealed class WaveformElementViewModel : ViewModelBase, IWaveformElementViewModel
+    internal sealed class WaveformElementViewModel : WaveformValueViewModelBase, IWaveformElementViewModel
     {
-        private readonly WaveformViewModel _waveform;
         private readonly ValuesIndex _valuesIndex;
         private WaveformVectorElementT _element;
         private double _currentUnscaledValue;
 
         internal WaveformElementViewModel(WaveformVectorElementT element, WaveformViewModel waveform, ValuesIndex valuesIndex, IUidRendererState rendererState)
-            : base(rendererState)
+            : base(waveform, rendererState)
         {
-            _waveform = waveform;
             _valuesIndex = valuesIndex;
             _element = element;
         }
 
-        internal ValuesIndex ValuesIndex => _valuesIndex;
-
-        internal WaveformViewModel Waveform => _waveform;
-
         /// <summary>
-        /// Gets whether the value can be edited (the waveform and the element are writable).
+        /// Gets whether the value cannot be edited (the waveform or the element is read-only).
         /// </summary>
-        internal bool IsReadOnly => _waveform.IsReadOnly || _element.Handling == HandlingT.ro;
+        public bool IsReadOnly => Waveform.IsReadOnly || _element.Handling == HandlingT.ro;
 
         /// <summary>
         /// Gets the value as the device holds it.
@@ -47,7 +42,7 @@ namespace Fdi.Ui.ViewModel.Chart
         internal void Update(WaveformVectorElementT element)
         {
             _element = element;
-            OnPropertyChanged(nameof(CurrentValue));
+            OnValueChanged(nameof(CurrentValue));
         }
 
         /// <summary>
@@ -56,7 +51,13 @@ namespace Fdi.Ui.ViewModel.Chart
         internal void UpdateValue(double unscaledValue)
         {
             _currentUnscaledValue = unscaledValue;
-            OnPropertyChanged(nameof(CurrentValue));
+            OnValueChanged(nameof(CurrentValue));
+        }
+
+        protected override ValuesIndex SetEditedValue(Coordinate coordinate, double scaledValue)
+        {
+            UpdateValue(WaveformScaling.Unscale(_element, scaledValue));
+            return _valuesIndex;
         }
     }
 }

@@ -1475,6 +1475,14 @@ namespace Fdi.Ui.ViewModel.Chart
         #region Modification related
 
         /// <summary>
+        /// The stage of the waveform's edit, which its points and values show the data grid.
+        /// </summary>
+        internal ModificationState ModificationState
+        {
+            get { return this._modificationState; }
+        }
+
+        /// <summary>
         /// A modification is marked pending only after the graph accepts entering the pending
         /// state.
         /// </summary>
