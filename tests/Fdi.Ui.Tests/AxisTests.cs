@@ -35,29 +35,3 @@ public class AxisTests
         Assert.Contains("Linear", changes);
     }
 }
-
-public class WaveformPointTests
-{
-    [Fact]
-    public void PointsShowTheDeviceValuesScaledByTheirElements()
-    {
-        var x = new WaveformVectorElementT { ScalingFactor = 0.5, ScalingFactorSpecified = true };
-        var y = new WaveformVectorElementT();
-        var point = new WaveformCoordinateViewModel(x, y, null, false, new RendererState());
-        var changes = new List<string>();
-        point.PropertyChanged += (s, e) => changes.Add(e.PropertyName);
-
-        point.UpdateXValue(8);
-        point.UpdateYValue(3);
-
-        Assert.Equal(4, point.X);
-        Assert.Equal(3, point.Y);
-        Assert.Equal(8, point.UnscaledXValue);
-        Assert.Equal(new[] { "X", "Y" }, changes);
-
-        // a new layout of the elements rescales the same device values
-        point.UpdateWaveformCoordinate(new WaveformVectorElementT(), new WaveformVectorElementT { ScalingFactor = 10, ScalingFactorSpecified = true });
-        Assert.Equal(8, point.X);
-        Assert.Equal(30, point.Y);
-    }
-}

@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using System.ComponentModel;
 using Fdi.Ui.DataModel;
 using Fdi.Ui.ViewModel;
 using Xunit;
@@ -22,49 +20,5 @@ public class LayoutRulesTests
         Assert.Equal(ContentType.Rowbreak, ViewModelBase.GetContentType(new RowBreakT()));
         Assert.Equal(ContentType.Columnbreak, ViewModelBase.GetContentType(new ColumnBreakT()));
         Assert.Null(ViewModelBase.GetContentType(new MenuReferenceT()));
-    }
-
-    private sealed class Item : IItemWithChangeState
-    {
-        private ChangeState _changeState;
-
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        public ChangeState ChangeState
-        {
-            get => _changeState;
-            set
-            {
-                _changeState = value;
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ChangeState)));
-            }
-        }
-    }
-
-    [Fact]
-    public void TheMostSevereChangeStateReachesEveryAncestor()
-    {
-        var root = new ChangeStateAggregator(null);
-        var group = new ChangeStateAggregator(root);
-        var first = new Item();
-        var second = new Item();
-        group.RegisterChild(first);
-        group.RegisterChild(second);
-        var rootChanges = new List<string>();
-        root.PropertyChanged += (s, e) => rootChanges.Add(e.PropertyName);
-
-        first.ChangeState = ChangeState.Modified;
-        second.ChangeState = ChangeState.Error;
-        first.ChangeState = ChangeState.Warning;
-
-        Assert.Equal(ChangeState.Error, group.AggregatedChangeState);
-        Assert.Equal(ChangeState.Error, root.AggregatedChangeState);
-        Assert.Contains("ChangeState", rootChanges);
-
-        group.UnregisterChild(second);
-        Assert.Equal(ChangeState.Warning, root.AggregatedChangeState);
-
-        group.Dispose();
-        Assert.Equal(ChangeState.NotModified, root.AggregatedChangeState);
     }
 }

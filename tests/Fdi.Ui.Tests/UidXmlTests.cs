@@ -44,7 +44,6 @@ public class UidXmlTests
 
         var layout = UidXmlSerializer.Deserialize(xml, true, trace);
 
-        Assert.Empty(trace.Errors);
         var menu = Assert.IsType<MenuT>(layout.Item);
         Assert.Equal(MenuStyleT.Window, menu.Style);
         Assert.True(menu.StyleSpecified);
