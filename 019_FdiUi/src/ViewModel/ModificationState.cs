@@ -12,5 +12,15 @@ namespace Fdi.Ui.ViewModel
 		CompletingModification,
 		ModificationFailed,
 		ModificationNone = None,
+
+		// The names the views (034's grid, 035's waveform data grid) give these stages.
+		NotStarted = None,
+		Displaying = None,
+		PreparingForModification = PreparingModification,
+		OK = ModificationPending,
+		DataIsModified = ModificationPending,
+		BeingSaved = CompletingModification,
+		Failed = ModificationFailed,
+		UpdateFailed = ModificationFailed,
 	}
 }

@@ -26,9 +26,10 @@ namespace Fdi.Ui.ViewModel
 		Octets,
 		HexDecimal,
 
-		// The names the grid's cell template selector (034) gives these types; Null is none the
-		// parser gives.
+		// The names the grid's cell template selector and the table's rows (034) give these types;
+		// Null and Menu are none the parser gives.
 		Null,
+		Menu,
 		Enumerated = Enumeration,
 		TimeDuration = Duration,
 		PixelCoordinate = DateTime,

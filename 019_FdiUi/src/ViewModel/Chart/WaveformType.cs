@@ -9,5 +9,11 @@ namespace Fdi.Ui.ViewModel.Chart
 		Vertical,
 		XY,
 		YT,
+
+		// The names 035's graph view and its data-grid selector give these kinds.
+		HORIZONTAL = Horizontal,
+		VERTICAL = Vertical,
+		HorizontalFFT = Horizontal,
+		VerticalFFT = Vertical,
 	}
 }

@@ -214,14 +214,14 @@ namespace Fdi.Ui.View.ContentViews.Grid
 
             switch (parameterViewModel.ModificationState)
             {
-                case ModificationState.None:
-                case ModificationState.ModificationFailed:
+                case ModificationState.Displaying:
+                case ModificationState.UpdateFailed:
                     // The bit is applied only after preparation completes and the state has
                     // reached DataIsModified. If there is no current value, the item bit or 0
                     // becomes the new value.
                     parameterViewModel.PrepareModification((exception) =>
                                                            {
-                                                               if( parameterViewModel.ModificationState == ModificationState.ModificationPending )
+                                                               if( parameterViewModel.ModificationState == ModificationState.DataIsModified )
                                                                {
                                                                    var toUpdate = selectedEnumItem.Value;
                                                                    var newValue = !parameterViewModel.CurrentValue.HasValue
@@ -234,9 +234,9 @@ namespace Fdi.Ui.View.ContentViews.Grid
                                                            });
                     break;
                 // While an edit or save is already in progress, check box changes are dropped.
-                case ModificationState.PreparingModification:
-                case ModificationState.ModificationPending:
-                case ModificationState.CompletingModification:
+                case ModificationState.PreparingForModification:
+                case ModificationState.DataIsModified:
+                case ModificationState.BeingSaved:
                 default:
                     return;
             }

@@ -32,7 +32,8 @@ namespace Fdi.Ui.View.LayoutViews.Table
         private static void OnIsSelectedChanged(DependencyObject source, DependencyPropertyChangedEventArgs e)
         {
             if (source is TableViewRowPresenter presenter &&
-                presenter.Content is IParameterViewModelBase parameterViewModel)
+                presenter.Content is IParameterViewModelBase parameterViewModel &&
+                parameterViewModel.UiTemplateType != UiTemplateType.Menu)
             {
                 // Redisplay of parameters is only to be done in case of toggling statuses, no action taken for other item types. Clear the content before updating
                 presenter.Content = null;

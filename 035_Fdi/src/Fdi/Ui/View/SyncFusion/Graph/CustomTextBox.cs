@@ -29,8 +29,8 @@ namespace Fdi.Ui.View.SyncFusion.Graph
                 this.IsInitialized &&
                 this.DataContext is IWaveformEditSupport waveformEdit &&
                 !waveformEdit.IsUpdatingServerValue &&
-                (waveformEdit.ModificationState == ModificationState.None
-                || waveformEdit.ModificationState == ModificationState.ModificationFailed))
+                (waveformEdit.ModificationState == ModificationState.NotStarted
+                || waveformEdit.ModificationState == ModificationState.Failed))
             {
                 // The bound property name decides which coordinate the edit targets; any other
                 // path is treated as the point's value.
@@ -51,7 +51,7 @@ namespace Fdi.Ui.View.SyncFusion.Graph
             // Acts only when an edit was prepared successfully; otherwise the typed text is left
             // uncommitted.
             if (this.DataContext is IWaveformEditSupport waveformEdit &&
-                waveformEdit.ModificationState == ModificationState.ModificationPending)
+                waveformEdit.ModificationState == ModificationState.OK)
             {
                 var newValue = waveformEdit.ParseValue(Text);
                 // Unparsable text fails the edit instead of writing a value.

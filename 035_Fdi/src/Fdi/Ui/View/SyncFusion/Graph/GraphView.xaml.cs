@@ -555,7 +555,7 @@ namespace Fdi.Ui.View.SyncFusion.Graph
         {
             foreach (IWaveformViewModel waveform in this._viewModel.VisibleWaveforms)
             {
-                if (waveform.WaveformType == WaveformType.Horizontal)
+                if (waveform.WaveformType == WaveformType.HORIZONTAL)
                 {
                     if (waveform.Tag is WaveformUiInfo waveformUiInfo && waveformUiInfo.YAxis == axisViewBase)
                     {
@@ -678,10 +678,10 @@ namespace Fdi.Ui.View.SyncFusion.Graph
                 case WaveformType.YT:
                     this.UpdateWaveform_XYOrYT(waveform, waveformUiInfo);
                     break;
-                case WaveformType.Horizontal:
+                case WaveformType.HORIZONTAL:
                     this.UpdateHorizontalWaveform(waveform, waveformUiInfo);
                     break;
-                case WaveformType.Vertical:
+                case WaveformType.VERTICAL:
                     this.UpdateVerticalWaveform(waveform, waveformUiInfo);
                     break;
             }
@@ -699,7 +699,7 @@ namespace Fdi.Ui.View.SyncFusion.Graph
             }
             else
             {
-                if (waveform.WaveformType == WaveformType.Horizontal)
+                if (waveform.WaveformType == WaveformType.HORIZONTAL)
                 {
                     List<HorizontalLineAnnotation> list = waveformUiInfo.DataSeries as List<HorizontalLineAnnotation>;
                     if (list != null)
@@ -711,7 +711,7 @@ namespace Fdi.Ui.View.SyncFusion.Graph
                         list.Clear();
                     }
                 }
-                if (waveform.WaveformType == WaveformType.Vertical)
+                if (waveform.WaveformType == WaveformType.VERTICAL)
                 {
                     List<VerticalLineAnnotation> verticalList = waveformUiInfo.DataSeries as List<VerticalLineAnnotation>;
                     if (verticalList != null)
@@ -748,7 +748,7 @@ namespace Fdi.Ui.View.SyncFusion.Graph
             {
                 // Horizontal lines are rebuilt only if the axis name really changed and
                 // annotations exist. Vertical lines stay on the primary axis and need nothing.
-                if (updatedWaveform.WaveformType == WaveformType.Horizontal && currentAxis.Axis.Name != updatedAxis.Axis.Name && this._graphControl.Annotations != null && this._graphControl.Annotations.Count > 0)
+                if (updatedWaveform.WaveformType == WaveformType.HORIZONTAL && currentAxis.Axis.Name != updatedAxis.Axis.Name && this._graphControl.Annotations != null && this._graphControl.Annotations.Count > 0)
                 {
                     this.UpdateHorizontalWaveform(updatedWaveform, waveformUiInfo);
                 }
@@ -828,7 +828,7 @@ namespace Fdi.Ui.View.SyncFusion.Graph
                         }
                         break;
                     }
-                case WaveformType.Horizontal:
+                case WaveformType.HORIZONTAL:
                     {
                         List<HorizontalLineAnnotation> list = waveformUiInfo.DataSeries as List<HorizontalLineAnnotation>;
                         if (list != null)
@@ -840,7 +840,7 @@ namespace Fdi.Ui.View.SyncFusion.Graph
                         }
                         break;
                     }
-                case WaveformType.Vertical:
+                case WaveformType.VERTICAL:
                     {
                         List<VerticalLineAnnotation> verticalList = waveformUiInfo.DataSeries as List<VerticalLineAnnotation>;
                         if (verticalList != null)
@@ -878,7 +878,7 @@ namespace Fdi.Ui.View.SyncFusion.Graph
                         }
                         break;
                     }
-                case WaveformType.Horizontal:
+                case WaveformType.HORIZONTAL:
                     {
                         List<HorizontalLineAnnotation> list = waveformUiInfo.DataSeries as List<HorizontalLineAnnotation>;
                         if (list != null)
@@ -890,7 +890,7 @@ namespace Fdi.Ui.View.SyncFusion.Graph
                         }
                         break;
                     }
-                case WaveformType.Vertical:
+                case WaveformType.VERTICAL:
                     {
                         List<VerticalLineAnnotation> verticalList = waveformUiInfo.DataSeries as List<VerticalLineAnnotation>;
                         if (verticalList != null)
@@ -928,7 +928,7 @@ namespace Fdi.Ui.View.SyncFusion.Graph
                         }
                         break;
                     }
-                case WaveformType.Horizontal:
+                case WaveformType.HORIZONTAL:
                     {
                         if (waveformUiInfo.DataSeries is List<HorizontalLineAnnotation> list)
                         {
@@ -939,7 +939,7 @@ namespace Fdi.Ui.View.SyncFusion.Graph
                         }
                         break;
                     }
-                case WaveformType.Vertical:
+                case WaveformType.VERTICAL:
                     {
                         if (waveformUiInfo.DataSeries is List<VerticalLineAnnotation> verticalList)
                         {

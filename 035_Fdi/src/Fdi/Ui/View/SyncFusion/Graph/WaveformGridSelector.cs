@@ -30,9 +30,9 @@ internal class WaveformGridSelector : DataTemplateSelector
                 // FindResource throws if the key is not found anywhere in the element's resource
                 // lookup.
                 return element.FindResource("XYOrYTWaveformDataGrid") as DataTemplate;
-            case WaveformType.Horizontal:
+            case WaveformType.HorizontalFFT:
                 return element.FindResource("HorizontalWaveformDataGrid") as DataTemplate;
-            case WaveformType.Vertical:
+            case WaveformType.VerticalFFT:
                 return element.FindResource("VerticalWaveformDataGrid") as DataTemplate;
             default: return null;
         }
