@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
 using ZenbeFen.FdiDtm.Common;
@@ -9,50 +10,91 @@ namespace ZenbeFen.FdiDtm.Data.Tests
 {
     /// <summary>
     /// A DTM data folder in a temporary directory: Core/ holds a copy of the encrypted catalog template database that
-    /// the build puts beside the assemblies, filled with one HART device type as an import stores it.
+    /// the build puts beside the assemblies; device types go in as a package import stores them (parameterized SQL),
+    /// each with its package folder Catalog/&lt;deployment location&gt;.
     /// </summary>
-    internal sealed class CatalogFolder : IDisposable, IDbEngineSettings
+    internal sealed partial class CatalogFolder : IDisposable
     {
-        public const string DeviceTypeGuid = "26000000-1234-0100-0101-010100000000";
+        /// <summary>The HART transmitter (manufacturer 0x26, device type 0x1234) as an EddGuid.</summary>
+        public const string DeviceTypeGuid = "00000026-1234-5001-8000-010100000001";
         public const string UipGuid = "6A5C7D1E-0000-4000-8000-000000000001";
 
-        public string Path { get; } = IOPath.Combine(IOPath.GetTempPath(), "fdidtm-data-test-" + Guid.NewGuid().ToString("N"));
+        private readonly Dictionary<EddGuid, int> _Ids = new Dictionary<EddGuid, int>();
 
-        public bool ReadOnly => true;
+        /// <summary>
+        /// A data folder whose catalog holds the HART transmitter <see cref="DeviceTypeGuid"/> (revisions 1 and 2, a
+        /// PDF document, the UIP <see cref="UipGuid"/>) and one translated text.
+        /// </summary>
+        public CatalogFolder() : this(true)
+        {
+        }
 
-        public bool UsePassword => true;
-
-        public string DatabasePath => IOPath.Combine(Path, "Core", DatabaseConstants.DatabaseName);
-
-        public CatalogFolder()
+        /// <summary>A data folder whose catalog holds that transmitter, or no device type at all.</summary>
+        public CatalogFolder(bool withTransmitter)
         {
             Directory.CreateDirectory(IOPath.Combine(Path, "Core"));
             File.Copy(IOPath.Combine(AppDomain.CurrentDomain.BaseDirectory, DatabaseConstants.DatabaseName), DatabasePath);
-            using (var connection = new SQLiteConnection(DatabaseConnectionStringProvider.GetConnectionString(false, true, DatabasePath)).OpenAndReturn())
+            if (!withTransmitter)
             {
-                Execute(connection, "INSERT INTO DeviceManufacturer (idManufacturer, ManufacturerCode, ManufacturerName, idProtocol) VALUES (1, @Code, @Name, @Protocol)",
-                    ("@Code", 0x26), ("@Name", "Test Manufacturer"), ("@Protocol", (int)CommunicationProtocol.HART));
-                Execute(connection, "INSERT INTO Package (idPackage, idPackageType, PackageGuid, FdiTechVersion, PackageVersion, PackageFileName) VALUES (7, 1, @Guid, @Tech, @Version, @File)",
-                    ("@Guid", "3F2504E0-4F89-11D3-9A0C-0305E82C3301"), ("@Tech", "1.3.0"), ("@Version", "1.2.0"), ("@File", "Test.fdix"));
-                Execute(connection, @"INSERT INTO DeviceType (idDeviceType, idManufacturer, DeviceTypeCode, DeviceTypeGuid, DeviceTypeName, DeviceTypeDate, idDeviceClassification, DeploymentLocation, EddFilePath, idPackage)
-                    VALUES (3, 1, @Code, @Guid, @Name, @Date, (SELECT idDeviceClassification FROM DeviceClassification WHERE DeviceClassificationName = 'SENSOR'), @Location, @Edd, 7)",
-                    ("@Code", 0x1234), ("@Guid", DeviceTypeGuid), ("@Name", "Test Transmitter"), ("@Date", new DateTime(2024, 5, 6, 0, 0, 0, DateTimeKind.Utc)),
-                    ("@Location", "0001"), ("@Edd", "edd/device.fm8"));
-                Execute(connection, "INSERT INTO DeviceTypeRevision (idDeviceType, DeviceTypeRevision) VALUES (3, @R1), (3, @R2)", ("@R1", "1"), ("@R2", "2"));
-                Execute(connection, "INSERT INTO CommunicationProfile (idCommunicationProfile, CommunicationProfileName, idProtocol) VALUES (1, @Name, 1)", ("@Name", "hart_fsk"));
-                Execute(connection, "INSERT INTO CommunicationInterface (Version, idDeviceType, idCommunicationProfile) VALUES (@Version, 3, 1)", ("@Version", "7.0"));
-                Execute(connection, "INSERT INTO Document (idPackage, idDocumentType, DocumentGuid, DocumentFilePath, DocumentSource) VALUES (7, 2, @Guid, @Path, 1)",
-                    ("@Guid", "doc1"), ("@Path", "attachments/manual.pdf"));
-                Execute(connection, "INSERT INTO SupportedUip (idDeviceType, UipGuid, Name, Optional, Version) VALUES (3, @Guid, @Name, 1, @Version)",
-                    ("@Guid", UipGuid), ("@Name", "Ui"), ("@Version", "1.0.0"));
-                Execute(connection, "INSERT INTO TranslationKey (idTranslationKey, Key) VALUES (1, @Key)", ("@Key", "Offline"));
-                Execute(connection, "INSERT INTO TranslationText (idTranslationKey, Culture, Text) VALUES (1, @En, @EnText), (1, @De, @DeText)",
-                    ("@En", "en-US"), ("@EnText", "Offline"), ("@De", "de-DE"), ("@DeText", "Nicht verbunden"));
+                return;
+            }
+            var transmitter = AddDeviceType(CommunicationProtocol.HART, 0x26, 0x1234, "hart_fsk", "7.0", "1", "2");
+            AddDocument(transmitter, 2, "attachments/manual.pdf");
+            Execute("INSERT INTO SupportedUip (idDeviceType, UipGuid, Name, Optional, Version) VALUES (@Id, @Guid, @Name, 1, @Version)",
+                ("@Id", _Ids[transmitter]), ("@Guid", UipGuid), ("@Name", "Ui"), ("@Version", "1.0.0"));
+            Execute("INSERT INTO TranslationKey (idTranslationKey, Key) VALUES (1, @Key)", ("@Key", "Offline"));
+            Execute("INSERT INTO TranslationText (idTranslationKey, Culture, Text) VALUES (1, @En, @EnText), (1, @De, @DeText)",
+                ("@En", "en-US"), ("@EnText", "Offline"), ("@De", "de-DE"), ("@DeText", "Nicht verbunden"));
+        }
+
+        public string Path { get; } = IOPath.Combine(IOPath.GetTempPath(), "catalog-test-" + Guid.NewGuid().ToString("N"));
+
+        public string DatabasePath => IOPath.Combine(Path, "Core", DatabaseConstants.DatabaseName);
+
+        /// <summary>
+        /// Stores a device type as a package import does (manufacturer, package, type, revisions, communication
+        /// interface) and makes its package folder.
+        /// </summary>
+        public EddGuid AddDeviceType(CommunicationProtocol protocol, int manufacturer, int deviceTypeCode, string communicationProfile, string interfaceVersion,
+            params string[] revisions)
+        {
+            int id = _Ids.Count + 1;
+            var deviceType = new EddGuid(manufacturer, deviceTypeCode, 1, EddGuidType.TechnologySpecific, protocol, 1, 1);
+            _Ids.Add(deviceType, id);
+            Execute("INSERT INTO DeviceManufacturer (idManufacturer, ManufacturerCode, ManufacturerName, idProtocol) VALUES (@Id, @Code, @Name, @Protocol)",
+                ("@Id", id), ("@Code", manufacturer), ("@Name", "Test Manufacturer"), ("@Protocol", (int)protocol));
+            Execute("INSERT INTO Package (idPackage, idPackageType, PackageGuid, FdiTechVersion, PackageVersion, PackageFileName) VALUES (@Id, 1, @Guid, @Tech, @Version, @File)",
+                ("@Id", id), ("@Guid", Guid.NewGuid().ToString().ToUpperInvariant()), ("@Tech", "1.3.0"), ("@Version", "1.2.0"), ("@File", "Test.fdix"));
+            Execute(@"INSERT INTO DeviceType (idDeviceType, idManufacturer, DeviceTypeCode, DeviceTypeGuid, DeviceTypeName, DeviceTypeDate, idDeviceClassification, DeploymentLocation, EddFilePath, idPackage)
+                VALUES (@Id, @Id, @Code, @Guid, @Name, @Date, (SELECT idDeviceClassification FROM DeviceClassification WHERE DeviceClassificationName = @Classification), @Location, @Edd, @Id)",
+                ("@Id", id), ("@Code", deviceTypeCode), ("@Guid", deviceType.ToString().ToUpperInvariant()), ("@Name", "Test Transmitter"),
+                ("@Date", new DateTime(2024, 5, 6, 0, 0, 0, DateTimeKind.Utc)), ("@Classification", "SENSOR"), ("@Location", Location(id)), ("@Edd", "edd/device.fm8"));
+            foreach (string revision in revisions)
+            {
+                Execute("INSERT INTO DeviceTypeRevision (idDeviceType, DeviceTypeRevision) VALUES (@Id, @Revision)", ("@Id", id), ("@Revision", revision));
+            }
+            Execute("INSERT INTO CommunicationProfile (idCommunicationProfile, CommunicationProfileName, idProtocol) VALUES (@Id, @Name, @Protocol)",
+                ("@Id", id), ("@Name", communicationProfile), ("@Protocol", (int)protocol));
+            Execute("INSERT INTO CommunicationInterface (Version, idDeviceType, idCommunicationProfile) VALUES (@Version, @Id, @Id)", ("@Version", interfaceVersion), ("@Id", id));
+            Directory.CreateDirectory(IOPath.Combine(Path, "Catalog", Location(id)));
+            return deviceType;
+        }
+
+        /// <summary>Stores a document of the device type's package; with a text, the file is written into the package folder.</summary>
+        public void AddDocument(EddGuid deviceType, int documentType, string filePath, string text = null)
+        {
+            int id = _Ids[deviceType];
+            Execute("INSERT INTO Document (idPackage, idDocumentType, DocumentGuid, DocumentFilePath, DocumentSource) VALUES (@Id, @Type, @Guid, @Path, 1)",
+                ("@Id", id), ("@Type", documentType), ("@Guid", Guid.NewGuid().ToString()), ("@Path", filePath));
+            if (text != null)
+            {
+                File.WriteAllText(IOPath.Combine(Path, "Catalog", Location(id), filePath), text);
             }
         }
 
-        private static void Execute(SQLiteConnection connection, string sql, params (string Name, object Value)[] parameters)
+        public void Execute(string sql, params (string Name, object Value)[] parameters)
         {
+            using (var connection = new SQLiteConnection(DatabaseConnectionStringProvider.GetConnectionString(false, true, DatabasePath)).OpenAndReturn())
             using (var command = new SQLiteCommand(sql, connection))
             {
                 foreach (var (name, value) in parameters)
@@ -63,10 +105,18 @@ namespace ZenbeFen.FdiDtm.Data.Tests
             }
         }
 
+        private static string Location(int id) => id.ToString("D4");
+
         public void Dispose()
         {
             SQLiteConnection.ClearAllPools();
-            Directory.Delete(Path, true);
+            try
+            {
+                Directory.Delete(Path, true);
+            }
+            catch (IOException)
+            {
+            }
         }
     }
 }

@@ -31,7 +31,7 @@ namespace ZenbeFen.FdiDtm.Protocols.Tests
         public HartTests()
         {
             _Provider = new ProtocolProviderHart(_Host.Environment);
-            _Host.Activate(_Provider, _Host.AddDeviceType(CommunicationProtocol.HART, 0x26, 0x1234, "hart_fsk", new[] { "3.0" }));
+            _Host.Activate(_Host.AddDeviceType(CommunicationProtocol.HART, 0x26, 0x1234, "hart_fsk", new[] { "3.0" }));
         }
 
         public void Dispose()

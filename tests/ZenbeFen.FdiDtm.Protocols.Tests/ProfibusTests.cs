@@ -67,7 +67,7 @@ EndSlotDefinition
         public ProfibusTests()
         {
             _Provider = new ProtocolProviderProfibus(_Host.Environment);
-            _Host.Activate(_Provider, _Host.AddDeviceType(CommunicationProtocol.Profibus, 0x26, 0x1234, "profibus_dp", new[] { "1.0" }, "device.gse", Gsd));
+            _Host.Activate(_Host.AddDeviceType(CommunicationProtocol.Profibus, 0x26, 0x1234, "profibus_dp", new[] { "1.0" }, "device.gse", Gsd));
         }
 
         public void Dispose()
@@ -144,7 +144,7 @@ EndSlotDefinition
             var provider = new ProtocolProviderProfibus(host.Environment);
             try
             {
-                host.Activate(provider, host.AddDeviceType(CommunicationProtocol.Profibus, 0x2A, 0x1234, "profibus_pa", new[] { "1.0" }, "device.gse", Gsd));
+                host.Activate(host.AddDeviceType(CommunicationProtocol.Profibus, 0x2A, 0x1234, "profibus_pa", new[] { "1.0" }, "device.gse", Gsd));
                 var group = new ZenbeFen.FdiDtm.Core.DtmOperationExecutionGroup("HardwareScan");
                 Fdt.Dtm.DeviceScanInfo Scan() => provider.StartManual<Fdt.Dtm.DeviceScanInfo>("HardwareScan", group, (operation, token) => provider.HardwareScan(operation, token, ProfibusDpv1Info.ProtocolId, null)).GetResult();
 

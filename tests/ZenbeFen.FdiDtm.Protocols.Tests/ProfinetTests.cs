@@ -24,7 +24,7 @@ namespace ZenbeFen.FdiDtm.Protocols.Tests
         public ProfinetTests()
         {
             _Provider = new ProtocolProviderProfinet(_Host.Environment);
-            _Host.Activate(_Provider, _Host.AddDeviceType(CommunicationProtocol.Profinet, 0x2A, 0x0102, "profinet_io", new[] { "2.1.3" }));
+            _Host.Activate(_Host.AddDeviceType(CommunicationProtocol.Profinet, 0x2A, 0x0102, "profinet_io", new[] { "2.1.3" }));
         }
 
         public void Dispose()
@@ -36,7 +36,7 @@ namespace ZenbeFen.FdiDtm.Protocols.Tests
         [Fact]
         public void Identification_MatchesTheVendor_DeviceAndTheMajorSoftwareRevision()
         {
-            var typeConfiguration = _Host.Component.RuntimeInformation.TypeConfiguration;
+            var typeConfiguration = _Host.Component.GetDeviceType(_Host.Component.ActiveDeviceType);
             var category = Assert.Single(typeConfiguration.BusCategories);
 
             var ident = Assert.IsType<DeviceIdentInfo<PnDeviceIdentInfo>>(Assert.Single(typeConfiguration.GetDeviceIdentInfos(category))).ProtocolSpecificIdentInfo;

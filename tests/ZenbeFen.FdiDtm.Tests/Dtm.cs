@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -8,8 +7,10 @@ using Fdt.Dtm.CommonComponent.Contract;
 using Fdt.Dtm.CommonComponent.Contract.Configuration;
 using FrameHost.Frame;
 using ZenbeFen.FdiDtm.Common;
-using ZenbeFen.FdiDtm.Common.Constants;
+using ZenbeFen.FdiDtm.Common.Extensions;
 using ZenbeFen.FdiDtm.Core;
+using ZenbeFen.FdiDtm.Data.Tests;
+using ZenbeFen.FdiDtm.FunctionManagement;
 
 namespace ZenbeFen.FdiDtm.Tests
 {
@@ -27,17 +28,16 @@ namespace ZenbeFen.FdiDtm.Tests
 
         public Dtm()
         {
-            Directory.CreateDirectory(Path.Combine(DataPath, "Core"));
-            Directory.CreateDirectory(Path.Combine(DataPath, "Catalog", "0001"));
             Directory.CreateDirectory(RootPath);
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, DatabaseConstants.DatabaseName), Path.Combine(DataPath, "Core", DatabaseConstants.DatabaseName));
-            DeviceType = new EddGuid(Manufacturer, DeviceTypeCode, 1, EddGuidType.TechnologySpecific, CommunicationProtocol.HART, 1, 1);
-            AddDeviceType();
+            DeviceType = Catalog.AddDeviceType(CommunicationProtocol.HART, Manufacturer, DeviceTypeCode, "hart_fsk", "7.0", "1.0");
             DtmTestEnvironment.GetIoC = id => NewContainer();
             DtmTestEnvironment.GetDtmDataPath = id => DataPath;
         }
 
-        public string DataPath { get; } = Path.Combine(Path.GetTempPath(), "fdidtm-test-" + Guid.NewGuid().ToString("N"));
+        /// <summary>The DTM data folder with its catalog.</summary>
+        public CatalogFolder Catalog { get; } = new CatalogFolder(withTransmitter: false);
+
+        public string DataPath => Catalog.Path;
 
         public string RootPath => Path.Combine(DataPath, "FDT", "DTMs", "iDTM-FDI");
 
@@ -53,10 +53,13 @@ namespace ZenbeFen.FdiDtm.Tests
         /// <summary>The DTM type, as the frame creates it.</summary>
         public IDtmConfiguration NewConfiguration() => new DeviceModelConfiguration();
 
-        /// <summary>A frame component for a new instance of the catalog's device type (the frame knows the DTM type's device types).</summary>
-        public FrameComponent NewComponent(Fdt.Dtm.CommonComponent.Contract.DatasetState state = default, FrameHost.Frame.Dataset dataset = null)
+        /// <summary>
+        /// A frame component for a new instance of a catalog device type, the HART one unless given (the frame knows the
+        /// DTM type's device types).
+        /// </summary>
+        public FrameComponent NewComponent(Fdt.Dtm.CommonComponent.Contract.DatasetState state = default, FrameHost.Frame.Dataset dataset = null, EddGuid? deviceType = null)
         {
-            var component = new FrameComponent(RootPath, (Guid)DeviceType, new ParentChannel(Device), Logger);
+            var component = new FrameComponent(RootPath, (Guid)(deviceType ?? DeviceType), new ParentChannel(Device), Logger);
             component.Frame.Quiet = true;
             component.AddDeviceTypes(NewConfiguration().GetDeviceTypes(null));
             if (dataset != null)
@@ -118,7 +121,8 @@ namespace ZenbeFen.FdiDtm.Tests
             return true;
         }
 
-        private IServiceContainer NewContainer()
+        /// <summary>The container of a new DTM object: the DTM's own, with the environment and product settings of the test.</summary>
+        public IServiceContainer NewContainer()
         {
             var ioc = DtmServiceContainer.CreateNew();
             ioc.Register<IDtmEnvironment, Environment>(new PerContainerLifetime());
@@ -126,48 +130,16 @@ namespace ZenbeFen.FdiDtm.Tests
             return ioc;
         }
 
-        /// <summary>Stores the HART device type as a package import does (parameterized SQL).</summary>
-        private void AddDeviceType()
-        {
-            using (var connection = new SQLiteConnection(DatabaseConnectionStringProvider.GetConnectionString(false, true, Path.Combine(DataPath, "Core", DatabaseConstants.DatabaseName))))
-            {
-                connection.Open();
-                Execute(connection, "INSERT INTO DeviceManufacturer (idManufacturer, ManufacturerCode, ManufacturerName, idProtocol) VALUES (1, @Code, 'Test Manufacturer', 1)", ("@Code", (int)Manufacturer));
-                Execute(connection, "INSERT INTO Package (idPackage, idPackageType, PackageVersion) VALUES (1, 1, '1.0.0')");
-                Execute(connection, @"INSERT INTO DeviceType (idDeviceType, idManufacturer, DeviceTypeCode, DeviceTypeGuid, DeviceTypeName, DeviceTypeDate, idDeviceClassification, DeploymentLocation, idPackage)
-                    VALUES (1, 1, @Code, @Guid, 'Test Transmitter', @Date, 1, '0001', 1)", ("@Code", (int)DeviceTypeCode), ("@Guid", DeviceType.ToString().ToUpperInvariant()), ("@Date", DateTime.UtcNow));
-                Execute(connection, "INSERT INTO DeviceTypeRevision (idDeviceType, DeviceTypeRevision) VALUES (1, '1.0')");
-                Execute(connection, "INSERT INTO CommunicationProfile (idCommunicationProfile, CommunicationProfileName, idProtocol) VALUES (1, 'hart_fsk', 1)");
-                Execute(connection, "INSERT INTO CommunicationInterface (Version, idDeviceType, idCommunicationProfile) VALUES ('7.0', 1, 1)");
-            }
-        }
-
-        private static void Execute(SQLiteConnection connection, string sql, params (string Name, object Value)[] parameters)
-        {
-            using (var command = new SQLiteCommand(sql, connection))
-            {
-                foreach (var (name, value) in parameters)
-                {
-                    command.Parameters.AddWithValue(name, value);
-                }
-                command.ExecuteNonQuery();
-            }
-        }
-
         public void Dispose()
         {
             DtmTestEnvironment.Cleanup();
-            SQLiteConnection.ClearAllPools();
-            try
-            {
-                Directory.Delete(DataPath, true);
-            }
-            catch (IOException)
-            {
-            }
+            Catalog.Dispose();
         }
 
-        /// <summary>The DTM's environment in a test: as the DTM's own, but the product settings come from the container.</summary>
+        /// <summary>
+        /// The DTM's environment in a test: as the DTM's own (DtmEnvironment), but the product settings are not read from
+        /// the data folder: they come from the container.
+        /// </summary>
         private sealed class Environment : DtmServiceEnvironment, IDtmEnvironment
         {
             private IDtmComponent _DtmComponent;
@@ -192,11 +164,12 @@ namespace ZenbeFen.FdiDtm.Tests
                     _DtmComponent = value;
                     DtmSystemTag = value.RuntimeInformation.DtmSystemTag;
                     DtmRootPath = value.RuntimeInformation.DtmRootPath;
+                    DtmDataPath = DtmDataPath ?? DtmRootPath.ToDtmDataPath();
                     Logger = value.Logger;
                     AsyncOperation = value.DtmOperation;
                     DtmInitData = DtmInitData.Parse(value.RuntimeInformation.CustomSettings);
                     ActiveDeviceType = (EddGuid)value.RuntimeInformation.ActiveDeviceType;
-                    DtmLanguage = "en-US";
+                    DtmLanguage = DtmLocalization.DetectDtmLanguage(this);
                     ActiveDeviceTypeInfo = value.RuntimeInformation.GetDeviceType(ActiveDeviceType);
                 }
             }

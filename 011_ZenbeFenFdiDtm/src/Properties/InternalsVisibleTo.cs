@@ -5,3 +5,4 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("ZenbeFen.DtmAdapter.UserInterface")]
 [assembly: InternalsVisibleTo("ZenbeFen.FdiDtm.Tests")]
 [assembly: InternalsVisibleTo("ZenbeFen.FdiDtm.UserInterface.Tests")]
+[assembly: InternalsVisibleTo("ZenbeFen.FdiDtm.Protocols.Tests")]
