@@ -155,11 +155,11 @@ namespace ZenbeFen.FdiDtm
 
         INetworkInfoValidation IDeviceModel.NetworkInfoValidation => null;
         /// <summary>
-        /// Process data is offered only while the active device type uses PROFINET; for any other
+        /// Process data is offered only while the active device type uses PROFIBUS; for any other
         /// protocol the frame gets null. The check runs on every read, so the answer follows a
         /// change of the active device type.
         /// </summary>
-        IProcessData IDeviceModel.ProcessData => _DeviceModelManager.Env.ActiveDeviceType.Protocol == CommunicationProtocol.Profinet ? _ProcessData : null;
+        IProcessData IDeviceModel.ProcessData => _DeviceModelManager.Env.ActiveDeviceType.Protocol == CommunicationProtocol.Profibus ? _ProcessData : null;
 
         IProcessImage IDeviceModel.ProcessImage => null;
     }

@@ -71,8 +71,6 @@ namespace Fdi.DeviceModelServices.Managed
 
         /// <summary>Restores offline parameter values (from the DTM's persistence).</summary>
         void StartSetOfflineParameters(CallIdentifier callIdentifier, IEnumerable<Parameter> parameters, ICallback<VoidResult> callback);
-
-        void Release();
     }
 
     public static class DeviceModelServicesFactory

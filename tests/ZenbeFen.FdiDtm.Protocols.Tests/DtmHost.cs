@@ -11,20 +11,23 @@ namespace ZenbeFen.FdiDtm.Protocols.Tests
     /// What the DTM's protocol providers run in: the DTM behind its licence check (<see cref="Dtm"/>: a data folder
     /// whose catalog holds the device types the tests add), the environment the DTM makes for an instance, with a
     /// device stand-in and a user stand-in in its container in place of the DTM's communication manager and user
-    /// interface, and a frame component that knows the device types as the DTM type gives them to the frame.
+    /// interface, and a frame component that knows the device types as the DTM type gives them to the frame. DTM
+    /// instances made by <see cref="Dtm"/> are the DTM's own.
     /// </summary>
     internal sealed class DtmHost : IDisposable
     {
         public DtmHost()
         {
+            var getIoC = DtmTestEnvironment.GetIoC;
             DtmTestEnvironment.GetIoC = id =>
             {
-                var ioc = Dtm.NewContainer();
+                var ioc = getIoC(id);
                 ioc.RegisterInstance<ICommunicationProvider>(Device);
                 ioc.RegisterInstance<ISlowCommunicationProtectorProvider>(User);
                 return ioc;
             };
             Environment = DtmEnvironment.NewInstance();
+            DtmTestEnvironment.GetIoC = getIoC;
         }
 
         public Dtm Dtm { get; } = new Dtm();

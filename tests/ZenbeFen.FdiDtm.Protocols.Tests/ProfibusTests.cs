@@ -7,16 +7,24 @@ using Fdt.Dtm.IO;
 using Fdt.Dtm.IO.Profibus;
 using Fdt.Dtm.Network;
 using Fdt.Dtm.Network.Profibus;
+using Fdt.Dtm;
+using Fdt.Dtm.CommonComponent.Contract;
+using Fdt.Dtm.Profibus;
 using Fdt.Profibus;
+using FrameHost.Frame;
 using Xunit;
 using ZenbeFen.FdiDtm.Common;
+using ZenbeFen.FdiDtm.Tests;
 using ZenbeFen.FdiDtm.ProtocolProfibus;
 using ZenbeFen.FdiDtm.ProtocolSupport;
 using Engine = Fdi.DeviceModelServices.Managed.Communication;
 
 namespace ZenbeFen.FdiDtm.Protocols.Tests
 {
-    /// <summary>The PROFIBUS protocol provider: the device type's GSD file from the catalog, and the DP/V1 transactions.</summary>
+    /// <summary>
+    /// The PROFIBUS protocol provider: the device type's GSD file from the catalog, and the DP/V1 transactions; a DTM
+    /// instance of the device type with the stand-in device behind its parent channel.
+    /// </summary>
     public sealed class ProfibusTests : IDisposable
     {
         /// <summary>A GSD file of a modular DP/V1 slave: two slots, three modules, user parameters with a text list.</summary>
@@ -63,11 +71,13 @@ EndSlotDefinition
 
         private readonly DtmHost _Host = new DtmHost();
         private readonly ProtocolProviderProfibus _Provider;
+        private readonly EddGuid _DeviceType;
 
         public ProfibusTests()
         {
             _Provider = new ProtocolProviderProfibus(_Host.Environment);
-            _Host.Activate(_Host.AddDeviceType(CommunicationProtocol.Profibus, 0x26, 0x1234, "profibus_dp", new[] { "1.0" }, "device.gse", Gsd));
+            _DeviceType = _Host.AddDeviceType(CommunicationProtocol.Profibus, 0x26, 0x1234, "profibus_dp", new[] { "1.0" }, "device.gse", Gsd);
+            _Host.Activate(_DeviceType);
         }
 
         public void Dispose()
@@ -76,10 +86,19 @@ EndSlotDefinition
             _Host.Dispose();
         }
 
-        [Fact]
-        public void NetworkData_IsMadeFromTheGsdFileOfTheCatalog()
+        /// <summary>A DTM instance of <paramref name="deviceType"/> whose parent channel leads to <paramref name="device"/>.</summary>
+        private (IDeviceModel DeviceModel, FrameComponent Component) NewInstance(EddGuid deviceType, FieldbusDevice device)
         {
-            var networkDataInfo = _Provider.NetworkData.GetNetworkDataInfo(ProfibusDpv1Info.ProtocolId);
+            var component = _Host.Dtm.NewComponent(deviceType: deviceType, channel: new ParentChannel(device));
+            return (_Host.Dtm.NewInstance(component), component);
+        }
+
+        [Fact]
+        public void NetworkData_OfAnInstance_IsMadeFromTheGsdFileOfThePackage()
+        {
+            var (deviceModel, _) = NewInstance(_DeviceType, new FieldbusDevice(0x26));
+
+            var networkDataInfo = deviceModel.NetworkData.GetNetworkDataInfo(ProfibusDpv1Info.ProtocolId);
 
             var data = Assert.IsType<NetworkData<ProfibusNetworkData>>(Assert.Single(networkDataInfo.NetworkDataItems)).ProtocolSpecificNetworkData;
             Assert.Equal((ushort)0x1234, data.PrmDataIdentNumber);
@@ -91,20 +110,25 @@ EndSlotDefinition
             Assert.Equal(new byte[] { 0x50, 0x60 }, data.CfgData);
             Assert.Equal(((ushort)2, (ushort)2), (data.CurrentInputLen, data.CurrentOutputLen));
             Assert.EndsWith("device.gse", data.DeviceDescriptionReference.Reference.LocalPath);
+            Dtm.Release(deviceModel);
         }
 
         [Fact]
-        public void ProcessData_HasOneSignalPerModuleElement_WithItsSlotAndBitPosition()
+        public void ProcessData_OfAnInstance_HasOneSignalPerModuleElement_WithItsSlotAndBitPosition()
         {
-            _ = _Provider.NetworkData; // the DTM asks for the network data first, which reads the GSD file
+            var (deviceModel, _) = NewInstance(_DeviceType, new FieldbusDevice(0x26));
+            _ = deviceModel.NetworkData.GetNetworkDataInfo(ProfibusDpv1Info.ProtocolId); // the frame asks for the network data first, which reads the GSD file
 
-            var signals = _Provider.GetProcessDataInfo(ProfibusDpv1Info.ProtocolId).ProcessDataItems.Cast<IOSignalInfo<Dpv1IOSignalInfo>>().ToList();
+            var processData = deviceModel.ProcessData;
+            var signals = processData.EndGetProcessData(processData.BeginGetProcessData(ProfibusDpv1Info.ProtocolId, null, null))
+                .ProcessDataItems.Cast<IOSignalInfo<Dpv1IOSignalInfo>>().ToList();
 
             Assert.Equal(new[] { "S1M1P0", "S2M2P0" }, signals.Select(s => s.Id));
             Assert.Equal(new[] { "Input", "Output" }, signals.Select(s => s.SignalType.ToString()));
             Assert.Equal(new[] { "Inputs", "Outputs" }, signals.Select(s => s.Label));
             var input = signals[0].ProtocolSpecificInfo;
             Assert.Equal(((byte)1, 0u, 16u, 2u), (input.Slot, input.BitPosition, input.BitLength, input.DatatypeInfo.ByteLength));
+            Dtm.Release(deviceModel);
         }
 
         [Fact]
@@ -119,50 +143,25 @@ EndSlotDefinition
             Assert.Equal(new byte[] { 0x51, 0x60 }, data.CfgData);
         }
 
-        /// <summary>
-        /// A PA device: its directory object (slot 1) lists one physical, transducer and function block; the physical
-        /// block starts at slot 0, index 16, and holds the manufacturer id at its index 10.
-        /// </summary>
-        private static TransactionResponse PaDevice(TransactionRequest request, ushort manufacturer)
-        {
-            var read = (Dpv1ReadRequest)request;
-            byte[] data;
-            switch ((read.Slot, read.Index))
-            {
-                case (1, 0): data = new byte[] { 0, 0, 0, 1, 0, 1, 0, 6, 0, 1, 0, 3 }; break;
-                case (1, 1): data = new byte[] { 1, 4, 0, 1, 1, 5, 0, 1, 1, 6, 0, 1, 0, 16, 0, 50, 0, 80, 0, 30, 1, 16, 0, 20 }; break;
-                case (0, 26): data = new byte[] { (byte)(manufacturer >> 8), (byte)manufacturer }; break;
-                default: return new Dpv1ReadResponse { Id = read.Id, Slot = read.Slot, Index = read.Index, ErrorCode = new byte[] { 0x80, 0xB0, 0 } };
-            }
-            return new Dpv1ReadResponse { Id = read.Id, Slot = read.Slot, Index = read.Index, CommunicationData = data };
-        }
-
         [Fact]
-        public void HardwareScan_OfAPaDevice_ReadsTheManufacturerFromThePhysicalBlock()
+        public void HardwareScan_OfAPaDevice_ReadsTheManufacturerFromThePhysicalBlock_AndTheTypeCheckComparesIt()
         {
-            var host = new DtmHost();
-            var provider = new ProtocolProviderProfibus(host.Environment);
-            try
-            {
-                host.Activate(host.AddDeviceType(CommunicationProtocol.Profibus, 0x2A, 0x1234, "profibus_pa", new[] { "1.0" }, "device.gse", Gsd));
-                var group = new ZenbeFen.FdiDtm.Core.DtmOperationExecutionGroup("HardwareScan");
-                Fdt.Dtm.DeviceScanInfo Scan() => provider.StartManual<Fdt.Dtm.DeviceScanInfo>("HardwareScan", group, (operation, token) => provider.HardwareScan(operation, token, ProfibusDpv1Info.ProtocolId, null)).GetResult();
+            var paDeviceType = _Host.AddDeviceType(CommunicationProtocol.Profibus, 0x2A, 0x1234, "profibus_pa", new[] { "1.0" }, "device.gse", Gsd);
+            var device = new FieldbusDevice(0x2A);
+            var (deviceModel, _) = NewInstance(paDeviceType, device);
+            deviceModel.CommunicationController.StartCommunication(ConnectMode.AutoConnectOnDemand);
 
-                host.Device.Answer = request => PaDevice(request, 0x2A);
-                var scanInfo = Scan();
+            var scanInfo = deviceModel.HardwareInformation.EndHardwareScan(deviceModel.HardwareInformation.BeginHardwareScan(ProfibusDpv1Info.ProtocolId, (p, s) => { }, null, null));
 
-                Assert.Equal(new[] { "1/0", "1/1", "0/26" }, host.Device.Requests.Cast<Dpv1ReadRequest>().Select(r => $"{r.Slot}/{r.Index}"));
-                Assert.Equal((ushort)0x2A, ((Fdt.Dtm.DeviceScanInfo<Fdt.Dtm.Profibus.ProfibusDeviceScanInfo>)scanInfo).ProtocolSpecificScanInfo.ManufacturerId);
-                Assert.Equal(DeviceTypeCheckResult.Match, provider.GetDeviceTypeCheckResult(scanInfo));
+            // The directory object's header and entries (slot 1), then the physical block's manufacturer id (slot 0, index 16 + 10).
+            Assert.Equal(new[] { (1, 0, 0), (1, 0, 1), (0, 0, 26) }, device.Reads);
+            Assert.Equal((ushort)0x2A, Assert.IsType<DeviceScanInfo<ProfibusDeviceScanInfo>>(scanInfo).ProtocolSpecificScanInfo.ManufacturerId);
+            Dtm.Release(deviceModel);
 
-                host.Device.Answer = request => PaDevice(request, 0x2B);
-                Assert.Throws<DtmDeviceTypeNotSupportedException>(() => provider.GetDeviceTypeCheckResult(Scan()));
-            }
-            finally
-            {
-                provider.Release();
-                host.Dispose();
-            }
+            var (otherModel, other) = NewInstance(paDeviceType, new FieldbusDevice(0x2B));
+            otherModel.CommunicationController.StartCommunication(ConnectMode.StayConnected);
+            Assert.True(Dtm.WaitFor(() => other.Channel.DeviceTypeCheckResults.Contains(DeviceTypeCheckResult.Abort) && other.Channel.Disconnects == 1));
+            Dtm.Release(otherModel);
         }
 
         [Fact]

@@ -7,24 +7,31 @@ using Fdt.Dtm;
 using Fdt.Dtm.Network;
 using Fdt.Dtm.Network.Profinet;
 using Fdt.Dtm.Profinet;
+using FrameHost.Frame;
 using Xunit;
 using ZenbeFen.FdiDtm.Common;
+using ZenbeFen.FdiDtm.Tests;
 using ZenbeFen.FdiDtm.ProtocolProfinet;
 using ZenbeFen.FdiDtm.ProtocolSupport;
 using Engine = Fdi.DeviceModelServices.Managed.Communication;
 
 namespace ZenbeFen.FdiDtm.Protocols.Tests
 {
-    /// <summary>The PROFINET protocol provider: identification, connect requests and record transactions.</summary>
+    /// <summary>
+    /// The PROFINET protocol provider: identification and record transactions; a DTM instance of the device type with
+    /// the stand-in device behind its parent channel.
+    /// </summary>
     public sealed class ProfinetTests : IDisposable
     {
         private readonly DtmHost _Host = new DtmHost();
         private readonly ProtocolProviderProfinet _Provider;
+        private readonly EddGuid _DeviceType;
 
         public ProfinetTests()
         {
             _Provider = new ProtocolProviderProfinet(_Host.Environment);
-            _Host.Activate(_Host.AddDeviceType(CommunicationProtocol.Profinet, 0x2A, 0x0102, "profinet_io", new[] { "2.1.3" }));
+            _DeviceType = _Host.AddDeviceType(CommunicationProtocol.Profinet, 0x2A, 0x0102, "profinet_io", new[] { "2.1.3" });
+            _Host.Activate(_DeviceType);
         }
 
         public void Dispose()
@@ -47,19 +54,20 @@ namespace ZenbeFen.FdiDtm.Protocols.Tests
         }
 
         [Fact]
-        public void ConnectAndDisconnectRequests_UseTheStationAndTheActiveDeviceType()
+        public void AnInstance_ConnectsToTheStationOfItsAddress_AndGivesItsNetworkData()
         {
-            var networkData = _Provider.NetworkData;
+            var component = _Host.Dtm.NewComponent(deviceType: _DeviceType, channel: new ParentChannel(new FieldbusDevice(0x2A)));
+            var deviceModel = _Host.Dtm.NewInstance(component);
             var station = new PnDeviceAddress { NameOfStation = "valve-1", MacAddress = new byte[6] };
-            networkData.SetAddressInfo(new AddressInfo { ProtocolId = Fdt.Profinet.ProfinetInfo.ProtocolId, DeviceAddresses = new FdtList<DeviceAddress> { new DeviceAddress<PnDeviceAddress>(1, station) } });
-            var dtmSystemTag = Guid.NewGuid();
+            deviceModel.NetworkData.SetAddressInfo(new AddressInfo { ProtocolId = Fdt.Profinet.ProfinetInfo.ProtocolId, DeviceAddresses = new FdtList<DeviceAddress> { new DeviceAddress<PnDeviceAddress>(1, station) } });
 
-            var connect = Assert.IsType<PnConnectRequest>(_Provider.NewConnectRequest(dtmSystemTag));
+            Dtm.GoOnline(deviceModel, component);
 
-            Assert.Equal((dtmSystemTag, "valve-1", (ushort)0x2A, (ushort)0x0102, 1), (connect.DtmSystemTag, connect.Address.NameOfStation, connect.ManufacturerId, connect.DeviceTypeId, connect.LocalIndex));
-            var reference = Guid.NewGuid();
-            var disconnect = Assert.IsType<PnDisconnectRequest>(_Provider.NewDisconnectRequest(reference));
-            Assert.Equal((reference, true), (disconnect.CommunicationReference, disconnect.Abort));
+            var connect = Assert.IsType<PnConnectRequest>(Assert.Single(component.Channel.ConnectRequests));
+            Assert.Equal((component.DtmSystemTag, "valve-1", (ushort)0x2A, (ushort)0x0102, 1), (connect.DtmSystemTag, connect.Address.NameOfStation, connect.ManufacturerId, connect.DeviceTypeId, connect.LocalIndex));
+            var data = Assert.IsType<NetworkData<PnDeviceNetworkData>>(Assert.Single(deviceModel.NetworkData.GetNetworkDataInfo(Fdt.Profinet.ProfinetInfo.ProtocolId).NetworkDataItems)).ProtocolSpecificNetworkData;
+            Assert.Equal(((ushort)0x2A, "Test Manufacturer", (ushort)0x0102, "Test Transmitter"), (data.VendorID, data.VendorName, data.DeviceID, data.DeviceName));
+            Dtm.Release(deviceModel);
         }
 
         [Fact]

@@ -54,12 +54,13 @@ namespace ZenbeFen.FdiDtm.Tests
         public IDtmConfiguration NewConfiguration() => new DeviceModelConfiguration();
 
         /// <summary>
-        /// A frame component for a new instance of a catalog device type, the HART one unless given (the frame knows the
-        /// DTM type's device types).
+        /// A frame component for a new instance of a catalog device type, the HART one behind its device unless given (the
+        /// frame knows the DTM type's device types).
         /// </summary>
-        public FrameComponent NewComponent(Fdt.Dtm.CommonComponent.Contract.DatasetState state = default, FrameHost.Frame.Dataset dataset = null, EddGuid? deviceType = null)
+        public FrameComponent NewComponent(Fdt.Dtm.CommonComponent.Contract.DatasetState state = default, FrameHost.Frame.Dataset dataset = null,
+            EddGuid? deviceType = null, ParentChannel channel = null)
         {
-            var component = new FrameComponent(RootPath, (Guid)(deviceType ?? DeviceType), new ParentChannel(Device), Logger);
+            var component = new FrameComponent(RootPath, (Guid)(deviceType ?? DeviceType), channel ?? new ParentChannel(Device), Logger);
             component.Frame.Quiet = true;
             component.AddDeviceTypes(NewConfiguration().GetDeviceTypes(null));
             if (dataset != null)
@@ -121,8 +122,7 @@ namespace ZenbeFen.FdiDtm.Tests
             return true;
         }
 
-        /// <summary>The container of a new DTM object: the DTM's own, with the environment and product settings of the test.</summary>
-        public IServiceContainer NewContainer()
+        private IServiceContainer NewContainer()
         {
             var ioc = DtmServiceContainer.CreateNew();
             ioc.Register<IDtmEnvironment, Environment>(new PerContainerLifetime());

@@ -20,9 +20,6 @@ namespace FrameHost.Frame
 
         public IDataSubsetDictionary BulkData { get; } = new SubsetDictionary();
 
-        /// <summary>How many transactions were committed.</summary>
-        public int Commits { get; private set; }
-
         public event TransactionStartedEventHandler TransactionStarted;
         public event TransactionCommittedEventHandler TransactionCommitted;
         public event TransactionClosedEventHandler TransactionClosed;
@@ -43,7 +40,6 @@ namespace FrameHost.Frame
 
         public void CommitTransaction()
         {
-            Commits++;
             TransactionCommitted?.Invoke(new Fdt.FdtList<DataSubsetInfo>());
         }
 

@@ -1,12 +1,15 @@
 // Stand-in for the parent communication channel (FDT 2 Fdt.Communication ICommunicationChannel/ICommunication of
-// the HART communication DTM above the device DTM): connect, transactions and disconnect, answered by the stand-in
-// HART device. Every call completes asynchronously, as a channel does.
+// the communication DTM above the device DTM: HART, PROFIBUS DP/V1 or PROFINET IO): connect, transactions and
+// disconnect, answered by the stand-in HART device or the stand-in PROFIBUS/PROFINET device. Every call completes
+// asynchronously, as a channel does.
 using System;
 using System.Collections.Generic;
 using System.Threading;
 using Fdt;
 using Fdt.Communication;
 using Fdt.Communication.Hart;
+using Fdt.Communication.Profibus;
+using Fdt.Communication.Profinet;
 
 namespace FrameHost.Frame
 {
@@ -14,11 +17,17 @@ namespace FrameHost.Frame
     {
         private readonly object _Sync = new object();
         private Guid _CommunicationReference;
+        private readonly FieldbusDevice _FieldbusDevice;
         private AbortCallback _AbortCallback;
 
         public ParentChannel(HartDevice device)
         {
             Device = device;
+        }
+
+        public ParentChannel(FieldbusDevice device)
+        {
+            _FieldbusDevice = device;
         }
 
         public HartDevice Device { get; }
@@ -28,7 +37,8 @@ namespace FrameHost.Frame
 
         public bool IsConnected { get { lock (_Sync) return _CommunicationReference != Guid.Empty; } }
 
-        public int Connects { get; private set; }
+        /// <summary>The connect requests received, in order.</summary>
+        public List<ConnectRequest> ConnectRequests { get; } = new List<ConnectRequest>();
 
         public int Disconnects { get; private set; }
 
@@ -52,7 +62,7 @@ namespace FrameHost.Frame
                 {
                     _CommunicationReference = Guid.NewGuid();
                     _AbortCallback = abortCallback;
-                    Connects++;
+                    ConnectRequests.Add(request);
                     return new ConnectResponse { CommunicationReference = _CommunicationReference };
                 }
             }, callback, asyncState);
@@ -78,20 +88,46 @@ namespace FrameHost.Frame
                 var responses = new FdtList<TransactionResponse>();
                 foreach (var transaction in request)
                 {
-                    var hartRequest = (HartTransactionRequest)transaction;
-                    var (responseCode, data) = Device.Process(hartRequest.CommandNumber, hartRequest.CommunicationData);
-                    responses.Add(new HartTransactionResponse
-                    {
-                        Id = hartRequest.Id,
-                        CommunicationReference = communicationReference,
-                        CommandNumber = hartRequest.CommandNumber,
-                        Status = new HartStatus { CommandStatus = responseCode, DeviceStatus = 0 },
-                        CommunicationData = data,
-                    });
+                    var response = Answer(transaction);
+                    response.Id = transaction.Id;
+                    response.CommunicationReference = communicationReference;
+                    responses.Add(response);
                 }
                 return responses;
             }, callback, asyncState);
         }
+
+        /// <summary>A HART command, or a DP/V1 or PROFINET record read or write (a record the device does not have is refused: invalid index).</summary>
+        private TransactionResponse Answer(TransactionRequest request)
+        {
+            switch (request)
+            {
+                case HartTransactionRequest hartRequest:
+                    var (responseCode, reply) = Device.Process(hartRequest.CommandNumber, hartRequest.CommunicationData);
+                    return new HartTransactionResponse
+                    {
+                        CommandNumber = hartRequest.CommandNumber,
+                        Status = new HartStatus { CommandStatus = responseCode, DeviceStatus = 0 },
+                        CommunicationData = reply,
+                    };
+                case Dpv1ReadRequest read:
+                    var data = _FieldbusDevice.Read(read.Slot, 0, read.Index);
+                    return new Dpv1ReadResponse { Slot = read.Slot, Index = read.Index, CommunicationData = data ?? Array.Empty<byte>(), ErrorCode = Dpv1Error(data != null) };
+                case Dpv1WriteRequest write:
+                    return new Dpv1WriteResponse { Slot = write.Slot, Index = write.Index, ErrorCode = Dpv1Error(_FieldbusDevice.Write(write.Slot, 0, write.Index, write.CommunicationData)) };
+                case PnReadRequest read:
+                    var record = _FieldbusDevice.Read(read.Slot, read.Subslot, read.Index);
+                    return new PnReadResponse { CommunicationData = record ?? Array.Empty<byte>(), ResponseError = PnError(record != null) };
+                case PnWriteRequest write:
+                    return new PnWriteResponse { ResponseError = PnError(_FieldbusDevice.Write(write.Slot, write.Subslot, write.Index, write.CommunicationData)) };
+                default:
+                    throw new FdtCommunicationErrorException($"The channel does not carry {request.GetType().Name}.");
+            }
+        }
+
+        private static byte[] Dpv1Error(bool done) => done ? new byte[3] : new byte[] { 0x80, 0xB0, 0 };
+
+        private static PnResponseError PnError(bool done) => done ? null : new PnResponseError { ErrorDecode = 0x80, ErrorCode1 = 0xB0, ErrorCode2 = 0 };
 
         public void CancelCommunicationRequest(IAsyncResult asyncResult)
         {

@@ -1,6 +1,7 @@
 // Stand-in, not the EDD engine: the engine behind Fdi.DeviceModelServices.Managed is native code that
 // interprets a device's EDD. This stand-in does not read EDDs; it knows the parameters and methods of
-// one small HART device model of its own (below), each mapped onto HART commands.
+// one small HART device model of its own (below), each mapped onto HART commands, and serves a plain
+// model (no parameters, methods or menus) for a package of another protocol.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -33,6 +34,32 @@ namespace Fdi.DeviceModelServices.Managed.Engine
         public string Label { get; set; }
         public ushort Command { get; set; }
         public Func<byte[], Value> Result { get; set; }
+    }
+
+    /// <summary>A device model the stand-in serves: its parameters, methods and root menus.</summary>
+    internal sealed class ModelDefinition
+    {
+        public static readonly ModelDefinition Hart = new ModelDefinition(HartDeviceModel.Parameters, HartDeviceModel.Actions, HartDeviceModel.Menus);
+
+        public static readonly ModelDefinition Plain = new ModelDefinition(new ParameterDefinition[0], new ActionDefinition[0], new Dictionary<string, string>());
+
+        private ModelDefinition(IReadOnlyList<ParameterDefinition> parameters, IReadOnlyList<ActionDefinition> actions, IReadOnlyDictionary<string, string> menus)
+        {
+            Parameters = parameters;
+            Actions = actions;
+            Menus = menus;
+        }
+
+        public IReadOnlyList<ParameterDefinition> Parameters { get; }
+
+        public IReadOnlyList<ActionDefinition> Actions { get; }
+
+        /// <summary>The root menus (node path, label).</summary>
+        public IReadOnlyDictionary<string, string> Menus { get; }
+
+        public ParameterDefinition FindParameter(string nodePath) => Parameters.FirstOrDefault(p => string.Equals(p.NodePath, nodePath, StringComparison.OrdinalIgnoreCase));
+
+        public ActionDefinition FindAction(string nodePath) => Actions.FirstOrDefault(a => string.Equals(a.NodePath, nodePath, StringComparison.OrdinalIgnoreCase));
     }
 
     /// <summary>The stand-in's device model: a HART transmitter with a long tag, a primary variable, its unit, range and damping.</summary>
@@ -109,10 +136,6 @@ namespace Fdi.DeviceModelServices.Managed.Engine
             ["/diagnostic_root_menu"] = "Diagnostics",
             ["/process_variables_root_menu"] = "Process variables",
         };
-
-        public static ParameterDefinition FindParameter(string nodePath) => Parameters.FirstOrDefault(p => string.Equals(p.NodePath, nodePath, StringComparison.OrdinalIgnoreCase));
-
-        public static ActionDefinition FindAction(string nodePath) => Actions.FirstOrDefault(a => string.Equals(a.NodePath, nodePath, StringComparison.OrdinalIgnoreCase));
 
         private static byte[] Range(Func<string, Value> current, Value upper = null, Value lower = null)
         {

@@ -1,6 +1,7 @@
-// Stand-in, not the EDD engine: a plain engine over the device model in DeviceModel.cs. Offline values are
-// kept in memory; online values are read and written through the host's IDeviceCommunication as HART
-// transactions, so every online access really travels to the device. Each call runs on its own worker and
+// Stand-in, not the EDD engine: a plain engine over the device models in DeviceModel.cs (the HART one for a
+// HART package, the plain one for a package of another protocol). Offline values are kept in memory; online
+// values are read and written through the host's IDeviceCommunication as HART transactions, so every online
+// access really travels to the device. Each call runs on its own worker and
 // answers through its callback, as the native engine does.
 using System;
 using System.Collections.Concurrent;
@@ -38,6 +39,7 @@ namespace Fdi.DeviceModelServices.Managed.Engine
         private readonly Dictionary<uint, Subscription> _Subscriptions = new Dictionary<uint, Subscription>();
         private readonly ConcurrentDictionary<string, bool> _Cancelled = new ConcurrentDictionary<string, bool>();
         private DeviceModelConfiguration _Configuration;
+        private ModelDefinition _Model;
         private IDeviceCommunication _Communication;
         private int _NextId = 2;
         private int _TransactionCounter;
@@ -50,10 +52,7 @@ namespace Fdi.DeviceModelServices.Managed.Engine
                 {
                     throw new EngineException(new ConfigurationFailedError($"The device package folder '{configuration?.PackagePath}' does not exist.", StatusCode.ErrorGeneral));
                 }
-                if (configuration.Protocol != CommunicationProtocol.Hart)
-                {
-                    throw new EngineException(new ConfigurationFailedError($"The stand-in engine has a HART device model only, not {configuration.Protocol}.", StatusCode.FdiNotSupported));
-                }
+                _Model = configuration.Protocol == CommunicationProtocol.Hart ? ModelDefinition.Hart : ModelDefinition.Plain;
                 _Configuration = configuration;
                 Log($"configured for {configuration.PackagePath}");
                 return VoidResult.Value;
@@ -151,7 +150,7 @@ namespace Fdi.DeviceModelServices.Managed.Engine
                         var result = WriteInto(callIdentifier, context.Parent, change.Key, change.Value);
                         if (result.ResultCode != FdiStatusCode.Good)
                         {
-                            var definition = HartDeviceModel.FindParameter(change.Key);
+                            var definition = _Model.FindParameter(change.Key);
                             failed.Add(new CommitParameter(definition.Name, definition.Label, result.ResultCode, result.InnerErrorInfo?.ErrorText));
                         }
                     }
@@ -187,17 +186,17 @@ namespace Fdi.DeviceModelServices.Managed.Engine
                 if (path.Length == 0)
                 {
                     children = new[] { new BrowseResult(HartDeviceModel.ParameterSet, "ParameterSet", "Parameters"), new BrowseResult(HartDeviceModel.ActionSet, "ActionSet", "Methods") }
-                        .Concat(HartDeviceModel.Menus.Select(m => new BrowseResult(m.Key, m.Key.TrimStart('/'), m.Value)));
+                        .Concat(_Model.Menus.Select(m => new BrowseResult(m.Key, m.Key.TrimStart('/'), m.Value)));
                 }
                 else if (string.Equals(path, HartDeviceModel.ParameterSet, StringComparison.OrdinalIgnoreCase))
                 {
-                    children = HartDeviceModel.Parameters.Select(p => new BrowseResult(p.NodePath, p.Name, p.Label));
+                    children = _Model.Parameters.Select(p => new BrowseResult(p.NodePath, p.Name, p.Label));
                 }
                 else if (string.Equals(path, HartDeviceModel.ActionSet, StringComparison.OrdinalIgnoreCase))
                 {
-                    children = HartDeviceModel.Actions.Select(a => new BrowseResult(a.NodePath, a.NodePath.Substring(a.NodePath.LastIndexOf('/') + 1), a.Label));
+                    children = _Model.Actions.Select(a => new BrowseResult(a.NodePath, a.NodePath.Substring(a.NodePath.LastIndexOf('/') + 1), a.Label));
                 }
-                else if (HartDeviceModel.FindParameter(path) != null || HartDeviceModel.FindAction(path) != null)
+                else if (_Model.FindParameter(path) != null || _Model.FindAction(path) != null)
                 {
                     children = Enumerable.Empty<BrowseResult>();
                 }
@@ -271,7 +270,7 @@ namespace Fdi.DeviceModelServices.Managed.Engine
                     }
                     foreach (var item in monitoredItems)
                     {
-                        if (HartDeviceModel.FindParameter(item.NodeId) == null)
+                        if (_Model.FindParameter(item.NodeId) == null)
                         {
                             results.Add(new SubscribeResult(FdiStatusCode.Bad_NodeInvalid, new MonitoredItemId(0), 0));
                             continue;
@@ -308,7 +307,7 @@ namespace Fdi.DeviceModelServices.Managed.Engine
             Run(callIdentifier, callback, () =>
             {
                 CheckContext(editContext);
-                var action = HartDeviceModel.FindAction(nodePath) ?? throw new EngineException(new Error($"Unknown method '{nodePath}'", StatusCode.FdiInvalidNode));
+                var action = _Model.FindAction(nodePath) ?? throw new EngineException(new Error($"Unknown method '{nodePath}'", StatusCode.FdiInvalidNode));
                 return action.Result(Transact(callIdentifier, action.Command, Array.Empty<byte>()));
             });
         }
@@ -317,7 +316,7 @@ namespace Fdi.DeviceModelServices.Managed.Engine
         {
             Run(callIdentifier, callback, () =>
             {
-                var parameters = HartDeviceModel.Parameters.Where(p => p.Upload).ToList();
+                var parameters = _Model.Parameters.Where(p => p.Upload).ToList();
                 for (var i = 0; i < parameters.Count; i++)
                 {
                     Progress(callIdentifier, dialog, i, parameters.Count, parameters[i].Label);
@@ -336,7 +335,7 @@ namespace Fdi.DeviceModelServices.Managed.Engine
         {
             Run(callIdentifier, callback, () =>
             {
-                var parameters = HartDeviceModel.Parameters.Where(p => p.Download).ToList();
+                var parameters = _Model.Parameters.Where(p => p.Download).ToList();
                 for (var i = 0; i < parameters.Count; i++)
                 {
                     Progress(callIdentifier, dialog, i, parameters.Count, parameters[i].Label);
@@ -358,7 +357,7 @@ namespace Fdi.DeviceModelServices.Managed.Engine
             {
                 lock (_Sync)
                 {
-                    return HartDeviceModel.Parameters.Where(p => p.Download)
+                    return _Model.Parameters.Where(p => p.Download)
                         .Select(p => new Parameter(p.NodePath, Convert.ToString(_Offline[p.NodePath].GetObject(), CultureInfo.InvariantCulture))).ToList();
                 }
             });
@@ -372,7 +371,7 @@ namespace Fdi.DeviceModelServices.Managed.Engine
                 {
                     foreach (var parameter in parameters)
                     {
-                        var definition = HartDeviceModel.FindParameter(parameter.NodePath);
+                        var definition = _Model.FindParameter(parameter.NodePath);
                         if (definition != null)
                         {
                             _Offline[definition.NodePath] = HartDeviceModel.Parse(definition, parameter.Value);
@@ -383,19 +382,9 @@ namespace Fdi.DeviceModelServices.Managed.Engine
             });
         }
 
-        public void Release()
-        {
-            lock (_Sync)
-            {
-                _Contexts.Clear();
-                _Subscriptions.Clear();
-                _Communication = null;
-            }
-        }
-
         private ReadResult Read(CallIdentifier callIdentifier, EditContext editContext, string nodePath, AttributeType attribute)
         {
-            var definition = HartDeviceModel.FindParameter(nodePath);
+            var definition = _Model.FindParameter(nodePath);
             if (definition == null)
             {
                 return new ReadResult(null, FdiStatusCode.Bad_NodeInvalid, DateTime.Now, new InnerErrorInfo("NodeInvalid", $"Unknown node '{nodePath}'", "en"));
@@ -438,7 +427,7 @@ namespace Fdi.DeviceModelServices.Managed.Engine
 
         private WriteResult WriteInto(CallIdentifier callIdentifier, EditContext editContext, string nodePath, Value value)
         {
-            var definition = HartDeviceModel.FindParameter(nodePath);
+            var definition = _Model.FindParameter(nodePath);
             if (definition == null)
             {
                 return new WriteResult(FdiStatusCode.Bad_NodeInvalid, new InnerErrorInfo("NodeInvalid", $"Unknown node '{nodePath}'", "en"));
@@ -452,7 +441,7 @@ namespace Fdi.DeviceModelServices.Managed.Engine
             {
                 if (editContext == EditContext.OnlineRoot)
                 {
-                    Transact(callIdentifier, definition.WriteCommand, definition.Encode(value, node => ValueIn(callIdentifier, EditContext.OnlineRoot, HartDeviceModel.FindParameter(node))));
+                    Transact(callIdentifier, definition.WriteCommand, definition.Encode(value, node => ValueIn(callIdentifier, EditContext.OnlineRoot, _Model.FindParameter(node))));
                 }
                 else
                 {

@@ -41,6 +41,9 @@ namespace Fdt.Dtm.Network
     public delegate void AddressInfoChangedEventHandler(Guid dtmSystemTag, Guid protocolId, FdtList<IdReference> changedAddresses);
 
     [DataContract]
+    [KnownType(typeof(DeviceAddress<Hart.HartDeviceAddress>))]
+    [KnownType(typeof(DeviceAddress<Profibus.ProfibusDeviceAddress>))]
+    [KnownType(typeof(DeviceAddress<Profinet.PnDeviceAddress>))]
     public class DeviceAddress : FdtDatatype<DeviceAddress>
     {
         [DataMember] public string Address { get; set; }
