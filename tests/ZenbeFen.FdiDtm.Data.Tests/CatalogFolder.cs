@@ -40,11 +40,11 @@ namespace ZenbeFen.FdiDtm.Data.Tests
             }
             var transmitter = AddDeviceType(CommunicationProtocol.HART, 0x26, 0x1234, "hart_fsk", "7.0", "1", "2");
             AddDocument(transmitter, 2, "attachments/manual.pdf");
-            Execute("INSERT INTO SupportedUip (idDeviceType, UipGuid, Name, Optional, Version) VALUES (@Id, @Guid, @Name, 1, @Version)",
-                ("@Id", _Ids[transmitter]), ("@Guid", UipGuid), ("@Name", "Ui"), ("@Version", "1.0.0"));
-            Execute("INSERT INTO TranslationKey (idTranslationKey, Key) VALUES (1, @Key)", ("@Key", "Offline"));
-            Execute("INSERT INTO TranslationText (idTranslationKey, Culture, Text) VALUES (1, @En, @EnText), (1, @De, @DeText)",
-                ("@En", "en-US"), ("@EnText", "Offline"), ("@De", "de-DE"), ("@DeText", "Nicht verbunden"));
+            Execute("INSERT INTO SupportedUip (idDeviceType, UipGuid, Name, Optional, Version) VALUES (@Id, @Guid, @Name, @Optional, @Version)",
+                ("@Id", _Ids[transmitter]), ("@Guid", UipGuid), ("@Name", "Ui"), ("@Optional", 1), ("@Version", "1.0.0"));
+            Execute("INSERT INTO TranslationKey (idTranslationKey, Key) VALUES (@Id, @Key)", ("@Id", 1), ("@Key", "Offline"));
+            Execute("INSERT INTO TranslationText (idTranslationKey, Culture, Text) VALUES (@Id, @En, @EnText), (@Id, @De, @DeText)",
+                ("@Id", 1), ("@En", "en-US"), ("@EnText", "Offline"), ("@De", "de-DE"), ("@DeText", "Nicht verbunden"));
         }
 
         public string Path { get; } = IOPath.Combine(IOPath.GetTempPath(), "catalog-test-" + Guid.NewGuid().ToString("N"));
@@ -63,8 +63,8 @@ namespace ZenbeFen.FdiDtm.Data.Tests
             _Ids.Add(deviceType, id);
             Execute("INSERT INTO DeviceManufacturer (idManufacturer, ManufacturerCode, ManufacturerName, idProtocol) VALUES (@Id, @Code, @Name, @Protocol)",
                 ("@Id", id), ("@Code", manufacturer), ("@Name", "Test Manufacturer"), ("@Protocol", (int)protocol));
-            Execute("INSERT INTO Package (idPackage, idPackageType, PackageGuid, FdiTechVersion, PackageVersion, PackageFileName) VALUES (@Id, 1, @Guid, @Tech, @Version, @File)",
-                ("@Id", id), ("@Guid", Guid.NewGuid().ToString().ToUpperInvariant()), ("@Tech", "1.3.0"), ("@Version", "1.2.0"), ("@File", "Test.fdix"));
+            Execute("INSERT INTO Package (idPackage, idPackageType, PackageGuid, FdiTechVersion, PackageVersion, PackageFileName) VALUES (@Id, @Type, @Guid, @Tech, @Version, @File)",
+                ("@Id", id), ("@Type", 1), ("@Guid", Guid.NewGuid().ToString().ToUpperInvariant()), ("@Tech", "1.3.0"), ("@Version", "1.2.0"), ("@File", "Test.fdix"));
             Execute(@"INSERT INTO DeviceType (idDeviceType, idManufacturer, DeviceTypeCode, DeviceTypeGuid, DeviceTypeName, DeviceTypeDate, idDeviceClassification, DeploymentLocation, EddFilePath, idPackage)
                 VALUES (@Id, @Id, @Code, @Guid, @Name, @Date, (SELECT idDeviceClassification FROM DeviceClassification WHERE DeviceClassificationName = @Classification), @Location, @Edd, @Id)",
                 ("@Id", id), ("@Code", deviceTypeCode), ("@Guid", deviceType.ToString().ToUpperInvariant()), ("@Name", "Test Transmitter"),
@@ -84,8 +84,8 @@ namespace ZenbeFen.FdiDtm.Data.Tests
         public void AddDocument(EddGuid deviceType, int documentType, string filePath, string text = null)
         {
             int id = _Ids[deviceType];
-            Execute("INSERT INTO Document (idPackage, idDocumentType, DocumentGuid, DocumentFilePath, DocumentSource) VALUES (@Id, @Type, @Guid, @Path, 1)",
-                ("@Id", id), ("@Type", documentType), ("@Guid", Guid.NewGuid().ToString()), ("@Path", filePath));
+            Execute("INSERT INTO Document (idPackage, idDocumentType, DocumentGuid, DocumentFilePath, DocumentSource) VALUES (@Id, @Type, @Guid, @Path, @Source)",
+                ("@Id", id), ("@Type", documentType), ("@Guid", Guid.NewGuid().ToString()), ("@Path", filePath), ("@Source", 1));
             if (text != null)
             {
                 File.WriteAllText(IOPath.Combine(Path, "Catalog", Location(id), filePath), text);
