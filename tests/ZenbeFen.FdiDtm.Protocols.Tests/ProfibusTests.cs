@@ -3,20 +3,20 @@ using System.Linq;
 using Fdt;
 using Fdt.Communication;
 using Fdt.Communication.Profibus;
+using Fdt.Dtm;
+using Fdt.Dtm.CommonComponent.Contract;
 using Fdt.Dtm.IO;
 using Fdt.Dtm.IO.Profibus;
 using Fdt.Dtm.Network;
 using Fdt.Dtm.Network.Profibus;
-using Fdt.Dtm;
-using Fdt.Dtm.CommonComponent.Contract;
 using Fdt.Dtm.Profibus;
 using Fdt.Profibus;
 using FrameHost.Frame;
 using Xunit;
 using ZenbeFen.FdiDtm.Common;
-using ZenbeFen.FdiDtm.Tests;
 using ZenbeFen.FdiDtm.ProtocolProfibus;
 using ZenbeFen.FdiDtm.ProtocolSupport;
+using ZenbeFen.FdiDtm.Tests;
 using Engine = Fdi.DeviceModelServices.Managed.Communication;
 
 namespace ZenbeFen.FdiDtm.Protocols.Tests

@@ -10,9 +10,9 @@ using Fdt.Dtm.Profinet;
 using FrameHost.Frame;
 using Xunit;
 using ZenbeFen.FdiDtm.Common;
-using ZenbeFen.FdiDtm.Tests;
 using ZenbeFen.FdiDtm.ProtocolProfinet;
 using ZenbeFen.FdiDtm.ProtocolSupport;
+using ZenbeFen.FdiDtm.Tests;
 using Engine = Fdi.DeviceModelServices.Managed.Communication;
 
 namespace ZenbeFen.FdiDtm.Protocols.Tests
