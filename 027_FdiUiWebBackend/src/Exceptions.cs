@@ -5,7 +5,7 @@ using Newtonsoft.Json.Linq;
 using System;
 
 
-namespace Fdi.Ui.Web.Backend.Exceptions
+namespace Fdi.Ui.Web.Backend
 {
 	/// <summary>
 	/// Base for request errors, carrying both an FDI status and an HTTP status. errorJsonObject is

@@ -1,7 +1,6 @@
 using System;
 using Fdi.DataTypes;
 using Fdi.DeviceAccess;
-using Fdi.Ui.Web.Backend.Exceptions;
 using Fdi.Ui.Web.Backend.Extensions.Json;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

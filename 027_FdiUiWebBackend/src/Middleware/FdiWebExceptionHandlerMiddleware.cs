@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using Fdi.DeviceAccess;
 using Fdi.Frame;
-using Fdi.Ui.Web.Backend.Exceptions;
 using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json;
 

@@ -18,7 +18,6 @@ using Fdi.Ui.Web.Backend.Configuration;
 using Fdi.Ui.DefaultUipManager.Web;
 using System.Xml.Linq;
 using System.ComponentModel;
-using Fdi.Ui.Web.Backend.Exceptions;
 
 namespace Fdi.Ui.DefaultUipManager.UipHost;
 
