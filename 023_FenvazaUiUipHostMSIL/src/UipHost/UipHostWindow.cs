@@ -10,6 +10,7 @@ using Fdi.Dtm.Ui;
 using Fdi.Frame;
 using Fdi.Ui.DefaultDeviceWindowFactory;
 using Fdi.Ui.DefaultUipManager.UipHost;
+using Fdi.Ui.DefaultUipManager.Web;
 
 namespace Fdi.Ui.UipHost
 {
@@ -19,7 +20,7 @@ namespace Fdi.Ui.UipHost
     /// line with a progress bar. Closing the window asks the UIP first; once it is closed the host
     /// is told, so the host process ends.
     /// </summary>
-    internal sealed class UipHostWindow : UipHostWindowBase
+    internal sealed class UipHostWindow : UipHostWindowBase, IUipHostWindow
     {
         private const int GWLP_HWNDPARENT = -8;
 
@@ -29,11 +30,24 @@ namespace Fdi.Ui.UipHost
         private WindowStatusUi _statusUi;
         private Dispatcher _dispatcher;
         private IntPtr _handle;
+        private readonly Html5UipInitializer _html5UipInitializer;
 
-        public UipHostWindow(UipHost uipHost, ITrace trace, IInitializableUip uipInitializer)
+        public UipHostWindow(UipHost uipHost, ITrace trace, Html5UipInitializer uipInitializer)
             : base(uipHost, trace, null, uipInitializer)
         {
             _uipHost = uipHost;
+            _html5UipInitializer = uipInitializer;
+        }
+
+        /// <summary>An HTML UIP is told the context the UIP is shown in before it is initialized.</summary>
+        void IUipHostWindow.CreateAndShowUip(string systemLabel, Context context, TraceEventTypes initialTraceLevel, Action<Exception> continuation)
+        {
+            if (_html5UipInitializer != null)
+            {
+                _html5UipInitializer._contextInfo = context;
+            }
+
+            CreateAndShowUip(systemLabel, context, initialTraceLevel, continuation);
         }
 
         public override bool IsUipEnabled
