@@ -1,14 +1,15 @@
 // Client side of the web backend for HTML5 UIP pages (served embedded by the backend).
-// uipBackend.request(verb, route, body, transactionId, methodName) calls a uip/... route;
+// uipBackend.request(verb, route, body, methodName) calls a uip/... route;
 // uipBackend.connect() opens the /jsonrpc WebSocket (JSON-RPC 2.0 both ways):
 // register(name, handler) answers the host's calls and notifications, call/notify reach the host.
+// Each request and the socket carry a new one-time transactionId that the host registers (window.external of its browser control).
 var uipBackend = (function () {
     var socket = null, lastId = 0, pending = {}, handlers = {};
 
-    function request(verb, route, body, transactionId, methodName) {
+    function request(verb, route, body, methodName) {
         return fetch("/" + route, {
             method: verb,
-            headers: { "content-type": "application/json", "transactionId": transactionId, "methodName": methodName },
+            headers: { "content-type": "application/json", "transactionId": window.external.NewTransactionId(), "methodName": methodName },
             body: body === undefined ? undefined : JSON.stringify(body)
         }).then(function (response) { return response.json(); });
     }
@@ -37,7 +38,7 @@ var uipBackend = (function () {
 
     function connect() {
         return new Promise(function (resolve, reject) {
-            socket = new WebSocket("ws://" + location.host + "/jsonrpc");
+            socket = new WebSocket("ws://" + location.host + "/jsonrpc?methodName=jsonrpc&transactionId=" + window.external.NewTransactionId());
             socket.onmessage = onMessage;
             socket.onopen = function () { resolve(); };
             socket.onerror = reject;
