@@ -4,6 +4,8 @@ using System.Net.Http;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Fdi.Ui.DefaultUipManager.UipHost;
+using Fdi.Ui.DefaultUipManager.Web;
 using Fdi.Ui.Web.Backend.Configuration;
 using Fdi.Ui.Web.Backend.Services;
 using Newtonsoft.Json.Linq;
@@ -11,8 +13,9 @@ using Newtonsoft.Json.Linq;
 namespace Fdi.Ui.Web.Backend.Tests
 {
     /// <summary>
-    /// Test helper: starts the backend as the UI engine does (Server.StartOnBackgroundTaskAsync on
-    /// loopback, port 0 = a free one), with HOME in a temporary folder and a UIP page in a folder of its own.
+    /// Test helper: starts the backend as the UI engine's HTML UIP initializer does (019's AspNetCoreWebServerFactory
+    /// builds the server over the host's UIP service, then Server.StartOnBackgroundTaskAsync on loopback, port 0 = a
+    /// free one), with HOME in a temporary folder and a UIP page in a folder of its own.
     /// </summary>
     internal sealed class BackendServer : IDisposable
     {
@@ -50,8 +53,8 @@ namespace Fdi.Ui.Web.Backend.Tests
                 UipHtmlPath = Path.Combine(server.Folder, "uip.html"),
             };
             var h = server.Host;
-            server.Address = await new Server(h, h, server.JsonRpc, h, h, h, h, server.RequestIds)
-                .StartOnBackgroundTaskAsync(configuration, server.Stop.Token);
+            var factory = new AspNetCoreWebServerFactory(h, h, new Lazy<IUipHostWindow>(() => h), true, h, server.Stop.Token);
+            server.Address = await factory.Create(server.JsonRpc, server.RequestIds).StartOnBackgroundTaskAsync(configuration, server.Stop.Token);
             server.Client.BaseAddress = new Uri(server.Address);
             return server;
         }

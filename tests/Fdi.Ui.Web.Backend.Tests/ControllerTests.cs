@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.ServiceModel;
 using System.Threading.Tasks;
 using Fdi.DeviceAccess;
 using Newtonsoft.Json.Linq;
@@ -7,8 +8,11 @@ using Xunit;
 
 namespace Fdi.Ui.Web.Backend.Tests
 {
+    // 019 (namespace Fdi.Ui) has a StatusCode of its own.
+    using StatusCode = Fdi.DeviceAccess.StatusCode;
+
     /// <summary>
-    /// Each uip/... route answers through the services handed to the server (UnitTest environment).
+    /// Each uip/... route answers through the UIP host's services that 019 hands to the server (UnitTest environment).
     /// </summary>
     public class ControllerTests : IAsyncLifetime
     {
@@ -113,7 +117,7 @@ namespace Fdi.Ui.Web.Backend.Tests
                 new { message = "Sure?", caption = "Q", messageBoxButton = 4, acknStyle = 2 });
             Assert.Equal((int)MessageBoxResult.No, (int)answer["data"]);
             Assert.Equal((long)StatusCode.Good, (long)answer["state"]);
-            Called("MessageBox(Sure?,Q,YesNo,Error,None)");
+            Called($"MessageBox(Sure?,Q,YesNo,{System.Windows.MessageBoxImage.Error},None)", "MessageBoxOpened(9)", "MessageBoxClosed(9)");
         }
 
         [Fact]
@@ -142,7 +146,8 @@ namespace Fdi.Ui.Web.Backend.Tests
             var settings = await Ok("GET", r + "loadusersettings");
             await Ok("PUT", r + "saveusersettings", new[] { "x", "y" });
             await Ok("PUT", r + "logaudittrailmessage", new { auditTrailNotifications = new[] { new { descriptor = "d" } }, description = "changed", isOnlineNotification = true });
-            var opened = await Ok("PUT", r + "openuserinterface", new { uipId = "uip2", openModal = false });
+            var uip = Guid.NewGuid();
+            var opened = await Ok("PUT", r + "openuserinterface", new { uipId = uip.ToString(), openModal = false });
             var handle = (uint)opened["webUipHandle"];
             await Ok("PUT", r + "closeuserinterface", new { uipHandle = handle });
             var (status, unknown) = await _server.SendAsync("PUT", r + "closeuserinterface", new { uipHandle = handle });
@@ -152,22 +157,23 @@ namespace Fdi.Ui.Web.Backend.Tests
             Assert.Contains("\"a\"", settings.ToString());
             Assert.Equal(400, status);
             Assert.Equal((long)StatusCode.BadInvalidArgument, (long)unknown["state"]);
-            Called("GetHostingProperties()", "LoadUserSettings()", "SaveUserSettings(0=x;1=y)", "LogAuditTrail(d,changed,True)",
-                "OpenUserInterface(uip2,False)", "CloseUserInterface(True)");
+            Called("GetHostingProperties()", "LoadUserSettings()", "SaveUserSettings(0=x;1=y)", "Notify(d,changed,True)",
+                $"OpenDtmUi({uip})", "CloseDtmUi(True)");
         }
 
         [Fact]
         public async Task BasePropertyServices()
         {
             var version = await Ok("GET", "uip/baseproperties/BasePropertyServices/getdeviceaccessinterfaceversion");
-            Assert.Equal(new[] { 1, 2, 3 }, new[] { "major", "minor", "build" }.Select(k => (int)version["version"][k]));
+            var deviceAccess = typeof(IDeviceAccess).Assembly.GetName().Version;
+            Assert.Equal(new[] { deviceAccess.Major, deviceAccess.Minor, deviceAccess.Build }, new[] { "major", "minor", "build" }.Select(k => (int)version["version"][k]));
             Assert.Equal((long)StatusCode.Ok, (long)version["status"]);
         }
 
         [Fact]
         public async Task AFailingServiceCallAnswersWithItsStatus()
         {
-            _server.Host.Failure = new FdiInvalidNodeException();
+            _server.Host.Failure = new FaultException<FdiInvalidNodeException>(new FdiInvalidNodeException());
             var (status, answer) = await _server.SendAsync("POST", "uip/devicemodel/DeviceModelServices/browse", new { nodePath = "x", useOnline = false });
             Assert.Equal(500, status);
             Assert.Equal((long)StatusCode.BadNodeIdInvalid, (long)answer["state"]);

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using Fdi;
 using Fdi.DataTypes;
@@ -10,14 +10,21 @@ using Fdi.Frame;
 using Fdi.Frame.AuditTrail;
 using Fdi.Frame.ImportExport;
 using Fdi.Frame.Ui;
+using Fdi.Ui.DefaultUipManager;
+using Fdi.Ui.DefaultUipManager.UipHost;
 
 namespace Fdi.Ui.Web.Backend.Tests
 {
+    // 019 (namespace Fdi.Ui) has a StatusCode of its own.
+    using StatusCode = Fdi.DeviceAccess.StatusCode;
+
     /// <summary>
-    /// Test helper: the host side the web server is handed (the UIP host's services). Records each
-    /// call as "Name(args)" and answers from its inputs; Failure, when set, is thrown by the device calls.
+    /// Test helper: what the UIP host hands 019's web server factory: the UI engine's UIP service (where WCF
+    /// would carry the calls), the data-change callback source, the UIP window (message boxes and progress,
+    /// run at once) and the trace. Records each service call as "Name(args)" and answers from its inputs;
+    /// Failure, when set, is thrown by the service calls as the service's fault.
     /// </summary>
-    internal class FakeHost : IUipTasks, IDataChangeCallbackSource, IMessageBoxService, IProgressBarService, IBasePropertyServices, ITrace
+    internal class FakeHost : IUipServiceContract, IDataChangeCallbackSource, IUipHostWindow, IProgressUi, ITrace
     {
         public readonly List<string> Calls = new List<string>();
         public readonly Dictionary<SubscriptionId, DataChangeCallback> Callbacks = new Dictionary<SubscriptionId, DataChangeCallback>();
@@ -31,67 +38,116 @@ namespace Fdi.Ui.Web.Backend.Tests
             return result;
         }
 
-        private Task<T> CallAsync<T>(T result, string call) => Task.FromResult(Call(result, call));
-        private Task CallAsync(string call) => CallAsync(0, call);
+        private IAsyncResult Begin<T>(T result, string call) => Task.FromResult(Call(result, call));
+        private IAsyncResult Begin(string call) => Begin(0, call);
+        private static T End<T>(IAsyncResult asyncResult) => ((Task<T>)asyncResult).Result;
         private static FdiList<T> List<T>(IEnumerable<T> items) where T : FdiDataType<T> { var l = new FdiList<T>(); foreach (var i in items) l.Add(i); return l; }
 
-        public Task<FdiList<BrowseResult>> BrowseAsync(NodeSpecifier node, CancellationToken token) =>
-            CallAsync(List(new[] { new BrowseResult(node.NodePath + "/child", "child", "Child") }), $"Browse({node.NodePath},{node.UseOnline})");
-        public Task<FdiList<ReadResult>> ReadAsync(FdiList<ReadSpecifier> specifiers, bool innerErrorInfo, uint maxAge, CancellationToken token) =>
-            CallAsync(List(specifiers.Select(s => new ReadResult(new StringValue(s.Node.NodePath), StatusCode.Good, DateTime.MinValue, DateTime.MinValue, new InnerErrorInfo("none", new LocalizedText("", "en"))))),
+        public IAsyncResult BeginBrowse(ulong transactionId, NodeSpecifier node, AsyncCallback callback, object state) =>
+            Begin(List(new[] { new BrowseResult(node.NodePath + "/child", "child", "Child") }), $"Browse({node.NodePath},{node.UseOnline})");
+        public FdiList<BrowseResult> EndBrowse(IAsyncResult r) => End<FdiList<BrowseResult>>(r);
+        public IAsyncResult BeginRead(ulong transactionId, FdiList<ReadSpecifier> specifiers, bool innerErrorInfo, uint maxAge, AsyncCallback callback, object state) =>
+            Begin(List(specifiers.Select(s => new ReadResult(new StringValue(s.Node.NodePath), StatusCode.Good, DateTime.MinValue, DateTime.MinValue, new InnerErrorInfo("none", new LocalizedText("", "en"))))),
                 $"Read({string.Join(";", specifiers.Select(s => s.Node.NodePath + ":" + s.Attribute))},{maxAge})");
-        public Task<FdiList<WriteResult>> WriteAsync(FdiList<WriteSpecifier> specifiers, bool innerErrorInfo, CancellationToken token) =>
-            CallAsync(List(specifiers.Select(s => new WriteResult(StatusCode.Good, null))), $"Write({string.Join(";", specifiers.Select(s => s.Node.NodePath + "=" + s.Value.Value))})");
-        public Task InitializeAsync() => CallAsync("Initialize()");
-        public void LogAuditTrailMessage(FdiList<AuditTrailNotification> notifications, string description, bool online) =>
-            Call(0, $"LogAuditTrail({string.Join(";", notifications.Select(n => n.Descriptor))},{description},{online})");
-        public Task<InvokeId> OpenUserInterface(string uipId, bool modal) => CallAsync(new InvokeId(), $"OpenUserInterface({uipId},{modal})");
-        public Task CloseUserInterface(InvokeId id) => CallAsync($"CloseUserInterface({id != null})");
-        public Task<InitImportResponse> InitImportAsync(string name, string filter, int index) =>
-            CallAsync(new InitImportResponse { FullyQualifiedFileName = "/in/" + name, SelectedFilterIndex = index, FileHandle = 7 }, $"InitImport({name},{filter},{index})");
-        public Task<byte[]> ReadImportAsync(uint handle, int maxLength) => CallAsync(Enumerable.Range(1, maxLength).Select(i => (byte)i).ToArray(), $"ReadImport({handle},{maxLength})");
-        public Task FinishImportAsync(uint handle) => CallAsync($"FinishImport({handle})");
-        public Task<InitExportResponse> InitExportAsync(string name, string filter, int index) =>
-            CallAsync(new InitExportResponse { FullyQualifiedFileName = "/out/" + name, SelectedFilterIndex = index, FileHandle = 8 }, $"InitExport({name},{filter},{index})");
-        public Task WriteExportAsync(uint handle, byte[] data) => CallAsync($"WriteExport({handle},{string.Join(" ", data)})");
-        public Task FinishExportAsync(uint handle, bool save) => CallAsync($"FinishExport({handle},{save})");
-        public Task<uint> InitOpenDefaultApplicationAsync(string name) => CallAsync((uint)name.Length, $"InitOpen({name})");
-        public Task WriteOpenDefaultApplicationAsync(uint handle, byte[] data) => CallAsync($"WriteOpen({handle},{string.Join(" ", data)})");
-        public Task FinishOpenDefaultApplicationAsync(uint handle, bool open) => CallAsync($"FinishOpen({handle},{open})");
-        public Task<FdiList<HostProperty>> GetHostingPropertiesAsync() => CallAsync(List(new[] { new HostProperty { Key = "k", Value = "v" } }), "GetHostingProperties()");
+        public FdiList<ReadResult> EndRead(IAsyncResult r) => End<FdiList<ReadResult>>(r);
+        public IAsyncResult BeginWrite(ulong transactionId, FdiList<WriteSpecifier> specifiers, bool innerErrorInfo, AsyncCallback callback, object state) =>
+            Begin(List(specifiers.Select(s => new WriteResult(StatusCode.Good, null))), $"Write({string.Join(";", specifiers.Select(s => s.Node.NodePath + "=" + s.Value.Value))})");
+        public FdiList<WriteResult> EndWrite(IAsyncResult r) => End<FdiList<WriteResult>>(r);
+        public void CancelBrowse(ulong transactionId) => Call(0, "CancelBrowse()");
+        public void CancelRead(ulong transactionId) => Call(0, "CancelRead()");
+        public void CancelWrite(ulong transactionId) => Call(0, "CancelWrite()");
+        public IAsyncResult BeginInitialize(AsyncCallback callback, object state) => Begin("Initialize()");
+        public void EndInitialize(IAsyncResult r) { }
+        public void Uninitialize() => Call(0, "Uninitialize()");
+        public void MessageBoxOpened(IntPtr handle) => Call(0, $"MessageBoxOpened({handle})");
+        public void MessageBoxClosed(IntPtr handle) => Call(0, $"MessageBoxClosed({handle})");
+        public void Notify(FdiList<AuditTrailNotification> notifications, string description, bool online) =>
+            Call(0, $"Notify({string.Join(";", notifications.Select(n => n.Descriptor))},{description},{online})");
+        public IAsyncResult BeginOpenDtmUi(Guid functionId, string label, string help, AsyncCallback callback, object state) => Begin(new InvokeId(), $"OpenDtmUi({functionId})");
+        public InvokeId EndOpenDtmUi(IAsyncResult r) => End<InvokeId>(r);
+        public IAsyncResult BeginOpenDtmUiModal(Guid functionId, string label, string help, AsyncCallback callback, object state) => Begin($"OpenDtmUiModal({functionId})");
+        public void EndOpenDtmUiModal(IAsyncResult r) { }
+        public IAsyncResult BeginCloseDtmUi(InvokeId id, AsyncCallback callback, object state) => Begin($"CloseDtmUi({id != null})");
+        public void EndCloseDtmUi(IAsyncResult r) { }
+        public IAsyncResult BeginInitImport(string name, string filter, int index, AsyncCallback callback, object state) =>
+            Begin(new InitImportResponse { FullyQualifiedFileName = "/in/" + name, SelectedFilterIndex = index, FileHandle = 7 }, $"InitImport({name},{filter},{index})");
+        public InitImportResponse EndInitImport(IAsyncResult r) => End<InitImportResponse>(r);
+        public IAsyncResult BeginReadImport(uint handle, int maxLength, AsyncCallback callback, object state) =>
+            Begin(Enumerable.Range(1, maxLength).Select(i => (byte)i).ToArray(), $"ReadImport({handle},{maxLength})");
+        public byte[] EndReadImport(IAsyncResult r) => End<byte[]>(r);
+        public IAsyncResult BeginFinishImport(uint handle, AsyncCallback callback, object state) => Begin($"FinishImport({handle})");
+        public void EndFinishImport(IAsyncResult r) { }
+        public IAsyncResult BeginInitExport(string name, string filter, int index, AsyncCallback callback, object state) =>
+            Begin(new InitExportResponse { FullyQualifiedFileName = "/out/" + name, SelectedFilterIndex = index, FileHandle = 8 }, $"InitExport({name},{filter},{index})");
+        public InitExportResponse EndInitExport(IAsyncResult r) => End<InitExportResponse>(r);
+        public IAsyncResult BeginWriteExport(uint handle, byte[] data, AsyncCallback callback, object state) => Begin($"WriteExport({handle},{string.Join(" ", data)})");
+        public void EndWriteExport(IAsyncResult r) { }
+        public IAsyncResult BeginFinishExport(uint handle, bool save, AsyncCallback callback, object state) => Begin($"FinishExport({handle},{save})");
+        public void EndFinishExport(IAsyncResult r) { }
+        public IAsyncResult BeginInitOpenDefaultApplication(string name, AsyncCallback callback, object state) => Begin((uint)name.Length, $"InitOpen({name})");
+        public uint EndInitOpenDefaultApplication(IAsyncResult r) => End<uint>(r);
+        public IAsyncResult BeginWriteOpenDefaultApplication(uint handle, byte[] data, AsyncCallback callback, object state) => Begin($"WriteOpen({handle},{string.Join(" ", data)})");
+        public void EndWriteOpenDefaultApplication(IAsyncResult r) { }
+        public IAsyncResult BeginFinishOpenDefaultApplication(uint handle, bool open, AsyncCallback callback, object state) => Begin($"FinishOpen({handle},{open})");
+        public void EndFinishOpenDefaultApplication(IAsyncResult r) { }
+        public FdiList<HostProperty> GetHostingProperties() => Call(List(new[] { new HostProperty { Key = "k", Value = "v" } }), "GetHostingProperties()");
         public void TraceData(TraceEventTypes type, string classification, string message, string[] data) => Call(0, $"TraceData({type},{message})");
         public void TraceEvent(TraceEventTypes type, string classification, string message) => Call(0, $"TraceEvent({type},{classification},{message})");
-        public Task<FdiList<UserSetting>> LoadUserSettingsAsync() => CallAsync(List(new[] { new UserSetting("0", "a") }), "LoadUserSettings()");
+        public FdiList<UserSetting> LoadUserSettings() => Call(List(new[] { new UserSetting("0", "a") }), "LoadUserSettings()");
         public void SaveUserSettings(FdiList<UserSetting> settings) => Call(0, $"SaveUserSettings({string.Join(";", settings.Select(s => s.Name + "=" + s.Value))})");
-        public Task InitLockAsync(NodeSpecifier node, string context) => CallAsync($"InitLock({node.NodePath},{context})");
-        public Task ExitLockAsync(NodeSpecifier node) => CallAsync($"ExitLock({node.NodePath})");
-        public Task<SubscriptionId> CreateSubscriptionAsync(uint rate) => CallAsync(new SubscriptionId(rate * 2), $"CreateSubscription({rate})");
-        public Task<FdiList<SubscribeResult>> SubscribeAsync(SubscriptionId id, FdiList<MonitoredItemSpecifier> items, bool innerErrorInfo) =>
-            CallAsync(List(items.Select(i => new SubscribeResult(StatusCode.Good, new MonitoredItemId(), i.SamplingInterval + 1))), $"Subscribe({string.Join(";", items.Select(i => i.Node.NodePath))})");
-        public Task<FdiList<UnsubscribeResult>> UnsubscribeAsync(SubscriptionId id, FdiList<MonitoredItemId> ids) =>
-            CallAsync(List(ids.Select(i => new UnsubscribeResult(StatusCode.Good))), $"Unsubscribe({ids.Count})");
-        public Task DeleteSubscriptionAsync(SubscriptionId id) => CallAsync("DeleteSubscription()");
-        public Task InitDirectAccessAsync(string context) => CallAsync($"InitDirectAccess({context})");
-        public Task<string> TransferAsync(string data) => CallAsync(new string(data.Reverse().ToArray()), $"Transfer({data})");
-        public Task ExitDirectAccessAsync(bool invalidateCache) => CallAsync($"ExitDirectAccess({invalidateCache})");
+        public IAsyncResult BeginInitLock(NodeSpecifier node, string context, AsyncCallback callback, object state) => Begin($"InitLock({node.NodePath},{context})");
+        public void EndInitLock(IAsyncResult r) { }
+        public IAsyncResult BeginExitLock(NodeSpecifier node, AsyncCallback callback, object state) => Begin($"ExitLock({node.NodePath})");
+        public void EndExitLock(IAsyncResult r) { }
+        public IAsyncResult BeginCreateSubscription(uint rate, AsyncCallback callback, object state) => Begin(new SubscriptionId(rate * 2), $"CreateSubscription({rate})");
+        public SubscriptionId EndCreateSubscription(IAsyncResult r) => End<SubscriptionId>(r);
+        public IAsyncResult BeginSubscribe(SubscriptionId id, FdiList<MonitoredItemSpecifier> items, bool innerErrorInfo, AsyncCallback callback, object state) =>
+            Begin(List(items.Select(i => new SubscribeResult(StatusCode.Good, new MonitoredItemId(), i.SamplingInterval + 1))), $"Subscribe({string.Join(";", items.Select(i => i.Node.NodePath))})");
+        public FdiList<SubscribeResult> EndSubscribe(IAsyncResult r) => End<FdiList<SubscribeResult>>(r);
+        public IAsyncResult BeginUnsubscribe(SubscriptionId id, FdiList<MonitoredItemId> ids, AsyncCallback callback, object state) =>
+            Begin(List(ids.Select(i => new UnsubscribeResult(StatusCode.Good))), $"Unsubscribe({ids.Count})");
+        public FdiList<UnsubscribeResult> EndUnsubscribe(IAsyncResult r) => End<FdiList<UnsubscribeResult>>(r);
+        public IAsyncResult BeginDeleteSubscription(SubscriptionId id, AsyncCallback callback, object state) => Begin("DeleteSubscription()");
+        public void EndDeleteSubscription(IAsyncResult r) { }
+        public IAsyncResult BeginInitDirectAccess(string context, AsyncCallback callback, object state) => Begin($"InitDirectAccess({context})");
+        public void EndInitDirectAccess(IAsyncResult r) { }
+        public IAsyncResult BeginTransfer(string data, AsyncCallback callback, object state) => Begin(new string(data.Reverse().ToArray()), $"Transfer({data})");
+        public string EndTransfer(IAsyncResult r) => End<string>(r);
+        public IAsyncResult BeginExitDirectAccess(bool invalidateCache, AsyncCallback callback, object state) => Begin($"ExitDirectAccess({invalidateCache})");
+        public void EndExitDirectAccess(IAsyncResult r) { }
 
         public void AddDataChangeCallback(SubscriptionId id, DataChangeCallback callback) { lock (Callbacks) Callbacks[id] = callback; }
         public void RemoveDataChangeCallback(SubscriptionId id) { lock (Callbacks) Callbacks.Remove(id); }
 
-        public MessageBoxResult ShowMessageBox(string text) => ShowMessageBox(text, null);
-        public MessageBoxResult ShowMessageBox(string text, string caption) => ShowMessageBox(text, caption, MessageBoxButton.OK);
-        public MessageBoxResult ShowMessageBox(string text, string caption, MessageBoxButton button) => ShowMessageBox(text, caption, button, MessageBoxImage.None);
-        public MessageBoxResult ShowMessageBox(string text, string caption, MessageBoxButton button, MessageBoxImage icon) => ShowMessageBox(text, caption, button, icon, MessageBoxResult.None);
-        public MessageBoxResult ShowMessageBox(string text, string caption, MessageBoxButton button, MessageBoxImage icon, MessageBoxResult defaultResult) =>
-            Call(button == MessageBoxButton.YesNo ? MessageBoxResult.No : defaultResult, $"MessageBox({text},{caption},{button},{icon},{defaultResult})");
-
-        public void ShowProgress(string message, CancelEventHandler cancel) { ProgressCancel = cancel; Call(0, $"ShowProgress({message})"); }
+        // The UIP window: the message box answers No to a yes/no question, else its default; progress is recorded.
+        public IMessageBox CreateMessageBox(string text, string caption, System.Windows.MessageBoxButton button, System.Windows.MessageBoxImage icon, System.Windows.MessageBoxResult defaultResult) =>
+            Call(new MessageBox(button == System.Windows.MessageBoxButton.YesNo ? System.Windows.MessageBoxResult.No : defaultResult), $"MessageBox({text},{caption},{button},{icon},{defaultResult})");
+        public IProgressUi ShowProgress(string message, CancelEventHandler cancel) { ProgressCancel = cancel; return Call(this, $"ShowProgress({message})"); }
         public void UpdateProgress(ProgressInfo info) => Call(0, $"UpdateProgress({info.PercentComplete},{info.Message})");
         public void EndProgress(ProgressInfo info) => Call(0, $"EndProgress({info.PercentComplete})");
         public void Dispose() { }
+        public void InvokeAction(Action action) => action();
+        public void PostAction(Action action) => action();
+        public bool CheckAccess() => true;
+        public string Title => "uip";
+        public IntPtr UipWindowHandle => IntPtr.Zero;
+        public bool IsModal => false;
+        public bool IsUipEnabled { get; set; }
+        public TraceEventTypes TraceLevel { get; set; }
+        public void InitializeAndShow(Type uipType, string title, bool isModal, CultureInfo culture, RegionInfo country, Action<Exception> continuation) => throw new NotSupportedException();
+        public void CreateAndShowUip(string systemLabel, Dtm.Ui.Context context, TraceEventTypes traceLevel, Action<Exception> continuation) => throw new NotSupportedException();
+        public void RequestClose(Action<Exception> continuation) => throw new NotSupportedException();
+        public void Shutdown(Action continuation) => throw new NotSupportedException();
+        public void Activate() => throw new NotSupportedException();
+        public void SetWindowOwner(IntPtr child, IntPtr owner) => throw new NotSupportedException();
 
-        public Version Version => new Version(1, 2, 3);
-        public bool OnlineAccessAvailable => true;
+        private sealed class MessageBox : IMessageBox
+        {
+            private readonly System.Windows.MessageBoxResult _answer;
+            public MessageBox(System.Windows.MessageBoxResult answer) { _answer = answer; }
+            public IntPtr Handle => new IntPtr(9);
+            public void ShowDialog(Action<System.Windows.MessageBoxResult> continuation) => continuation(_answer);
+        }
 
         // ITrace (the server's trace sink): not recorded.
         void ITrace.TraceData(TraceEventTypes type, string classification, string message, params object[] data) { }

@@ -11,6 +11,9 @@ using Xunit;
 
 namespace Fdi.Ui.Web.Backend.Tests
 {
+    // 019 (namespace Fdi.Ui) has a StatusCode of its own.
+    using StatusCode = Fdi.DeviceAccess.StatusCode;
+
     /// <summary>
     /// The /jsonrpc WebSocket, with the test in the place of the UIP page.
     /// </summary>

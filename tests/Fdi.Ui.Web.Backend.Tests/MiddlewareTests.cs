@@ -6,6 +6,9 @@ using Xunit;
 
 namespace Fdi.Ui.Web.Backend.Tests
 {
+    // 019 (namespace Fdi.Ui) has a StatusCode of its own.
+    using StatusCode = Fdi.DeviceAccess.StatusCode;
+
     public class MiddlewareTests
     {
         private const string Online = "uip/baseproperties/BasePropertyServices/getonlineaccessavailability";
