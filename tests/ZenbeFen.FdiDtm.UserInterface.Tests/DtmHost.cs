@@ -43,6 +43,7 @@ namespace ZenbeFen.FdiDtm.UserInterface.Tests
         private readonly Dtm _Dtm = new Dtm();
         private readonly Dictionary<Guid, ITypeConfiguration> _DeviceTypes = new Dictionary<Guid, ITypeConfiguration>();
         private readonly List<UiFunction> _OpenRequests = new List<UiFunction>();
+        private readonly List<DtmRequestMessage> _Requests = new List<DtmRequestMessage>();
 
         public DtmHost()
         {
@@ -79,6 +80,32 @@ namespace ZenbeFen.FdiDtm.UserInterface.Tests
 
         /// <summary>The functions the frame was asked to open by a user interface function.</summary>
         public IReadOnlyList<UiFunction> OpenRequests { get { lock (_OpenRequests) return _OpenRequests.ToList(); } }
+
+        /// <summary>The requests of the user interface functions that the DTM has answered (registrations aside).</summary>
+        public IReadOnlyList<DtmRequestMessage> Requests { get { lock (_Requests) return _Requests.ToList(); } }
+
+        /// <summary>Stores a .NET UIP (version 1.0) of the device type as a package import does (parameterized SQL).</summary>
+        public void AddUip(Guid uipId, string label)
+        {
+            using (var connection = new SQLiteConnection(DatabaseConnectionStringProvider.GetConnectionString(false, true, Path.Combine(DataPath, "Core", DatabaseConstants.DatabaseName))))
+            {
+                connection.Open();
+                foreach (var sql in new[]
+                {
+                    "INSERT INTO SupportedUip (idDeviceType, UipGuid, Name, Optional, Version) VALUES (1, @Guid, @Label, 0, '1.0')",
+                    "INSERT INTO Assembly (AssemblyName, AssemblyFilePath) VALUES (@Label, @Label || '.dll')",
+                    "INSERT INTO Uip (UipVersion, idRuntime, UipGuid, UipSystemLabel, UipStyle, idAssembly) VALUES ('1.0', 1, @Guid, @Label, 'Window', last_insert_rowid())",
+                })
+                {
+                    using (var command = new SQLiteCommand(sql, connection))
+                    {
+                        command.Parameters.AddWithValue("@Guid", uipId.ToString().ToUpperInvariant());
+                        command.Parameters.AddWithValue("@Label", label);
+                        command.ExecuteNonQuery();
+                    }
+                }
+            }
+        }
 
         /// <summary>Opens a user interface function of the DTM as a frame does (its control is not created: WPF).</summary>
         public UserInterfaceFunction Open(int functionId, Guid invokeId)
@@ -161,6 +188,10 @@ namespace ZenbeFen.FdiDtm.UserInterface.Tests
                             break;
                         default:
                             responses.AddRange(connector.EndProcessMessages(connector.BeginProcessMessages(new[] { request }, null, null, null)));
+                            lock (_Requests)
+                            {
+                                _Requests.Add(request);
+                            }
                             break;
                     }
                 }

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
 using System.ServiceModel;
 using Fdi;
 using Fdi.DeviceAccess;
@@ -8,12 +9,21 @@ using Fdi.Frame;
 using Fdi.Ui;
 using Fdt;
 using Xunit;
+using ZenbeFen.FdiDtm.FdiLayer;
+using ZenbeFen.FdiDtm.FunctionManagement;
+using ZenbeFen.FdiDtm.FunctionManagement.Messages;
+using ZenbeFen.FdiDtm.FunctionManagement.Messages.FdiDeviceModel;
+using ZenbeFen.FdiDtm.Tests;
 
 namespace ZenbeFen.FdiDtm.UserInterface.Tests
 {
     /// <summary>
-    /// A function whose UI engine has a UIP window open (reported through the DTM's device window factory) may not
-    /// close: the frame's close is refused until the UIP window has closed.
+    /// A UIP window the UI engine reports through the DTM's device window factory reaches the DTM as a UIP processing
+    /// message (opened, not online for an offline UIP; the DTM opens the UIP's function), and the function whose engine
+    /// has it open may not close. After the DTM, the factory hands the window to the UI engine's own window factory,
+    /// which queues it on a WPF dispatcher (Mono's Dispatcher.BeginInvoke(Delegate, ...) is not implemented): that step
+    /// never completes here, so the test waits for the DTM's answer, not for the factory's End, and the window's
+    /// closing (queued behind it) cannot follow.
     /// </summary>
     public sealed class UipWindowTests
     {
@@ -36,20 +46,8 @@ namespace ZenbeFen.FdiDtm.UserInterface.Tests
             public Fdi.Ui.DefaultUipManager.IUipServiceCallbackContract UipServiceCallbackProxy => null;
         }
 
-        private static void Run(Func<AsyncCallback, IAsyncResult> begin, Action<IAsyncResult> end)
-        {
-            try
-            {
-                end(begin(null));
-            }
-            catch (Exception)
-            {
-                // The UI engine's own window handling (Win32 owner windows) does not run here.
-            }
-        }
-
         [Fact]
-        public void FunctionWithAnOpenUipWindowRefusesToClose()
+        public void UipWindowReachesTheDtmAndKeepsItsFunctionOpen()
         {
             using (var host = new DtmHost())
             {
@@ -58,12 +56,17 @@ namespace ZenbeFen.FdiDtm.UserInterface.Tests
                 UiFunctionTests.OpenAndInitialize(host, 1, Guid.NewGuid(), out var function);
                 var windowFactory = ioc.GetInstance<IDeviceWindowFactory>();
                 var uipWindow = new UipWindow();
+                // The UI engine asks the DTM for the UIP before it starts it (UipManagerClientSite).
+                host.AddUip(uipWindow.FunctionId, "Trend");
+                Dtm.Send<FdiUipInfo>(host.DeviceModel, new FdiDeviceModelGetUipInfoRequestMessage(uipWindow.FunctionId, "Trend", null, false));
 
-                Run(callback => windowFactory.BeginUipWindowOpened(uipWindow, callback, null), windowFactory.EndUipWindowOpened);
+                windowFactory.BeginUipWindowOpened(uipWindow, null, null);
+                UipProcessingRequestMessage opened = null;
+                Dtm.WaitFor(() => (opened = host.Requests.OfType<UipProcessingRequestMessage>().SingleOrDefault()) != null);
+                Assert.NotNull(opened);
+                Assert.Equal((uipWindow.FunctionId, UiEngineWindowType.UipWindow, UiEngineWindowAction.Opened, false),
+                    (opened.UipId, opened.WindowType, opened.WindowAction, opened.IsOnline));
                 Assert.Throws<FdtCannotCloseUiException>(() => function.EndClose(function.BeginClose(null, null)));
-
-                Run(callback => windowFactory.BeginUipWindowClosed(uipWindow, callback, null), windowFactory.EndUipWindowClosed);
-                function.EndClose(function.BeginClose(null, null));
             }
         }
     }
