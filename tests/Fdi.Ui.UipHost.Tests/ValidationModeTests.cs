@@ -15,6 +15,7 @@ namespace Fdi.Ui.UipHost.Tests
     {
         private const string TestFileName = "UIP123ZXY.test";
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "uiphost-" + Guid.NewGuid().ToString("N"));
+        private readonly string _hostCopy = Path.Combine(Path.GetTempPath(), "uiphost-exe-" + Guid.NewGuid().ToString("N"));
 
         public ValidationModeTests()
         {
@@ -25,6 +26,10 @@ namespace Fdi.Ui.UipHost.Tests
         {
             Chmod("755", _folder);
             Directory.Delete(_folder, true);
+            if (Directory.Exists(_hostCopy))
+            {
+                Directory.Delete(_hostCopy, true);
+            }
         }
 
         [Fact]
@@ -50,23 +55,35 @@ namespace Fdi.Ui.UipHost.Tests
         [Fact]
         public void AnyOtherArgumentStartsTheHostInsteadOfTheCheck()
         {
-            // The check runs only for exactly one, case-sensitive argument; the host mode then tries to
-            // reach a UIP service that is not there, and never writes the test file.
+            // The check runs only for exactly one, case-sensitive argument; any other starts the host mode,
+            // which under Mono ends at a TypeLoadException (no WPF) before it reaches a UIP service, and never
+            // writes the test file.
             var exitCode = Run(_folder, false, "validate_working_folder_access");
 
             Assert.NotEqual(100200 & 0xFF, exitCode);
             Assert.False(File.Exists(Path.Combine(_folder, TestFileName)));
         }
 
-        private static int RunValidation(string workingFolder, bool asUnprivilegedUser)
+        private int RunValidation(string workingFolder, bool asUnprivilegedUser)
         {
             return Run(workingFolder, asUnprivilegedUser, "VALIDATE_WORKING_FOLDER_ACCESS");
         }
 
-        private static int Run(string workingFolder, bool asUnprivilegedUser, string arguments)
+        private int Run(string workingFolder, bool asUnprivilegedUser, string arguments)
         {
             var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UipHost", "Fdi.Ui.UipHost.MSIL.exe");
             Assert.True(File.Exists(exe), exe + " is missing");
+            if (asUnprivilegedUser)
+            {
+                // nobody may not enter the folders above the checkout (a 0700 home or temp folder): the host runs
+                // from a copy of its folder beside the working folder, which all may read.
+                Directory.CreateDirectory(_hostCopy);
+                foreach (var file in Directory.GetFiles(Path.GetDirectoryName(exe)))
+                {
+                    File.Copy(file, Path.Combine(_hostCopy, Path.GetFileName(file)));
+                }
+                exe = Path.Combine(_hostCopy, Path.GetFileName(exe));
+            }
 
             var monoCommand = "mono \"" + exe + "\" " + arguments;
             var startInfo = asUnprivilegedUser
