@@ -507,7 +507,7 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
       // the operation starts, rather than inside it.
       var parentEditContext = (EditContext) editContextOfInvokingWindow;
       // The window type is appended to the name, for example
-      // "IDeviceWindowFactory.BeginCreateEddReadAction" for a read action dialog.
+      // "IDeviceWindowFactory.BeginCreateEddAction" for an action dialog.
       var rawOperationName = "IDeviceWindowFactory.BeginCreateEdd" + windowType;
       return StartManual<TFunctionWindow>(
         name: rawOperationName,
