@@ -41,7 +41,12 @@ namespace ZenbeFen.FdiDtm.UserInterface.Tests
             public void EndInitialize(IAsyncResult asyncResult) { }
             public object CreateControl() => Control;
             public void ControlLoaded() { }
-            public IAsyncResult BeginClose(ProgressCallback progress, AsyncCallback callback, object asyncState) => BeginInitialize(null, progress, callback, asyncState);
+            public IAsyncResult BeginClose(ProgressCallback progress, AsyncCallback callback, object asyncState)
+            {
+                var done = Task.FromResult(asyncState);
+                callback?.Invoke(done);
+                return done;
+            }
             public void EndClose(IAsyncResult asyncResult) { }
             public void InvokeStandardAction(StandardActionId action) { }
             public void InvokeCustomAction(int actionId) { }
