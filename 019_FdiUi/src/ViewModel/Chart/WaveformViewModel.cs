@@ -1475,7 +1475,7 @@ namespace Fdi.Ui.ViewModel.Chart
         #region Modification related
 
         /// <summary>
-        /// The stage of the waveform's edit, which its points and values show the data grid.
+        /// The stage of the waveform's edit; its points and values pass it on to the data grid's text boxes.
         /// </summary>
         internal ModificationState ModificationState
         {
