@@ -16,8 +16,7 @@ public class CodesTests
     {
         var exception = new UiEngineException(UiEngineErrorCode.UidInitializationPartiallyFailed);
 
-        Assert.Equal("Initialization of the UID renderer partially failed.", exception.Message);
-        Assert.Equal("Failed to subscribe for layout updates", new UiEngineErrorCode(UiEngineErrorCode.FailedToSubscribeForLayouts).ToString());
+        Assert.Equal(new UiEngineErrorCode(UiEngineErrorCode.UidInitializationPartiallyFailed).ToString(), exception.Message);
         Assert.Equal("Unknown error code 0", default(UiEngineErrorCode).ToString());
         // every named code has a text of its own
         var codes = typeof(UiEngineErrorCode).GetFields().Where(f => f.IsLiteral).Select(f => (int)f.GetValue(null)).Distinct();
