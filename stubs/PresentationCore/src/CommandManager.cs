@@ -3,13 +3,9 @@ namespace System.Windows.Input
 {
     public static class CommandManager
     {
-        /// <summary>Raised when command sources should ask their commands again whether they can execute.</summary>
-        public static event EventHandler RequerySuggested;
-
-        /// <summary>Asks the command sources to requery their commands (raises <see cref="RequerySuggested"/>).</summary>
+        /// <summary>Asks the command sources to requery their commands; under Mono there are none (no WPF) to ask.</summary>
         public static void InvalidateRequerySuggested()
         {
-            RequerySuggested?.Invoke(null, EventArgs.Empty);
         }
     }
 }
