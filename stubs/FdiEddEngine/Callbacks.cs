@@ -85,25 +85,13 @@ namespace Fdi.DeviceModelServices.Managed
         void StartLogMessage(CallIdentifier callIdentifier, LogSeverity severity, string message, ICallback<VoidResult> callback);
     }
 
-    /// <summary>The outcome of an upload: how many parameters were read from the device.</summary>
+    /// <summary>The outcome of a finished upload (a failed one is reported as an Error).</summary>
     public sealed class UploadResult
     {
-        public UploadResult(int parameterCount)
-        {
-            ParameterCount = parameterCount;
-        }
-
-        public int ParameterCount { get; }
     }
 
-    /// <summary>The outcome of a download: how many parameters were written to the device.</summary>
+    /// <summary>The outcome of a finished download (a failed one is reported as an Error).</summary>
     public sealed class DownloadResult
     {
-        public DownloadResult(int parameterCount)
-        {
-            ParameterCount = parameterCount;
-        }
-
-        public int ParameterCount { get; }
     }
 }

@@ -331,7 +331,7 @@ namespace Fdi.DeviceModelServices.Managed.Engine
                     }
                 }
                 Progress(callIdentifier, dialog, parameters.Count, parameters.Count, string.Empty);
-                return new UploadResult(parameters.Count);
+                return new UploadResult();
             });
         }
 
@@ -351,7 +351,7 @@ namespace Fdi.DeviceModelServices.Managed.Engine
                     Transact(callIdentifier, parameters[i].WriteCommand, parameters[i].Encode(value, OfflineValue));
                 }
                 Progress(callIdentifier, dialog, parameters.Count, parameters.Count, string.Empty);
-                return new DownloadResult(parameters.Count);
+                return new DownloadResult();
             });
         }
 
