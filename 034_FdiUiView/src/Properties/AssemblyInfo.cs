@@ -1,7 +1,5 @@
-using System.Runtime.CompilerServices;
 using System.Windows;
 
 // The default styles of the views that override their style key (RootMenuItemView, TreeListView,
 // TableItemView, TableViewToggleButton) are in Themes/Generic.xaml of this assembly.
 [assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
-[assembly: InternalsVisibleTo("Fdi.Ui.View.Tests")]
