@@ -9,8 +9,8 @@ namespace Fdi.Ui.View.LayoutViews
 {
     /// <summary>
     /// The view of a whole menu layout (a window, a dialog, the menu shown beside the root menu): a
-    /// scroll viewer around a stack panel holding the layout's panel (UidPanel2 for tool-box layouts,
-    /// UidPanel otherwise), filled on each layout update of the view model.
+    /// scroll viewer around a stack panel holding the layout's panel (UidPanel2 when the column
+    /// widths are optimized, UidPanel otherwise), filled on each layout update of the view model.
     /// </summary>
     internal sealed class UidLayoutView : ScrollViewer, IDisposable
     {
