@@ -4,9 +4,10 @@ namespace ZenbeFen.FdiDtm.DatasetManagement.Persistence
     using System.Linq;
     using System.Runtime.Serialization;
     using Fdi.DeviceModelServices.Managed;
+    using ZenbeFen.FdiDtm.Common;
 
     /// <summary>One offline parameter value of the device model as kept in the dataset: its node path and its value as text.</summary>
-    [DataContract(Namespace = PersistenceNamespace.Current)]
+    [DataContract(Namespace = CurrentPersistence.Namespace)]
     internal sealed class DeviceParameterPersistence
     {
         public DeviceParameterPersistence(string path, string data)
@@ -28,7 +29,7 @@ namespace ZenbeFen.FdiDtm.DatasetManagement.Persistence
     }
 
     /// <summary>The offline parameter values of an instance (subset "iDTM.FDI.DeviceSettings.Persistence").</summary>
-    [CollectionDataContract(Namespace = PersistenceNamespace.Current)]
+    [CollectionDataContract(Namespace = CurrentPersistence.Namespace)]
     internal sealed class DeviceParameterPersistenceCollection : List<DeviceParameterPersistence>
     {
         public DeviceParameterPersistenceCollection()
@@ -41,7 +42,7 @@ namespace ZenbeFen.FdiDtm.DatasetManagement.Persistence
     }
 
     /// <summary>A setting a UIP stores for itself.</summary>
-    [DataContract(Namespace = PersistenceNamespace.Current)]
+    [DataContract(Namespace = CurrentPersistence.Namespace)]
     internal sealed class UserSettingPersistence
     {
         public UserSettingPersistence(string name, string value)
@@ -58,7 +59,7 @@ namespace ZenbeFen.FdiDtm.DatasetManagement.Persistence
     }
 
     /// <summary>The settings of one UIP (subset per UIP id).</summary>
-    [CollectionDataContract(Namespace = PersistenceNamespace.Current)]
+    [CollectionDataContract(Namespace = CurrentPersistence.Namespace)]
     internal sealed class UserSettingPersistenceCollection : List<UserSettingPersistence>
     {
         public UserSettingPersistenceCollection()

@@ -5,6 +5,7 @@ namespace ZenbeFen.FdiDtm.DatasetManagement.Persistence
     using Fdt;
     using Fdt.Dtm.DataAccess;
     using Fdt.Dtm.Network;
+    using ZenbeFen.FdiDtm.Common;
     using ZenbeFen.FdiDtm.ProtocolSupport;
 
     /// <summary>
@@ -12,7 +13,7 @@ namespace ZenbeFen.FdiDtm.DatasetManagement.Persistence
     /// the device tag, the addresses and active protocols of the network data, the bus master parameters and
     /// whether the data was modified in the DTM.
     /// </summary>
-    [DataContract(Namespace = PersistenceNamespace.Current)]
+    [DataContract(Namespace = CurrentPersistence.Namespace)]
     internal sealed class PersistentHostData : IPersistenceObject
     {
         [DataMember]
@@ -32,11 +33,5 @@ namespace ZenbeFen.FdiDtm.DatasetManagement.Persistence
 
         [DataMember]
         public ModificationInDtm ModifiedInDTM { get; set; } = ModificationInDtm.NoModificationInDtm;
-    }
-
-    internal static class PersistenceNamespace
-    {
-        /// <summary>The XML namespace of the persisted objects (PersistenceMigration.V1 moves older data into it).</summary>
-        public const string Current = "http://schemas.zenbefen.de/2017/10/idtm-fdi/persistence";
     }
 }
