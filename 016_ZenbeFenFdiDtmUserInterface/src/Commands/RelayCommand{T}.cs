@@ -22,7 +22,5 @@ namespace ZenbeFen.FdiDtm.UserInterface.Commands
         public bool CanExecute(object parameter) => _CanExecute == null || _CanExecute((T)parameter);
 
         public void Execute(object parameter) => _Execute((T)parameter);
-
-        public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
     }
 }
