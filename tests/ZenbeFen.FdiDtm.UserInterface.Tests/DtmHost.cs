@@ -236,8 +236,14 @@ namespace ZenbeFen.FdiDtm.UserInterface.Tests
         public void EndOpenDtmUi(IAsyncResult asyncResult) => ((Task)asyncResult).Wait();
         public IAsyncResult BeginOpenDtmUiModal(UiFunction function, AsyncCallback callback, object asyncState) => BeginOpenDtmUi(function, callback, asyncState);
         public FunctionResult EndOpenDtmUiModal(IAsyncResult asyncResult) { EndOpenDtmUi(asyncResult); return new FunctionResult(); }
-        public IAsyncResult BeginCloseDtmUi(InvokeId invokeId, AsyncCallback callback, object asyncState) => BeginOpenDtmUi(null, callback, asyncState);
-        public void EndCloseDtmUi(IAsyncResult asyncResult) => EndOpenDtmUi(asyncResult);
+        public IAsyncResult BeginCloseDtmUi(InvokeId invokeId, AsyncCallback callback, object asyncState)
+        {
+            var closed = Task.Factory.StartNew(_ => { }, asyncState);
+            closed.ContinueWith(t => callback?.Invoke(t));
+            return closed;
+        }
+
+        public void EndCloseDtmUi(IAsyncResult asyncResult) => ((Task)asyncResult).Wait();
         public IProgressUi ShowProgress(string message, Fdt.Frame.Ui.CancelEventHandler cancelCallback) => null;
         public MessageBoxResult ShowMessageBox(string messageBoxText) => DtmFrame.ShowMessageBox(messageBoxText);
         public MessageBoxResult ShowMessageBox(string messageBoxText, string caption) => DtmFrame.ShowMessageBox(messageBoxText, caption);
