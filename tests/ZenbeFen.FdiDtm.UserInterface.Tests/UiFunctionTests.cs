@@ -26,7 +26,6 @@ namespace ZenbeFen.FdiDtm.UserInterface.Tests
                 initialized.Set();
             };
 
-            System.Diagnostics.Trace.Listeners.Add(new System.Diagnostics.ConsoleTraceListener());
             function = host.Open(functionId, invokeId);
             function.ControlLoaded();
             Assert.True(initialized.Wait(TimeSpan.FromSeconds(20)), "The function did not initialize.");
