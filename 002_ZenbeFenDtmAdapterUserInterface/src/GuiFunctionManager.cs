@@ -22,6 +22,7 @@ using ZenbeFen.DtmAdapter.FdtLayer;
 using ZenbeFen.DtmAdapter.UserInterface.GuiFunctionManagement;
 using ZenbeFen.DtmAdapter.Managers.CommunicationManagement;
 using ZenbeFen.DtmAdapter.Managers.DatasetManagement;
+using DatasetState = ZenbeFen.DtmAdapter.Managers.DatasetManagement.DatasetState;
 using ZenbeFen.DtmAdapter.Managers.FunctionManagement;
 using ZenbeFen.DtmAdapter.Managers.FunctionManagement.Messages;
 using ZenbeFen.FdiDtm.Common.Extensions;
@@ -671,8 +672,8 @@ namespace ZenbeFen.DtmAdapter.UserInterface
       try { connectionState = (DtmConnectionState)dtmConnectionState; } catch (Exception) { }
       GuiFunctionAdapterViewModel.UpdateConnectionState(connectionState);
 
-      Managers.DatasetManagement.DatasetState dataSetState = Managers.DatasetManagement.DatasetState.OPLock;
-      try { dataSetState = (Managers.DatasetManagement.DatasetState)datasetState; } catch (Exception) { }
+      DatasetState dataSetState = DatasetState.OPLock;
+      try { dataSetState = (DatasetState)datasetState; } catch (Exception) { }
       GuiFunctionAdapterViewModel.UpdateStateOfInstanceDataSet(dataSetState);
 
       DeviceHealth devicehealth = DeviceHealth.Passive;

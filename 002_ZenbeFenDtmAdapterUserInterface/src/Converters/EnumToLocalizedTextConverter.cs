@@ -79,13 +79,13 @@ namespace ZenbeFen.DtmAdapter.UserInterface.Converters
         }
 
         /// <summary>
-        /// Each state is shown by its localized name.
+        /// The Passive state is shown as "Standby", not by its enum name.
         /// </summary>
         private string LocalizeEnumValueDtmConnectionState(DtmConnectionState value, ILocalizer alize)
         {
             switch (value)
             {
-                case DtmConnectionState.Standby:
+                case DtmConnectionState.Passive:
                     return "Standby".Loc(alize);
                 case DtmConnectionState.Connecting:
                     return "Connecting".Loc(alize);
@@ -108,11 +108,11 @@ namespace ZenbeFen.DtmAdapter.UserInterface.Converters
         {
             switch (value)
             {
-                case UiFunctionDataSource.Dataset:
+                case UiFunctionDataSource.Database:
                     return "Dataset".Loc(alize);
                 case UiFunctionDataSource.Device:
                     return "Device".Loc(alize);
-                case UiFunctionDataSource.DatasetLocked:
+                case UiFunctionDataSource.DatabaseLocked:
                     return "Dataset Locked".Loc(alize);
                 case UiFunctionDataSource.DeviceLocked:
                     return "Device Locked".Loc(alize);
@@ -122,24 +122,24 @@ namespace ZenbeFen.DtmAdapter.UserInterface.Converters
         }
 
         /// <summary>
-        /// The captions are the member names in words, for example FunctionCheck is shown as
-        /// "Function Check".
+        /// The captions differ from the member names, for example DeviceFailure is shown as
+        /// "Invalid" and DeviceUnderTest as "Function Check".
         /// </summary>
         private string LocalizeEnumValueDeviceHealth(DeviceHealth value, ILocalizer alize)
         {
             switch (value)
             {
-                case DeviceHealth.Ok:
+                case DeviceHealth.DeviceOk:
                     return "Ok".Loc(alize);
-                case DeviceHealth.FunctionCheck:
+                case DeviceHealth.DeviceUnderTest:
                     return "Function Check".Loc(alize);
-                case DeviceHealth.OutOfSpecification:
+                case DeviceHealth.DeviceOutOfSpecification:
                     return "Out of Specification".Loc(alize);
-                case DeviceHealth.MaintenanceRequired:
+                case DeviceHealth.DeviceMaintenanceRequired:
                     return "Maintenance Required".Loc(alize);
-                case DeviceHealth.Invalid:
+                case DeviceHealth.DeviceFailure:
                     return "Invalid".Loc(alize);
-                case DeviceHealth.Passive:
+                case DeviceHealth.DiagnosticPassive:
                     return "Passive".Loc(alize);
                 // Unlike the icon lookup, which returns null for an unknown value, this throws for
                 // a health value without a case.

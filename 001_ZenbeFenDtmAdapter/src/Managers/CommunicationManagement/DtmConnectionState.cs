@@ -22,7 +22,11 @@ namespace ZenbeFen.DtmAdapter.Managers.CommunicationManagement
         /// Disturbed is a separate state from Disconnected.
         /// </summary>
         [EnumMember]
-        Disturbed
+        Disturbed,
+        /// <summary>
+        /// Another name of Standby, as 002's status bar converters read it (not a member of the data contract).
+        /// </summary>
+        Passive = Standby
 
     }
 }

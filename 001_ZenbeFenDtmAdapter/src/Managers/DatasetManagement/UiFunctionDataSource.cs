@@ -11,6 +11,11 @@ namespace ZenbeFen.DtmAdapter.Managers.DatasetManagement
         Dataset,
         Device,
         DatasetLocked,
-        DeviceLocked
+        DeviceLocked,
+        /// <summary>
+        /// Other names of the same values, as 002's status bar converters read them.
+        /// </summary>
+        Database = Dataset,
+        DatabaseLocked = DatasetLocked
     }
 }

@@ -10,6 +10,15 @@ namespace ZenbeFen.DtmAdapter.Managers.FunctionManagement
         OutOfSpecification,
         MaintenanceRequired,
         Invalid,
-        Passive
+        Passive,
+        /// <summary>
+        /// Other names of the same values, as 002's status bar converters read them.
+        /// </summary>
+        DeviceOk = Ok,
+        DeviceUnderTest = FunctionCheck,
+        DeviceOutOfSpecification = OutOfSpecification,
+        DeviceMaintenanceRequired = MaintenanceRequired,
+        DeviceFailure = Invalid,
+        DiagnosticPassive = Passive
     }
 }

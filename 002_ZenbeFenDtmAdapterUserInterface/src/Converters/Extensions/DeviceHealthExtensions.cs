@@ -16,29 +16,29 @@ namespace ZenbeFen.DtmAdapter.UserInterface.Converters.Extensions
 
             switch (deviceHealth)
             {
-                case DeviceHealth.Passive:
+                case DeviceHealth.DiagnosticPassive:
                     // The file names are spelled as the resource files are named, such as "passiv"
                     // and "off_specification", and must match them exactly.
                     resourceName = "Device_diagnosis_passiv.gif";
                     break;
 
-                case DeviceHealth.Invalid:
+                case DeviceHealth.DeviceFailure:
                     resourceName = "Device_failure.gif";
                     break;
 
-                case DeviceHealth.FunctionCheck:
+                case DeviceHealth.DeviceUnderTest:
                     resourceName = "Device_under_test.gif";
                     break;
 
-                case DeviceHealth.MaintenanceRequired:
+                case DeviceHealth.DeviceMaintenanceRequired:
                     resourceName = "Device_maintenance_required.gif";
                     break;
 
-                case DeviceHealth.Ok:
+                case DeviceHealth.DeviceOk:
                     resourceName = "Device_ok.gif";
                     break;
 
-                case DeviceHealth.OutOfSpecification:
+                case DeviceHealth.DeviceOutOfSpecification:
                     resourceName = "Device_off_specification.gif";
                     break;
 
@@ -47,7 +47,7 @@ namespace ZenbeFen.DtmAdapter.UserInterface.Converters.Extensions
                     return null;
             }
 
-            // For example, Ok becomes "NAMUR/Device_ok.gif" before it is turned into a
+            // For example, DeviceOk becomes "NAMUR/Device_ok.gif" before it is turned into a
             // resource URI.
             resourceName = "NAMUR/" + resourceName;
             return GuiResourceExtensions.ToResourceUri(resourceName);

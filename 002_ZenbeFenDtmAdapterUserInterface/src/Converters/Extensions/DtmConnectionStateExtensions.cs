@@ -31,8 +31,8 @@ namespace ZenbeFen.DtmAdapter.UserInterface.Converters.Extensions
                     resourceName = "Disconnecting.gif";
                     break;
                 case DtmConnectionState.Disconnected:
-                // Standby shares the disconnected icon.
-                case DtmConnectionState.Standby:
+                // Passive shares the disconnected icon even though its caption reads "Standby".
+                case DtmConnectionState.Passive:
                     resourceName = "Disconnected.gif";
                     break;
                 case DtmConnectionState.Disturbed:

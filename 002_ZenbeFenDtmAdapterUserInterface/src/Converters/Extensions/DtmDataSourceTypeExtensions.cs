@@ -13,7 +13,7 @@ namespace ZenbeFen.DtmAdapter.UserInterface.Converters.Extensions
 
             switch (uiFunctionDataSource)
             {
-                case UiFunctionDataSource.Dataset:
+                case UiFunctionDataSource.Database:
                     resourceName = "Database.gif";
                     break;
                 case UiFunctionDataSource.Device:
@@ -21,7 +21,7 @@ namespace ZenbeFen.DtmAdapter.UserInterface.Converters.Extensions
                     break;
                 // Both locked sources show the same lock icon, so the caption is the only thing
                 // that tells them apart.
-                case UiFunctionDataSource.DatasetLocked:
+                case UiFunctionDataSource.DatabaseLocked:
                 case UiFunctionDataSource.DeviceLocked:
                     resourceName = "Locked.gif";
                     break;
@@ -29,7 +29,7 @@ namespace ZenbeFen.DtmAdapter.UserInterface.Converters.Extensions
                     return null;
             }
 
-            // For example, Dataset becomes "UiFunctionDataSource/Database.gif".
+            // For example, Database becomes "UiFunctionDataSource/Database.gif".
             resourceName = "UiFunctionDataSource/" + resourceName;
             return GuiResourceExtensions.ToResourceUri(resourceName);
         }
