@@ -13,5 +13,10 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Fdt12Host.ExecutionEngineComponents
         Finished = 0x01,
         SynchronousNestedCall = 0x02,
         FatalError = 0x04,
+        /// <summary>
+        /// Other names of Finished and SynchronousNestedCall, as ExecutionResult reads them.
+        /// </summary>
+        FunctionFinished = Finished,
+        WantSynchronousCall = SynchronousNestedCall,
     }
 }

@@ -95,9 +95,9 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Fdt12Host.ExecutionEngineComponents
             lock (this)
             {
 #if !DOTNET_FRAMEWORK_20
-                return (_InterruptionReason & ExecutionInterruptionReason.Finished) > 0;
+                return (_InterruptionReason & ExecutionInterruptionReason.FunctionFinished) > 0;
 #else
-                return ((Int32)_InterruptionReason & (Int32)ExecutionInterruptionReason.Finished) > 0;
+                return ((Int32)_InterruptionReason & (Int32)ExecutionInterruptionReason.FunctionFinished) > 0;
 #endif
             }
         }
@@ -126,9 +126,9 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Fdt12Host.ExecutionEngineComponents
             lock (this)
             {
 #if !DOTNET_FRAMEWORK_20
-                return (_InterruptionReason & ExecutionInterruptionReason.SynchronousNestedCall) > 0;
+                return (_InterruptionReason & ExecutionInterruptionReason.WantSynchronousCall) > 0;
 #else
-                return ((Int32)_InterruptionReason & (Int32)ExecutionInterruptionReason.SynchronousNestedCall) > 0;
+                return ((Int32)_InterruptionReason & (Int32)ExecutionInterruptionReason.WantSynchronousCall) > 0;
 #endif
             }
         }
