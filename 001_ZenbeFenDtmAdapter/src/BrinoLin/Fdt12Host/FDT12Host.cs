@@ -43,6 +43,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Fdt12Host
     using InternalSignals = ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.DTMStateMachine.Signals.InternalSignals;
     using DocumentationData = ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.DTMStateMachine.Signals.SignalParameter.FDTSignals.IDtmDocumentationDataContainer;
     using CommunicationEventsData = ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.DTMStateMachine.Signals.SignalParameter.FDTSignals.IFdtCommunicationEventsDataContainer.Incoming;
+    using ISyncCallExecution = ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Threading.ExecutionEngine.Interfaces.Entry.ISyncCallExecution;
 
     /// <summary>
     /// FDT12Host
@@ -85,7 +86,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Fdt12Host
         /// <summary>
         /// ExecutionEngine
         /// </summary>
-        private ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Threading.ExecutionEngine.Interfaces.Entry.ISyncCallExecution ExecutionEngine
+        private ISyncCallExecution ExecutionEngine
         {
             get
             {
