@@ -7,5 +7,10 @@ namespace ZenbeFen.DtmManager.View.Events
     {
         Packages,
         Licenses,
+
+        /// <summary>
+        /// Another name of Packages (the device types' list), which the toolbars use.
+        /// </summary>
+        Devices = Packages,
     }
 }

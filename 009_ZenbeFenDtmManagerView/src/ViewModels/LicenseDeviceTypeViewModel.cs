@@ -57,7 +57,7 @@ namespace ZenbeFen.DtmManager.View.ViewModels
 
             // The state is taken from the object only once. Later changes to IsItUsed are not
             // reflected.
-            LicenseEntryState = licenseDeviceType.IsItUsed ? LicenseEntryState.Used : LicenseEntryState.Normal;
+            LicenseEntryState = licenseDeviceType.IsItUsed ? LicenseEntryState.Used : LicenseEntryState.NotUsed;
             TextPresentation =
                 new StringBuilder()
                     .Append(ManufacturerName)

@@ -16,5 +16,10 @@ namespace ZenbeFen.DtmManager.View.ViewModels
 
         [TextValue("Used by device type")]
         Used,
+
+        /// <summary>
+        /// Another name of Normal; it carries no text, so Normal's is shown.
+        /// </summary>
+        NotUsed = Normal,
     }
 }

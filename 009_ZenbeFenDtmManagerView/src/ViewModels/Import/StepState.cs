@@ -7,5 +7,11 @@ namespace ZenbeFen.DtmManager.View.ViewModels.Import
     {
         Uncomplete,
         Complete,
+
+        /// <summary>
+        /// Other names of Uncomplete, which some steps use.
+        /// </summary>
+        Required = Uncomplete,
+        Incomplete = Uncomplete,
     }
 }

@@ -43,7 +43,7 @@ namespace ZenbeFen.DtmManager.View.ViewModels.Toolbars
         {
             EventAggregator.Publish("DisplayContentModeChanged", new DisplayContentModeChangedArg
             {
-                ContentType = this is BralaTiasToolbarViewModel ? DisplayContentType.Packages : DisplayContentType.Licenses
+                ContentType = this is BralaTiasToolbarViewModel ? DisplayContentType.Devices : DisplayContentType.Licenses
             });
         }
 
@@ -67,7 +67,7 @@ namespace ZenbeFen.DtmManager.View.ViewModels.Toolbars
             // && binds tighter than ||, so this reads as (devices toolbar and devices) or
             // (licences toolbar and licences).
             IsActive = this is BralaTiasToolbarViewModel &&
-                       displayContentModeChangedArg.ContentType == DisplayContentType.Packages ||
+                       displayContentModeChangedArg.ContentType == DisplayContentType.Devices ||
                        this is DeviceLicensesToolbarViewModel &&
                        displayContentModeChangedArg.ContentType == DisplayContentType.Licenses;
         }

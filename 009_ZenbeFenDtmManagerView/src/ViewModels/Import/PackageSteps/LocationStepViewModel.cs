@@ -69,7 +69,7 @@ namespace ZenbeFen.DtmManager.View.ViewModels.Import.PackageSteps
             }
 
             // The step counts as complete only once at least one source exists.
-            State = ImportSources.Count > 0 ? StepState.Complete : StepState.Uncomplete;
+            State = ImportSources.Count > 0 ? StepState.Complete : StepState.Required;
         }
 
         private bool IsFileAlreadyAdded(string fileName)

@@ -83,8 +83,8 @@ namespace ZenbeFen.DtmManager.View.ViewModels.Import.PackageSteps
             ResolvedCount = Items.Count(x => x.ResolveState != ZenbeFen.DtmManager.Interfaces.Services.TriState.Empty);
             AllowCount = Items.Count(x => x.ResolveState == ZenbeFen.DtmManager.Interfaces.Services.TriState.Allow);
             // The step can be completed only when every package has a decision and at least one is
-            // accepted. Rejecting all of them keeps it Uncomplete.
-            State = ResolvedCount == Items.Count && AllowCount > 0 ? StepState.Complete : StepState.Uncomplete;
+            // accepted. Rejecting all of them keeps it Required.
+            State = ResolvedCount == Items.Count && AllowCount > 0 ? StepState.Complete : StepState.Required;
         }
 
         internal override void Init()

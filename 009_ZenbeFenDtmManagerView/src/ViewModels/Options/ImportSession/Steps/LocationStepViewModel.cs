@@ -46,7 +46,7 @@ namespace ZenbeFen.DtmManager.View.ViewModels.Options.ImportSession.Steps
             ImportSources.Clear();
             ImportSources.Add(new ImportSourceViewModel(openFileDialog.FileName, true));
             // Always Complete here, since a file was just added.
-            State = ImportSources.Count > 0 ? StepState.Complete : StepState.Uncomplete;
+            State = ImportSources.Count > 0 ? StepState.Complete : StepState.Incomplete;
         }
 
         internal override void Init()
