@@ -1,5 +1,6 @@
 using ZenbeFen.DtmManager.Environment.Interfaces;
 using ZenbeFen.DtmManager.View.Events;
+using ZenbeFen.DtmManager.View.UserControls;
 using ZenbeFen.DtmManager.View.Views;
 using ZenbeFen.DtmManager.View.Views.Toolbars;
 using ZenbeFen.Infrastructure.LightInject;
