@@ -43,7 +43,6 @@ namespace ZenbeFen.DtmManager.View.Views
             // InitializeComponent runs first so the DataContext set here reaches the controls
             // already built.
             this.ViewModel = viewModel;
-            ((Panel)this.Content).Children.Add((UIElement)this.Resources["LicenseList"]);
         }
 
         /// <summary>

@@ -360,11 +360,6 @@ namespace Fdt.Dtm.CommonComponent.Contract.UserInterface
     {
     }
 
-    [DataContract]
-    public class UipWindowTracker : FdtDatatype<UipWindowTracker>
-    {
-    }
-
     public interface IDtmMessageConnector
     {
     }
