@@ -362,8 +362,8 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.FDTOutgoingC
                 new SynchronousAttribute(),
                 new DefaultReturnValueAttribute(@"<?xml version=""1.0"" encoding=""UTF-8""?>" +
                        "<FDT xmlns=\"x-schema:FDTUserMessageSchema.xml\" xmlns:fdt=\"x-schema:FDTDataTypesSchema.xml\">" +
-                       @"<FDTUserMessage messageType=""messageQuestion"" messageButtons=""buttonsOkCancel""" +
-                       @"messageDefault=""buttonCancel"" title=""Information""></FDTUserMessage></FDT>")
+                       @"<FDTUserMessage messageType=""messageQuestion"" messageButtons=""buttonsOkCancel"" " +
+                       @"messageDefault=""buttonCancel"" resultMessage=""buttonCancel"" title=""Information""></FDTUserMessage></FDT>")
             };
             CallRuntimeInformation callRuntimeInformation = CreateCallInformation(FDTSignals.IFdtDialog.UserDialog.Request,
                                             nestedHandleObject, attributes,
