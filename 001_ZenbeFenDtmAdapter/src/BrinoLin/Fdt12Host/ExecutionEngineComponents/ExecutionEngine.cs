@@ -268,10 +268,15 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Fdt12Host.ExecutionEngineComponents
 			// Acquire access to call
 			_SynchronizationHelper.Enter(SynchronizationAccessPoints.EntryToAsync, asyncCallContainer);
 
-			ExecuteCall(callIdentifier, asyncCallContainer as ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Threading.ExecutionEngine.Interfaces.IAsyncCallContainer);
-
-			// Release access to call
-			_SynchronizationHelper.Exit(SynchronizationAccessPoints.EntryToAsync, asyncCallContainer);
+			try
+			{
+				ExecuteCall(callIdentifier, asyncCallContainer as ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Threading.ExecutionEngine.Interfaces.IAsyncCallContainer);
+			}
+			finally
+			{
+				// Release access to call
+				_SynchronizationHelper.Exit(SynchronizationAccessPoints.EntryToAsync, asyncCallContainer);
+			}
 		}
 
 
