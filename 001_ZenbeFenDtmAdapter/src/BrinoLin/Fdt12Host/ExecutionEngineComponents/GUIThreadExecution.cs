@@ -359,7 +359,14 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Fdt12Host.ExecutionEngineComponents
                 ExecutionEngineLog.Trace(Logger, this, asyncParams.CallIdentifier + ": Entering ThreadPool thread...");
                 // On the pool thread InvokeRequired is true, so this recursion ends in
                 // BeginInvoke.
-                SendExecutionSignal(asyncParams.InstanceIdentifier, asyncParams.CallIdentifier);
+                try
+                {
+                    SendExecutionSignal(asyncParams.InstanceIdentifier, asyncParams.CallIdentifier);
+                }
+                catch (Exception ex)
+                {
+                    ExecutionEngineLog.Error(Logger, this, asyncParams.CallIdentifier + ": Error while queuing call for GUI Thread on ThreadPool thread.", ex);
+                }
                 ExecutionEngineLog.Trace(Logger, this, asyncParams.CallIdentifier + ": Leaving ThreadPool thread...");
             }
 
