@@ -90,12 +90,13 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Fdt12Host
         {
             get
             {
-                // Incoming calls go through the filter supervisor, not through the raw engine. The
-                // supervisor was given the raw engine in its Initialize call in the constructor.
+                // Incoming calls go through the filter supervisor when one exists, otherwise through
+                // the raw engine. The supervisor was given the raw engine in its Initialize call in
+                // the constructor.
                 // The _ExecutionEngine field is used directly only for the IsStarted and
                 // WasStarted checks, for the wiring in the constructor, for StartSystem's server
                 // initialization and for StopExecutionEngine.
-                return _FilterSupervisor;
+                return this._FilterSupervisor != null ? (ISyncCallExecution)this._FilterSupervisor : (ISyncCallExecution)this._ExecutionEngine;
             }
         }
 
