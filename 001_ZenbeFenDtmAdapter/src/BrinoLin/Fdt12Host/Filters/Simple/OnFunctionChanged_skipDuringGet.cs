@@ -54,15 +54,21 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Fdt12Host.Filters.Simple
             {
                 Log.Warn(this, "Will skip outgoing OnFunctionChanged() during this call: " + syncCall);
                 System.Threading.Interlocked.Increment(ref _activeBlockingCalls);
-                // If this throws, the counter is never decremented and OnFunctionChanged stays
-                // skipped from then on.
-                result = base.ExecuteInternal(syncCall);
-                // Only the last of several overlapping calls resets the count, so nested calls
-                // share one skip window.
-                if (System.Threading.Interlocked.Decrement(ref _activeBlockingCalls) == 0)
+                // If this throws, the counter is still decremented in the finally block, so the
+                // skip window ends.
+                try
                 {
-                    Log.Warn(this, "Will again perform new outgoing OnFunctionChanged() skipped: " + _skippedCalls);
-                    _skippedCalls = 0;
+                    result = base.ExecuteInternal(syncCall);
+                }
+                finally
+                {
+                    // Only the last of several overlapping calls resets the count, so nested calls
+                    // share one skip window.
+                    if (System.Threading.Interlocked.Decrement(ref _activeBlockingCalls) == 0)
+                    {
+                        Log.Warn(this, "Will again perform new outgoing OnFunctionChanged() skipped: " + _skippedCalls);
+                        _skippedCalls = 0;
+                    }
                 }
             }
             else
