@@ -37,8 +37,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Fdt12Host.Filters.Simple
 
             #region filter action
 
-            // When the mode is already IncomingUsedDoEvents, nothing is executed and null is
-            // returned.
+            // When the mode is already IncomingUsedDoEvents, the original call is executed as is.
             if (syncCall.ExecutionMode != ExecutionModes.IncomingUsedDoEvents)
             {
                // The rebuilt call keeps the default result, the signal and the parameters of the
@@ -47,6 +46,10 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Fdt12Host.Filters.Simple
                result = base.ExecuteInternal(call);
                // The trace entry is written only after the rebuilt call has finished.
                Log.Trace(this, string.Format("Filtering '{0}' ...", Signal));
+            }
+            else
+            {
+               result = base.ExecuteInternal(syncCall);
             }
 
             #endregion
