@@ -283,8 +283,11 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Fdt12Host.OutgoingScheduler
                     _OnPreparedToReleaseCalled = true;
                 }
                 // stop progressing
-                _PrepareToReleaseAutoProgress.Stop();
-                _PrepareToReleaseAutoProgress = null;
+                if (_PrepareToReleaseAutoProgress != null)
+                {
+                    _PrepareToReleaseAutoProgress.Stop();
+                    _PrepareToReleaseAutoProgress = null;
+                }
             }
         }
 
