@@ -344,19 +344,22 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.AsynchronousExecution
 		[EditorBrowsable (EditorBrowsableState.Never)]
 		public static void CancelSequence (string sequenceDomainName)
 		{
-			// The global lock is held for the whole loop. Cancelling takes _SyncRoot again inside
-			// unregisterExecutionContext, which works because Monitor locks are re-entrant on the
-			// same thread.
+			// The domain list is copied under the global lock and the cancels run afterwards, so
+			// the global lock is not held while a context lock is taken.
+			ArrayList contextList = new ArrayList();
 			lock (_SyncRoot)
 			{
 				foreach (SequenceContext context in _SequenceDomains.GetDomainSequences (sequenceDomainName))
+					contextList.Add (context);
+			}
+
+			foreach (SequenceContext context in contextList)
+			{
+				// A context in the domain list may already be disposed by an earlier cancel or
+				// finish. Those contexts are skipped so they are not cancelled twice.
+				if (context.IsDisposed() == false)
 				{
-					// A context in the domain list may already be disposed by an earlier cancel or
-					// finish. Those contexts are skipped so they are not cancelled twice.
-					if (context.IsDisposed() == false)
-					{
-						CancelSequence (context.RequestIdentifier);
-					}
+					CancelSequence (context.RequestIdentifier);
 				}
 			}
 		}
@@ -877,7 +880,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.AsynchronousExecution
 					// completed. During the first run the parent is still on the stack, so its
 					// result is only set.
 					if (continueExecution)
-						ContinueSequence (parentContext.RequestIdentifier, context.ExecutionResult.Result);
+						ContinueSequence (parentContext.RequestIdentifier, childResult);
 					else
 						parentContext.SetSequenceResult (childResult);
 				}
