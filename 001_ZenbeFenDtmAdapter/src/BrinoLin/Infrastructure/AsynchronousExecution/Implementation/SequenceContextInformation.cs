@@ -41,9 +41,12 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.AsynchronousExecution.Impl
 			}
 			_SequenceDomainName = sequenceDomainName;
 			_ManualLocalVariables = false;
-			// Runs after the parent copy above, so the inherited continue flag is always reset to
-			// false; only checkEntryPoint can set it again.
-			_SynchronousContinueAllowed = false;
+			// A root context starts with the continue flag false; a child keeps the flag inherited
+			// above. checkEntryPoint can set it again.
+			if (parentContext == null)
+			{
+				_SynchronousContinueAllowed = false;
+			}
 		}
 
 		#region	Properties
