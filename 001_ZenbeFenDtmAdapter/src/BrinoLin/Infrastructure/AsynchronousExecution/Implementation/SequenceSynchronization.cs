@@ -44,10 +44,20 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.AsynchronousExecution.Impl
 			// Dispose of all owned, unmanaged, managed and native, resources.
 			if (disposing && !_Disposed)
 			{
+				if (_IsOnSequenceContextRegisteredEventUsed)
+				{
+					CoRoutine.OnSequenceContextRegistered -= new CoRoutine.RegisterContextEventHandler(this.CoRoutine_OnSequenceContextRegistered);
+					_IsOnSequenceContextRegisteredEventUsed = false;
+				}
+
 				// Clean contexts				
 				foreach (SequenceContext context in _Contexts)
 				{
 					context.OnExecutionFinished -= new SequenceContext.OnExecutionFinishedEventHandler(this.context_OnExecutionFinished);
+					if (!context.IsDisposed())
+					{
+						context.ExecutionResult.UnhandledExceptions.OnUnhandledException -= new SequenceExceptionsHandler.UnhandledExceptionEventHandler(this.UnhandledExceptions_OnUnhandledException);
+					}
 				}
 
 				// Close event handle
@@ -150,6 +160,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.AsynchronousExecution.Impl
 				_IsOnSequenceContextRegisteredEventUsed = false;
 
 				_WaitingSequencesCounter = 0;
+				_SyncEvent.Reset();
 			}
 
 			// Throw exception if some sequence is finished with exception.
@@ -157,7 +168,9 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.AsynchronousExecution.Impl
 			{
 				// Only the most recent exception is rethrown; earlier ones are overwritten in
 				// UnhandledExceptions_OnUnhandledException.
-				throw _LastException;
+				Exception lastException = _LastException;
+				_LastException = null;
+				throw lastException;
 			}
 		}
 
@@ -169,9 +182,9 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.AsynchronousExecution.Impl
 		{
 			_IsOnSequenceContextRegisteredEventUsed = true;
 			_DomainName               = sequenceDomainName;
-			SequenceContext[] contexts  = CoRoutine.SequenceDomains.GetDomainSequences(sequenceDomainName);
-
 			CoRoutine.OnSequenceContextRegistered += new CoRoutine.RegisterContextEventHandler(this.CoRoutine_OnSequenceContextRegistered);
+
+			SequenceContext[] contexts  = CoRoutine.SequenceDomains.GetDomainSequences(sequenceDomainName);
 
 			this.BeginWait(contexts);
 		}
@@ -202,7 +215,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.AsynchronousExecution.Impl
 			lock(this)
 			{
 				// The event is set when the counter reaches zero; because it is a manual reset
-				// event, it remains signalled for this instance.
+				// event, it remains signalled until EndWait resets it.
 				_WaitingSequencesCounter--;
 
 				if (_WaitingSequencesCounter == 0)
