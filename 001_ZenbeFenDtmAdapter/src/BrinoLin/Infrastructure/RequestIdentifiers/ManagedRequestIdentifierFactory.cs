@@ -152,7 +152,10 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.RequestIdentifiers
         /// <returns>Array of all active identifiers.</returns>
         public int[] AllIdentifiers()
         {
-            return _ActiveIdentifiers.AllIdentifiers();
+            lock (_SyncRoot)
+            {
+                return _ActiveIdentifiers.AllIdentifiers();
+            }
         }
 
         /// <summary>
