@@ -21,11 +21,15 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.RequestIdentifiers
             // the same pair shares one identifier pool.
             _InstanceIdentifier = applicationId + "_" + applicationInstanceId;
             // check if we already have instantiated class for specified transport 
-            if (_SubscriptionIdentifierFactoryInstances.Contains(_InstanceIdentifier) == false)
+            lock (_SyncRoot)
             {
-                // The check and insert run without the shared lock, so two objects built at the
-                // same time for a new key can race on the static table.
-                _SubscriptionIdentifierFactoryInstances.Add(_InstanceIdentifier, new ManagedRequestIdentifierFactory());
+                if (_SubscriptionIdentifierFactoryInstances.Contains(_InstanceIdentifier) == false)
+                {
+                    // The check and insert run under the shared lock.
+                    _SubscriptionIdentifierFactoryInstances.Add(_InstanceIdentifier, new ManagedRequestIdentifierFactory());
+                }
+                object count = _SubscriptionIdentifierFactoryReferences[_InstanceIdentifier];
+                _SubscriptionIdentifierFactoryReferences[_InstanceIdentifier] = (count == null ? 0 : (int)count) + 1;
             }
         }
 
@@ -38,6 +42,11 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.RequestIdentifiers
         /// Collection of shared instances of ManagedRequestIdentifierFactory.
         /// </summary>
         private static Hashtable _SubscriptionIdentifierFactoryInstances = new Hashtable();
+
+        /// <summary>
+        /// Number of live objects per shared instance key.
+        /// </summary>
+        private static Hashtable _SubscriptionIdentifierFactoryReferences = new Hashtable();
 
         /// <summary>
         /// String identifier of the instance.
@@ -70,12 +79,22 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.RequestIdentifiers
                 {
                     if (_Disposed == false)
                     {
-                        // The shared pool is removed only when it holds no active identifiers;
-                        // otherwise it stays for other objects with the same key.
+                        // The shared pool is removed only when it holds no active identifiers
+                        // and no other live object uses the same key.
+                        object count = _SubscriptionIdentifierFactoryReferences[_InstanceIdentifier];
+                        int remaining = (count == null ? 0 : (int)count) - 1;
+                        if (remaining <= 0)
+                        {
+                            _SubscriptionIdentifierFactoryReferences.Remove(_InstanceIdentifier);
+                        }
+                        else
+                        {
+                            _SubscriptionIdentifierFactoryReferences[_InstanceIdentifier] = remaining;
+                        }
                         ManagedRequestIdentifierFactory instance = (_SubscriptionIdentifierFactoryInstances[_InstanceIdentifier] as ManagedRequestIdentifierFactory);
                         if (instance != null)
                         {
-                            if (instance.IsEmpty() == true)
+                            if (instance.IsEmpty() == true && remaining <= 0)
                             {
                                 _SubscriptionIdentifierFactoryInstances.Remove(_InstanceIdentifier);
                             }
@@ -100,8 +119,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.RequestIdentifiers
             lock (_SyncRoot)
             {
                 ManagedRequestIdentifierFactory instance = (_SubscriptionIdentifierFactoryInstances[_InstanceIdentifier] as ManagedRequestIdentifierFactory);
-                // The pool can be missing after another object with the same key disposed it while
-                // empty, and then creating fails here.
+                // The pool stays while any object with the same key is alive.
                 DbC.Require(this, (instance != null), "Error getting instance-specific subscription identifier factory.");
 
                 subscriptionId = instance.CreateIdentifier();
