@@ -81,16 +81,21 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Threading.UIThread
             DbC.Require(this, _IsCompleted == false, "The execution is already completed.");
 
             // DynamicInvoke runs outside the lock, so a slow delegate does not block readers of
-            // IsCompleted. An exception thrown here leaves the container incomplete and the wait
-            // handle unsignalled.
-            _Result = _Delegate.DynamicInvoke(_Arguments);
-
-            // The completion flag and the event are set together under the lock, so no reader sees
-            // the flag set while the event is still unsignalled.
-            lock (this)
+            // IsCompleted. An exception thrown here still completes the container and signals the
+            // wait handle before it propagates to the caller of Invoke.
+            try
             {
-                _IsCompleted = true;
-                _ExecutionFinished.Set();
+                _Result = _Delegate.DynamicInvoke(_Arguments);
+            }
+            finally
+            {
+                // The completion flag and the event are set together under the lock, so no reader sees
+                // the flag set while the event is still unsignalled.
+                lock (this)
+                {
+                    _IsCompleted = true;
+                    _ExecutionFinished.Set();
+                }
             }
         }
 
