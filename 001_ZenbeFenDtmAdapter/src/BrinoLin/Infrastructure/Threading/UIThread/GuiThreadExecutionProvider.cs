@@ -89,14 +89,15 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Threading.UIThread
             }
 
             // check if we have established pipe connection
-            if (EnsureConnected())
+            NamedPipeClientStream pipeClientStream = EnsureConnected() ? _NamedPipeClientStream : null;
+            if (pipeClientStream != null)
             {
                 // and if so send identifier for UI thread to called next iteration of message pump
-                _NamedPipeClientStream.WriteAsync(_ClientIdentifierBytes, 0, _ClientIdentifierBytes.Length);
+                pipeClientStream.WriteAsync(_ClientIdentifierBytes, 0, _ClientIdentifierBytes.Length);
                 // Each enqueued container gets one signal; the UI side answers each signal with
                 // one GuiThreadCallback, which dequeues exactly one container. If the pipe cannot
                 // connect, the container stays queued and no signal is sent.
-                _NamedPipeClientStream.Flush();
+                pipeClientStream.Flush();
             }
 
             // return inteface for accessing asynchronous container
