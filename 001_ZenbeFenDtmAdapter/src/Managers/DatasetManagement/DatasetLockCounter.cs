@@ -105,10 +105,10 @@ namespace ZenbeFen.DtmAdapter.Managers.DatasetManagement
                     unlockAccepted = OutgoingCallManager.UnlockDataSet();
                 }
 
-                if (unlockAccepted)
+                if (unlockAccepted && _LockCounter > 0)
                 {
-                    // At zero the unlock is accepted without asking the frame, so the counter goes
-                    // to -1. After that, the next LockDataSet does not reach the frame.
+                    // At zero the unlock is accepted without asking the frame, and the counter is
+                    // left at zero, so the next LockDataSet still reaches the frame.
                     _LockCounter -= 1;
                 }
             }
