@@ -110,6 +110,7 @@ namespace ZenbeFen.DtmAdapter.Managers
         catch (Exception ex)
         {
           Logger.LogError(this, ex, "Error calling GetDocumentation.");
+          document = null;
         }
       });
       // The declaration is written by hand because XDocument.ToString omits it.
