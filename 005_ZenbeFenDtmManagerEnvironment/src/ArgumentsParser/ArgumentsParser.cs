@@ -91,8 +91,8 @@ namespace ZenbeFen.DtmManager.Environment.ArgumentsParser
 				// are matched by a preceding space.
 				if( _Args.StartsWith( name + " " ) )
 					startOffset = name.Length + 1;
-				else if( _Args.Contains( " " + name ) )
-					startOffset = _Args.IndexOf( " " + name, StringComparison.Ordinal ) + name.Length + 2;
+				else if( ( _Args + " " ).Contains( " " + name + " " ) )
+					startOffset = ( _Args + " " ).IndexOf( " " + name + " ", StringComparison.Ordinal ) + name.Length + 2;
 				else if( string.Compare( _Args, name, StringComparison.OrdinalIgnoreCase) == 0 && type == typeof( bool ) )
 					return true.ToString();
 
