@@ -36,7 +36,7 @@ namespace ZenbeFen.DtmManager.Environment.Behaviors
 			// Widening can raise SizeChanged again, which repeats this check, so the block grows
 			// in steps of 10 until the text fits.
 			if( textBlock.IsTextTrimmed() )
-				textBlock.Width += WidthOffset;
+				textBlock.Width = ( double.IsNaN( textBlock.Width ) ? textBlock.ActualWidth : textBlock.Width ) + WidthOffset;
 		}
 	}
 }
