@@ -62,12 +62,16 @@ namespace ZenbeFen.DtmManager.Environment.FileSystemHelpers
             }
             foreach (SafeFileSystemObject safeFileSystemObject in safeFileSystemObjects)
             {
-                // Errors from Delete or Restore are recorded on the item but never returned, so
-                // null only means that every rename succeeded.
+                // Errors from Restore are recorded on the item and added to the returned error.
+                // Errors from Delete are recorded on the item only: every item has left its path
+                // by then, so null means that every rename succeeded.
+                String previousError = safeFileSystemObject.Error;
                 if (canProceedWithWrite)
                     safeFileSystemObject.Delete();
                 else
                     safeFileSystemObject.Restore();
+                if (safeFileSystemObject.Error != null && safeFileSystemObject.Error != previousError)
+                    error = error == null ? safeFileSystemObject.Error : error + "; " + safeFileSystemObject.Error;
             }
 
             if (canProceedWithWrite)
