@@ -34,7 +34,14 @@ namespace ZenbeFen.DtmManager.Environment.FileSystemHelpers
             {
                 // After a failed move, searches for the locked file so the error can name it.
                 // Without a match, the error names the folder itself.
-                String fileToBeOpened = FindFileInUse(new DirectoryInfo(FullPath));
+                String fileToBeOpened = null;
+                try
+                {
+                    fileToBeOpened = FindFileInUse(new DirectoryInfo(FullPath));
+                }
+                catch (Exception)
+                {
+                }
 
                 if (fileToBeOpened == null)
                     Error = "'" + FullPath + "'";
