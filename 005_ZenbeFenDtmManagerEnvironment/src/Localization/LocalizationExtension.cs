@@ -54,7 +54,7 @@ namespace ZenbeFen.DtmManager.Environment.Localization
             if (target == null) throw new InvalidOperationException("IProvideValueTarget service is unavailable");
             // This only translates once at load, so controls are not updated if the language
             // changes later. Default must be a string or the cast throws.
-            return ApplicationContext.Instance.Localizer.Localize((String)Default);
+            return ((String)Default).L();
         }
     }
 }
