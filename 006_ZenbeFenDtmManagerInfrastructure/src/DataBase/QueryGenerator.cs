@@ -66,6 +66,9 @@ namespace ZenbeFen.DtmManager.Infrastructure.DataBase
             var queryBuilder = new StringBuilder();
             // Leaves are collected left to right, each carrying the AND or OR of its parent node.
             WalkTree(body, ExpressionType.Default, ref queryProperties);
+            var prefixes = new List<string>();
+            var suffixes = new List<string>();
+            GetGrouping(body, string.Empty, prefixes, suffixes);
             queryBuilder.Append("SELECT * FROM ");
             queryBuilder.Append(tableName);
             queryBuilder.Append(" WHERE ");
@@ -73,21 +76,21 @@ namespace ZenbeFen.DtmManager.Infrastructure.DataBase
             for (var i = 0; i < queryProperties.Count; i++)
             {
                 var queryParameter = queryProperties[i];
-                // The first leaf inherits its parent's operator too, so i > 0 keeps the clause
-                // from starting with it. Example: x => x.A == 1 && x.B > 2 gives "SELECT * FROM T
-                // WHERE A = @A AND B > @B".
+                // Each leaf is preceded by the operator joining it to the previous leaf and any opening
+                // parentheses. Example: x => x.A == 1 && x.B > 2 gives "SELECT * FROM T
+                // WHERE (A = @p0 AND B > @p1)".
                 if (!string.IsNullOrEmpty(queryParameter.LinkingOperator) && i > 0)
-                    queryBuilder.Append(string.Format("{0} {1} {2} @{1} ", queryParameter.LinkingOperator,
-                        queryParameter.PropertyName, queryParameter.QueryOperator));
+                    queryBuilder.Append(string.Format("{0}{1} {2} @p{3}{4} ", prefixes[i],
+                        queryParameter.PropertyName, queryParameter.QueryOperator, i, suffixes[i]));
                 else
                 {
-                    queryBuilder.Append(string.Format("{0} {1} @{0} ", queryParameter.PropertyName,
-                        queryParameter.QueryOperator));
+                    queryBuilder.Append(string.Format("{0}{1} {2} @p{3}{4} ", prefixes[i], queryParameter.PropertyName,
+                        queryParameter.QueryOperator, i, suffixes[i]));
                 }
 
-                // Parameters are keyed by property name, so a property used twice keeps only its
-                // last value.
-                args[queryParameter.PropertyName] = queryParameter.PropertyValue;
+                // Parameters are keyed by leaf position, so a property used twice keeps each
+                // value.
+                args["p" + i] = queryParameter.PropertyValue;
             }
 
             return new QueryResult(queryBuilder.ToString().TrimEnd(), args);
@@ -111,6 +114,20 @@ namespace ZenbeFen.DtmManager.Infrastructure.DataBase
                 WalkTree((BinaryExpression)body.Left, body.NodeType, ref queryProperties);
                 WalkTree((BinaryExpression)body.Right, body.NodeType, ref queryProperties);
             }
+        }
+
+        private static void GetGrouping(BinaryExpression body, string link, List<string> prefixes, List<string> suffixes)
+        {
+            if (body.NodeType != ExpressionType.AndAlso && body.NodeType != ExpressionType.OrElse)
+            {
+                prefixes.Add(link);
+                suffixes.Add(string.Empty);
+                return;
+            }
+
+            GetGrouping((BinaryExpression)body.Left, link + "(", prefixes, suffixes);
+            GetGrouping((BinaryExpression)body.Right, GetOperator(body.NodeType) + " ", prefixes, suffixes);
+            suffixes[suffixes.Count - 1] += ")";
         }
 
         private static dynamic GetValue(ConstantExpression constantExpression)
