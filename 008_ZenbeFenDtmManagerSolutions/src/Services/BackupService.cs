@@ -478,19 +478,26 @@ namespace ZenbeFen.DtmManager.Solutions.Services
 
     private void ValidatePackage(string packagePath)
     {
-      using (var package = Package.Open(packagePath, FileMode.Open, FileAccess.Read))
+      try
       {
-        if (!Version.TryParse(package.PackageProperties.Version, out Version packageVersion))
+        using (var package = Package.Open(packagePath, FileMode.Open, FileAccess.Read))
         {
-          SetError(BackupResultCodes.Fail_PackageWrong);
-          return;
-        }
+          if (!Version.TryParse(package.PackageProperties.Version, out Version packageVersion))
+          {
+            SetError(BackupResultCodes.Fail_PackageWrong);
+            return;
+          }
 
-        if (packageVersion.Major > BackupVersion.Major)
-        {
-          SetError(BackupResultCodes.Fail_PackageWrong);
-          return;
+          if (packageVersion.Major > BackupVersion.Major)
+          {
+            SetError(BackupResultCodes.Fail_PackageWrong);
+            return;
+          }
         }
+      }
+      catch (Exception)
+      {
+        SetError(BackupResultCodes.Fail_PackageWrong);
       }
     }
 
@@ -636,7 +643,7 @@ namespace ZenbeFen.DtmManager.Solutions.Services
             EnsureEntriesWithin(zipFile, path);
 
             // Retries with a user-supplied password until extraction succeeds or the user cancels.
-            // A dialog that was not handled retries with no password at all.
+            // A dialog that was not handled is treated like a cancel.
             while (true)
             {
               SetEncryption(zipFile);
@@ -655,7 +662,7 @@ namespace ZenbeFen.DtmManager.Solutions.Services
                   password = notification.Password;
                 }
 
-                if (notification.IsCanceled)
+                if (notification.IsCanceled || !notification.IsHandled)
                 {
                   SetCanceled();
                   return 0;
