@@ -137,7 +137,7 @@ namespace ZenbeFen.DtmManager.Solutions.Services
             try
             {
                 // The database is opened here for a single operation and always closed in finally,
-                // without touching the _IsDbOpened flag.
+                // which also clears the _IsDbOpened flag.
                 _DbFacade.OpenDataBase(DataBaseOption.WithoutCache);
                 _DbFacade.ChangePassword(password);
             }
@@ -154,6 +154,7 @@ namespace ZenbeFen.DtmManager.Solutions.Services
             }
             finally
             {
+                _IsDbOpened = false;
                 _DbFacade.CloseDataBase();
             }
         }
@@ -176,6 +177,7 @@ namespace ZenbeFen.DtmManager.Solutions.Services
             }
             finally
             {
+                _IsDbOpened = false;
                 _DbFacade.CloseDataBase();
             }
        
