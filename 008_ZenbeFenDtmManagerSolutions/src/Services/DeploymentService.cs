@@ -195,13 +195,15 @@ namespace ZenbeFen.DtmManager.Solutions.Services
         private void ApplyDeployment(DeviceTypeSet.Uip uip, LocationInfo location)
         {
             // Determine UIP path from old dtms (1.5-)
-            var fullPath = Path.Combine(location.LocationPath, uip.Assembly.RelativePath);
+            var relativePath = uip.Assembly.RelativePath;
+            var fullPath = Path.Combine(location.LocationPath, relativePath);
             // The assembly is first looked for directly in the plugin location, for plugins laid
             // out by older packages.
             if (!File.Exists(fullPath))
             {
                 // try the subfolder named after the UIP assembly
-                fullPath = Path.Combine(location.LocationPath, Path.GetFileNameWithoutExtension(uip.Assembly.RelativePath), uip.Assembly.RelativePath);
+                relativePath = Path.Combine(Path.GetFileNameWithoutExtension(uip.Assembly.RelativePath), uip.Assembly.RelativePath);
+                fullPath = Path.Combine(location.LocationPath, relativePath);
 
                 if (!File.Exists(fullPath))
                 {
@@ -217,7 +219,7 @@ namespace ZenbeFen.DtmManager.Solutions.Services
             var uipLocation = new LocationInfo()
             {
                 LocationPath = fullPath,
-                LocationName = Path.Combine(location.LocationName, uip.Assembly.RelativePath)
+                LocationName = Path.Combine(location.LocationName, relativePath)
             };
 
             // replace UIP relative and absolute path
