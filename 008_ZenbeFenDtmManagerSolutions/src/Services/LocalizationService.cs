@@ -63,16 +63,21 @@ namespace ZenbeFen.DtmManager.Solutions.Services
 
         private string GetTranslationFromCache(string key, string language)
         {
-            // The existence check runs outside the lock, so two threads missing on the same key
-            // can both reach Add, and the second Add throws on the duplicate tuple.
-            if (!IsValueExistsInCache(key, language))
+            // The existence check runs under the lock; two threads missing on the same key may both
+            // compute a translation, and the later store simply overwrites the earlier one.
+            bool exists;
+            lock (_Sync)
+            {
+                exists = IsValueExistsInCache(key, language);
+            }
+            if (!exists)
             {
                 // For the fully preloaded culture a cache miss means the key has no text in it, so
                 // the key itself is cached and returned without querying the database.
                 var translation = _IsEntireCacheCreated && language == _EntireCachedLanguage ? key : LocalizeFromDb(key, language);
                 lock (_Sync)
                 {
-                    _Cache.Add(Tuple.Create(key, language), translation);
+                    _Cache[Tuple.Create(key, language)] = translation;
                 }
                 return translation;
             }
