@@ -175,17 +175,18 @@ namespace ZenbeFen.DtmManager.Solutions.Services
       
       // A DtmException does not leave this method. It is turned into a critical conflict in the
       // result, so callers inspect Conflicts instead of catching.
-      this._DataAccessService.DoInTransaction(() =>
+      try
       {
-        try
+        this._DataAccessService.DoInTransaction(() =>
         {
           this.StoreDeviceTypeInternal();
-        }
-        catch (DtmException exception)
-        {
-          this._StoreDeviceTypeResult.Conflicts.Add(new CriticalConflict(exception.Message));
-        }
-      });
+        });
+      }
+      catch (DtmException exception)
+      {
+        this._DeploymentService.RemoveDeployment(new PackageInfo(arg.Package.PackagePath) { Devices = { arg.DeviceType } });
+        this._StoreDeviceTypeResult.Conflicts.Add(new CriticalConflict(exception.Message));
+      }
       
       return this._StoreDeviceTypeResult;
     }
@@ -531,7 +532,7 @@ namespace ZenbeFen.DtmManager.Solutions.Services
     private void InsertUip(long idPackage, Uip newUip)
     {
       bool updated = false;
-      var oldUips = this.FindUipsByGuid(newUip.Id);
+      var oldUips = this.FindUipsByGuid(newUip.Id.ToUpper(CultureInfo.InvariantCulture));
       Tables.Uip.Columns uipEntry = new Tables.Uip.Columns
       {
         UipGuid = newUip.Id.ToUpper(CultureInfo.InvariantCulture),
@@ -719,7 +720,7 @@ namespace ZenbeFen.DtmManager.Solutions.Services
         {
           // not matching major version
           communicationInterfaceEntry.idCommunicationProfile = idCommunicationProfile;
-          communicationInterfaceEntry.Version = communicationInterface.Version;
+          communicationInterfaceEntry.Version = version.ToString();
           this._DataAccessService.DataBaseFacade.CommunicationInterfaceRepository.Update(communicationInterfaceEntry);
         }
       }
