@@ -304,9 +304,18 @@ namespace ZenbeFen.DtmManager.View.ViewModels
             LockGui = true;
             // IsWaiting is cleared only by CompleteImport, so DoWorkAsync has to call it or "back"
             // and "next" stay disabled.
-            await DoWorkAsync();
-            LockGui = false;
-            IsImportRunning = false;
+            try
+            {
+                await DoWorkAsync();
+            }
+            catch (OperationCanceledException)
+            {
+            }
+            finally
+            {
+                LockGui = false;
+                IsImportRunning = false;
+            }
         }
 
         protected abstract Task CancelCurrentImportAsync();
