@@ -105,6 +105,7 @@ namespace ZenbeFen.DtmManager.View.ViewModels.Details.Tabs
         private void OnDatabaseInReadOnlyMode(object obj)
         {
             IsReadOnly = (bool)obj;
+            ChangeRestrictionCommand.IsEnabled = !IsReadOnly;
         }
 
         private void OnChangeRestrictionCommand(UipViewModel uipViewModel)
