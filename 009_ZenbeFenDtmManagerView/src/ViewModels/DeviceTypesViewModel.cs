@@ -223,8 +223,9 @@ namespace ZenbeFen.DtmManager.View.ViewModels
 
         private void LoadData()
         {
-            // Once set, IsNotMaintainedExists is never cleared here, so the flag stays true after
-            // a reload even if no unmaintained package remains.
+            // IsNotMaintainedExists is recomputed on every reload, so it turns false once no
+            // unmaintained package remains.
+            var isNotMaintainedExists = false;
             Items.Clear();
             foreach (DeviceTypeObject deviceTypeObject in _DeviceTypeService.GetDeviceTypes())
             {
@@ -236,10 +237,12 @@ namespace ZenbeFen.DtmManager.View.ViewModels
                 {
                     if (deviceTypeViewModel.IsNotMaintained.Value)
                     {
-                        IsNotMaintainedExists = true;
+                        isNotMaintainedExists = true;
                     }
                 }
             }
+
+            IsNotMaintainedExists = isNotMaintainedExists;
 
             // The filter view model rebuilds its groups from this event, which in turn publishes
             // FilterPackagesChanged and refreshes this list.
