@@ -94,7 +94,7 @@ namespace ZenbeFen.DtmManager.View.ViewModels.Import
             {
                 await DoImportInternal();
             }
-            while (_ImportStep.Items.Count(x => x.ImportState == ImportState.None) > 0);
+            while (_ImportStep.Items.Count(x => x.ResolveState == TriState.Selected && x.ImportState == ImportState.None) > 0);
         }
 
         /// <summary>
@@ -574,8 +574,9 @@ namespace ZenbeFen.DtmManager.View.ViewModels.Import
                 }
 
 
-                // The handler is attached every time this step is entered, so returning here again
-                // adds another subscription on the same items.
+                // The handler is detached before it is attached, so returning here again keeps a
+                // single subscription on the same items.
+                packageInfoViewModel.ResolveStateChangedByUser -= PackageViewModel_ResolveStateChangedByUser;
                 packageInfoViewModel.ResolveStateChangedByUser += PackageViewModel_ResolveStateChangedByUser;
                 stepViewModel.Items.Add(packageInfoViewModel);
             }
