@@ -258,16 +258,26 @@ namespace ZenbeFen.DtmManager.View.ViewModels.Options
             SetCommandsEnabling(false);
 
             var conflicts = new Conflicts();
-            // ConfigureAwait(true) resumes on the UI thread, which the property and command
-            // updates below need.
-            await _UipService.SetSettingsAsync(newSettings, conflicts).ConfigureAwait(true);
+            bool saveFailed = false;
+            try
+            {
+                // ConfigureAwait(true) resumes on the UI thread, which the property and command
+                // updates below need.
+                await _UipService.SetSettingsAsync(newSettings, conflicts).ConfigureAwait(true);
+            }
+            catch (Exception)
+            {
+                saveFailed = true;
+            }
+            finally
+            {
+                IsWaiting = false;
+                SetCommandsEnabling(true);
+            }
 
-            IsWaiting = false;
-            SetCommandsEnabling(true);
-
-            // On a critical conflict the page stays open with an error, and the user's entries are
-            // kept for correction.
-            if (conflicts.IsCriticalExists)
+            // On a critical conflict or a failed save the page stays open with an error, and the
+            // user's entries are kept for correction.
+            if (saveFailed || conflicts.IsCriticalExists)
             {
                 string capture = LocalizationHelper.L("Specified user can't access selected location") + System.Environment.NewLine
                     + LocalizationHelper.L("Please check user's domain, name and password are correct and check if location specified exists");
