@@ -287,13 +287,17 @@ namespace ZenbeFen.DtmTransparentProxy
         /// </summary>
         public int GetPersistencySize()
         {
-            // Counts the signature with a 4-byte prefix although Serialize writes it without one,
-            // and leaves out the byte order marker, the data length, the hash and the embedded
-            // data.
+            // Counts the same layout that Serialize writes: the signature without a prefix, the
+            // byte order marker, the prefixed strings and, when present, the data section.
             int ret = 0;
             ret += getStringDataSize(_DeviceApplicationName);
-            ret += getStringDataSize(BrinoLinSignature);
+            ret += BrinoLinSignature.Length + 4;
             ret += getStringDataSize(PersistencyVersion);
+            byte[] data = _EmbeddedData as byte[];
+            if (data != null)
+            {
+                ret += 4 + MD5HashLength + data.Length;
+            }
             return ret;
         }
 
