@@ -454,6 +454,7 @@ namespace ZenbeFen.DtmTransparentProxy {
                 _RuntimeInformation.ExceptionsHandler.ProcessExceptionHandling(
                     System.Reflection.MethodBase.GetCurrentMethod(),
                     ex, true, false);
+                throw;
             }
 		}
 
