@@ -68,7 +68,7 @@ namespace ZenbeFen.DtmTransparentProxy.DynamicProxy
 
         /// <summary>
         /// The lock covers only the lookup and the insert, not the compilation, so two threads can
-        /// compile the same key at once; the second Add then throws on the duplicate key.
+        /// compile the same key at once; the second to finish then returns the assembly already stored.
         /// </summary>
         private static Assembly GetDynamicAssembly(string supFDT12Supported)
         {
@@ -97,7 +97,14 @@ namespace ZenbeFen.DtmTransparentProxy.DynamicProxy
 
                 lock (CompiledDynamicAssembliesSyncObject)
                 {
-                    CompiledDynamicAssemblies.Add(key, dynamicAssembly);
+                    if (CompiledDynamicAssemblies.ContainsKey(key))
+                    {
+                        dynamicAssembly = CompiledDynamicAssemblies[key];
+                    }
+                    else
+                    {
+                        CompiledDynamicAssemblies.Add(key, dynamicAssembly);
+                    }
                 }
             }
             return dynamicAssembly;
