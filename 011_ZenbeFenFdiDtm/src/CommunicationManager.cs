@@ -1857,8 +1857,8 @@ namespace ZenbeFen.FdiDtm
                 settings.ProgressConnector.Update(ProgressNotificationLevel.Information, "Try to lock the dataset.".Loc(Alize));
 
                 attempts++;
-                // See LockAcquireAttemptsMax. Reaching the limit throws while the GUI lock is
-                // still incremented; ReleaseLocks in step 10 balances it after its Wait rethrows
+                // See LockAcquireAttemptsMax. Reaching the limit decrements the GUI lock before
+                // throwing, because ReleaseLocks in step 10 stops at its Wait, which rethrows
                 // this.
                 if (attempts >= LockAcquireAttemptsMax)
                 {
@@ -1868,6 +1868,7 @@ namespace ZenbeFen.FdiDtm
                         settings.LocalizedOperationTitle,
                         MessageBoxButton.OK,
                         MessageBoxImage.Error);
+                    FunctionManager.GuiLock.Decrement();
                     throw new FdtLockDatasetException(settings.LocalizedDatasetNotLockedError);
                 }
                 
@@ -2359,7 +2360,7 @@ namespace ZenbeFen.FdiDtm
                         if (transactionResponses.Count < transactionRequests.Count)
                         {
                             EnqueueTransactionRequest(identifier, transactionRequests, currentTransactionIndex + 1, 0,
-                                transactionResponses, transactionOperation, cancellationToken);
+                                transactionResponses, transactionOperation, token);
                         }
                         context.SetResult(transactionResponses);
                     },
@@ -2370,7 +2371,7 @@ namespace ZenbeFen.FdiDtm
                             EnqueueDelayOperation(operationName, retryDelay.Value);
                         }
                         EnqueueTransactionRequest(identifier, transactionRequests, currentTransactionIndex, currentRetryIndex + 1,
-                            transactionResponses, transactionOperation, cancellationToken);
+                            transactionResponses, transactionOperation, token);
                         // Setting the step result does not finish the transaction, because the
                         // count check in the continuation is not yet met.
                         context.SetResult(transactionResponses);
