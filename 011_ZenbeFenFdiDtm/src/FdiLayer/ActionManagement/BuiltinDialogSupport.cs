@@ -242,6 +242,7 @@ namespace ZenbeFen.FdiDtm.FdiLayer.ActionManagement
       lock (_ForceCancelCompletedActions)
       {
         _ForceCancelCompletedActions.TryGetValue(editContext, out forceCancelCompletedAction);
+        _ForceCancelCompletedActions.Remove(editContext);
       }
 
       if (forceCancelCompletedAction != null)
@@ -365,6 +366,7 @@ namespace ZenbeFen.FdiDtm.FdiLayer.ActionManagement
         Logger.LogError("Fdi-DD-Method.BO.BuiltinDialogSupport.ProcessActionRequest.HandleCallback", error,
           string.Format("InvokeActionId={0};{3} TransactionId={1};{3} Request={2}",
             InvokeActionId, trsId, request, Environment.NewLine));
+        FireBuiltinCompletion(trsId, new ActionResponse(null, error.Message, null));
       }
     }
   }
