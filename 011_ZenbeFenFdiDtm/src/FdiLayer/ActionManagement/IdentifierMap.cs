@@ -28,7 +28,7 @@ namespace ZenbeFen.FdiDtm.FdiLayer.ActionManagement
     public virtual IEnumerable<KeyValuePair<T, V>> GetEnumerator()
     {
       // The live dictionary is returned, so enumerating it while it is modified throws; the
-      // synchronized override locks only while handing it out, not during enumeration.
+      // synchronized override instead returns a copy taken under its lock.
       return idMap;
     }
 
@@ -125,7 +125,7 @@ namespace ZenbeFen.FdiDtm.FdiLayer.ActionManagement
     {
       lock (syncObj)
       {
-        return base.GetEnumerator();
+        return new List<KeyValuePair<T, V>>(idMap);
       }
     }
 
