@@ -102,16 +102,14 @@ namespace ZenbeFen.FdiDtm.FdiLayer.Extensions
                 }
 
                 DateTime timestamp = dmsResult.SourceTimestamp;
-                // Any source timestamp from before midnight today counts as stale or unset and is
-                // replaced by the current local time. Example: a value stamped yesterday at 23:59
-                // is reported with the time of this read, while one stamped today at 00:01 keeps
-                // its own stamp.
-                if (dmsResult.SourceTimestamp < DateTime.Today)
+                // An unset source timestamp is replaced by the current local time. Any other stamp,
+                // such as one from yesterday at 23:59, is kept as it is.
+                if (dmsResult.SourceTimestamp == default(DateTime))
                 {
                     timestamp = DateTime.Now;
                 }
 
-                // The server timestamp is always the moment of conversion, so for a stale source
+                // The server timestamp is always the moment of conversion, so for an unset source
                 // stamp the two timestamps come from two separate calls to DateTime.Now.
                 convertedResult = new Fdi.DeviceAccess.ReadResult(
                     fdiValue,
