@@ -97,17 +97,32 @@ namespace ZenbeFen.FdiDtm.FdiLayer
         /// <param name="instanceId"></param>
         public void Cleanup(Guid instanceId)
         {
-            // Only one monitor per node is released for the instance here, the most recently added
-            // one. Node entries are left in the dictionary even when they become empty.
+            // Every monitor the instance holds on each node is released here, and node entries
+            // that become empty are removed from the dictionary.
             var monitors = new List<IDatasetTransactionMonitor>();
+            var emptyNodes = new List<NodeSpecifier>();
             lock (_UipLocks)
             {
                 foreach (var uipLock in _UipLocks)
                 {
-                    if (uipLock.Value.RemoveReference(instanceId, out var monitor))
+                    bool empty;
+                    IDatasetTransactionMonitor monitor;
+                    do
                     {
-                        monitors.Add(monitor);
+                        empty = uipLock.Value.RemoveReference(instanceId, out monitor);
+                        if (monitor != null)
+                        {
+                            monitors.Add(monitor);
+                        }
+                    } while (monitor != null && !empty);
+                    if (empty)
+                    {
+                        emptyNodes.Add(uipLock.Key);
                     }
+                }
+                foreach (var node in emptyNodes)
+                {
+                    _UipLocks.Remove(node);
                 }
             }
             foreach (var monitor in monitors)
