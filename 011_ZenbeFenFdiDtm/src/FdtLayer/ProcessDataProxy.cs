@@ -20,6 +20,12 @@ namespace ZenbeFen.FdiDtm.FdtLayer
 		/// </summary>
 		private readonly Lazy<CommunicationManager> _CommunicationManager;
 
+		private readonly object _EventLock = new object();
+
+		private ProcessDataChangedEventHandler _ProcessDataChanged;
+
+		private bool _IsForwarderAttached;
+
 		public ProcessDataProxy( [ Inject ]Lazy<CommunicationManager> communicationManager )
 		{
 			this._CommunicationManager = communicationManager;
@@ -39,7 +45,7 @@ namespace ZenbeFen.FdiDtm.FdtLayer
 		{
 			// The handler is read once, so it does not fail if the last subscriber leaves during
 			// the call.
-			this.ProcessDataChanged?.Invoke( dtmSystemTag, protocolId, changedIOSignalInfos );
+			this._ProcessDataChanged?.Invoke( dtmSystemTag, protocolId, changedIOSignalInfos );
 		}
 
 		public IAsyncResult BeginGetProcessData( Guid protocolId, AsyncCallback callback, object asyncState )
@@ -61,6 +67,29 @@ namespace ZenbeFen.FdiDtm.FdtLayer
 		/// Subscribers here are not passed to the communication manager; only the forwarder above
 		/// raises this event.
 		/// </summary>
-		public event ProcessDataChangedEventHandler ProcessDataChanged;
+		public event ProcessDataChangedEventHandler ProcessDataChanged
+		{
+			add
+			{
+				lock ( this._EventLock )
+				{
+					if ( !this._IsForwarderAttached )
+					{
+						this.ProcessData.ProcessDataChanged += this.ProcessData_ProcessDataChanged;
+						this._IsForwarderAttached = true;
+					}
+
+					this._ProcessDataChanged += value;
+				}
+			}
+
+			remove
+			{
+				lock ( this._EventLock )
+				{
+					this._ProcessDataChanged -= value;
+				}
+			}
+		}
 	}
 }
