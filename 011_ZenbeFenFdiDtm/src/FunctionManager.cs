@@ -1232,11 +1232,13 @@ namespace ZenbeFen.FdiDtm
                     // from reaching a removed instance.
                     instance.DeviceConnectionMonitor.StateChangedAction = null;
                     CommunicationManager.CloseDeviceConnectionMonitor(instance.DeviceConnectionMonitor);
+                }
 
-                    // Child connection monitors are closed only when the parent function is
-                    // online. The code assumes an online parent implies online children, because a
-                    // child's DeviceConnectionMonitor is only set when its own function is online.
-                    foreach (var child in childrenInstances)
+                // A child's connection monitor is closed when the child's own function is online,
+                // because a child's DeviceConnectionMonitor is only set in that case.
+                foreach (var child in childrenInstances)
+                {
+                    if (child.Function.IsOnline)
                     {
                         child.DeviceConnectionMonitor.StateChangedAction = null;
                         CommunicationManager.CloseDeviceConnectionMonitor(child.DeviceConnectionMonitor);
