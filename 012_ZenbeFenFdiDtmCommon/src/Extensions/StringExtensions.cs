@@ -71,7 +71,7 @@ namespace ZenbeFen.FdiDtm.Common.Extensions
         /// <summary>
         /// Invalids the XML chars.
         /// </summary>
-        private static readonly Regex InvalidXmlChars = new Regex(@"[\u0000-\u0008 \u000B \u000C \u000E-\u001F \u007F \uD800-\uDFFF \uFFFE-\uFFFF]",
+        private static readonly Regex InvalidXmlChars = new Regex(@"[\u0000-\u0008\u000B\u000C\u000E-\u001F\u007F\uFFFE-\uFFFF]|[\uD800-\uDBFF](?![\uDC00-\uDFFF])|(?<![\uD800-\uDBFF])[\uDC00-\uDFFF]",
                 RegexOptions.Compiled | RegexOptions.IgnorePatternWhitespace);
 
         /// <summary>
