@@ -27,7 +27,7 @@ namespace ZenbeFen.FdiDtm.ManagerData
             string fallback = null;
             foreach (var translation in _DbEngine.GetTranslations(key, _Language))
             {
-                if (translation.Culture == _Language)
+                if (_Language != null && translation.Culture == _Language)
                 {
                     return translation.Text;
                 }
