@@ -184,10 +184,11 @@ namespace ZenbeFen.FdiDtm.ProtocolHart
             }
 
             // Only the first entry is type-checked. A DeviceAddress<HartDeviceWirelessAddress>
-            // fails this test.
-            if (!(infoClone.DeviceAddresses[0] is DeviceAddress<HartDeviceAddress>))
+            // is accepted as well.
+            if (!(infoClone.DeviceAddresses[0] is DeviceAddress<HartDeviceAddress>)
+                && !(infoClone.DeviceAddresses[0] is DeviceAddress<HartDeviceWirelessAddress>))
             {
-                throw new FdtInvalidValueException("Expected either DeviceAddress<HartDeviceAddress>");
+                throw new FdtInvalidValueException("Expected either DeviceAddress<HartDeviceAddress> or DeviceAddress<HartDeviceWirelessAddress>");
             }
 
             Guid protocolId = infoClone.ProtocolId;
