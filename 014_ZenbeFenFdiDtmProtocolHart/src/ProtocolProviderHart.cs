@@ -120,7 +120,7 @@ namespace ZenbeFen.FdiDtm.ProtocolHart
 
         public ConnectRequest NewConnectRequest(Guid dtmSystemTag)
         {
-            var protocolId = _DtmNetworkDataHart.GetPreferredProtocol();
+            var protocolId = ((DtmNetworkDataHart)NetworkData).GetPreferredProtocol();
             var busAddressInfo = _DtmNetworkDataHart.GetAddressInfo(protocolId);
 
             // The protocol reported by the address info takes precedence over the preferred one.
@@ -583,9 +583,10 @@ namespace ZenbeFen.FdiDtm.ProtocolHart
                                   "The 'communicationInterfaces' list doesn't contain any supported communication profiles.");
             }
 
-            // Whatever was set on the earlier list, including Protocol, is replaced by the
-            // returned list. An empty profile list still yields the basic category.
+            // The returned list replaces the earlier one, so Protocol is set on it again. An
+            // empty profile list still yields the basic category.
             busCategories = AddBusCategories(commProfiles);
+            busCategories.Protocol = CommunicationProtocol.HART;
 
             return busCategories;
         }
