@@ -139,7 +139,7 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus
             // The argument must be PROFIBUS network data, otherwise this cast yields null and the
             // next line throws.
             var networkDataProfibus = networkData as FdtNetwork.NetworkData<ProfibusNetworkData>;
-            if (networkDataProfibus.ProtocolSpecificNetworkData.DeviceDescriptionReference == null)
+            if (networkDataProfibus.ProtocolSpecificNetworkData.DeviceDescriptionReference == null && _GsdDocument != null)
             {
                 // Data from the host without a device description reference gets a reference to
                 // this device's GSD file.
