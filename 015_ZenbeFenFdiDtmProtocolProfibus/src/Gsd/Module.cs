@@ -80,11 +80,17 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus.Gsd
             {
                 string gsdLine = reader.ReadLine();
 
-                // The block ends at a line that is exactly EndModule. Reaching the end of the
+                // The block ends at a line that is EndModule once trimmed. Reaching the end of the
                 // stream also ends it, and the last line read is then not processed.
-                if (reader.EndOfStream || gsdLine == Keywords.EndModule)
+                if (reader.EndOfStream || gsdLine.Trim() == Keywords.EndModule)
                 {
                     break;
+                }
+
+                gsdLine = gsdLine.Trim();
+                if (gsdLine.Length == 0 || gsdLine.StartsWith(";"))
+                {
+                    continue;
                 }
 
                 // The first body line must be the module's integer ID. Any other content throws
