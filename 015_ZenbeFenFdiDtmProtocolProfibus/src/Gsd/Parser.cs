@@ -50,7 +50,14 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus.Gsd
             {
                 throw new ArgumentException("Line no keyword '" + keyword + "' found in line '" + line);
             }
-            return tokenArray[1].Trim();
+            string value = tokenArray[1].Trim();
+            int searchStart = value.StartsWith("\"") ? Math.Max(value.IndexOf('"', 1), 0) : 0;
+            int commentIndex = value.IndexOf(';', searchStart);
+            if (commentIndex != -1)
+            {
+                value = value.Substring(0, commentIndex).Trim();
+            }
+            return value;
 
         }
 
