@@ -58,6 +58,10 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus.Gsd.Parser
 
             var commentIndex = equationRightSide.IndexOf(';');
             var nameFlag = equationRightSide.IndexOf('"');
+            if (commentIndex != -1 && nameFlag > commentIndex)
+            {
+                nameFlag = -1;
+            }
 
 			//Found empty name (e.g. "")
             if (nameFlag == 0) 
