@@ -171,7 +171,7 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus.Gsd.Parser
                     (gsdDocument, valueString) => { gsdDocument.ManufacturerSpecificAlarmRequired = (bool) ParsePropertyValue<bool>(valueString); }
                 },
                 {
-                    "Diagnostic_Alarm_required ",
+                    "Diagnostic_Alarm_required",
                     (gsdDocument, valueString) => { gsdDocument.DiagnosticAlarmRequired = (bool) ParsePropertyValue<bool>(valueString); }
                 },
                 {
@@ -328,9 +328,9 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus.Gsd.Parser
 
         public static string NormalizeLine(string line)
         {
-            // Trims the line, then drops everything from the first semicolon on; for example,
-            // "Max_Module = 4 ; note" becomes "Max_Module = 4 ".
-            return line.Trim().Split(';').First();
+            // Drops everything from the first semicolon on, then trims the line; for example,
+            // "Max_Module = 4 ; note" becomes "Max_Module = 4".
+            return line.Split(';').First().Trim();
         }
 
         public static bool IsCommentLine(string line)
@@ -412,8 +412,8 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus.Gsd.Parser
         }
 
         /// <summary>
-        /// Handles only byte arrays: comma-separated hex values without a prefix, so "0A,FF" gives
-        /// {10, 255}; any bad entry returns defaultValue as a whole.
+        /// Handles only byte arrays: comma-separated hex values with or without a "0x" prefix, so
+        /// "0A,0xFF" gives {10, 255}; any bad entry returns defaultValue as a whole.
         /// </summary>
         public static object ParsePropertyValue<T>(string valueStr, T defaultValue)
         {
@@ -422,7 +422,7 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus.Gsd.Parser
                 var byteStrings = valueStr.Split(',').Select(v => v.Trim());
                 try
                 {
-                    return byteStrings.Select(s => byte.Parse(s, NumberStyles.HexNumber)).ToArray();
+                    return byteStrings.Select(s => byte.Parse(s.StartsWith("0x") ? s.Substring(2) : s, NumberStyles.HexNumber)).ToArray();
                 }
                 catch (Exception)
                 {
@@ -472,9 +472,8 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus.Gsd.Parser
         {
             if (line.Contains("\\"))
             {
-                // Keeps the text up to the backslash minus one more character, usually the space
-                // before it; for example, "a = 0, \" keeps "a = 0,".
-                Parts.Add(line.Substring(0, line.IndexOf("\\") - 1));
+                // Keeps the text up to the backslash; for example, "a = 0, \" keeps "a = 0, ".
+                Parts.Add(line.Substring(0, line.IndexOf("\\")));
             }
             else
             {
