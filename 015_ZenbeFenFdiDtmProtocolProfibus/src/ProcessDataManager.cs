@@ -97,10 +97,10 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus
             int slotId = int.Parse(id.Substring(sIndex + 1, mIndex - sIndex - 1));
             int moduleId = int.Parse(id.Substring(mIndex + 1, pIndex - mIndex - 1));
 
-            // Locks every slot with this number and also every slot that allows the module, so one
-            // signal can change the lock state of several slots.
+            // Locks the slot with this number when it allows the module, so one signal changes
+            // the lock state of its own slot only.
             SlotData
-                .Where(s => s.Slot.Number == slotId || s.AllowedModules.Any(m => m.ID == moduleId))
+                .Where(s => s.Slot.Number == slotId && s.AllowedModules.Any(m => m.ID == moduleId))
                 .ToList()
                 .ForEach(s => s.IsLocked = isLocked);
 
