@@ -85,6 +85,11 @@ namespace ZenbeFen.FdiDtm.UserInterface
 
         private List<UiParameterData> GetChangedUiParameters()
         {
+            if (SlotData == null || InitialSlotData == null)
+            {
+                return new List<UiParameterData>();
+            }
+
             return
                 SlotData
                     .Where(sd =>
