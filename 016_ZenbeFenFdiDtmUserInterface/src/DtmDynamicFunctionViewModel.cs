@@ -414,9 +414,9 @@ namespace ZenbeFen.FdiDtm.UserInterface
 
         private void UpdateStatusBarVisibility()
         {
-            // The status bar is shown only when there is text and the progress bar is visible.
-            // Text alone, or progress alone, keeps it collapsed.
-            var visible = !string.IsNullOrEmpty(StatusText) && ProgressBarVisibility == Visibility.Visible;
+            // The status bar is shown when there is text or the progress bar is visible.
+            // Only with no text and no progress does it stay collapsed.
+            var visible = !string.IsNullOrEmpty(StatusText) || ProgressBarVisibility == Visibility.Visible;
             SetProperty(() => StatusBarVisibility, visible ? Visibility.Visible : Visibility.Collapsed);
         }
 
