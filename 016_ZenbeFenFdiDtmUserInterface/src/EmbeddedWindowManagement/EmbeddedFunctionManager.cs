@@ -309,6 +309,13 @@ namespace ZenbeFen.FdiDtm.UserInterface.EmbeddedWindowManagement
                                 })
                                 .ContinueWith((operation, operationContext) =>
                                 {
+                                    if (operation.IsFailed)
+                                    {
+                                        context.SetException(new FdtOperationFailedException(
+                                            $"Creating control of embedded function with InvokeId={embeddedFunction.InstanceId} failed."));
+                                        return;
+                                    }
+
                                     controlFunction.ControlLoaded();
                                     context.SetCompletedWithStateWorkaround();
                                 });
@@ -551,8 +558,8 @@ namespace ZenbeFen.FdiDtm.UserInterface.EmbeddedWindowManagement
         /// <summary>
         /// Closes the panels one at a time, always the most recently opened one that is not a
         /// dynamic action. The next close starts from the callback of the previous one, so the
-        /// calls are strictly serial. The context completes once nothing closable is left. Dynamic
-        /// actions are never closed here.
+        /// calls are strictly serial. The context completes once nothing closable is left, or once a
+        /// panel is still open after its close. Dynamic actions are never closed here.
         /// </summary>
         public void CloseAllEmbeddedFunctionsAsync(ManualDtmOperation context, IProgressConnector progress)
         {
@@ -570,6 +577,18 @@ namespace ZenbeFen.FdiDtm.UserInterface.EmbeddedWindowManagement
                 functionInfo.FunctionId,
                 () =>
                 {
+                    bool stillOpen;
+                    lock (_OpenEmbeddedFunctions)
+                    {
+                        stillOpen = _OpenEmbeddedFunctions.TryGetValue(functionInfo.InstanceId, out EmbeddedFunctionViewModel _);
+                    }
+
+                    if (stillOpen)
+                    {
+                        context.SetCompletedWithStateWorkaround();
+                        return;
+                    }
+
                     CloseAllEmbeddedFunctionsAsync(context, progress);
                 });
         }
