@@ -155,14 +155,15 @@ namespace ZenbeFen.FdiDtm.UserInterface
                 {
                     string domain = null;
                     // The split is at the first backslash or at-sign only, so "A\b" gives domain
-                    // "A" and user "b", and "b@A" gives domain "b" and user "A". A name with
+                    // "A" and user "b", and "b@A" gives domain "A" and user "b". A name with
                     // neither keeps a null domain.
                     var usernameElements = username.Split(new[] { '\\', '@' }, 2);
 
                     if (usernameElements.Length > 1)
                     {
-                        domain = usernameElements[0];
-                        username = usernameElements[1];
+                        var isAtForm = username[usernameElements[0].Length] == '@';
+                        domain = isAtForm ? usernameElements[1] : usernameElements[0];
+                        username = isAtForm ? usernameElements[0] : usernameElements[1];
                     }
 
                     // The password is stored encrypted in the options and is decrypted here with
