@@ -276,6 +276,12 @@ namespace ZenbeFen.FdiDtm.UserInterface.ViewModel
 		/// </summary>
 		private void OnEditContextClose(ManualDtmOperation context, DtmOperationCancellationToken cancellationToken)
 		{
+			if (EditContext == null)
+			{
+				context.SetCompletedWithStateWorkaround();
+				return;
+			}
+
 			EditContext.BeginClose(handle =>
 			{
 				try
