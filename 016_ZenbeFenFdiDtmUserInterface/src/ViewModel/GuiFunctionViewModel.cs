@@ -669,7 +669,7 @@ namespace ZenbeFen.FdiDtm.UserInterface.ViewModel
             bool sameLanguage = Env.DtmLanguage == dtmStateInformation.DtmLanguage;
             Env.DtmLanguage = dtmStateInformation.DtmLanguage;
 
-            if (sameLanguage)
+            if (!sameLanguage || initializing)
             {
                 this.SetProperty(() => ModalProtectorText, "A dependent window is open.\r\nPlease close dependent window first.".Loc(Alize));
                 this.SetProperty(() => OnlineProtectorIdentCheckDeviceText, "Device".Loc(Alize));
@@ -917,6 +917,7 @@ namespace ZenbeFen.FdiDtm.UserInterface.ViewModel
 
                 Env.DeviceWindowManager = DeviceWindowManager;
                 Env.DtmOptions = eventMessage.Options;
+                _FunctionInitialized = true;
 
                 EnqueueDtmSystemGuiLabelChangedEvent(true);
                 UpdateDtmStateInformation(eventMessage.DtmStateInformation, true);
