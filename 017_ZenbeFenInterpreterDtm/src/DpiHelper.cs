@@ -35,13 +35,24 @@ namespace ZenbeFen.InterpreterDtm
 
             [DllImport( "user32.dll", SetLastError = true )]
             private static extern bool SetProcessDpiAwarenessContext( int dpiFlag );
+
+            [DllImport( "user32.dll", SetLastError = true )]
+            private static extern bool SetProcessDpiAwarenessContext( IntPtr dpiContext );
             
             [DllImport( "shcore.dll", SetLastError = true )]
             private static extern int GetProcessDpiAwareness(IntPtr processHandle, out DPI_AWARENESS_CONTEXT awareness);
             
             public static void SetDpiUnaware()
             {
-                GetProcessDpiAwareness(IntPtr.Zero, out var awareness);
+                DPI_AWARENESS_CONTEXT awareness;
+                try
+                {
+                    GetProcessDpiAwareness(IntPtr.Zero, out awareness);
+                }
+                catch (Exception)
+                {
+                    return;
+                }
 
                 // Awareness is changed only while it still reads as the default value, so a mode
                 // the host process already chose is kept.
@@ -50,7 +61,7 @@ namespace ZenbeFen.InterpreterDtm
                     {
                         // Any exception from this call is swallowed, and the process keeps its
                         // current awareness.
-                        SetProcessDpiAwarenessContext((int) DPI_AWARENESS_CONTEXT.DPI_AWARENESS_CONTEXT_UNAWARE);
+                        SetProcessDpiAwarenessContext(new IntPtr((int) DPI_AWARENESS_CONTEXT.DPI_AWARENESS_CONTEXT_UNAWARE));
                     }
                     catch (Exception)
                     {
