@@ -570,7 +570,19 @@ namespace ZenbeFen.InterpreterDtm
 
         public IFdtChannelCollection GetChannels()
         {
-            return (IFdtChannelCollection)(object)System.Linq.Enumerable.Empty<IFdtChannel>();
+            return new EmptyChannelCollection();
+        }
+
+        /// <summary>
+        /// The channel collection of a released DTM; it holds no channels.
+        /// </summary>
+        private sealed class EmptyChannelCollection : IFdtChannelCollection
+        {
+            public int Count => 0;
+
+            public IFdtChannel get_Item(ref object key) => null;
+
+            public System.Collections.IEnumerator GetEnumerator() => System.Linq.Enumerable.Empty<object>().GetEnumerator();
         }
     }
 }
