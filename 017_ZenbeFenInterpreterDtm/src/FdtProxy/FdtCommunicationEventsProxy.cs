@@ -29,9 +29,8 @@ namespace ZenbeFen.InterpreterDtm.FdtProxy
         /// </summary>
         public FdtCommunicationEventsProxy()
         {
-            // Stays null until FdtCommunicationProxy.ConnectRequest sets it. A target must be set
-            // before the channel sends any callback, because the forwards below do not check for
-            // null.
+            // Stays null until FdtCommunicationProxy.ConnectRequest sets it. Callbacks that arrive
+            // while no target is set are ignored by the forwards below.
             FdtCommunicationEvents = null;
         }
 
@@ -61,7 +60,7 @@ namespace ZenbeFen.InterpreterDtm.FdtProxy
         void Jigfdt.Fdt100.IFdtCommunicationEvents.OnAbort(string communicationReference) {
             // Every callback goes to whichever target is set when it arrives, not to the one set
             // when the request was made.
-            FdtCommunicationEvents.OnAbort(communicationReference);
+            FdtCommunicationEvents?.OnAbort(communicationReference);
         }
 
         /// <summary>
@@ -74,7 +73,7 @@ namespace ZenbeFen.InterpreterDtm.FdtProxy
         {
             // If the target was swapped between a request and its answer, the new target receives
             // the response for the old invokeId.
-            FdtCommunicationEvents.OnConnectResponse(invokeId, response);
+            FdtCommunicationEvents?.OnConnectResponse(invokeId, response);
         }
 
         /// <summary>
@@ -85,7 +84,7 @@ namespace ZenbeFen.InterpreterDtm.FdtProxy
         /// slave to an upload request.</param>
         void Jigfdt.Fdt100.IFdtCommunicationEvents.OnDisconnectResponse(string invokeId, string response)
         {
-            FdtCommunicationEvents.OnDisconnectResponse(invokeId, response);
+            FdtCommunicationEvents?.OnDisconnectResponse(invokeId, response);
         }
 
         /// <summary>
@@ -96,7 +95,7 @@ namespace ZenbeFen.InterpreterDtm.FdtProxy
         /// slave to an upload request.</param>
         void Jigfdt.Fdt100.IFdtCommunicationEvents.OnTransactionResponse(string invokeId, string response)
         {
-            FdtCommunicationEvents.OnTransactionResponse(invokeId, response);
+            FdtCommunicationEvents?.OnTransactionResponse(invokeId, response);
         }
 
         #endregion
