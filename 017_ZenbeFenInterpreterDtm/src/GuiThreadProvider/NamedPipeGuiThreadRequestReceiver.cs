@@ -71,11 +71,13 @@ namespace ZenbeFen.InterpreterDtm.GuiThreadProvider
 
             // Only one client connection is ever accepted. The read loop starts only after that
             // client has connected, and it ends when the client disconnects.
-            _NamedPipeServerStream.BeginWaitForConnection
+            NamedPipeServerStream thisPipe = _NamedPipeServerStream;
+            thisPipe.BeginWaitForConnection
             (
                 callback: (handle) =>
                 {
-                    _NamedPipeServerStream.EndWaitForConnection(handle);
+                    try { thisPipe.EndWaitForConnection(handle); }
+                    catch (Exception) when (_NamedPipeServerStream != thisPipe) { return; }
                     ReadFromPipeAsync();
                 },
                 state: null
@@ -148,7 +150,9 @@ namespace ZenbeFen.InterpreterDtm.GuiThreadProvider
                 {
                     if (thisPipe == null) { return; }
 
-                    int readBytesCount = thisPipe.EndRead(handle);
+                    int readBytesCount;
+                    try { readBytesCount = thisPipe.EndRead(handle); }
+                    catch (Exception) when (_NamedPipeServerStream != thisPipe) { return; }
 
                     // A zero-byte read while the client is still connected, such as an empty
                     // message, raises nothing and simply reads again.
