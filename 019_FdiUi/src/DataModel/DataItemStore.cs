@@ -284,17 +284,25 @@ namespace Fdi.Ui.DataModel
             _pendingAddDataItemRequests = null;
 
             var monitoredItemSpecifiers = new FdiList<MonitoredItemSpecifier>();
+            var sentDataItemRequests = new List<DataItemInfo>();
             foreach (var requestInfo in pendingDataItemRequests)
             {
                 // The item was released before the batch was sent, so it is not subscribed; it
-                // stays in pendingDataItemRequests, whose count can then differ from the results.
+                // is left out of the batch and its callbacks complete here.
                 if (requestInfo.UnsubscribeRequested)
                 {
+                    var addCompletionCallback = requestInfo.AddDataItemCompletionCallback;
+                    requestInfo.AddDataItemCompletionCallback = null;
+                    addCompletionCallback(StatusCode.Bad);
+                    var removeCompletionCallback = requestInfo.RemoveDataItemCompletionCallback;
+                    requestInfo.RemoveDataItemCompletionCallback = null;
+                    removeCompletionCallback(StatusCode.Good);
                     continue;
                 }
 
                 var monitoredItemSpecifier = new MonitoredItemSpecifier(new NodeSpecifier(requestInfo.NodePath, _useOnlineDeviceModel), AttributeType.Value, requestInfo.ClientHandle, _revisedUpdateRate);
                 monitoredItemSpecifiers.Add(monitoredItemSpecifier);
+                sentDataItemRequests.Add(requestInfo);
             }
 
             try
@@ -302,14 +310,14 @@ namespace Fdi.Ui.DataModel
                 TraceInfo($"Subscribing for {monitoredItemSpecifiers.Count} data items.");
                 _deviceModel.BeginSubscribe(_subscriptionId, monitoredItemSpecifiers, _returnInnerErrorInfo, (result) =>
                 {
-                    OnSubscribeComplete(result, pendingDataItemRequests);
+                    OnSubscribeComplete(result, sentDataItemRequests);
                 }, null);
             }
             catch (Exception)
             {
                 // If the call cannot even be started, every item in the batch is unregistered and
                 // failed with Bad.
-                foreach (var requestInfo in pendingDataItemRequests)
+                foreach (var requestInfo in sentDataItemRequests)
                 {
                     RemoveDataItemInfo(requestInfo);
                     var completionCallback = requestInfo.AddDataItemCompletionCallback;
@@ -476,6 +484,7 @@ namespace Fdi.Ui.DataModel
                     requestInfo.RemoveDataItemCompletionCallback = null;
                     completionCallback(StatusCode.Bad);
                 }
+                ContinueDeferredUninitialization();
             }
         }
 
@@ -503,6 +512,7 @@ namespace Fdi.Ui.DataModel
                     requestInfo.RemoveDataItemCompletionCallback = null;
                     completionCallback(StatusCode.Bad);
                 }
+                ContinueDeferredUninitialization();
                 return;
             }
 
@@ -514,6 +524,7 @@ namespace Fdi.Ui.DataModel
                     requestInfo.RemoveDataItemCompletionCallback = null;
                     completionCallback(StatusCode.Bad);
                 }
+                ContinueDeferredUninitialization();
                 return;
             }
 
@@ -529,6 +540,17 @@ namespace Fdi.Ui.DataModel
 
             // Deferred uninitialization continues only once nothing is registered and no add batch
             // is waiting.
+            if ((_nodePathDataItemBuffer.Count == 0) && (_pendingAddDataItemRequests == null) && (_uninitializationCallback != null))
+            {
+                var uninitializationCallback = _uninitializationCallback;
+                _uninitializationCallback = null;
+
+                DeleteSubscription(uninitializationCallback);
+            }
+        }
+
+        private void ContinueDeferredUninitialization()
+        {
             if ((_nodePathDataItemBuffer.Count == 0) && (_pendingAddDataItemRequests == null) && (_uninitializationCallback != null))
             {
                 var uninitializationCallback = _uninitializationCallback;
