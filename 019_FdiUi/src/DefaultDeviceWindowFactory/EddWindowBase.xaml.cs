@@ -283,8 +283,11 @@ namespace Fdi.Ui.DefaultDeviceWindowFactory
             }
             catch (Exception e)
             {
-                // A failed commit is only traced; with OK the window still closes afterwards.
+                // A failed commit is traced and shown in the status bar, and the window stays open.
                 _windowFactory.Trace(TraceEventTypes.Error, "Failed to commit edit context.\n" + e);
+                StatusBar.StatusText.Text = e.Message;
+                _okOrCancelOrCloseButtonClicked = false;
+                return;
             }
 
             if (closeWindowWhenDone)
