@@ -232,7 +232,15 @@ namespace Fdi.Ui.DefaultUipManager
                 _asyncOpenDtmUiOperation.ReportFailure(new UiEngineException(UiEngineErrorCode.UipServiceHostingError, ex));
                 return;
             }
-            StartUipHostProcess(serviceHost.UipServiceContractUri);
+            try
+            {
+                StartUipHostProcess(serviceHost.UipServiceContractUri);
+            }
+            catch (Exception ex)
+            {
+                TraceError("Failed to start UIP host process: " + ex.Message, ex);
+                DisposeServiceInstanceAndCloseServiceHostAfterFailure(new UiEngineException(UiEngineErrorCode.UipHostingError, ex));
+            }
         }
 
         private void StartUipHostProcess(Uri uipServiceContractUri)
@@ -772,8 +780,7 @@ namespace Fdi.Ui.DefaultUipManager
                         }                        
                         break;                    
                     // Teardown is already under way, so the caller only waits for it to finish.
-                    // States before UipOperatinal match no case and the returned result never
-                    // completes.
+                    // States before UipOperatinal fail the returned result at once.
                     case UipState.Doomed:
                     case UipState.HostProcessDisconnectedFromUipService:
                     case UipState.HostProcessDisconnectingFromUipService:
@@ -781,6 +788,9 @@ namespace Fdi.Ui.DefaultUipManager
                         break;
                     case UipState.UipServiceClosed:
                         beginCloseAsyncResult.ReportFailure(new InvalidOperationException("Uip already closed"));
+                        break;
+                    default:
+                        beginCloseAsyncResult.ReportFailure(new InvalidOperationException("Uip not operational"));
                         break;
                 }
             }));
