@@ -59,9 +59,13 @@ namespace Fdi.Ui.DefaultUipManager.UipHost
             {
                 // PostAction queues the update without waiting, so callers are not blocked by the
                 // UI thread.
+                var progressUi = this._progressUi;
                 this._uipHostWindow.Value.PostAction(() =>
                 {
-                    this._progressUi.UpdateProgress(progressInfo);
+                    if (this._progressUi == progressUi)
+                    {
+                        progressUi.UpdateProgress(progressInfo);
+                    }
                 });
             }
         }
@@ -80,6 +84,7 @@ namespace Fdi.Ui.DefaultUipManager.UipHost
                 {
                     this._progressUi.EndProgress(progressInfo);
                     ((IDisposable)this._progressUi).Dispose();
+                    this._progressUi = null;
                 });
             }
 
