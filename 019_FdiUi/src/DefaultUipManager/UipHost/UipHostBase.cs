@@ -527,7 +527,7 @@ public abstract class UipHostBase<TUipService> : IUipHost, IDataChangeCallbackSo
                 asyncOperation.ReportCompletion(false);
             });
 
-        return new ManualAsyncResult<bool>(asyncCallback, asyncState, false);
+        return asyncOperation;
     }
 
     /// <summary>
@@ -571,7 +571,7 @@ public abstract class UipHostBase<TUipService> : IUipHost, IDataChangeCallbackSo
             asyncOperation.ReportCompletion(false);
         });
 
-        return new ManualAsyncResult<bool>(asyncCallback, asyncState, false);
+        return asyncOperation;
     }
 
     /// <summary>
