@@ -758,7 +758,7 @@ namespace Fdi.Ui.DefaultUipManager
             IFileDialog fileDialog = null;
             try
             {
-                fileDialog = _deviceWindowFactory.EndCreateImportFileDialog(asyncResult);
+                fileDialog = _deviceWindowFactory.EndCreateExportFileDialog(asyncResult);
                 bool? result = fileDialog.ShowDialog();
                 if (IsUipClosed())
                 {
