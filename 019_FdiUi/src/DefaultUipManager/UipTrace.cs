@@ -36,9 +36,9 @@ namespace Fdi.Ui.DefaultUipManager
             string[] dataString = null;
             if (data != null)
             {
-                // Data items are turned into strings before the call goes to the service, so each
-                // element must be non-null; a null element throws here.
-                dataString = data.Select(d => d.ToString()).ToArray();
+                // Data items are turned into strings before the call goes to the service; a null
+                // element is forwarded as a null string.
+                dataString = data.Select(d => d != null ? d.ToString() : null).ToArray();
             }
 
             _uipServiceProxy.TraceData(eventType, classification, message, dataString);
