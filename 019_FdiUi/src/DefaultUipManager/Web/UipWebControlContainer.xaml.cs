@@ -71,11 +71,19 @@ namespace Fdi.Ui.DefaultUipManager.Web
             // The standard items are fetched before the specific ones, and both before the trace
             // level and label are sent. Each step starts only after the previous remote call has
             // finished.
-            await UpdateStandardUIActionItemSet();
-            await UpdateApplicationSpecificItemSet();
+            try
+            {
+                await UpdateStandardUIActionItemSet();
+                await UpdateApplicationSpecificItemSet();
 
-            await _jsonRpcService.NotifyRemoteAsync("SetTraceLevel", new object[] { traceEventTypes });
-            await _jsonRpcService.NotifyRemoteAsync("SetSystemLabel", new object[] { systemLabel });
+                await _jsonRpcService.NotifyRemoteAsync("SetTraceLevel", new object[] { traceEventTypes });
+                await _jsonRpcService.NotifyRemoteAsync("SetSystemLabel", new object[] { systemLabel });
+            }
+            catch (Exception)
+            {
+                // Initialization failures leave the current item sets in place. Later change
+                // callbacks from the backend can still refresh them.
+            }
         }
 
         #endregion
