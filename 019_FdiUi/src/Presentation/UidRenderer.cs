@@ -76,10 +76,10 @@ namespace Fdi.Ui.Presentation
 
         private void OnDeviceContextCreated(DeviceContext deviceContext, Exception ex)
         {
-            // Reached when the context reports an error after the UI has already closed. The
-            // context is still not kept, so this only pairs one AddReference with one
-            // ReleaseReference and does nothing else with it.
-            if (_uiClosed && ex != null)
+            // Reached when the context is created, with or without an error, after the UI has
+            // already closed. The context is still not kept, so this only pairs one AddReference
+            // with one ReleaseReference and does nothing else with it.
+            if (_uiClosed)
             {
                 // deviceContext will not be used, it means we need to explicitly call
                 // AddReference/ReleaseReference to guarantee that it will be disposed.
