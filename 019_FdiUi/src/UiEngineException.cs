@@ -12,8 +12,7 @@ namespace Fdi.Ui
 	public class UiEngineException : Exception
 	{
 		/// <summary>
-		/// Deserialized instances keep the default code value, because the serialization
-		/// constructor does not restore it.
+		/// Deserialized instances get the code back from the serialization constructor.
 		/// </summary>
 		private readonly UiEngineErrorCode _errorCode;
 
@@ -52,6 +51,19 @@ namespace Fdi.Ui
 		protected UiEngineException(SerializationInfo info, StreamingContext context)
 			: base(info, context)
 		{
+			_errorCode = new UiEngineErrorCode(info.GetInt32("ErrorCode"));
+		}
+
+		/// <summary>
+		/// Stores the error code along with the base exception data.
+		/// </summary>
+		/// <param name="info"></param>
+		/// <param name="context"></param>
+		[SecurityPermission(SecurityAction.Demand, SerializationFormatter = true)]
+		public override void GetObjectData(SerializationInfo info, StreamingContext context)
+		{
+			base.GetObjectData(info, context);
+			info.AddValue("ErrorCode", _errorCode.GetHashCode());
 		}
 
 		/// <summary>
