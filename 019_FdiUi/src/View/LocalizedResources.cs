@@ -30,7 +30,7 @@ namespace Fdi.Ui.View
             _synchrozationContext = synchrozationContext;
             // When the constructor runs on a thread other than the context's, Send runs
             // synchronously on the context to capture its thread as the owner.
-            if (System.Windows.Threading.Dispatcher.CurrentDispatcher.Thread == Thread.CurrentThread)
+            if (SynchronizationContext.Current == synchrozationContext)
                 _ownerThread = Thread.CurrentThread;
             else
             {
