@@ -77,7 +77,8 @@ namespace Fdi.Ui.View
                     WeakReference wr = _dictionary[key];
                     // A collected entry is refilled in place under the same key, so the factory's
                     // Disposed handler is not attached twice.
-                    if (wr.IsAlive == false)
+                    LocalizedResources existing = (LocalizedResources)wr.Target;
+                    if (existing == null)
                     {
                         LocalizedResources locale = CreateAndInitializatLocalizedResources(viewFactory, cultureInfo, currentContext);
                         wr.Target = locale;
@@ -85,7 +86,7 @@ namespace Fdi.Ui.View
                     }
 
                     else
-                        return (LocalizedResources)wr.Target;
+                        return existing;
                 }
 
                 // Need not return any existing localization object, we dont know what all objects are used by the viewsFactory.
