@@ -539,7 +539,7 @@ namespace Fdi.Ui.ViewModel.Chart
             uint numberOfPoints = 0;
             if (string.IsNullOrEmpty(ytWaveform.NumberOfPoints))
             {
-                numberOfPoints = (uint)ytWaveform.Yvalues.WaveformVectorElementList.Count();
+                numberOfPoints = (uint)(ytWaveform.Yvalues.WaveformVectorElementList?.Count() ?? 0);
             }
             else
             {
@@ -1007,11 +1007,11 @@ namespace Fdi.Ui.ViewModel.Chart
 
                     ValuesIndex currentValueIndex = (ValuesIndex)i;
                     var waveformDataBuffer = this._waveformDataBuffer[i];
-                    //If the values update are for keypoints update the same and return.
+                    //If the values update are for keypoints update the same and continue.
                     if ((currentValueIndex == ValuesIndex.KeypointX) || (currentValueIndex == ValuesIndex.KeypointY))
                     {
                         this.UpdateKeyPointsData(waveformDataBuffer.DataPoints, currentValueIndex, false);
-                        return;
+                        continue;
                     }
 
                     switch (this._waveformType)
@@ -1763,7 +1763,7 @@ namespace Fdi.Ui.ViewModel.Chart
         /// </summary>
         private IEnumerable<double> PrepareWaveformDataToTransfer(List<double> modifiedData, ValuesIndex valuesIndex)
         {
-            var waveformDataToSave = this._waveformDataBuffer[(int)valuesIndex].DataPoints;
+            var waveformDataToSave = this._waveformDataBuffer[(int)valuesIndex]?.DataPoints;
             // If the edit already has as many points as the device array, or more, it is sent
             // unchanged.
             if (waveformDataToSave == null || waveformDataToSave.Count < modifiedData.Count)
