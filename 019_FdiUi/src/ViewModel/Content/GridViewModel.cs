@@ -23,7 +23,7 @@ namespace Fdi.Ui.ViewModel.Content
         private bool _isVisible;
         private OrientationT _orientation;
         private HandlingT _handling;
-        private List<IVectorViewModel> _vectors;
+        private List<IVectorViewModel> _vectors = new List<IVectorViewModel>();
         #endregion Fields
 
         #region Constructor
@@ -73,7 +73,7 @@ namespace Fdi.Ui.ViewModel.Content
             _handling = grid.Handling;
 
             // An empty or missing vector list keeps the previous vectors. Before the first
-            // non-empty list, the list stays null and Vectors would throw.
+            // non-empty list, the list stays empty.
             if (grid.VectorList == null || grid.VectorList.Vector == null || !grid.VectorList.Vector.Any())
             {
                 return;
