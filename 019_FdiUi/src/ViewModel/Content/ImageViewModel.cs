@@ -922,9 +922,8 @@ namespace Fdi.Ui.ViewModel.Content
                         menuReference.Style == MenuStyleT.EditDisplay ||
                         menuReference.Style == MenuStyleT.NOT_SPECIFIED)
                     return ImageLinkType.Dialog;
-                // _layoutContext must not be null here, although it is documented as possibly
-                // null.
-                if (!_layoutContext.IsModal)
+                // _layoutContext may be null; a missing context is treated as not modal.
+                if (_layoutContext == null || !_layoutContext.IsModal)
                     return ImageLinkType.Window;
                 return ImageLinkType.Dialog;
             }
