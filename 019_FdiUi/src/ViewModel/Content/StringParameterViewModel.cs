@@ -63,11 +63,11 @@ namespace Fdi.Ui.ViewModel.Content
 
         private void Update(ParameterT parameter)
         {
-            var stringTemplate = parameter.UITemplate.Item as StringTemplateT;
+            var stringTemplate = parameter.UITemplate?.Item as StringTemplateT;
 
             // Mismatched data type leaves options, display value and status untouched, so the view
             // keeps showing the last accepted layout.
-            if (_stringInfo != stringTemplate.DataType)
+            if (stringTemplate is not null && _stringInfo != stringTemplate.DataType)
             {
                 Trace(TraceEventTypes.Warning,
                     "Invalid String type <{0}> is received for parameter. Expected <{1}>. Nodepath: {2} ",
@@ -78,7 +78,7 @@ namespace Fdi.Ui.ViewModel.Content
 
             // Options without a label are dropped so label lookups never match a null label; a
             // missing option list leaves _options null, which every lookup tolerates.
-            _options = stringTemplate.Options?.Option?.Where(item => item.Label is not null).ToArray();
+            _options = stringTemplate?.Options?.Option?.Where(item => item.Label is not null).ToArray();
 
             // The flag brackets the refresh so the options and display change caused by this
             // update are treated as coming from the server, not from the user.
