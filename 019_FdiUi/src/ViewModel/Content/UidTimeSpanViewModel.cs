@@ -446,8 +446,9 @@ namespace Fdi.Ui.ViewModel.Content
             var minutes = (_timeSpanParts & TimeSpanPart.Minutes) == TimeSpanPart.Minutes ? modifiedTimeSpan.Value.Minutes : serverTimeSpan.Value.Minutes;
             var seconds = (_timeSpanParts & TimeSpanPart.Seconds) == TimeSpanPart.Seconds ? modifiedTimeSpan.Value.Seconds : serverTimeSpan.Value.Seconds;
             var milliseconds = (_timeSpanParts & TimeSpanPart.Milliseconds) == TimeSpanPart.Milliseconds ? modifiedTimeSpan.Value.Milliseconds : serverTimeSpan.Value.Milliseconds;
+            var subMillisecondTicks = ((_timeSpanParts & TimeSpanPart.Milliseconds) == TimeSpanPart.Milliseconds ? modifiedTimeSpan.Value : serverTimeSpan.Value).Ticks % TimeSpan.TicksPerMillisecond;
 
-            return new TimeSpan(days, hours, minutes, seconds, milliseconds);
+            return new TimeSpan(new TimeSpan(days, hours, minutes, seconds, milliseconds).Ticks + subMillisecondTicks);
         }
 
         // basic check for dayltime is parsed in this method. rest of the checks (invalid dayligh transition , invalid scale values) are with caller.
