@@ -223,6 +223,7 @@ namespace Fdi.Ui.ViewModel.Layout
 				if (_childMenuViewModels == null)
 				{
 					_childMenuViewModels = new ObservableCollection<IMenuItemViewModel>();
+					Children = new ReadOnlyObservableCollection<IMenuItemViewModel>(_childMenuViewModels);
 				}
 
 				_childMenuViewModels.Add(viewModel);
