@@ -285,12 +285,14 @@ namespace Fdi.Ui.ViewModel.Layout
             // Pre-condition: requests are waiting in _requestWaitingForUninitialization are no longer waiting for 
             // initialization: they have successfully uninitialized the menu, _usageCount == 0, and are
             // now waiting for a usage or the disposal of the menu display.
-            _state = State.Uninitialized;
+            var restartPending = _requestsWaitingForInitialization != null && _requestsWaitingForInitialization.Count != 0;
+            _state = !restartPending ? State.Uninitialized
+                     : (_parent != null ? State.InitializingParent : State.InvokingInitAction);
             var callback = _requestWaitingForUninitialization;
             _requestWaitingForUninitialization = null;
             // The uninitializing caller is notified before any queued re-initialization starts.
             callback();
-            if (_requestsWaitingForInitialization != null && _requestsWaitingForInitialization.Count != 0)
+            if (restartPending)
             {
                 if (_parent != null)
                     _rendererState.Dispatcher.BeginInvoke(
