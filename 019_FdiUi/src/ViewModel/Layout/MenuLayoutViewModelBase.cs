@@ -246,7 +246,7 @@ namespace Fdi.Ui.ViewModel.Layout
 			{
 				// Access resolves in this order: the menu's own value, then the parent's, then
 				// ONLINE unless the context is offline.
-				if (_currentLayout.AccessSpecified)
+				if (_currentLayout != null && _currentLayout.AccessSpecified)
 				{
 					return _currentLayout.Access;
 				}
