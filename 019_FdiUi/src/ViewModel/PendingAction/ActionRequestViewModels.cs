@@ -241,6 +241,11 @@ namespace Fdi.Ui.ViewModel.PendingAction
 			// dispatcher.
 			_pendingActionViewModel.RendererState.Dispatcher.BeginInvoke(new Action(() =>
 			{
+				if (_isDisposed)
+				{
+					return;
+				}
+
 				if (!succeeded)
 				{
 					continuation(new UiEngineException(UiEngineErrorCode.InvalidActionResponse));
