@@ -130,9 +130,10 @@ namespace Fdi.Ui.ViewModel.PendingAction
         {
             // This runs later on the dispatcher, so by then the request may already be finished or
             // replaced; the IsCompleted check keeps a result from being reported twice.
+            var targetAsyncResult = _currentAsyncResult;
             void processException()
             {
-                if (_currentAsyncResult != null && !_currentAsyncResult.IsCompleted)
+                if (_currentAsyncResult != null && ReferenceEquals(_currentAsyncResult, targetAsyncResult) && !_currentAsyncResult.IsCompleted)
                 {
                     var asyncResult = _currentAsyncResult;
                     _currentAsyncResult = null;
