@@ -25,12 +25,11 @@ namespace Fdi
                 var value = property.GetValue(this, null);
 
                 object[] attributes = property.GetCustomAttributes(false);
-                // Only the first attribute is inspected and it is assumed to be a
-                // DataMemberAttribute; a property whose first attribute is another kind leaves
-                // member null.
+                // The DataMemberAttribute is looked up among all attributes; a property without
+                // one leaves member null and is not required.
                 if (attributes.Length > 0)   // if any attributes exist for this property..
                 {
-                    var member = attributes[0] as DataMemberAttribute;
+                    var member = (DataMemberAttribute)System.Attribute.GetCustomAttribute(property, typeof(DataMemberAttribute), false);
                     // A non-null verifiable value is checked deeply, so one missing required
                     // member anywhere in the graph fails the whole object.
                     var verifiable = value as IVerifiable;
@@ -38,7 +37,7 @@ namespace Fdi
                     {
                         verifiable.Verify();
                     }
-                    else if(value == null && member.IsRequired)  // if property is null but IsRequired is true..
+                    else if(value == null && member != null && member.IsRequired)  // if property is null but IsRequired is true..
                     {
                         throw new VerifyException(property.Name + " property is required, but null!");
                     }
