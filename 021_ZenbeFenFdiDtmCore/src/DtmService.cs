@@ -118,7 +118,7 @@ namespace ZenbeFen.FdiDtm.Core
             // Id is 0 when there is no environment, so names created without one are not unique.
             var dtmOperationId = _Env?.NewAsyncOperationId() ?? 0;
             // Default format, used after Release, gives for example "Read-0-[UnknownGroup]".
-            var format = _AsyncOperationNameFormat?.Value ?? "{0}-{1}-{2}";
+            var format = (_Env != null ? _AsyncOperationNameFormat?.Value : null) ?? "{0}-{1}-{2}";
             // With the derived format, name "Read", id 7 and group "Comm" on a service named
             // MyService give "Read-7-MyService-Comm-DTM[<instance id>]-SysTag[<guid>]".
             return string.Format(format, name, dtmOperationId, groupLabel);
