@@ -120,8 +120,8 @@ namespace ZenbeFen.FdiDtm.Core
             {
                 _DtmLanguage = value;
                 // The value is stored before the localizer is updated; when the localizer is null
-                // the value is kept but the call throws.
-                Localizer.SetLanguage(value);
+                // the value is kept and the localizer update is skipped.
+                Localizer?.SetLanguage(value);
             }
         }
 
