@@ -375,7 +375,9 @@ namespace ZenbeFen.DtmAdapter.ProtocolProfibus
             activeProtocolId = this.DefaultProtocolId;
             // Returns an empty string when the node or attribute is missing, and that empty string
             // is still handed to FromBusMasterConfigurationPart.
-            var busMasterConfigurationPart = this.FindBusMasterConfigurationPart(xmlDocument, namespaceManager, out parsingErrors);
+            string configurationErrors;
+            var busMasterConfigurationPart = this.FindBusMasterConfigurationPart(xmlDocument, namespaceManager, out configurationErrors);
+            parsingErrors = parsingErrors ?? configurationErrors;
             var profibusNetworkData = busMasterConfigurationPart.FromBusMasterConfigurationPart();
             // Only the default DP-V1 protocol gets an entry, with a single device address whose id
             // is 1.
