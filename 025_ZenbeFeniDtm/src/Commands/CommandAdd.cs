@@ -396,11 +396,10 @@ namespace ZenbeFen.iDtm.Commands
                             if (!success)
                             {
                                 transaction.Rollback();
-                                // Breaks out of the whole package loop rather than continuing, so
-                                // later packages are never processed once copying to UserPackages
-                                // fails. The finally block still disposes the connection, but the
+                                // Only this package is rolled back; the loop goes on with the next
+                                // package. The finally block still disposes the connection, but the
                                 // logger messages gathered for this package are not appended.
-                                break;
+                                continue;
                             }
                         }
 
@@ -691,10 +690,12 @@ namespace ZenbeFen.iDtm.Commands
                     };
                     interfaces.Add(@interface);
                 }
-                // The result of AddDeviceType is overwritten by the document loop whenever the
-                // package lists documents. A failed insert is therefore only reported when there
-                // are no documents, or when a document insert also fails.
+                // A failed AddDeviceType returns at once, before any document is added.
                 success = _DbEngine.AddDeviceType(connection, dbPackage, dbDeviceType, (int)communicationProtocol, interfaces, out idPackage, out idDeviceType, out error);
+                if (!success)
+                {
+                    goto end;
+                }
 
                 for (int i = 0; i < device.Documents.Count; i++)
                 {
@@ -999,6 +1000,7 @@ namespace ZenbeFen.iDtm.Commands
                 if (exists)
                 {
                     mainFileAbsolutePath = moreNested;
+                    mainFileRelativePath = Path.Combine(Path.GetFileNameWithoutExtension(mainFileRelativePath), mainFileRelativePath);
                 }
                 else
                 {
