@@ -99,11 +99,15 @@ namespace ZenbeFen.iDtm.Commands
                     // breaks the loop, this entry is output without them.
                     result.packages.Add(ret);
 
-                    // A document lookup failure stops the whole listing but adds no message and
-                    // keeps the Success exit code.
+                    // A document lookup failure stops the whole listing, logs the error and sets
+                    // the Failure exit code.
                     bOk = dbe.GetDocuments(sqlconn, dt.idPackage, out List<DbDocument> docList, out errorMessage);
                     if (!bOk)
                     {
+                        errorMessage = "Error getting documents for DeviceTypeGuid='" + dt.DeviceTypeGuid + "': " + errorMessage;
+                        var errMsg = new LogMessage(LogLevel.Error, IDtmError.DatabaseErrorWithDetails, errorMessage);
+                        result.messages.Add(errMsg);
+                        exitCode = ExitCode.Failure;
                         break;
                     }
 
