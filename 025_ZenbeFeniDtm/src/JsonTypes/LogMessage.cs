@@ -19,7 +19,7 @@ namespace ZenbeFen.iDtm.JsonTypes
             // Info has a null description, so the first extra argument becomes the text; otherwise
             // extra arguments fill the description's placeholders.
             if (iDtmAppError == null || iDtmAppError.description == null)
-                text = additionalTextArgs != null ? additionalTextArgs[0].ToString() : null;
+                text = additionalTextArgs != null && additionalTextArgs.Length > 0 ? additionalTextArgs[0].ToString() : null;
             else
                 text = additionalTextArgs == null || additionalTextArgs.Length == 0 ? iDtmAppError.description :
                     string.Format(iDtmAppError.description, additionalTextArgs);
