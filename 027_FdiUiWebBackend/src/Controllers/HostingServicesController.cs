@@ -158,9 +158,9 @@ namespace Fdi.Ui.Web.Backend.Controllers
             {
                 var result = await _coreServices.LoadUserSettingsAsync();
                 // Settings are ordered by name and only their values are sent, so each array
-                // position matches the index name SaveUserSettings gave it; names compare as
-                // strings, so "10" sorts before "2".
-                return Ok(new { items = result.OrderBy(setting => setting.Name)?.Select(setting => setting.Value)?.ToArray(), state = DeviceAccess.StatusCode.Good });
+                // position matches the index name SaveUserSettings gave it; shorter names come
+                // first, so "2" sorts before "10".
+                return Ok(new { items = result.OrderBy(setting => setting.Name?.Length ?? 0).ThenBy(setting => setting.Name)?.Select(setting => setting.Value)?.ToArray(), state = DeviceAccess.StatusCode.Good });
             });
         }
 
