@@ -20,7 +20,7 @@ namespace Fdi.Ui.Web.Backend.Converters
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
-            // Nothing here guards against null. A null result, value, InnerErrorInfo or ErrorText
+            // A null value, InnerErrorInfo or ErrorText is written as null fields. A null result
             // ends in a NullReferenceException.
             var readResult = value as ReadResult;
             var result =
@@ -28,19 +28,19 @@ namespace Fdi.Ui.Web.Backend.Converters
                 {
                     Value = new
                     {
-                        Value = (object)readResult.Value.Value,
-                        DataType = readResult.Value.DataType,
+                        Value = (object)readResult.Value?.Value,
+                        DataType = readResult.Value?.DataType,
                     },
                     StatusCode = readResult.StatusCode,
                     SourceTime = readResult.SourceTimestamp,
                     ServerTime = readResult.ServerTimestamp,
                     InnerErrorInfo = new
                     {
-                        SymbolicId = readResult.InnerErrorInfo.SymbolicId,
+                        SymbolicId = readResult.InnerErrorInfo?.SymbolicId,
                         LocalizedText = new
                         {
-                            Text = readResult.InnerErrorInfo.ErrorText.Text,
-                            Locale = readResult.InnerErrorInfo.ErrorText.Locale,
+                            Text = readResult.InnerErrorInfo?.ErrorText?.Text,
+                            Locale = readResult.InnerErrorInfo?.ErrorText?.Locale,
                         }
                     }
                 };
