@@ -116,6 +116,7 @@ namespace Fdi.Ui.Web.Backend
                 // ".wasm" gets an explicit MIME type, since browsers accept WebAssembly only with
                 // application/wasm.
                 extensions.Mappings[".wasm"] = "application/wasm";
+				staticFileOptions.ContentTypeProvider = extensions;
 				
 				// Static file middleware is tried in order and the first match wins. Outside
 				// Development the embedded front end takes precedence; in Development, files in
