@@ -28,7 +28,7 @@ namespace ZenbeFen.FdiDtm.Data
             {
                 // An exact culture match wins at once, so an en-US row seen earlier never shadows
                 // it.
-                if (Translation.Culture == _Language)
+                if (_Language != null && Translation.Culture == _Language)
                 {
                     return Translation.Text;
                 }
