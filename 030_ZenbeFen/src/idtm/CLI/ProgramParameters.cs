@@ -255,6 +255,11 @@ public static class ProgramParameters
                 throw new InvalidOperationException("Unknown argument: " + arg);
         }
 
+        if (option != null) {
+            // A final option with no value is stored as well.
+            parameter.Options.Add(option);
+        }
+
         // With no command given, help is shown.
         if (parameter == null) {
             Help.IsSet = true;
