@@ -253,13 +253,12 @@ namespace ZenbeFen.idtm.Commands {
             success = AddToUserPackages(packageLocation, idDeviceTypeOut);
             if (!success) {
               transaction.Rollback();
-              // This break leaves the package loop, so later packages are skipped and the parse
-              // log is not appended for this one.
-              break;
+              // Only this package is rolled back; the loop goes on with the next package.
             }
-
-            transaction.Commit();
-            AppendResultAsSucceeded(packageLocation, deviceTypeGuid, communicationProtocol, packageInfo, deploymentLocation);
+            else {
+              transaction.Commit();
+              AppendResultAsSucceeded(packageLocation, deviceTypeGuid, communicationProtocol, packageInfo, deploymentLocation);
+            }
           }
         }
         catch (Exception ee) {
@@ -411,10 +410,10 @@ namespace ZenbeFen.idtm.Commands {
       }
 
 
-      // With no interfaces, success is still true from the earlier checks, so true is returned
-      // with an error text and no idPackage.
+      // With no interfaces, false is returned with an error text and no idPackage.
       if (info.CommunicationInterfaces == null || info.CommunicationInterfaces.Count == 0) {
         error = "Error getting communication interface";
+        success = false;
       }
       else {
         var dbPackage = new Database.DbPackage() {
@@ -616,10 +615,12 @@ namespace ZenbeFen.idtm.Commands {
     /// file; if neither exists both paths are set to null.
     /// </summary>
     private void ApplyDeployment(CatalogManagement.DeviceTypeSet.Uip uip, CatalogManagement.LocationInfo location) {
-      string uipAssemblyLocation = Path.Combine(location.LocationPath, uip.Assembly.RelativePath);
+      string uipAssemblyRelativePath = uip.Assembly.RelativePath;
+      string uipAssemblyLocation = Path.Combine(location.LocationPath, uipAssemblyRelativePath);
 
       if (!File.Exists(uipAssemblyLocation)) {
-        uipAssemblyLocation = Path.Combine(location.LocationPath, Path.GetFileNameWithoutExtension(uip.Assembly.RelativePath), uip.Assembly.RelativePath);
+        uipAssemblyRelativePath = Path.Combine(Path.GetFileNameWithoutExtension(uip.Assembly.RelativePath), uip.Assembly.RelativePath);
+        uipAssemblyLocation = Path.Combine(location.LocationPath, uipAssemblyRelativePath);
         if (!File.Exists(uipAssemblyLocation)) {
           uip.Assembly.RelativePath = null;
           uip.Assembly.AbsolutePath = null;
@@ -629,7 +630,7 @@ namespace ZenbeFen.idtm.Commands {
 
       var info = new CatalogManagement.LocationInfo() {
         LocationPath = uipAssemblyLocation,
-        LocationName = Path.Combine(location.LocationName, uip.Assembly.RelativePath),
+        LocationName = Path.Combine(location.LocationName, uipAssemblyRelativePath),
       };
 
       // Replaces the package-relative path with the path inside the UIP store, for example
