@@ -150,7 +150,8 @@ internal class CommandRemove : Command
 
             // The files are deleted before the database rows. A rollback restores only the rows,
             // so a failed step can leave the files gone while the catalog entry remains.
-            var transaction = connection.BeginTransaction();
+            using var ownedConnection = connection;
+            using var transaction = connection.BeginTransaction();
             idtmAppError appError;
             
             bSucess = this.RemoveFromFileSystem(connection, dbDeviceTypes[eddGuid], out appError, out errorData);
