@@ -790,6 +790,7 @@ namespace ZenbeFen.idtm.Database
                             out error);
                         if (!result || idDeviceClassification == UnknownId)
                         {
+                            result = false;
                             error = "Device classification " + dbDeviceType.DeviceClassificationName
                                 + " not found, +'" + error + "'";
                         }
@@ -812,6 +813,7 @@ namespace ZenbeFen.idtm.Database
                                     out error);
                                 if (!result || idPackage == UnknownId)
                                 {
+                                    result = false;
                                     error = "Package id cannot be found + '" + error + "'";
                                 }
                                 else
