@@ -540,8 +540,8 @@ namespace ZenbeFen.iDtm.PackageManagement
         }
 
         /// <summary>
-        /// Only values starting with lowercase "0x" are read. Later interfaces overwrite earlier
-        /// codes. The loop never returns true, and it returns false early, after logging, on the
+        /// Only values starting with lowercase "0x" are read. The first hex value that parses
+        /// gives true. The method returns false early, after logging, on the
         /// first hex value that cannot be parsed.
         /// </summary>
         private bool TryGetManufacturerCode(DeviceTypes.DeviceType deviceTypeXml, out int manufacturerCode)
@@ -560,7 +560,7 @@ namespace ZenbeFen.iDtm.PackageManagement
                     var success = int.TryParse(manufacturerCodeText.Substring(2), NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out manufacturerCode);
                     if (success)
                     {
-                        continue;
+                        return true;
                     }
 
                     var msg = "Error parsing commInterface.Manufacturer '" + commInterface.Manufacturer + "'";
@@ -592,7 +592,7 @@ namespace ZenbeFen.iDtm.PackageManagement
                     var success = int.TryParse(deviceTypeCodeText.Substring(2), NumberStyles.HexNumber, CultureInfo.InstalledUICulture, out deviceTypeCode);
                     if (success)
                     {
-                        continue;
+                        return true;
                     }
 
                     var msg = "Expected value beginning with '0x' an containing hex value, was '" + deviceTypeCodeText + "'";
