@@ -298,8 +298,11 @@ namespace ZenbeFen.DtmAdapter.ProtocolHart
 			}
 
 			// If the extension was missing or failed, ActiveProtocolId is still Guid.Empty here
-			// and overwrites the default set above.
-			activeProtocolId = extInfo.ActiveProtocolId;
+			// and the default set above is kept.
+			if (extInfo.ActiveProtocolId != Guid.Empty)
+			{
+				activeProtocolId = extInfo.ActiveProtocolId;
+			}
 
 
 			foreach (Guid supportedProtocolId in supportedProtocolIds)
