@@ -77,12 +77,11 @@ namespace ZenbeFen.FdiDtm.ProtocolProfinet
         public IProcessDataManager ProcessDataManager => null; // not implemented
 
         /// <summary>
-        /// The network data is read from the cached field, so the NetworkData getter must have run
-        /// first. Otherwise the field is still null.
+        /// The network data is read through the NetworkData property, which builds it on first use.
         /// </summary>
         public ConnectRequest NewConnectRequest(Guid dtmSystemTag)
         {
-            var deviceAddress = _DtmNetworkDataProfinet.GetAddressInfo(ProfinetInfo.ProtocolId).DeviceAddresses.FirstOrDefault();
+            var deviceAddress = ((DtmNetworkDataProfinet)NetworkData).GetAddressInfo(ProfinetInfo.ProtocolId).DeviceAddresses.FirstOrDefault();
             // The cast gives null when the first address is not a PROFINET address or no address
             // exists. The address read on the next lines then throws.
             var pnDeviceAddress = deviceAddress as DeviceAddress<PnDeviceAddress>;
@@ -119,8 +118,8 @@ namespace ZenbeFen.FdiDtm.ProtocolProfinet
         }
 
         /// <summary>
-        /// Every response in the list is checked on its own. A timeout below the retry limit calls
-        /// onRetry, and anything else calls onFinished.
+        /// The list is checked as a whole. A timeout in any response below the retry limit calls
+        /// onRetry once, and anything else calls onFinished once.
         /// </summary>
         public void RetryRequired(FdtList<TransactionResponse> transactionResponse, int currentRetryIndex, Action onFinished, RetryDelegate onRetry)
         {
@@ -130,18 +129,14 @@ namespace ZenbeFen.FdiDtm.ProtocolProfinet
                 throw new ArgumentException("Expected at least one response", "transactionResponse");
             }
 
-            foreach (var response in transactionResponse)
+            // A null response or null error information counts as not a timeout.
+            if (currentRetryIndex < NumberOfRetries && transactionResponse.Any(response => response?.ErrorInformation?.Error == CommunicationErrors.Timeout))
             {
-                // A null response or null error information counts as not a timeout and ends the
-                // transaction.
-                if (response?.ErrorInformation?.Error == CommunicationErrors.Timeout && currentRetryIndex < NumberOfRetries)
-                {
-                    onRetry.Invoke(null);
-                }
-                else
-                {
-                    onFinished.Invoke();
-                }
+                onRetry.Invoke(null);
+            }
+            else
+            {
+                onFinished.Invoke();
             }
         }
 
