@@ -83,8 +83,8 @@ namespace Fdi.Ui.View.ContentViews.Grid
                                      });
             }
 
-            // Max throws when no vector has Items, which happens if every vector's Items is null.
-            int numberOfRows = _viewModel.Vectors.Where(vectorViewModel=> vectorViewModel?.Items!=null).Select(vectorViewModel => vectorViewModel.Items.Count).Max();
+            // When no vector has Items, which happens if every vector's Items is null, the row count is 0.
+            int numberOfRows = _viewModel.Vectors.Where(vectorViewModel=> vectorViewModel?.Items!=null).Select(vectorViewModel => vectorViewModel.Items.Count).DefaultIfEmpty(0).Max();
 
             List<GridViewRow> items = new List<GridViewRow>(numberOfRows);
             for (int rowIndex = 0; rowIndex < numberOfRows; rowIndex++)
@@ -122,7 +122,7 @@ namespace Fdi.Ui.View.ContentViews.Grid
             dataGrid.HeadersVisibility = DataGridHeadersVisibility.Row;
 
             //max index of items in the items list. This equals the number of columns we need to add to our datagrid.
-            int columnCount = _viewModel.Vectors.Where(vectorViewModel => vectorViewModel?.Items!=null).Select(vectorViewModel => vectorViewModel.Items.Count).Max();
+            int columnCount = _viewModel.Vectors.Where(vectorViewModel => vectorViewModel?.Items!=null).Select(vectorViewModel => vectorViewModel.Items.Count).DefaultIfEmpty(0).Max();
 
             //now lets add our columns to the grid based on the number of vector items.
             for (var columnIndex = 0; columnIndex < columnCount; columnIndex++)
