@@ -313,7 +313,7 @@ namespace Fdi.Ui.View.Controls
                 if (panel.PanelRows.Count > 0)
                 {
                     var dataContext = childView.DataContext as IMenuLayoutViewModel;
-                    var widthOfTitle = MeasureString(dataContext.Label).Width + 5;
+                    var widthOfTitle = MeasureString(dataContext?.Label).Width + 5;
                     measuredWidth = panel.PanelRows.Max(r => r.Width);
                     // The group becomes as wide as the largest of its title, its widest row and
                     // its current field width, so it never shrinks here.
