@@ -98,14 +98,14 @@ namespace Fdi.Ui.View.SyncFusion.Chart
 				_autoYAxis.ReferenceCount--;
 				if (_autoYAxis.ReferenceCount == 0)
 				{
+					_autoYAxis = null;
 					// While disposing, no replacement secondary axis is picked, since every axis
 					// is being torn down.
 					if (!this.IsDisposing)
 					{
 						AdjustSecondaryAxisIfNecessary(autoAxisView);
 					}
-					_autoYAxis.Dispose();
-					_autoYAxis = null;
+					autoAxisView.Dispose();
 				}
 				return;
 			}
@@ -134,7 +134,7 @@ namespace Fdi.Ui.View.SyncFusion.Chart
 				axisView.RangeChanged -= OnRangeChanged;
 				axisView.Dispose();
 			}
-			_sfChart.Visibility = _axisViews.Count == 0 ? System.Windows.Visibility.Hidden : System.Windows.Visibility.Visible;
+			_sfChart.Visibility = _axisViews.Count == 0 && _autoYAxis == null ? System.Windows.Visibility.Hidden : System.Windows.Visibility.Visible;
 		}
 
 		/// <summary>
