@@ -555,6 +555,9 @@ namespace Fdi.Ui.View.SyncFusion.Chart
                     newSeries.XBindingPath = "X";
                     newSeries.YBindingPath = "Y";
 
+                    newSeries.Tag = parameter;
+                    newSeries.YAxis = chartSeries.YAxis;
+
                     // Tag must point to the new series before the styling calls below, because
                     // they find the series through parameter.Tag.
                     parameter.Tag = newSeries;
@@ -585,6 +588,8 @@ namespace Fdi.Ui.View.SyncFusion.Chart
                 newSeries.ShowTooltip = true;
                 newSeries.ShowEmptyPoints = true;
                 newSeries.ItemsSource = chartScatterSeries.ItemsSource;
+                newSeries.Tag = parameter;
+                newSeries.YAxis = chartScatterSeries.YAxis;
                 newSeries.XBindingPath = "X";
                 newSeries.YBindingPath = "Y";
 
@@ -805,6 +810,7 @@ namespace Fdi.Ui.View.SyncFusion.Chart
                         if (chartSeries != null)
                         {
                             this.TryRemoveSeries(chartSeries);
+                            parameter.Tag = null;
                         }
                     }
                 }
