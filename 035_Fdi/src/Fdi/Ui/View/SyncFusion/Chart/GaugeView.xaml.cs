@@ -310,8 +310,8 @@ namespace Fdi.Ui.View.SyncFusion.Chart
         private static readonly double Epsilon = Math.Pow(10, -14);
         /// <summary>
         /// These are static and shared by every GaugeView. InitializeChart replaces them for each
-        /// gauge before its limit lines are added. The color-band code reads them later, so it sees
-        /// whichever gauge was built last.
+        /// gauge before its limit lines are added. The color-band code rebuilds the source list on
+        /// each call and takes each band's line type from its own range.
         /// </summary>
         private static List<KeyValuePair<double, LineTypeT>> _lineTypeSourceCollection;
         private static List<LineTypeT> _lineTypeCollection;
@@ -400,6 +400,9 @@ namespace Fdi.Ui.View.SyncFusion.Chart
 		/// </summary>
 		public static readonly DependencyProperty RangeValueProperty = 
 			DependencyProperty.RegisterAttached("RangeValue", typeof(double), typeof(CircularRange), new UIPropertyMetadata(double.NaN, RangeValueChanged));
+
+		private static readonly DependencyProperty LimitLineTypeProperty =
+			DependencyProperty.RegisterAttached("LimitLineType", typeof(LineTypeT), typeof(GaugeView));
 
 		private static void RangeValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
@@ -645,15 +648,13 @@ namespace Fdi.Ui.View.SyncFusion.Chart
             int i = 0;
             for (int p = 0; p < gaugeRangeSequenceList.Count; p++)
             {
-                // _lineTypeCollection is indexed by position in the sorted list, so it is assumed
-                // to have at least as many entries as there are ranges. That pairing holds only if
-                // limits were added in ascending value order. Infinite values are skipped, but i
-                // still advances past them.
+                // Each range carries its own line type, so limits may be added in any order.
+                // Infinite values are skipped, but i still advances past them.
                 if (gaugeRangeSequenceList.ElementAt(p).Item2 != double.PositiveInfinity)
                     _lineTypeSourceCollection.Add(
                                 new KeyValuePair<double, LineTypeT>(
                                                 gaugeRangeSequenceList.ElementAt(p).Item2,
-                                                _lineTypeCollection.ElementAt(i)));
+                                                (LineTypeT)gaugeRangeSequenceList.ElementAt(p).Item1.GetValue(LimitLineTypeProperty)));
                 i++;
             }
 
@@ -919,6 +920,7 @@ namespace Fdi.Ui.View.SyncFusion.Chart
             // The Tag must be set before the RangeValue binding. RangeValueChanged needs the scale
             // to lay out bands.
             range.Tag = gauge.Scales[0];
+            range.SetValue(LimitLineTypeProperty, gaugeSource.LineType.Value);
 
             if (legend.Value != double.NaN)
             {
