@@ -22,6 +22,7 @@ namespace Fdi.Ui.View.SyncFusion.Graph
 
         protected override void OnTextChanged(TextChangedEventArgs e)
         {
+            base.OnTextChanged(e);
             // Starts an edit only after a user change: text set during loading or while the server
             // value is being written back is ignored, as is a change while an edit is already in
             // progress.
