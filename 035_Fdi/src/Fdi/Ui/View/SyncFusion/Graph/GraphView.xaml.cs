@@ -6,6 +6,7 @@ using System.Windows.Data;
 using System.Windows.Markup;
 using System.ComponentModel;
 
+using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 
@@ -119,16 +120,18 @@ namespace Fdi.Ui.View.SyncFusion.Graph
             });
             // Only the first GraphUpdated builds the axes and series. Later updates arrive through
             // property and collection change events.
-            viewModel.GraphUpdated += delegate (object s, EventArgs e)
-            {
-                if (!this._graphInitialized)
-                {
-                    this.ProcessInitialGraphLayoutUpdate();
-                    this._graphInitialized = true;
-                }
-            };
+            viewModel.GraphUpdated += this.OnGraphUpdated;
             // Subscribed after the view model is stored, because the handler reads _viewModel.
             this._viewModel.PropertyChanged += this.OnGraphPropertyChanged;
+        }
+
+        private void OnGraphUpdated(object s, EventArgs e)
+        {
+            if (!this._graphInitialized)
+            {
+                this.ProcessInitialGraphLayoutUpdate();
+                this._graphInitialized = true;
+            }
         }
 
         private void InitializeLocalizedText(IGraphViewModel viewModel)
@@ -182,6 +185,7 @@ namespace Fdi.Ui.View.SyncFusion.Graph
                 this.UpdateWaveformKeyPointsPlot(waveform, waveformUiInfo);
                 this.UpdateWaveformDataPlot(waveform, waveformUiInfo);
                 waveform.PropertyChanged += this.OnWaveformPropertyChanged;
+                this._renderedWaveforms.Add(waveform);
             }
             bool isNotNull = this._viewModel.VisibleWaveforms != null;
             if (isNotNull)
@@ -196,6 +200,8 @@ namespace Fdi.Ui.View.SyncFusion.Graph
         /// </summary>
         public void Dispose()
         {
+            this._viewModel.GraphUpdated -= this.OnGraphUpdated;
+            this._viewModel.PropertyChanged -= this.OnGraphPropertyChanged;
             this.UninitializeGraph();
         }
 
@@ -567,14 +573,14 @@ namespace Fdi.Ui.View.SyncFusion.Graph
 
         /// <summary>
         /// A Replace is handled as a removal of the old items followed by an addition of the new
-        /// ones. Reset is not handled, so a cleared collection leaves its plots and subscriptions
-        /// in place.
+        /// ones. A Reset removes every waveform plotted so far and adds those the collection now
+        /// holds.
         /// </summary>
         private void OnWaveformsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            if (e.Action == NotifyCollectionChangedAction.Remove || e.Action == NotifyCollectionChangedAction.Replace)
+            if (e.Action == NotifyCollectionChangedAction.Remove || e.Action == NotifyCollectionChangedAction.Replace || e.Action == NotifyCollectionChangedAction.Reset)
             {
-                foreach (object oldItem in e.OldItems)
+                foreach (object oldItem in e.Action == NotifyCollectionChangedAction.Reset ? (IEnumerable)this._renderedWaveforms.ToArray() : e.OldItems)
                 {
                     if (oldItem is IWaveformViewModel waveformViewModelToRemove)
                     {
@@ -592,13 +598,14 @@ namespace Fdi.Ui.View.SyncFusion.Graph
                             waveformUiInfo.DataSeries = null;
                             waveformViewModelToRemove.Tag = null;
                             waveformViewModelToRemove.PropertyChanged -= this.OnWaveformPropertyChanged;
+                            this._renderedWaveforms.Remove(waveformViewModelToRemove);
                         }
                     }
                 }
             }
-            if (e.Action == NotifyCollectionChangedAction.Add || e.Action == NotifyCollectionChangedAction.Replace)
+            if (e.Action == NotifyCollectionChangedAction.Add || e.Action == NotifyCollectionChangedAction.Replace || e.Action == NotifyCollectionChangedAction.Reset)
             {
-                foreach (object newItem in e.NewItems)
+                foreach (object newItem in e.Action == NotifyCollectionChangedAction.Reset ? (IEnumerable)this._viewModel.VisibleWaveforms : e.NewItems)
                 {
                     if (newItem is IWaveformViewModel waveformViewModelToAdd)
                     {
@@ -615,6 +622,7 @@ namespace Fdi.Ui.View.SyncFusion.Graph
                         this.UpdateWaveformKeyPointsPlot(waveformViewModelToAdd, addedWaveformUiInfo);
                         this.UpdateWaveformDataPlot(waveformViewModelToAdd, addedWaveformUiInfo);
                         waveformViewModelToAdd.PropertyChanged += this.OnWaveformPropertyChanged;
+                        this._renderedWaveforms.Add(waveformViewModelToAdd);
                     }
                 }
             }
@@ -689,7 +697,7 @@ namespace Fdi.Ui.View.SyncFusion.Graph
 
         /// <summary>
         /// Takes the current plot off the chart but leaves DataSeries set. Callers clear it
-        /// themselves. Annotation lists are found through the waveform's current type.
+        /// themselves. Annotation lists are found through the type DataSeries holds.
         /// </summary>
         private void RemoveRenderedWaveformDataPlot(IWaveformViewModel waveform, WaveformUiInfo waveformUiInfo)
         {
@@ -699,7 +707,7 @@ namespace Fdi.Ui.View.SyncFusion.Graph
             }
             else
             {
-                if (waveform.WaveformType == WaveformType.HORIZONTAL)
+                if (waveformUiInfo.DataSeries is List<HorizontalLineAnnotation>)
                 {
                     List<HorizontalLineAnnotation> list = waveformUiInfo.DataSeries as List<HorizontalLineAnnotation>;
                     if (list != null)
@@ -711,7 +719,7 @@ namespace Fdi.Ui.View.SyncFusion.Graph
                         list.Clear();
                     }
                 }
-                if (waveform.WaveformType == WaveformType.VERTICAL)
+                if (waveformUiInfo.DataSeries is List<VerticalLineAnnotation>)
                 {
                     List<VerticalLineAnnotation> verticalList = waveformUiInfo.DataSeries as List<VerticalLineAnnotation>;
                     if (verticalList != null)
@@ -1018,6 +1026,8 @@ namespace Fdi.Ui.View.SyncFusion.Graph
         private readonly IGraphViewModel _viewModel;
 
         private readonly AxesManager _axesManager;
+
+        private readonly List<IWaveformViewModel> _renderedWaveforms = new List<IWaveformViewModel>();
 
         private IAxisViewBase _primaryAxisView;
 
