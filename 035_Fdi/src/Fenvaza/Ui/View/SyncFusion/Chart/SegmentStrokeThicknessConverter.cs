@@ -23,12 +23,12 @@ namespace Fdi.Ui.View.SyncFusion.Chart
             // A missing segment or one with no points falls back to the normal thickness 1.
             if (segment == null || segment.CorrespondingPoints == null || segment.CorrespondingPoints.Count() <= 0)
             {
-                return 1;
+                return 1.0;
             }
             // Only the first point decides emphasis; the index must address the series' data
             // source.
             var index = segment.CorrespondingPoints[0].Index;
-            return (segment.Series.DataSource as ObservableCollection<ChartSeriesDataItem>)[index].Emphasis ? 4 : 1;
+            return (segment.Series.DataSource as ObservableCollection<ChartSeriesDataItem>)[index].Emphasis ? 4.0 : 1.0;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
