@@ -87,6 +87,19 @@ public class HartProtocolProviderTests
         Assert.Equal(HartBasicInfo.ProtocolId, activeProtocol);
     }
 
+    [Fact]
+    public void ParameterDocumentWithoutHartExtensionKeepsTheDefaultActiveProtocol()
+    {
+        var document = new XmlDocument();
+        document.LoadXml("<FDT><DtmDevice><BusInformation><SlaveAddress slaveAddress=\"3\"/></BusInformation></DtmDevice></FDT>");
+        var namespaces = new XmlNamespaceManager(document.NameTable);
+        namespaces.AddNamespace("fdt", "x-schema:FDTDataTypesSchema.xml");
+        Provider().ParseParameterXml(document, namespaces, out var activeProtocol, out _, out var errors);
+
+        Assert.Null(errors);
+        Assert.Equal(HartBasicInfo.ProtocolId, activeProtocol);
+    }
+
     private static string Frame(string body) =>
         "<?xml version=\"1.0\"?><FDT xmlns=\"x-schema:FDTHARTCommunicationSchema.xml\" xmlns:fdt=\"x-schema:FDTDataTypesSchema.xml\">" + body + "</FDT>";
 
