@@ -1,6 +1,8 @@
 using System;
+using System.Xml;
 using Fdt;
 using Fdt.Communication.Profibus;
+using Fdt.Dtm.Network.Profibus;
 using Fdt.Profibus;
 using Xunit;
 using ZenbeFen.DtmAdapter.ProtocolProfibus;
@@ -29,5 +31,18 @@ public class ProfibusProtocolProviderTests
         Assert.Contains("api=\"2\"", disconnect);
         Assert.Contains(reference.ToString(), disconnect);
         Assert.Contains("busAddress=\"0\"", unknown);
+    }
+
+    [Fact]
+    public void ParameterDocumentWithBusAddressOutOfRangeReportsTheError()
+    {
+        var provider = new ProtocolProviderProfibus(new[] { new BusCategory(ProfibusDpv1Info.ProtocolId, "PROFIBUS DP/V1") }, new NullLogger());
+        var document = new XmlDocument();
+        document.LoadXml("<FDT><DtmDevice><BusInformation><MasterSlaveBus busAddress=\"300\" busMasterConfigurationPart=\"" +
+            new ProfibusNetworkData().ToBusMasterConfigurationPart() + "\"/></BusInformation></DtmDevice></FDT>");
+
+        provider.ParseParameterXml(document, new XmlNamespaceManager(document.NameTable), out _, out _, out var errors);
+
+        Assert.Contains("busAddress", errors);
     }
 }
