@@ -40,6 +40,10 @@ namespace ZenbeFen.DtmManager.Application.Tests
             var localization = Parse("-l", "de.csv");
             Assert.Equal("de.csv", localization.LocalizationFile);
             Assert.False(localization.Upgrade);
+
+            var upgradeFirst = Parse("-u", "-Localization", "de.csv");
+            Assert.Equal("de.csv", upgradeFirst.LocalizationFile);
+            Assert.True(upgradeFirst.Upgrade);
         }
 
         [Fact]
