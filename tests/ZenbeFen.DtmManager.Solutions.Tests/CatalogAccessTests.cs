@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using ZenbeFen.DtmManager.Interfaces;
 using ZenbeFen.DtmManager.Interfaces.Services;
+using Tables = ZenbeFen.DtmManager.Interfaces.DataBaseStructure.Tables;
 using Xunit;
 
 namespace ZenbeFen.DtmManager.Solutions.Tests
@@ -22,6 +23,19 @@ namespace ZenbeFen.DtmManager.Solutions.Tests
                 Assert.NotNull(dataAccess.DataBaseFacade);
                 Assert.False(catalog.Get<IDataModeService>().IsReadOnly);
                 Assert.Equal("1.3", dataAccess.DataBaseFacade.OptionRepository.Find(o => o.OptionName == "VERSION").Single().OptionValue);
+            }
+        }
+
+        [Fact]
+        public void FindsEachValueOfAPropertyUsedTwice()
+        {
+            using (var catalog = new Catalog())
+            {
+                var options = catalog.Get<IDataAccessService>().DataBaseFacade.OptionRepository;
+                options.Add(new Tables.Option.Columns { OptionName = "A", OptionValue = "1" });
+                options.Add(new Tables.Option.Columns { OptionName = "B", OptionValue = "2" });
+
+                Assert.Equal(new[] { "1", "2" }, options.Find(o => o.OptionName == "A" || o.OptionName == "B").Select(o => o.OptionValue).OrderBy(v => v));
             }
         }
 
