@@ -90,6 +90,20 @@ namespace ZenbeFen.DtmManager.Solutions.Tests
         }
 
         [Fact]
+        public void AFileThatIsNoSessionIsRefused()
+        {
+            using (var catalog = new Catalog())
+            {
+                var file = Path.Combine(catalog.DataPath, "notes.idtms");
+                File.WriteAllText(file, "no session");
+
+                var restored = catalog.Get<IBackupService>().RestoreAsync(file, new Notificator(), new Progress<BackupProgressItem>()).Result;
+
+                Assert.True(restored.Code.HasFlag(BackupResultCodes.Fail_PackageWrong), restored.Code.ToString());
+            }
+        }
+
+        [Fact]
         public void CancellingThePasswordKeepsTheCurrentCatalog()
         {
             var restored = ExportImport("s3cret", new PasswordAnswer(null));
