@@ -24,6 +24,19 @@ public class CodesTests
         Assert.Throws<ArgumentException>(() => new UiEngineErrorCode(76));
     }
 
+    [Fact]
+    public void TheErrorCodeSurvivesSerialization()
+    {
+        var formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+        using var stream = new System.IO.MemoryStream();
+        formatter.Serialize(stream, new UiEngineException(UiEngineErrorCode.UipHostingError));
+        stream.Position = 0;
+
+        var copy = (UiEngineException)formatter.Deserialize(stream);
+
+        Assert.True(copy.ErrorCode == UiEngineErrorCode.UipHostingError);
+    }
+
     [Theory]
     [InlineData(UiEngineErrorCode.UipInUnexpectedState, UipServiceErrorCode.UipInUnexpectedStateException)]
     [InlineData(UiEngineErrorCode.UipClosingError, UipServiceErrorCode.UipDoomed)]
