@@ -264,15 +264,17 @@ namespace Fdi.Ui.DataModel
             _pendingSubscribeRequests = null;
 
             FdiList<MonitoredItemSpecifier> monitoredItemList = new FdiList<MonitoredItemSpecifier>();
+            List<LayoutSubscription> sentSubscribeRequests = new List<LayoutSubscription>();
 
-            // Items unsubscribed before sending are left out of the server request. They stay in
-            // pendingSubscribeRequests, which then has more entries than monitoredItemList.
+            // Items unsubscribed before sending are left out of the server request and of
+            // sentSubscribeRequests, whose entries match the results by position.
             foreach (var request in pendingSubscribeRequests)
             {
                 if(!request.UnsubscribeRequested)
                 {
                     MonitoredItemSpecifier monitoredItem = new MonitoredItemSpecifier(new NodeSpecifier(request.NodePath, _useOnlineDeviceModel), AttributeType.Value, request.ClientHandle, _revisedUpdateRate);
                     monitoredItemList.Add(monitoredItem);
+                    sentSubscribeRequests.Add(request);
                 }
             }
             
@@ -284,7 +286,7 @@ namespace Fdi.Ui.DataModel
                     _subscriptionId,
                     monitoredItemList,
                     false,
-                    (IAsyncResult asyncResult) => OnLayoutSubscribeComplete(asyncResult, pendingSubscribeRequests),
+                    (IAsyncResult asyncResult) => OnLayoutSubscribeComplete(asyncResult, sentSubscribeRequests),
                     null
                 );
 
