@@ -162,6 +162,15 @@ namespace Fdi.Ui.Web.Backend.Tests
         }
 
         [Fact]
+        public async Task ElevenUserSettingsLoadInTheirSavedOrder()
+        {
+            var values = Enumerable.Range(0, 11).Select(i => "v" + i).ToArray();
+            _server.Host.UserSettings = values.Select((v, i) => new Fdi.Frame.UserSetting(i.ToString(), v)).Reverse().ToArray();
+            var settings = await Ok("GET", "uip/hostingservices/HostingServices/loadusersettings");
+            Assert.Equal(values, settings["items"].ToObject<string[]>());
+        }
+
+        [Fact]
         public async Task BasePropertyServices()
         {
             var version = await Ok("GET", "uip/baseproperties/BasePropertyServices/getdeviceaccessinterfaceversion");

@@ -93,7 +93,8 @@ namespace Fdi.Ui.Web.Backend.Tests
         public FdiList<HostProperty> GetHostingProperties() => Call(List(new[] { new HostProperty { Key = "k", Value = "v" } }), "GetHostingProperties()");
         public void TraceData(TraceEventTypes type, string classification, string message, string[] data) => Call(0, $"TraceData({type},{message})");
         public void TraceEvent(TraceEventTypes type, string classification, string message) => Call(0, $"TraceEvent({type},{classification},{message})");
-        public FdiList<UserSetting> LoadUserSettings() => Call(List(new[] { new UserSetting("0", "a") }), "LoadUserSettings()");
+        public UserSetting[] UserSettings = { new UserSetting("0", "a") };
+        public FdiList<UserSetting> LoadUserSettings() => Call(List(UserSettings), "LoadUserSettings()");
         public void SaveUserSettings(FdiList<UserSetting> settings) => Call(0, $"SaveUserSettings({string.Join(";", settings.Select(s => s.Name + "=" + s.Value))})");
         public IAsyncResult BeginInitLock(NodeSpecifier node, string context, AsyncCallback callback, object state) => Begin($"InitLock({node.NodePath},{context})");
         public void EndInitLock(IAsyncResult r) { }
