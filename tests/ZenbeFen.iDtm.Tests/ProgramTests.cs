@@ -234,5 +234,13 @@ namespace ZenbeFen.iDtm.Tests
                 Assert.Equal(0, result.ExitCode);
             }
         }
+
+        [Fact]
+        public void LogMessage_InfoWithoutText_HasNoText()
+        {
+            var message = new ZenbeFen.iDtm.JsonTypes.LogMessage(ZenbeFen.iDtm.JsonTypes.LogLevel.Info, ZenbeFen.iDtm.JsonTypes.IDtmError.Info);
+
+            Assert.Null(message.text);
+        }
     }
 }
