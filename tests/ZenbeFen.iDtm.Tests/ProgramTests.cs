@@ -242,5 +242,24 @@ namespace ZenbeFen.iDtm.Tests
 
             Assert.Null(message.text);
         }
+
+        [Fact]
+        public void Add_UipStartElementInItsNamedSubfolder_IsStoredWithThatSubfolder()
+        {
+            using (var folder = new DataFolder())
+            {
+                string uipFolder = System.IO.Path.Combine(folder.Path, "uip");
+                Directory.CreateDirectory(System.IO.Path.Combine(uipFolder, "index"));
+                File.WriteAllText(System.IO.Path.Combine(uipFolder, "index", "index.html"), "<html></html>");
+                var uip = new DeviceTypeSet.Uip { Assembly = new DeviceTypeSet.Assembly { RelativePath = "index.html" } };
+
+                var args = new object[] { uip, new LocationInfo { LocationPath = uipFolder, LocationName = "UIP_v1" }, null };
+                Assert.True((bool)typeof(ZenbeFen.iDtm.Commands.CommandAdd).GetMethod("ApplyDeployment", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(new ZenbeFen.iDtm.Commands.CommandAdd(), args));
+
+                Assert.Equal(System.IO.Path.Combine("UIP_v1", "index", "index.html"), uip.Assembly.RelativePath);
+                Assert.True(File.Exists(uip.Assembly.AbsolutePath));
+            }
+        }
     }
 }
