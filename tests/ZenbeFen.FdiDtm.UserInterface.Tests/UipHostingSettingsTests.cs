@@ -95,5 +95,18 @@ namespace ZenbeFen.FdiDtm.UserInterface.Tests
             Assert.Null(localAccount.Domain);
             Assert.Equal("operator", localAccount.UserName);
         }
+
+        [Fact]
+        public void ExecutionAccountInUserAtDomainForm_GivesThatUserAndDomain()
+        {
+            var settings = Resolve(new Dictionary<string, string>
+            {
+                ["UIP_EXECUTION_USERNAME"] = "operator@PLANT",
+                ["UIP_EXECUTION_PASSWORD"] = Secure("s3cret!").Encrypt(DatabaseConstants.Options.CK),
+            });
+
+            Assert.Equal("PLANT", settings.Domain);
+            Assert.Equal("operator", settings.UserName);
+        }
     }
 }
