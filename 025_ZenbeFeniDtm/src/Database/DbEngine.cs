@@ -916,6 +916,7 @@ namespace ZenbeFen.iDtm.Database
                 // Classifications are never created here. An unknown name fails the whole add.
                 if(!success || idDeviceClassification == UnknownId)
                 {
+                    success = false;
                     var deviceClassificationName = dbDeviceType.DeviceClassificationName;
 
                     error = $"Device classification {deviceClassificationName} not found, +'"+ error + "'";
@@ -937,6 +938,7 @@ namespace ZenbeFen.iDtm.Database
                 success = GetPackageIdByGuid(connection, dbPackage.PackageGuid, majorVersion, out idPackage, out error);
                 if(!success || idPackage == UnknownId)
                 {
+                    success = false;
                     error = $"Package id cannot be found + '{error}'";
                     goto ExitGracefully;
                 }
