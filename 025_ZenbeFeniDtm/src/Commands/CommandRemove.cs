@@ -175,8 +175,8 @@ namespace ZenbeFen.iDtm.Commands
 						continue; // not an error, just a message on the console
 					}
 
-					// A fresh connection is opened per device type; it is not disposed in this
-					// loop.
+					// A fresh connection is opened per device type and disposed at the end of its
+					// iteration.
 					bool success = DbEngine.NewConnection(_DtmData.DbEngineSettings, out connection, out string error);
 					if (!success)
 					{
@@ -187,7 +187,8 @@ namespace ZenbeFen.iDtm.Commands
 					}
 
 					// We need more commands for this operation, start connection
-					SQLiteTransaction transaction = connection.BeginTransaction();
+					using var ownedConnection = connection;
+					using SQLiteTransaction transaction = connection.BeginTransaction();
 
 					// Check in deployment_location in catalogList.xml file to see if this device type is used for an existing device
 					if (IsDeploymentLocked(connection, deviceTypes[edd], ucaseEddGuid, out IDtmError iDtmError, out string iDtmErrorDetails))
