@@ -100,6 +100,14 @@ namespace ZenbeFen.FdiDtm.Protocols.Tests
         }
 
         [Fact]
+        public void NewConnectRequest_BeforeTheNetworkDataIsRead_UsesTheDefaultAddress()
+        {
+            var connect = Assert.IsType<HartConnectRequest>(_Provider.NewConnectRequest(Guid.Empty));
+
+            Assert.Equal(0, connect.Address.ShortAddress);
+        }
+
+        [Fact]
         public void TransactionsConverter_TurnsAnEngineCommandIntoAHartRequest_AndTheReplyBack()
         {
             var converter = _Provider.TransactionsConverter;

@@ -71,6 +71,16 @@ namespace ZenbeFen.FdiDtm.Protocols.Tests
         }
 
         [Fact]
+        public void NewConnectRequest_BeforeTheNetworkDataIsRead_UsesTheDefaultAddress()
+        {
+            var dtmSystemTag = Guid.NewGuid();
+
+            var connect = Assert.IsType<PnConnectRequest>(_Provider.NewConnectRequest(dtmSystemTag));
+
+            Assert.Equal((dtmSystemTag, (ushort)0x2A, (ushort)0x0102), (connect.DtmSystemTag, connect.ManufacturerId, connect.DeviceTypeId));
+        }
+
+        [Fact]
         public void TransactionsConverter_TurnsEngineRecordReadsAndWritesIntoPnRequests_AndTheRepliesBack()
         {
             var converter = _Provider.TransactionsConverter;
