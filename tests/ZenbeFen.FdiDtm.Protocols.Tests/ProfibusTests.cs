@@ -114,6 +114,21 @@ EndSlotDefinition
         }
 
         [Fact]
+        public void NetworkData_TakesTheUserParameterBytes_AndTheRequiredAlarm_FromTheGsdFile()
+        {
+            var gsd = Gsd.Replace("Max_Module = 2", "Max_Module = 2\nUser_Prm_Data = 0x00,\\ ; reserved\n0x0A\nDiagnostic_Alarm_required = 1");
+            var deviceType = _Host.AddDeviceType(CommunicationProtocol.Profibus, 0x26, 0x5678, "profibus_dp", new[] { "1.0" }, "user.gse", gsd);
+            var (deviceModel, _) = NewInstance(deviceType, new FieldbusDevice(0x26));
+
+            var networkDataInfo = deviceModel.NetworkData.GetNetworkDataInfo(ProfibusDpv1Info.ProtocolId);
+
+            var data = ((NetworkData<ProfibusNetworkData>)networkDataInfo.NetworkDataItems[0]).ProtocolSpecificNetworkData;
+            Assert.Equal(new byte[] { 0x00, 0x0A }, data.PrmDataUsrPrmData);
+            Assert.True(data.PrmDataDiagnosticAlarmRequired);
+            Dtm.Release(deviceModel);
+        }
+
+        [Fact]
         public void ProcessData_OfAnInstance_HasOneSignalPerModuleElement_WithItsSlotAndBitPosition()
         {
             var (deviceModel, _) = NewInstance(_DeviceType, new FieldbusDevice(0x26));
