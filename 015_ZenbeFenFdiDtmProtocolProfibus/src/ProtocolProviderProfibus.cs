@@ -132,20 +132,16 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus
                 throw new ArgumentException("Expected at least one response", nameof(transactionResponse));
             }
 
-            foreach (TransactionResponse response in transactionResponse)
+            // The list is judged as a whole, so one call fires onRetry or onFinished once. Only a
+            // time-out retries, and only while currentRetryIndex is below NumberOfRetries. Null
+            // responses or null error information count as finished.
+            if (currentRetryIndex < NumberOfRetries && transactionResponse.Any(response => response?.ErrorInformation?.Error == CommunicationErrors.Timeout))
             {
-                // Each response is judged on its own, so one call can fire onRetry and onFinished
-                // several times. Only a time-out retries, and only while currentRetryIndex is
-                // below NumberOfRetries. Null responses or null error information count as
-                // finished.
-                if (response?.ErrorInformation?.Error == CommunicationErrors.Timeout && currentRetryIndex < NumberOfRetries)
-                {
-                    onRetry();
-                }
-                else
-                {
-                    onFinished();
-                }
+                onRetry();
+            }
+            else
+            {
+                onFinished();
             }
         }
 
