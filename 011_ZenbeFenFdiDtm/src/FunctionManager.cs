@@ -684,17 +684,17 @@ namespace ZenbeFen.FdiDtm
 
         private sealed partial class FunctionInfoController : IDtmService
         {
-            private readonly DynamicFunctionIdGenerator _WindowIdGenerator = new DynamicFunctionIdGenerator(1000, 1100);
+            private readonly DynamicFunctionIdGenerator _WindowIdGenerator = new DynamicFunctionIdGenerator(KnownFunction.Id.DynamicWindowFirst, KnownFunction.Id.DynamicWindowLast);
 
-            private readonly DynamicFunctionIdGenerator _DialogIdGenerator = new DynamicFunctionIdGenerator(2000, 2100);
+            private readonly DynamicFunctionIdGenerator _DialogIdGenerator = new DynamicFunctionIdGenerator(KnownFunction.Id.DynamicDialogFirst, KnownFunction.Id.DynamicDialogLast);
 
-            private readonly DynamicFunctionIdGenerator _MethodIdGenerator = new DynamicFunctionIdGenerator(3000, 3100);
+            private readonly DynamicFunctionIdGenerator _MethodIdGenerator = new DynamicFunctionIdGenerator(KnownFunction.Id.DynamicMethodFirst, KnownFunction.Id.DynamicMethodLast);
 
-            private readonly DynamicFunctionIdGenerator _ActionIdGenerator = new DynamicFunctionIdGenerator(3500, 3600);
+            private readonly DynamicFunctionIdGenerator _ActionIdGenerator = new DynamicFunctionIdGenerator(KnownFunction.Id.DynamicActionFirst, KnownFunction.Id.DynamicActionLast);
 
-            private readonly DynamicFunctionIdGenerator _UipWindowIdGenerator = new DynamicFunctionIdGenerator(4000, 4100);
+            private readonly DynamicFunctionIdGenerator _UipWindowIdGenerator = new DynamicFunctionIdGenerator(KnownFunction.Id.DynamicUipWindowFirst, KnownFunction.Id.DynamicUipWindowLast);
 
-            private readonly DynamicFunctionIdGenerator _UipDialogIdGenerator = new DynamicFunctionIdGenerator(5000, 5100);
+            private readonly DynamicFunctionIdGenerator _UipDialogIdGenerator = new DynamicFunctionIdGenerator(KnownFunction.Id.DynamicUipDialogFirst, KnownFunction.Id.DynamicUipDialogLast);
             private readonly FunctionIndex _Index = new FunctionIndex();
             private readonly LinkedList<DtmFunctionInstance> _ModalStack = new LinkedList<DtmFunctionInstance>();
             private readonly Dictionary<UiEngineWindowType, DynamicFunctionIdGenerator> _DynamicIdGenerator;
