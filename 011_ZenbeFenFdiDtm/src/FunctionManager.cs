@@ -867,7 +867,7 @@ namespace ZenbeFen.FdiDtm
                         entityName = isFallbackSupported;
                     }
                 }
-                else if (idOffset == 7000)
+                else if (idOffset == KnownFunction.IdOffset.EmbeddedFunction)
                 {
                     if (_Index.ById.TryGetValue(template.Id, out var function))
                     {
