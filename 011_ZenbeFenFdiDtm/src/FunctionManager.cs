@@ -740,8 +740,8 @@ namespace ZenbeFen.FdiDtm
                     DtmLanguage = FunctionManager.Env.DtmLanguage,
                 };
 
-                DefaultOnlineFunctionId = 1;
-                DefaultOfflineFunctionId = 1;
+                DefaultOnlineFunctionId = KnownFunction.Id.About;
+                DefaultOfflineFunctionId = KnownFunction.Id.About;
 
                 IsOnlineFunctionAllowed = false;
             }
@@ -802,13 +802,13 @@ namespace ZenbeFen.FdiDtm
             private void InitializeDefaultFunction()
             {
                 // Offline
-                if (_Index.ById.ContainsKey(6))
+                if (_Index.ById.ContainsKey(KnownFunction.Id.OfflineParametrization))
                 {
-                    DefaultOfflineFunctionId = 6;
+                    DefaultOfflineFunctionId = KnownFunction.Id.OfflineParametrization;
                 }
-                else if (_Index.ById.ContainsKey(7))
+                else if (_Index.ById.ContainsKey(KnownFunction.Id.BusMasterConfiguration))
                 {
-                    DefaultOfflineFunctionId = 7;
+                    DefaultOfflineFunctionId = KnownFunction.Id.BusMasterConfiguration;
                 }
                 else
                 {
@@ -820,21 +820,21 @@ namespace ZenbeFen.FdiDtm
                 }
 
                 // Online
-                if (_Index.ById.ContainsKey(2))
+                if (_Index.ById.ContainsKey(KnownFunction.Id.OnlineParametrization))
                 {
-                    DefaultOnlineFunctionId = 2;
+                    DefaultOnlineFunctionId = KnownFunction.Id.OnlineParametrization;
                 }
-                else if (_Index.ById.ContainsKey(3))
+                else if (_Index.ById.ContainsKey(KnownFunction.Id.ProcessVariables))
                 {
-                    DefaultOnlineFunctionId = 3;
+                    DefaultOnlineFunctionId = KnownFunction.Id.ProcessVariables;
                 }
-                else if (_Index.ById.ContainsKey(4))
+                else if (_Index.ById.ContainsKey(KnownFunction.Id.Diagnostic))
                 {
-                    DefaultOnlineFunctionId = 4;
+                    DefaultOnlineFunctionId = KnownFunction.Id.Diagnostic;
                 }
-                else if (_Index.ById.ContainsKey(5))
+                else if (_Index.ById.ContainsKey(KnownFunction.Id.Maintenance))
                 {
-                    DefaultOnlineFunctionId = 5;
+                    DefaultOnlineFunctionId = KnownFunction.Id.Maintenance;
                 }
                 else
                 {
