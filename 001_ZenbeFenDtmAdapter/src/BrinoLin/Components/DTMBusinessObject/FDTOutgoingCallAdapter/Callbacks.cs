@@ -138,7 +138,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.FDTOutgoingC
       {
         new FDTOutgoingAttribute(),
         new AsynchronousAttribute(AsynchronousCallType.AsynchronousRequest),
-        new DefaultReturnValueAttribute((bool) DefaultReturnValues.IFdtCommunication.ConnectRequestOutgoing),
+        new DefaultReturnValueAttribute(DefaultReturnValues.IFdtCommunication.ConnectRequestOutgoing),
         new ReturnValueRequiredAttribute()
       };
 
@@ -158,7 +158,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.FDTOutgoingC
       {
         new FDTOutgoingAttribute(),
         new AsynchronousAttribute(AsynchronousCallType.AsynchronousRequest),
-        new DefaultReturnValueAttribute((bool)DefaultReturnValues.IFdtCommunication.DisconnectRequestOutgoing),
+        new DefaultReturnValueAttribute(DefaultReturnValues.IFdtCommunication.DisconnectRequestOutgoing),
         new ReturnValueRequiredAttribute()
       };
 
@@ -176,7 +176,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.FDTOutgoingC
       {
         new FDTOutgoingAttribute(),
         new AsynchronousAttribute(AsynchronousCallType.AsynchronousRequest),
-        new DefaultReturnValueAttribute((bool)DefaultReturnValues.IFdtCommunication.TransactionRequestOutgoing),
+        new DefaultReturnValueAttribute(DefaultReturnValues.IFdtCommunication.TransactionRequestOutgoing),
         new ReturnValueRequiredAttribute()
       };
 

@@ -53,7 +53,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.FDTOutgoingC
             {
                 new FDTOutgoingAttribute(),
                 new AsynchronousAttribute(AsynchronousCallType.AsynchronousRequest),
-                new DefaultReturnValueAttribute((bool) false),
+                new DefaultReturnValueAttribute(false),
                 new ReturnValueRequiredAttribute()
             };
             CallRuntimeInformation callRuntimeInformation = CreateCallInformation(FDTSignals.IFdtContainer.SaveRequest.Request,
@@ -73,7 +73,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.FDTOutgoingC
             {
                 new FDTOutgoingAttribute(),
                 new SynchronousAttribute(),
-                new DefaultReturnValueAttribute((bool) false)
+                new DefaultReturnValueAttribute(false)
             };
             CallRuntimeInformation callRuntimeInformation = CreateCallInformation(FDTSignals.IFdtContainer.LockDataSet.Request,
                                             nestedHandleObject, attributes,
@@ -91,7 +91,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.FDTOutgoingC
             {
                 new FDTOutgoingAttribute(),
                 new AsynchronousAttribute(AsynchronousCallType.AsynchronousNotification, ThreadModes.ThreadPool),
-                new DefaultReturnValueAttribute((bool) true),
+                new DefaultReturnValueAttribute(true),
                 new ReturnValueRequiredAttribute()
             };
             CallRuntimeInformation callRuntimeInformation = CreateCallInformation(FDTSignals.IFdtContainer.UnlockDataSet.Request,
@@ -382,7 +382,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.FDTOutgoingC
             {
                 new FDTOutgoingAttribute(),
                 new SynchronousAttribute(),
-                new DefaultReturnValueAttribute((bool)false)
+                new DefaultReturnValueAttribute(false)
             };
             CallRuntimeInformation callRuntimeInformation = CreateCallInformation(FDTSignals.IFdtTopology.DeleteChild.Request,
                                             nestedHandleObject, attributes,
@@ -400,7 +400,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.FDTOutgoingC
             {
                 new FDTOutgoingAttribute(),
                 new SynchronousAttribute(),
-                new DefaultReturnValueAttribute((bool)false)
+                new DefaultReturnValueAttribute(false)
             };
             CallRuntimeInformation callRuntimeInformation = CreateCallInformation(FDTSignals.IFdtTopology.MoveChild.Request,
                                             nestedHandleObject, attributes,
@@ -525,7 +525,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.FDTOutgoingC
             {
                 new FDTOutgoingAttribute(),
                 new SynchronousAttribute(),
-                new DefaultReturnValueAttribute((bool)false)
+                new DefaultReturnValueAttribute(false)
             };
             CallRuntimeInformation callRuntimeInformation = CreateCallInformation(FDTSignals.IFdtTopology.ReleaseDtmForSystemTag.Request,
                                             nestedHandleObject, attributes,
@@ -544,7 +544,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.FDTOutgoingC
             {
                 new FDTOutgoingAttribute(),
                 new AsynchronousAttribute(AsynchronousCallType.AsynchronousRequest),
-                new DefaultReturnValueAttribute((bool) false),
+                new DefaultReturnValueAttribute(false),
                 new ReturnValueRequiredAttribute()
             };
             CallRuntimeInformation callRuntimeInformation = CreateCallInformation(FDTSignals.IFdtActiveX.CloseActiveXControlRequest.Request,
@@ -563,7 +563,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.FDTOutgoingC
             {
                 new FDTOutgoingAttribute(),
                 new AsynchronousAttribute(AsynchronousCallType.AsynchronousRequest),
-                new DefaultReturnValueAttribute((bool) false),
+                new DefaultReturnValueAttribute(false),
                 new ReturnValueRequiredAttribute()
             };
             CallRuntimeInformation callRuntimeInformation = CreateCallInformation(FDTSignals.IFdtActiveX.OpenActiveXControlRequest.Request,
