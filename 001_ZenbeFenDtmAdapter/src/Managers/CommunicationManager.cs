@@ -541,8 +541,7 @@ namespace ZenbeFen.DtmAdapter.Managers
         {
             // The release steps are only queued here. The host learns that the release is ready
             // through OnPreparedToReleaseCommunication, not through this return value.
-            var result = DtmStateMachine.TryDoTransition(DtmSignal.PrepareToReleaseCommunication, EnqueueReleaseCommunication);
-            return result;
+            return DtmStateMachine.TryDoTransition(DtmSignal.PrepareToReleaseCommunication, EnqueueReleaseCommunication);
         }
 
         private void EnqueueReleaseCommunication()

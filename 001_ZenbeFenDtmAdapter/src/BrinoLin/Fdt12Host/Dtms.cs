@@ -44,14 +44,12 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Fdt12Host
 		{
 			// A Hashtable returns null for an unknown key, so callers get null rather than an
 			// exception.
-			Dtm dtm = (Dtm) _ReferenceIdToDtm[id.SystemTag];
-			return dtm;
+			return (Dtm) _ReferenceIdToDtm[id.SystemTag];
 		}
 
 		public Dtm GetDtm(DtmInstance id)
 		{
-			Dtm dtm = (Dtm) _InstanceIdToDtm[id.DtmReference.SystemTag];
-			return dtm;
+			return (Dtm) _InstanceIdToDtm[id.DtmReference.SystemTag];
 		}
 
 		private void Remove(DtmReference id)

@@ -77,8 +77,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.FDTOutgoingC
       // empty.
       DbC.RequireParameterNotNull(this, attributes);
 
-      CallRuntimeInformation rtci = new CallRuntimeInformation(nestedHandleObject, attributes, signal, callParametes);
-      return rtci;
+      return new CallRuntimeInformation(nestedHandleObject, attributes, signal, callParametes);
     }
 
     /// <summary>
@@ -96,8 +95,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.FDTOutgoingC
       DbC.RequireMemberNotNull(this, signal);
       DbC.RequireParameterNotNull(this, attributes);
 
-      CallRuntimeInformation rtci = new CallRuntimeInformation(sender, nestedHandleObject, attributes, signal, callParametes);
-      return rtci;
+      return new CallRuntimeInformation(sender, nestedHandleObject, attributes, signal, callParametes);
     }
   }
 
