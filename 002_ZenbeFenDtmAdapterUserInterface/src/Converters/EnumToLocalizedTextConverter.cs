@@ -37,8 +37,7 @@ namespace ZenbeFen.DtmAdapter.UserInterface.Converters
             // calls.
             var localizer = values[0] as ILocalizer;
             var value = values[1];
-            var localizedValue = this.LocalizeEnumValue(value, localizer);
-            return localizedValue;
+            return this.LocalizeEnumValue(value, localizer);
         }
 
         #endregion
