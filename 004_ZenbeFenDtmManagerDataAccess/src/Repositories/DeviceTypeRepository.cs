@@ -23,8 +23,7 @@ namespace ZenbeFen.DtmManager.DataAccess.Repositories
 
             var queryX = $"SELECT {DeviceType.idDeviceType}, {DeviceType.idManufacturer}, {DeviceType.DeviceTypeCode}, {DeviceType.DeviceTypeGuid}, {DeviceType.DeviceTypeName}, {DeviceType.DeviceTypeDate}, {DeviceType.idDeviceClassification}, {DeviceType.EddFilePath}, {DeviceType.DeploymentLocation}, {DeviceType.idLicenseDeviceType}, {DeviceType.idPackage} FROM {DeviceType.TableName} WHERE {DeviceType.DeviceTypeGuid} = @deviceTypeGuid;";
 
-            var devices = Transaction.Connection.Query<DeviceType.Columns>(queryX, new { deviceTypeGuid });
-            return devices;
+            return Transaction.Connection.Query<DeviceType.Columns>(queryX, new { deviceTypeGuid });
         }
 
         public DeviceType.Columns GetLastDeviceType()
