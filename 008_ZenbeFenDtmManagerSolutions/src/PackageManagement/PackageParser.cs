@@ -641,8 +641,7 @@ namespace ZenbeFen.DtmManager.Solutions.PackageManagement
                 1,
                 version.Major);
 
-            var guid = gid.ToString().ToUpper(CultureInfo.InvariantCulture);
-            return guid;
+            return gid.ToString().ToUpper(CultureInfo.InvariantCulture);
         }
 
         /// <summary>

@@ -276,8 +276,7 @@ namespace ZenbeFen.DtmManager.Solutions.Services
             // If the database folder has no parent, such as a drive root, the folder itself is
             // used as the base. For example, a database in C:\Data\Db gives C:\Data\Catalog.
             var secondary = dir.Parent ?? new DirectoryInfo(directory);
-            var rootPath = System.IO.Path.Combine(secondary.FullName, "Catalog");
-            return rootPath;
+            return System.IO.Path.Combine(secondary.FullName, "Catalog");
         }
 
         /// <summary>

@@ -91,8 +91,7 @@ namespace ZenbeFen.DtmManager.Solutions.Services
         {
             var findResult = _DataAccessService.DataBaseFacade.UipRepository.Find(x => x.idPackage == package.Id);
 
-            var uipLogics = CreateUipObjects(findResult, package);
-            return uipLogics;
+            return CreateUipObjects(findResult, package);
         }
 
         private AssemblyObject GetAssembly(Columns uip)
@@ -180,8 +179,7 @@ namespace ZenbeFen.DtmManager.Solutions.Services
         public ICollection<UipObject> GetByGuid(string guid)
         {
                 var findResult = _DataAccessService.DataBaseFacade.UipRepository.Find(x => x.UipGuid == guid);
-                var uipLogics  = CreateUipObjects(findResult);
-                return uipLogics;
+                return CreateUipObjects(findResult);
          }
 
         public Task<IUipSettingsLogic> GetSettingsAsync()

@@ -33,8 +33,7 @@ namespace ZenbeFen.DtmManager.Solutions.Services.DatabaseMigration.FromVersion12
             //Execute query
             using (var multi = CurrentConnection.QueryMultiple(sql))
             {
-                List<DbPackage> packages = multi.Read<DbPackage>().ToList();
-                return packages;
+                return multi.Read<DbPackage>().ToList();
             }
         }
 
