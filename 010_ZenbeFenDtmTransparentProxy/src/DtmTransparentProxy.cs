@@ -309,9 +309,7 @@ namespace ZenbeFen.DtmTransparentProxy {
 
 		string IDtmParameter.GetParameters( string parameterPath )
 		{
-			string sInformation = _RuntimeInformation.InterpreterDtmContainer.DtmParameter.GetParameters(parameterPath);
-
-			return sInformation;
+			return _RuntimeInformation.InterpreterDtmContainer.DtmParameter.GetParameters(parameterPath);
 		}
 
 #endregion
