@@ -189,21 +189,21 @@ namespace ZenbeFen.DtmManager.View.ViewModels.Import
 
         private void ShowNotifications()
         {
-            var msg0 = FormatUnlistedDeviceTypesMsg();
-            if (string.IsNullOrEmpty(msg0) == false)
+            var unlistedDeviceTypesMessage = FormatUnlistedDeviceTypesMsg();
+            if (string.IsNullOrEmpty(unlistedDeviceTypesMessage) == false)
             {
                 _NotificationService.SendStatusMessage(
                     new StatusMessage()
                     {
                         Caption = LocalizationHelper.L("Unlisted device types"),
-                        Messages = new List<string> { msg0 },
+                        Messages = new List<string> { unlistedDeviceTypesMessage },
                         MessageType = StatusMessageType.ImportedListedOnBralaTia
                     });
             }
 
 
-            var msg1 = FormatResultMessage();
-            if (string.IsNullOrEmpty(msg1) == false)
+            var resultMessage = FormatResultMessage();
+            if (string.IsNullOrEmpty(resultMessage) == false)
             {
                 // The state is captured now so the details action later shows this result even
                 // after the wizard's items change.
@@ -213,36 +213,36 @@ namespace ZenbeFen.DtmManager.View.ViewModels.Import
                     {
                         CanShowDetails = true,
                         Caption = LocalizationHelper.L("FDI Packages imported"),
-                        Messages = new List<string> { msg1 },
+                        Messages = new List<string> { resultMessage },
                         MessageType = StatusMessageType.ImportUpdateDeviceCatalog,
                         ShowDetailsAction = () => OnShowDetails(state)
                     });
             }
 
 
-            var msg2 = FormatUipSettingsMessage();
-            if (string.IsNullOrEmpty(msg2) == false)
+            var uipSettingsMessage = FormatUipSettingsMessage();
+            if (string.IsNullOrEmpty(uipSettingsMessage) == false)
             {
                 _NotificationService.SendStatusMessage(
                     new StatusMessage()
                     {
                         CanShowDetails = true,
                         Caption = LocalizationHelper.L("Configure UIP's settings"),
-                        Messages = new List<string> { msg2 },
+                        Messages = new List<string> { uipSettingsMessage },
                         MessageType = StatusMessageType.UIPNotAvailable,
                         ShowDetailsAction = () => EventAggregator.Publish("ShowUipSettingsView", this)
                     });
             }
 
 
-            var msg3 = FormatCompatibilityWithFdiMessage();
-            if (string.IsNullOrEmpty(msg3) == false)
+            var compatibilityWithFdiMessage = FormatCompatibilityWithFdiMessage();
+            if (string.IsNullOrEmpty(compatibilityWithFdiMessage) == false)
             {
                 _NotificationService.SendStatusMessage(
                     new StatusMessage()
                     {
                         Caption = LocalizationHelper.L("Registration certificate missing"),
-                        Messages = new List<string> { msg3 },
+                        Messages = new List<string> { compatibilityWithFdiMessage },
                         MessageType = StatusMessageType.NoRegistrationCert
                     });
             }
