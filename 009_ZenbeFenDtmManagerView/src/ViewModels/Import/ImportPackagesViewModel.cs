@@ -636,8 +636,8 @@ namespace ZenbeFen.DtmManager.View.ViewModels.Import
                 return;
             }
 
-            var loaction = GetLocationStep();
-            loaction.AddFilesForImport(fileList);
+            var locationStep = GetLocationStep();
+            locationStep.AddFilesForImport(fileList);
         }
 
         protected override Task CancelCurrentImportAsync()
