@@ -240,10 +240,10 @@ namespace ZenbeFen.DtmTransparentProxy
                 //load length of data
                 int length = readInt32(stream);
                 //load md5
-                byte[] msg1 = new byte[MD5HashLength];
+                byte[] storedHash = new byte[MD5HashLength];
                 for (int i = 0; i < MD5HashLength; i++)
                 {
-                    msg1[i] = Convert.ToByte(stream.ReadByte());
+                    storedHash[i] = Convert.ToByte(stream.ReadByte());
                 }
                 // The bounds check comes after the 16 hash bytes, so it measures against the bytes
                 // that follow the hash.
@@ -263,7 +263,7 @@ namespace ZenbeFen.DtmTransparentProxy
                 _EmbeddedData = data;
                 for (int i = 0; i < MD5HashLength; i++)
                 {
-                    if (md5Hash[i] != msg1[i])
+                    if (md5Hash[i] != storedHash[i])
                     {
                         throw new InvalidDataException("Checksum of the embedded data does not match.");
                     }
