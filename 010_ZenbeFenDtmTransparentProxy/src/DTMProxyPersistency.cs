@@ -124,8 +124,8 @@ namespace ZenbeFen.DtmTransparentProxy
 
         private void writeUInt16(MemoryStream stream, ushort data)
         {
-            byte[] data2 = BitConverter.GetBytes(data);
-            stream.Write(data2, 0, data2.Length);
+            byte[] bytes = BitConverter.GetBytes(data);
+            stream.Write(bytes, 0, bytes.Length);
         }
 
         private int readInt32(MemoryStream stream)
@@ -137,8 +137,8 @@ namespace ZenbeFen.DtmTransparentProxy
 
         private void writeInt32(MemoryStream stream, int data)
         {
-            byte[] data2 = BitConverter.GetBytes(data);
-            stream.Write(data2, 0, data2.Length);
+            byte[] bytes = BitConverter.GetBytes(data);
+            stream.Write(bytes, 0, bytes.Length);
         }
 
         /// <summary>
