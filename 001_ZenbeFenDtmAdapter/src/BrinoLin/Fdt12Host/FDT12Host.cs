@@ -233,9 +233,9 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Fdt12Host
 
             // The reverse direction is wired the same way in both branches. The engine's client is
             // served by the connector, and that server becomes the engine's required service.
-            var hostClient2 = this._ExecutionEngine.GetServiceClient();
-            var hostServer2 = this._HostConnector.GetServiceServer(hostClient2);
-            this._ExecutionEngine.InitializeRequiredService(hostServer2);
+            var engineClient = this._ExecutionEngine.GetServiceClient();
+            var connectorServer = this._HostConnector.GetServiceServer(engineClient);
+            this._ExecutionEngine.InitializeRequiredService(connectorServer);
             Log.Info(_Env.Logger, this, "Initialization successfully finished.");
         }
 
