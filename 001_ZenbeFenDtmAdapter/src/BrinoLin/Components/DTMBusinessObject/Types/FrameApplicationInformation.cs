@@ -182,12 +182,12 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.Types
                 // If one adapter does not provide enaugh data then adjust version from Management File
                 if (versionNumbers.Length < NumberOfVersionParts)
                 {
-                    string[] tmpNumbers = { StandardVersionNumber, StandardVersionNumber, StandardVersionNumber, StandardVersionNumber };
+                    string[] paddedVersionNumbers = { StandardVersionNumber, StandardVersionNumber, StandardVersionNumber, StandardVersionNumber };
                     for (int i = 0; i < versionNumbers.Length; i++)
                     {
-                        tmpNumbers[i] = versionNumbers[i];
+                        paddedVersionNumbers[i] = versionNumbers[i];
                     }
-                    versionNumbers = tmpNumbers;
+                    versionNumbers = paddedVersionNumbers;
                 }
 
                 var containerNumbers = new int[]
@@ -252,10 +252,10 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.Types
                         }
                         else
                         {
-                            var tmpNumber = Convert.ToInt32(actualVersionPart);
+                            var fixedVersionNumber = Convert.ToInt32(actualVersionPart);
 
                             // So we have to check a fixed version number
-                            if (tmpNumber == containerNumbers[i])
+                            if (fixedVersionNumber == containerNumbers[i])
                             {
                                 match = true;
                             }
