@@ -173,7 +173,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.RequestIdentifiers
         /// </summary>
         private void searchFreeInterval()
         {
-            bool reslt = false;
+            bool found = false;
 
             System.Collections.ArrayList activeBlocks = new ArrayList();
             // The offsets are copied and sorted so gaps can be found in ascending order, which the
@@ -186,18 +186,18 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.RequestIdentifiers
             {
                 // With nothing active the whole pool [0, MaxValue) is free again.
                 reset();
-                reslt = true;
+                found = true;
             }
 
             // check if first iteration and space in the beginning of identifiers
-            if (reslt == false)
+            if (found == false)
             {
                 int first = (int)activeBlocks[0];
                 // A first active block at 128 means 0 to 127 are free, so the range becomes [0,
                 // 128).
                 if (first > 0)
                 {
-                    reslt = true;
+                    found = true;
                     _MinRequestId = 0;
                     _MaxRequestId = first;
                 }
@@ -205,7 +205,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.RequestIdentifiers
 
             // identifiers space count > 0
             // check for some free space in the middle of storage
-            if (reslt == false)
+            if (found == false)
             {
                 for (int cnt = 0; cnt < activeBlocks.Count; cnt++)
                 {
@@ -223,7 +223,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.RequestIdentifiers
                     // blocks 0 and 256 the range becomes [64, 256).
                     if ((next - current) > ActiveIdentifiersStorage.BlockSize)
                     {
-                        reslt = true;
+                        found = true;
                         _MinRequestId = current + ActiveIdentifiersStorage.BlockSize;
                         _MaxRequestId = next;
                         break;
@@ -233,7 +233,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.RequestIdentifiers
             }
 
             // free interval still not found look for free bits within storage block
-            if (reslt == false)
+            if (found == false)
             {
                 // search for single free bit within block
                 // try block by block
@@ -247,14 +247,14 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.RequestIdentifiers
                     {
                         _MinRequestId = start;
                         _MaxRequestId = end;
-                        reslt = true;
+                        found = true;
                         break;
                     }
                 }
             }
 
             // postcondition: free interval must be found otherwise exception
-            DbC.Assert(this, reslt, "It was not possible to find free interval for request identifier.");
+            DbC.Assert(this, found, "It was not possible to find free interval for request identifier.");
         }
     }
 }
