@@ -257,9 +257,9 @@ namespace ZenbeFen.FdiDtm.FdiLayer.Extensions
             // Each result gets a fresh host-side identifier paired with the DMS identifier, and
             // that pair is registered before the host result is built. Unsubscribe can only turn
             // host identifiers back into DMS identifiers through this mapper.
-            var mapIem = new DmsHostMonitoredItemId(instanceId, subscriptionId, new Fdi.DeviceAccess.MonitoredItemId(), subscribeResult.MonitoredItemId.Id);
-            monitoredItemIdMapper.Register(mapIem);
-            return new Fdi.DeviceAccess.SubscribeResult(subscribeResult.ResultCode, mapIem.HostId, subscribeResult.RevisedSamplingInterval);
+            var mapItem = new DmsHostMonitoredItemId(instanceId, subscriptionId, new Fdi.DeviceAccess.MonitoredItemId(), subscribeResult.MonitoredItemId.Id);
+            monitoredItemIdMapper.Register(mapItem);
+            return new Fdi.DeviceAccess.SubscribeResult(subscribeResult.ResultCode, mapItem.HostId, subscribeResult.RevisedSamplingInterval);
         }
 
         internal static Fdi.DeviceAccess.UnsubscribeResult ToUnsubscribeResult(this Fdi.DeviceModelServices.Managed.UnsubscribeResult unsubscribeResult)
