@@ -21,9 +21,9 @@ namespace ZenbeFen.DtmManager.DataAccess.Repositories
         public IEnumerable<DeviceType.Columns> GetByDeviceTypeId(string deviceTypeGuid)
         {
 
-            var queryX = $"SELECT {DeviceType.idDeviceType}, {DeviceType.idManufacturer}, {DeviceType.DeviceTypeCode}, {DeviceType.DeviceTypeGuid}, {DeviceType.DeviceTypeName}, {DeviceType.DeviceTypeDate}, {DeviceType.idDeviceClassification}, {DeviceType.EddFilePath}, {DeviceType.DeploymentLocation}, {DeviceType.idLicenseDeviceType}, {DeviceType.idPackage} FROM {DeviceType.TableName} WHERE {DeviceType.DeviceTypeGuid} = @deviceTypeGuid;";
+            var query = $"SELECT {DeviceType.idDeviceType}, {DeviceType.idManufacturer}, {DeviceType.DeviceTypeCode}, {DeviceType.DeviceTypeGuid}, {DeviceType.DeviceTypeName}, {DeviceType.DeviceTypeDate}, {DeviceType.idDeviceClassification}, {DeviceType.EddFilePath}, {DeviceType.DeploymentLocation}, {DeviceType.idLicenseDeviceType}, {DeviceType.idPackage} FROM {DeviceType.TableName} WHERE {DeviceType.DeviceTypeGuid} = @deviceTypeGuid;";
 
-            return Transaction.Connection.Query<DeviceType.Columns>(queryX, new { deviceTypeGuid });
+            return Transaction.Connection.Query<DeviceType.Columns>(query, new { deviceTypeGuid });
         }
 
         public DeviceType.Columns GetLastDeviceType()
