@@ -174,14 +174,14 @@ namespace ZenbeFen.DtmManager.Solutions.Services
                     }
                     // If the full load fails, the bare mapped row is returned, so callers may get
                     // an object without package, manufacturer or license data.
-                    var tmpDeviceType = TryGetDeviceType(deviceType);
-                    if (tmpDeviceType == null)
+                    var loadedDeviceType = TryGetDeviceType(deviceType);
+                    if (loadedDeviceType == null)
                     {
                         result = DeviceTypeMapper.MapToDto(deviceType);
                     }
                     else
                     {
-                        result = tmpDeviceType;
+                        result = loadedDeviceType;
                     }
                 });
                 return result;
@@ -200,10 +200,10 @@ namespace ZenbeFen.DtmManager.Solutions.Services
             {
                 // Rows whose related data cannot be loaded are dropped from the list instead of
                 // failing the whole call, so the result can hold fewer entries than the table.
-                var x = TryGetDeviceType(deviceType);
-                if (x != null)
+                var loadedDeviceType = TryGetDeviceType(deviceType);
+                if (loadedDeviceType != null)
                 {
-                    result.Add(x);
+                    result.Add(loadedDeviceType);
                 }
             }
 
