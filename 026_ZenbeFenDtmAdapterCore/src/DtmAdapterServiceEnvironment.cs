@@ -36,29 +36,29 @@ namespace ZenbeFen.DtmAdapter.Core
 			_Frame?.ReleaseDtmService();
 			_Frame = null;
 
-			if (AsyncOperation is DtmOperationManager foo)
+			if (AsyncOperation is DtmOperationManager operationManager)
 			{
 				// A failed wait is logged and release continues, so the manager and later
 				// resources are still released.
 				try
 				{
-					foo?.WaitAll();
+					operationManager?.WaitAll();
 				}
 				catch (Exception ex)
 				{
 					Logger?.LogError(this, ex, "The Release() method failed wait all operations to finish.");
 				}
 
-				foo?.Release();
+				operationManager?.Release();
 
 			}
 
-			var deed = IoC.GetInstance<DeadlockDigger>();
-			if (deed != null)
+			var deadlockDigger = IoC.GetInstance<DeadlockDigger>();
+			if (deadlockDigger != null)
 			{
 				// Detaches the controller so the helper no longer references the released
 				// operation manager.
-				deed.DtmOperationController = null;
+				deadlockDigger.DtmOperationController = null;
 			}
 
 			DeadlockDetector? deadlockDetector = IoC.GetInstance<DeadlockDetector>();

@@ -30,13 +30,13 @@ public static class PackageDecompressor
 
         // remove device folder to ensure that no EDD files of other packages cause errors.
         DirectoryInfo parentDir = Directory.GetParent(targetDir);
-        var tmp = PackagePathUtility.Combine(parentDir.FullName, "Trash");
+        var trashDir = PackagePathUtility.Combine(parentDir.FullName, "Trash");
 
         if (Directory.Exists(targetDir))
         {
             try
             {
-                Directory.Move(targetDir, tmp);
+                Directory.Move(targetDir, trashDir);
             }
             catch (Exception)
             {
@@ -44,9 +44,9 @@ public static class PackageDecompressor
             }
             try
             {
-                if (Directory.Exists(tmp))
+                if (Directory.Exists(trashDir))
                 {
-                    Directory.Delete(tmp, true);
+                    Directory.Delete(trashDir, true);
                 }
             }
             catch (Exception)

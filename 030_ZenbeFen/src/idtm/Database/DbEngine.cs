@@ -578,10 +578,10 @@ namespace ZenbeFen.idtm.Database
                 // Guid.ToString() gives lower-case hex, and SQLite's = on text is case-sensitive
                 // by default. The identifier is upper-cased so it matches guids stored in upper
                 // case.
-                string companion = identifier.ToString().ToUpper(System.Globalization.CultureInfo.InvariantCulture);
+                string upperCaseIdentifier = identifier.ToString().ToUpper(System.Globalization.CultureInfo.InvariantCulture);
                 var commandParameters = new
                 {
-                    DeviceTypeIdentifier = companion
+                    DeviceTypeIdentifier = upperCaseIdentifier
                 };
 
                 using (var multi = connection.QueryMultiple(commandText, commandParameters))
