@@ -155,9 +155,7 @@ namespace ZenbeFen.FdiDtm.ProtocolHart
             {
                 hartResultData.Command = hartResponse.GetCommandNumber();
 
-                var tmp = hartResponse.GetReplyData();
-
-                hartResultData.Reply = tmp.ToArray();
+                hartResultData.Reply = hartResponse.GetReplyData().ToArray();
 
                 using (var writer = new StringWriter())
                 {

@@ -304,8 +304,7 @@ public static class ProgramParameters
             }
         }
         usege.AppendLine(fragmentPattern);
-        var usege2 = usege.ToString();
-        Console.WriteLine(usege2);
+        Console.WriteLine(usege.ToString());
     }
 
     public static ProgramParameter[] GetParameterList()
