@@ -222,7 +222,7 @@ namespace ZenbeFen.FdiDtm.ProtocolHart
                     StopDelayedResponseHandling(hartResponse);
 
                     // standard retry
-                    retryRequired = (hartResponse.Status.CommandStatus == 32) && currentRetryIndex < NumberOfRetries;
+                    retryRequired = (hartResponse.Status.CommandStatus == HartConstants.ResponseCode.Busy) && currentRetryIndex < NumberOfRetries;
                 }
                 else if (response is DtmCommunicationErrorTransactionResponse commErrorResponse)
                 {
@@ -487,7 +487,7 @@ namespace ZenbeFen.FdiDtm.ProtocolHart
         {
             // The reply to command 106, the flush sent from the prompt, does not count as the
             // device answering normally, so it does not end the delayed-response loop.
-            if (_DelayedResponseRunning && response.CommandNumber != 106) // flush delayed response commanded
+            if (_DelayedResponseRunning && response.CommandNumber != HartConstants.Command.FlushDelayedResponses) // flush delayed response commanded
             {
                 _DelayedResponseRunning = false;
                 StopDelayedResponseHandling();
@@ -515,7 +515,7 @@ namespace ZenbeFen.FdiDtm.ProtocolHart
 
         private FdtList<TransactionRequest> GetFlushDelayedResponsesRequests()
         {
-            const byte commandNumber = 106; // flush delayed response
+            const byte commandNumber = HartConstants.Command.FlushDelayedResponses; // flush delayed response
             var flushDelayedResponses = new HartTransactionRequest
                                         {
                                             Id = $"Flush Delayed Responses Request Cmd {commandNumber}",

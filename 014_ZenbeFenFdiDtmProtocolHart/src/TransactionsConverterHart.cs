@@ -175,11 +175,11 @@ namespace ZenbeFen.FdiDtm.ProtocolHart
             {
                 result[0] = (byte)resp.Status.CommandStatus.Value;
 
-                if ((result[0] == 34) ||
-                    (result[0] == 36) ||
-                    (result[0] == 33))
+                if ((result[0] == HartConstants.ResponseCode.DelayedResponseRunning) ||
+                    (result[0] == HartConstants.ResponseCode.DelayedResponseConflict) ||
+                    (result[0] == HartConstants.ResponseCode.DelayedResponseInit))
                 {
-                    result[0] = 35;
+                    result[0] = HartConstants.ResponseCode.DelayedResponseDead;
                 }
             }
             else
