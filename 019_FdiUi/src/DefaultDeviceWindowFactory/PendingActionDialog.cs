@@ -88,7 +88,7 @@ namespace Fdi.Ui.DefaultDeviceWindowFactory
                         {
                             // For these two error codes the operation reports success yet leaves
                             // the window open and _readyToClose unset.
-                            if (ue.ErrorCode == 35 || ue.ErrorCode == 38)
+                            if (ue.ErrorCode == UiEngineErrorCode.AbortingPendingAction || ue.ErrorCode == UiEngineErrorCode.RefuseToAbortActionExecution)
                             {
                                 manualAsyncResult.ReportCompletion(true);
                                 return;

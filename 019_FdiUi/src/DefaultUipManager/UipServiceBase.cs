@@ -483,7 +483,7 @@ namespace Fdi.Ui.DefaultUipManager
                             {
                                 // Engine error code 37 is reported as FdiCannotCloseUiException.
                                 // Every other engine error goes through the general mapping.
-                                asyncResult.ReportFailure(exception.ErrorCode == 37 ? ToFaultException(new FdiCannotCloseUiException(exception.Message)) : ToFaultException(exception));
+                                asyncResult.ReportFailure(exception.ErrorCode == UiEngineErrorCode.UipRefusesToClose ? ToFaultException(new FdiCannotCloseUiException(exception.Message)) : ToFaultException(exception));
                             }
                             catch (Exception exception)
                             {
@@ -496,7 +496,7 @@ namespace Fdi.Ui.DefaultUipManager
                 {
                     // Same mapping as in the completion, for errors thrown while starting the
                     // close.
-                    asyncResult.ReportFailure(exception.ErrorCode == 37 ? ToFaultException(new FdiCannotCloseUiException(exception.Message)) : ToFaultException(exception));
+                    asyncResult.ReportFailure(exception.ErrorCode == UiEngineErrorCode.UipRefusesToClose ? ToFaultException(new FdiCannotCloseUiException(exception.Message)) : ToFaultException(exception));
                 }
                 catch (Exception exception)
                 {
