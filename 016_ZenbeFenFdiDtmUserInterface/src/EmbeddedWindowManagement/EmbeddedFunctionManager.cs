@@ -491,7 +491,7 @@ namespace ZenbeFen.FdiDtm.UserInterface.EmbeddedWindowManagement
             throw new FdtOperationFailedException($"Embedded function with InvokeId={invokeId} not found.");
         }
 
-        // TTM-182230 - Always handle standard actions according to the active embedded function and not according to any embedded function.
+        // Always handle standard actions according to the active embedded function and not according to any embedded function.
         // Only when an EDD UIP was triggered by NGA, the tree (in parent UIP) is skipped from Standard Actions handling.
 
         /// <summary>
@@ -550,7 +550,7 @@ namespace ZenbeFen.FdiDtm.UserInterface.EmbeddedWindowManagement
                     // We do not want to cache FDI exceptions - managed by FDT in general.
                 }
 
-                // TTM-163702 LBEE function closes lately
+                // LBEE function closes lately
                 callbackAction?.Invoke();
             }, null);
         }
@@ -571,7 +571,7 @@ namespace ZenbeFen.FdiDtm.UserInterface.EmbeddedWindowManagement
                 return;
             }
 
-            //TTM-225853 close all but last for correct TopLevelWindow-InvokeStack
+            //close all but last for correct TopLevelWindow-InvokeStack
             CloseEmbeddedFunctionAsync(
                 functionInfo.InstanceId,
                 functionInfo.FunctionId,
@@ -599,7 +599,7 @@ namespace ZenbeFen.FdiDtm.UserInterface.EmbeddedWindowManagement
             {
                 // LastOrDefault relies on the dictionary enumerating in the order the panels were
                 // opened. It returns null when only dynamic actions remain or nothing is open.
-                return _OpenEmbeddedFunctions.LastOrDefault(item => !KnownFunction.IsDynamicAction(item.FunctionId)); // skip Action/EDDAction(Boundary) methods, Batch -> TTM-128659
+                return _OpenEmbeddedFunctions.LastOrDefault(item => !KnownFunction.IsDynamicAction(item.FunctionId)); // skip Action/EDDAction(Boundary) methods, Batch
             }
         }
 

@@ -388,7 +388,7 @@ namespace Fdi.Ui.ViewModel.Content
                 // Serializing and retrieving the serialized value lets us know if they were initialized using default value or specified explicitly
                 TimeSpan.TryParseExact(sampleTime.ToString(formatString, CurrentCulture), formatString, CurrentCulture, System.Globalization.TimeSpanStyles.None, out TimeSpan serilaizedTime);
                 /// <remarks>
-                /// timespan has two kinds( Some doubts on how to test this hack.See comment for ticket 1959428)
+                /// timespan has two kinds( Some doubts on how to test this hack.)
                 ///  1) days-Timespan 
                 ///  2) TimeOfDay -TimeSpan
                 /// for 1): deserializing timespan should retain all the values ( eg: if 1 is serilaized 1 will be deserialzed) So no need to do any 'hacks'. 
