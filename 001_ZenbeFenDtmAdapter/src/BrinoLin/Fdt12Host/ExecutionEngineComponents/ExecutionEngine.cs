@@ -578,9 +578,9 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Fdt12Host.ExecutionEngineComponents
 
 			switch (executionMode)
 			{
-				// Both incoming modes accept a call if any one of NestedSynchronous,
-				// NestedAsynchronous or Synchronous is set. A purely Asynchronous call is
-				// rejected.
+				// Both incoming modes accept every call: the mask takes NestedSynchronous alone and
+				// the other two flags are ORed on, so the test is always true and the purely
+				// Asynchronous calls that FDT12Host sends pass too.
 				case ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Threading.ExecutionEngine.Types.ExecutionModes.IncomingUsedParkedThreadManager:
 					//### Incoming with function exchange
 					if ((callContainer.CallMode & ZenbeFen.DtmAdapter.BrinoLin.Infrastructure.Threading.ExecutionEngine.Types.CallModes.NestedSynchronous |
