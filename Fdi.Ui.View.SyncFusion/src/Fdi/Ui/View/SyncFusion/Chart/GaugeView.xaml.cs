@@ -309,12 +309,10 @@ namespace Fdi.Ui.View.SyncFusion.Chart
         /// </summary>
         private static readonly double Epsilon = Math.Pow(10, -14);
         /// <summary>
-        /// These are static and shared by every GaugeView. InitializeChart replaces them for each
-        /// gauge before its limit lines are added. The color-band code rebuilds the source list on
-        /// each call and takes each band's line type from its own range.
+        /// This is static and shared by every GaugeView. The color-band code rebuilds it on each
+        /// call and takes each band's line type from its own range.
         /// </summary>
         private static List<KeyValuePair<double, LineTypeT>> _lineTypeSourceCollection;
-        private static List<LineTypeT> _lineTypeCollection;
 
 		public static double GetAutoPointerValue(DependencyObject obj)
 		{
@@ -645,17 +643,15 @@ namespace Fdi.Ui.View.SyncFusion.Chart
             double rangeStart = scale.Minimum; //Start value of all the ranges
             double rangeEnd = scale.Maximum;   //End value of all the ranges
 
-            int i = 0;
             for (int p = 0; p < gaugeRangeSequenceList.Count; p++)
             {
                 // Each range carries its own line type, so limits may be added in any order.
-                // Infinite values are skipped, but i still advances past them.
+                // Infinite values are skipped.
                 if (gaugeRangeSequenceList.ElementAt(p).Item2 != double.PositiveInfinity)
                     _lineTypeSourceCollection.Add(
                                 new KeyValuePair<double, LineTypeT>(
                                                 gaugeRangeSequenceList.ElementAt(p).Item2,
                                                 (LineTypeT)gaugeRangeSequenceList.ElementAt(p).Item1.GetValue(LimitLineTypeProperty)));
-                i++;
             }
 
             int y = 0;
@@ -921,11 +917,6 @@ namespace Fdi.Ui.View.SyncFusion.Chart
             // to lay out bands.
             range.Tag = gauge.Scales[0];
             range.SetValue(LimitLineTypeProperty, gaugeSource.LineType.Value);
-
-            if (legend.Value != double.NaN)
-            {
-                _lineTypeCollection.Add(gaugeSource.LineType.Value);
-            }
 
             var valueBinding = new Binding() { Source = legend, Path = new PropertyPath("GaugeValue") };
             range.SetBinding(RangeValueProperty, valueBinding);
@@ -1196,7 +1187,6 @@ namespace Fdi.Ui.View.SyncFusion.Chart
                 gaugeCounter++;
 
                 _lineTypeSourceCollection = new List<KeyValuePair<double, LineTypeT>>();
-                _lineTypeCollection = new List<LineTypeT>();
 
                 //adding the pointers and ranges to the gauges
                 foreach (Ui.ViewModel.IChartSourceViewModel gaugeSource in sourceGroup.Item2)
