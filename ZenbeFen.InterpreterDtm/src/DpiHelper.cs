@@ -34,9 +34,6 @@ namespace ZenbeFen.InterpreterDtm
             }
 
             [DllImport( "user32.dll", SetLastError = true )]
-            private static extern bool SetProcessDpiAwarenessContext( int dpiFlag );
-
-            [DllImport( "user32.dll", SetLastError = true )]
             private static extern bool SetProcessDpiAwarenessContext( IntPtr dpiContext );
             
             [DllImport( "shcore.dll", SetLastError = true )]
