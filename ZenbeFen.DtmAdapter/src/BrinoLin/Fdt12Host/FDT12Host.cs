@@ -93,7 +93,7 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Fdt12Host
                 // Incoming calls go through the filter supervisor when one exists, otherwise through
                 // the raw engine. The supervisor was given the raw engine in its Initialize call in
                 // the constructor.
-                // The _ExecutionEngine field is used directly only for the IsStarted and
+                // Besides the fallback, _ExecutionEngine is used directly only for the IsStarted and
                 // WasStarted checks, for the wiring in the constructor, for StartSystem's server
                 // initialization and for StopExecutionEngine.
                 return this._FilterSupervisor != null ? (ISyncCallExecution)this._FilterSupervisor : (ISyncCallExecution)this._ExecutionEngine;
