@@ -393,7 +393,7 @@ namespace ZenbeFen.FdiDtm
         private void SendBusMasterConfigurationIfNeeded(DtmFunctionInstance functionInstance)
         {
             // Function id 7 gets the current bus master parameters right after it is initialized.
-            if (functionInstance.Function.Id == 7)
+            if (functionInstance.Function.Id == KnownFunction.Id.BusMasterConfiguration)
             {
                 var parameters = CommunicationProtocolProvider.GetBusMasterParameters();
                 FunctionController.SendUiFunctionEvent(new DtmBusMasterParametersEventMessage(parameters));
