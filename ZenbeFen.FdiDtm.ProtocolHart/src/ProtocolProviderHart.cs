@@ -211,9 +211,9 @@ namespace ZenbeFen.FdiDtm.ProtocolHart
                     {
                         // Delayed statuses skip the normal retry decision. The loop continues
                         // until a non-delayed response or a stop request arrives.
-                        case 33: // command queued (push delayed)
-                        case 34: // command queued for master push delayed        
-                        case 36: // delayed response
+                        case HartConstants.ResponseCode.DelayedResponseInit: // command queued (push delayed)
+                        case HartConstants.ResponseCode.DelayedResponseRunning: // command queued for master push delayed        
+                        case HartConstants.ResponseCode.DelayedResponseConflict: // delayed response
                             HandleDelayedResponse(onFinished, onRetry);
                             continue;
                     }
