@@ -184,7 +184,7 @@ namespace ZenbeFen.FdiDtm.UserInterface
                     // later dereferences it, so closing assumes this line has run.
                     this._FdiFrame = IoC.GetInstance<IFdiFrame>();
 
-                    var context2 = this.EditContext.IsOnline ? UiContext.Online : UiContext.Offline;
+                    var uiContext = this.EditContext.IsOnline ? UiContext.Online : UiContext.Offline;
                     // The node path is the function's entity name with "/UID" appended, e.g.
                     // entity "Pump1" gives "Pump1/UID".
                     var fullEntityPath = new NodeSpecifier(this.Instance.Function.EntityName + "/" + "UID", this.EditContext.IsOnline);
@@ -194,7 +194,7 @@ namespace ZenbeFen.FdiDtm.UserInterface
                         editContext: this.EditContext,
                         nodePath: fullEntityPath.NodePath,
                         traceLevel: Fdi.Frame.TraceEventTypes.Error,
-                        context: context2,
+                        context: uiContext,
                         customViewFactory: default(ViewsFactory),
                         asyncCallback: handle =>
                         {

@@ -53,8 +53,8 @@ namespace ZenbeFen.FdiDtm.FdiLayer
             }
             try
             {
-                var callback2 = new FdiCommunicationCallback(callback, transactionRequestIdDic, _TransactionsConverter, _Environment.Logger, callIdentifier);
-                _DtmCommunicationManager.BeginTransaction(callIdentifier.Identifier, list, callback2, null);
+                var communicationCallback = new FdiCommunicationCallback(callback, transactionRequestIdDic, _TransactionsConverter, _Environment.Logger, callIdentifier);
+                _DtmCommunicationManager.BeginTransaction(callIdentifier.Identifier, list, communicationCallback, null);
             }
             catch (Fdt.FdtInvalidStateException exc)
             {
