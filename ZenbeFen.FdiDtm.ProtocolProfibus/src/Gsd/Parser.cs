@@ -31,7 +31,8 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus.Gsd
 
         /// <summary>
         /// Returns the trimmed text after the '=', once the key, with any (index) removed, equals
-        /// keyword. For example, "Info_Text = \"abc\"" gives "\"abc\"". If the key does not match,
+        /// keyword. A trailing ';' comment is dropped, but not a ';' inside a leading quoted text.
+        /// For example, "Info_Text = \"abc\" ; note" gives "\"abc\"". If the key does not match,
         /// it throws ArgumentException.
         /// </summary>
         public static string ParseLine(string keyword, string line)
