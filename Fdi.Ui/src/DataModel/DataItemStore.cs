@@ -305,6 +305,14 @@ namespace Fdi.Ui.DataModel
                 sentDataItemRequests.Add(requestInfo);
             }
 
+            // A batch whose items were all released is not sent; a deferred uninitialization that
+            // waited for them goes on now.
+            if (sentDataItemRequests.Count == 0)
+            {
+                ContinueDeferredUninitialization();
+                return;
+            }
+
             try
             {
                 TraceInfo($"Subscribing for {monitoredItemSpecifiers.Count} data items.");

@@ -277,6 +277,14 @@ namespace Fdi.Ui.DataModel
                     sentSubscribeRequests.Add(request);
                 }
             }
+
+            // A batch whose items were all unsubscribed is not sent; a deferred uninitialization
+            // that waited for them goes on now.
+            if (sentSubscribeRequests.Count == 0)
+            {
+                UninitializeIfRequired();
+                return;
+            }
             
             try
             {
