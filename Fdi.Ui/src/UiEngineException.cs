@@ -63,7 +63,7 @@ namespace Fdi.Ui
 		public override void GetObjectData(SerializationInfo info, StreamingContext context)
 		{
 			base.GetObjectData(info, context);
-			info.AddValue("ErrorCode", _errorCode.GetHashCode());
+			info.AddValue("ErrorCode", (int)_errorCode);
 		}
 
 		/// <summary>
