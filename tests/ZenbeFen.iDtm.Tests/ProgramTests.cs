@@ -111,6 +111,23 @@ namespace ZenbeFen.iDtm.Tests
             }
         }
 
+        [Fact]
+        public void AddPackage_WithoutDevicePackageType_Fails()
+        {
+            using (var folder = new DataFolder())
+            {
+                Assert.True(DbEngine.NewConnection(folder.DtmData.DbEngineSettings, out var connection, out _));
+                using (connection)
+                {
+                    new System.Data.SQLite.SQLiteCommand("DELETE FROM PackageType WHERE PackageTypeName = 'Device'", connection).ExecuteNonQuery();
+                    var args = new object[] { connection, new ZenbeFen.iDtm.Database.DbTypes.DbPackage { PackageGuid = "P", PackageVersion = "1.0.0", PackageMajorVersion = "1" }, null };
+
+                    Assert.False((bool)typeof(DbEngine).GetMethod("AddPackage", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                        .Invoke(new DbEngine(new ParserLogger()), args));
+                }
+            }
+        }
+
         [Theory]
         [InlineData("-add")]
         [InlineData("-package-info")]

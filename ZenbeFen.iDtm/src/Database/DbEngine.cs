@@ -1501,6 +1501,7 @@ namespace ZenbeFen.iDtm.Database
                 success = GetPackageTypeIdByName(connection, "Device", out int idPackageType, out error);
                 if (!success || idPackageType == UnknownId)
                 {
+                    success = false;
                     goto ExitGracefully;
                 }
 

@@ -1277,11 +1277,11 @@ namespace ZenbeFen.idtm.Database
                     out int idPackageType,
                     out error);
 
-                // When the lookup succeeds but finds no row, result stays true and nothing is
-                // inserted. AddDeviceType then fails at the package id lookup.
+                // When the lookup fails or finds no row, nothing is inserted and false is returned.
                 if (!result || idPackageType == UnknownId)
                 {
                     // package type not available
+                    result = false;
                 }
                 else
                 {
