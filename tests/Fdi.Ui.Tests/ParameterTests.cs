@@ -81,6 +81,7 @@ public class FormatTests
     [InlineData("%.2f", 3.14159, "3.14")]
     [InlineData("%x", 255u, "ff")]
     [InlineData("%d", -12, "-12")]
+    [InlineData("%#x", 255, "0xff")]
     public void ValuesAreShownWithTheirEddDisplayFormat(string format, object value, string text)
     {
         Assert.Equal(text, Formatter.Printf(format, value, System.Globalization.CultureInfo.InvariantCulture));

@@ -893,12 +893,13 @@ namespace Fdi.Ui.Common.Utilities
                 result = string.Format(currentCulture, nativehex, value);
                 if (left2Right || padding == ' ')
                 {
-                    result = string.Format(currentCulture, output, result);
-
+                    // The '#' prefix is added before alignment, so it counts toward the width.
                     if (alternate)
                     {
                         result = (nativeFormat == "x" ? "0x" : "0X") + result;
                     }
+
+                    result = string.Format(currentCulture, output, result);
                 }
                 else
                 {
