@@ -62,6 +62,17 @@ public class ParameterTests
 
     private static VariantT Double(double value) => new VariantT { Item = value, ItemElementName = FdiVariantType.Double };
 
+    [Fact]
+    public void DurationsAreCheckedAgainstDurationBounds()
+    {
+        var ranges = new RangeListT { Range = new[] { new RangeT { MinimumValue = Duration("PT1S"), MaximumValue = Duration("PT10S") } } };
+
+        Assert.True(DataValidator.CheckRanges(System.TimeSpan.FromSeconds(5), ranges));
+        Assert.False(DataValidator.CheckRanges(System.TimeSpan.FromSeconds(11), ranges));
+    }
+
+    private static VariantT Duration(string value) => new VariantT { Item = value, ItemElementName = FdiVariantType.Duration };
+
     [Theory]
     [InlineData("X", "0A FF 10")]
     [InlineData("#x", "0x0a 0xff 0x10")]

@@ -507,7 +507,7 @@ namespace Fdi.Ui.Common.Utilities
         }
 
         /// <summary>
-        /// Converts the value to the numeric type <typeparamref name="T"/>
+        /// Converts the value to the numeric type or TimeSpan <typeparamref name="T"/>
         /// </summary>
         /// <typeparam name="T">target numeric type</typeparam>
         /// <param name="value">value to be converted</param>
@@ -555,8 +555,13 @@ namespace Fdi.Ui.Common.Utilities
             {
                 return (T)(object)Convert.ToDouble(value);
             }
-            // Only the ten numeric types above are supported. TimeSpan or DateTime as T reach this
-            // throw, and the callers catch it and treat it as a missing bound.
+            else if (typeof(T) == typeof(TimeSpan))
+            {
+                // A Duration bound is parsed to a TimeSpan, which is taken as it is.
+                return (T)(object)(TimeSpan)value;
+            }
+            // Only the ten numeric types and TimeSpan above are supported. DateTime as T reaches
+            // this throw, and the callers catch it and treat it as a missing bound.
             throw new InvalidCastException(string.Format("Invalid cast From: {0} To: {1}", typeof(T), value.GetType()));
         }
 
