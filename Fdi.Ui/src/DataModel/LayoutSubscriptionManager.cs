@@ -386,6 +386,7 @@ namespace Fdi.Ui.DataModel
                     case Fdi.DeviceAccess.StatusCode.Good_Edited:
                     case Fdi.DeviceAccess.StatusCode.Good_PostActionFailed:
                     case Fdi.DeviceAccess.StatusCode.Good_DependentValueChanged:
+                        request.RetryCount = 0;
                         continue;
                         
                     // Any status outside the Good family is retried, up to MaxRetryCount (10)
@@ -420,6 +421,7 @@ namespace Fdi.Ui.DataModel
                         // After the last retry the callback gets the server's status with null
                         // layout. The entry stays in _layoutSubscriptions until Unsubscribe is
                         // called.
+                        request.RetryCount = 0;
                         request.LayoutUpdateCallback(subscribeResult.ResultCode, null);
 
                         break; 
@@ -756,8 +758,8 @@ namespace Fdi.Ui.DataModel
             public Action<Fdi.DeviceAccess.StatusCode, MenuT> LayoutUpdateCallback { get { return _layoutUpdateCallback; } }
 
             /// <summary>
-            /// Counts retries already made, from 0 to MaxRetryCount. A non-zero value sends
-            /// Unsubscribe down the deferred path.
+            /// Counts retries already made, from 0 to MaxRetryCount, and is 0 again once the subscribe
+            /// succeeds or gives up. A non-zero value sends Unsubscribe down the deferred path.
             /// </summary>
             public uint RetryCount { get; set; }
         }
