@@ -508,10 +508,8 @@ namespace Fdi.Ui.View.LayoutViews
                 }
                 else
                 {
-                    // A page outside the current tab is taken out of whatever tab holds it; this
-                    // path returns without disposing the view or view model.
+                    // A page outside the current tab is taken out of whatever tab holds it.
                     RemoveCurrentPageFromTab(currentRenderedItem);
-                    return;
                 }
             }
             else
