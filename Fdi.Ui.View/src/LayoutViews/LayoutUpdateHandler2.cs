@@ -538,12 +538,10 @@ namespace Fdi.Ui.View.LayoutViews
 
             if (currentRenderedItem.RenderedAsType == MenuStyleT.Page)
             {
-                // A page outside the current tab is taken out of whatever tab holds it. Its view
-                // and view model are then not disposed, because of the early return.
+                // A page outside the current tab is taken out of whatever tab holds it.
                 if (_currentTab == null || !_currentTab.Contains(currentRenderedItem.View))
                 {
                     RemoveCurrentPageFromTab(currentRenderedItem);
-                    return;
                 }
                 else
                 {
