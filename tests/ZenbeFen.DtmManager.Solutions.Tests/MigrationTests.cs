@@ -1,3 +1,4 @@
+using System;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
@@ -50,6 +51,31 @@ namespace ZenbeFen.DtmManager.Solutions.Tests
                 Assert.Equal("Test Transmitter 2B", catalog.Get<ILicenseDeviceTypeService>().GetLicenseDeviceTypes().Single().DeviceTypeName);
                 Assert.True(catalog.Get<IAuthorizationService>().IsPasswordUsed());
                 Assert.Single(Directory.GetFiles(Path.GetDirectoryName(catalog.DatabasePath)));
+            }
+        }
+
+        /// <summary>
+        /// An imported package in a 1.2 install (its catalogue under fdipackage/), with a row the upgrade cannot
+        /// complete: the upgrade goes on without it.
+        /// </summary>
+        [Theory]
+        [InlineData("UPDATE CommunicationInterface SET Version = '9'")]
+        public void UpgradeFrom12GoesOnPastWhatItCannotComplete(string oldContent)
+        {
+            using (var catalog = new Catalog())
+            {
+                Assert.True(Packages.Import(catalog, FdiPackageFile.Write(Path.Combine(catalog.DataPath, "in"), uipId: Guid.NewGuid().ToString())).IsSuccess);
+                var deployed = Directory.GetDirectories(Path.Combine(catalog.DataPath, "Catalog")).Single();
+                Directory.CreateDirectory(Path.Combine(deployed, "fdipackage"));
+                File.Copy(Path.Combine(deployed, "catalog.xml"), Path.Combine(deployed, "fdipackage", "catalog.xml"));
+                MakeOldDatabase(catalog, "1.2");
+                using (var db = new SQLiteConnection(DatabaseConnectionStringProvider.GetConnectionString(false, true, catalog.DatabasePath)))
+                    db.Execute(oldContent);
+
+                catalog.Get<IMigrationService>().MigrateAsync(MigrationActions.Migrate).Wait();
+
+                catalog.Restart();
+                Assert.Equal("1.3", catalog.Get<IDataAccessService>().DataBaseFacade.OptionRepository.Find(o => o.OptionName == "VERSION").Single().OptionValue);
             }
         }
     }

@@ -135,11 +135,13 @@ namespace ZenbeFen.DtmManager.Solutions.Services.DatabaseMigration
                         // Only a version string that fails Version.TryParse, such as a bare "2",
                         // is completed from the catalogue. The first normalised catalogue
                         // interface version that starts with the stored value plus a dot is taken,
-                        // so "2" with a catalogue entry "02.01" becomes "2.1". First throws if no
-                        // entry matches, and that exception is not caught in this method.
-                        version =
-                            new Version(catalogDevice.Interfaces.Select(i => NormalizeVersion(i.Version))
-                                .First(v => v.StartsWith(communicationInterface.Version + ".")));
+                        // so "2" with a catalogue entry "02.01" becomes "2.1". If no entry matches,
+                        // the stored value is kept and the next interface is taken.
+                        var catalogVersion = catalogDevice.Interfaces.Select(i => NormalizeVersion(i.Version))
+                                .FirstOrDefault(v => v.StartsWith(communicationInterface.Version + "."));
+                        if (catalogVersion == null)
+                            continue;
+                        version = new Version(catalogVersion);
                         // set DB version
                         communicationInterface.Version = version.ToString();
                     }
