@@ -60,6 +60,7 @@ namespace ZenbeFen.DtmManager.Solutions.Tests
         /// </summary>
         [Theory]
         [InlineData("UPDATE CommunicationInterface SET Version = '9'")]
+        [InlineData("DELETE FROM DeviceType")]
         public void UpgradeFrom12GoesOnPastWhatItCannotComplete(string oldContent)
         {
             using (var catalog = new Catalog())

@@ -104,6 +104,8 @@ namespace ZenbeFen.DtmManager.Solutions.Services.DatabaseMigration
             foreach (var dbUip in ContentTo.Uips)
             {
                 var deviceType = GetDeviceType(dbUip.PackageGuid);
+                if (deviceType == null)
+                    continue;
                 var uip = TryGetUipInfo(deviceType, dbUip);
                 if (uip != null)
                     dbUip.Information = uip.Information;
@@ -112,9 +114,9 @@ namespace ZenbeFen.DtmManager.Solutions.Services.DatabaseMigration
 
         private DbDeviceType GetDeviceType(string packageGuid)
         {
-            // First throws when a UIP has no device type with the same package GUID. This call
-            // sits outside the UIP lookup's catch, so one orphaned UIP stops the whole upgrade.
-            return ContentTo.DeviceTypes.First(dt => string.Compare(dt.PackageGuid, packageGuid, StringComparison.OrdinalIgnoreCase) == 0);
+            // Null when a UIP has no device type with the same package GUID; that UIP is then
+            // left without information, as one whose lookup fails.
+            return ContentTo.DeviceTypes.FirstOrDefault(dt => string.Compare(dt.PackageGuid, packageGuid, StringComparison.OrdinalIgnoreCase) == 0);
         }
 
         private void UpgradeCommunicationInterfaces()
