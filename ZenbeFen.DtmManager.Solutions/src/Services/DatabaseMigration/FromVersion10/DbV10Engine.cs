@@ -130,22 +130,22 @@ namespace ZenbeFen.DtmManager.Solutions.Services.DatabaseMigration.FromVersion10
                     {
                         deviceTypeType.CommunicationInterfaces = ports;
                     }
+
+                    // Runs per device type after its interfaces are attached, because the
+                    // correction depends on them.
+                    FixProtocolIdByProfibusDevice(deviceTypeType);
+
                     if (reviesionMap.TryGetValue(deviceTypeType.idDeviceType, out IEnumerable<DbDeviceRevision> devicesRev))
                     {
                         deviceTypeType.DeviceRevisions = devicesRev;
 
-                        // Revisions carry the device type GUID as read, before any PROFIBUS
-                        // correction below rewrites it; the order of these two steps decides which
-                        // GUID the revisions keep.
+                        // Revisions carry the device type GUID after the PROFIBUS correction
+                        // above, so they keep the GUID of their device type.
                         foreach (var deviceRevision in deviceTypeType.DeviceRevisions)
                         {
                             deviceRevision.DeviceTypeGuid = deviceTypeType.DeviceTypeGuid;
                         }
                     }
-
-                    // Runs per device type after its interfaces are attached, because the
-                    // correction depends on them.
-                    FixProtocolIdByProfibusDevice(deviceTypeType);
                 }
                 return deviceTypes;
             }
