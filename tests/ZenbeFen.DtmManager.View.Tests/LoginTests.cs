@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using ZenbeFen.DtmManager.Environment.Interfaces;
+using ZenbeFen.DtmManager.Infrastructure;
 using ZenbeFen.DtmManager.Interfaces.Services;
 using ZenbeFen.DtmManager.Solutions.Tests;
 using ZenbeFen.DtmManager.View.ViewModels.Login;
@@ -94,6 +96,26 @@ namespace ZenbeFen.DtmManager.View.Tests
                 Assert.False(reset.IsWaiting);
                 catalog.Restart();
                 Assert.False(catalog.Get<IAuthorizationService>().IsPasswordUsed());
+            }
+        }
+
+        private sealed class LockedReset : IResetService
+        {
+            public Task ResetAsync() => Task.FromException(new PackageLockedException());
+        }
+
+        [Fact]
+        public void AResetStoppedByALockWithoutCauseIsNoSuccess()
+        {
+            using (var catalog = new Catalog())
+            {
+                var published = Record(catalog, "ResetWithSuccess");
+                var reset = new ConfirmResetViewModel(new LockedReset(), catalog.Get<ILoggerFacade>(), catalog.Get<IEventAggregator>());
+
+                reset.ConfirmCommand.Execute(null);
+
+                Assert.True(reset.ConfirmCommand.IsEnabled);
+                Assert.Empty(published);
             }
         }
 

@@ -62,13 +62,13 @@ namespace ZenbeFen.DtmManager.View.ViewModels.Login
             }
             catch (PackageLockedException e)
             {
-                // A locked package with a null cause is not flagged as an error, so it still ends
-                // in "ResetWithSuccess".
+                // A locked package is always an error; only one with a cause publishes
+                // "ResetFailed".
+                isError = true;
                 if (e.Cause != null)
                 {
                     ResetFailedDetails = e.Cause;
                     EventAggregator.Publish("ResetFailed", this);
-                    isError = true;
                 }
             }
             catch (DtmException) { return; }
@@ -81,7 +81,7 @@ namespace ZenbeFen.DtmManager.View.ViewModels.Login
                 CancelCommand.IsEnabled = true;
             }
 
-            // Reached only when no exception escaped or a lock had no cause; a DtmException
+            // Reached only when no exception escaped or a lock was caught; a DtmException
             // returns before this without publishing anything.
             if (!isError) EventAggregator.Publish("ResetWithSuccess", this);
         }
