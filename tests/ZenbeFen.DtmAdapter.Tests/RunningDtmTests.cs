@@ -104,7 +104,7 @@ public sealed class RunningDtmTests : IDisposable
 
     /// <summary>
     /// The frame's schema file for the operation phase document is a W3C schema requiring the operationPhase attribute;
-    /// a document in the schema's namespace without it is refused.
+    /// a document in the schema's namespace without it is refused, while the operation phase's empty document is taken.
     /// </summary>
     [Fact]
     public void ADocumentOutsideItsSchemaIsRefusedAndTheFrameIsTold()
@@ -120,6 +120,9 @@ public sealed class RunningDtmTests : IDisposable
         var error = Assert.Single(_Frame.ErrorMessages);
         Assert.StartsWith("XML Document validation error", error);
         Assert.Contains("operationPhase", error);
+        _Frame.ErrorMessages.Clear();
+        channel.GetChannelFunctions(ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.FDT.Parser.FDTNamespace.FDT12.FDTOperationPhase.GetEmptyDocument());
+        Assert.DoesNotContain(_Frame.ErrorMessages, message => message.StartsWith("XML Document validation error"));
     }
 
     [Fact]

@@ -9,13 +9,11 @@ namespace ZenbeFen.DtmAdapter.BrinoLin.Components.DTMBusinessObject.FDT.Parser.F
                 "FDTOperationPhaseSchema.xml"};
         
         /// <summary>
-        /// Skeleton returned when a fresh document is needed; it declares the channel functions
-        /// schema namespace, not the operation phase one.
+        /// Skeleton returned when a fresh document is needed: the operation phase schema's FDT root
+        /// with its operationPhase attribute.
         /// </summary>
-        private static readonly string _EmptyDocument = "<?xml version=\"1.0\"?><FDT xmlns=\"x-schema:DTMChannelFunctionsSchema.xml\" xmlns:fdt" +
-            "=\"x-schema:FDTDataTypesSchema.xml\" xmlns:appId=\"x-schema:FDTApplicationIdSchema" +
-            ".xml\"><Functions label=\"Standard Functions\" fdt:name=\"\" help=\"\"></Functions></F" +
-            "DT>";
+        private static readonly string _EmptyDocument = "<?xml version=\"1.0\"?><FDT xmlns=\"x-schema:FDTOperationPhaseSchema.xml\" xmlns:fdt" +
+            "=\"x-schema:FDTDataTypesSchema.xml\" operationPhase=\"engineering\"/>";
         
         public readonly FDTNamespaceTerminator operationPhase = new FDTNamespaceTerminator();
         
