@@ -126,8 +126,6 @@ namespace ZenbeFen.DtmAdapter.Core
 				}
 
 				attributeValues.Add(value);
-
-				reader.Read();
 			}
 			while (true);
 		}

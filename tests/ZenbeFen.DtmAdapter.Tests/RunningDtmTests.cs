@@ -125,6 +125,17 @@ public sealed class RunningDtmTests : IDisposable
         Assert.DoesNotContain(_Frame.ErrorMessages, message => message.StartsWith("XML Document validation error"));
     }
 
+    /// <summary>The attribute list of sibling elements written without whitespace between them keeps every sibling.</summary>
+    [Fact]
+    public void AnElementListWithoutWhitespaceGivesTheAttributeOfEverySibling()
+    {
+        using var reader = new XmlTextReader(new System.IO.StringReader("<FDT><A id=\"1\"/><A id=\"2\"/><A id=\"3\"/></FDT>"));
+
+        Assert.Null(ZenbeFen.DtmAdapter.Core.XmlReaderHelper.SearchForAttributesOfElementList(reader, 1, "A", "id", out var ids));
+
+        Assert.Equal(new[] { "1", "2", "3" }, ids);
+    }
+
     [Fact]
     public void GetInformationOfTheRunningDtmListsItsDeviceTypeWithTheDtmsIdentity()
     {
