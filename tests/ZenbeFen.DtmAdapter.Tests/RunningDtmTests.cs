@@ -136,6 +136,14 @@ public sealed class RunningDtmTests : IDisposable
         Assert.Equal(new[] { "1", "2", "3" }, ids);
     }
 
+    /// <summary>The frame's answer to the DTM's user dialog: a denied dialog without a resultMessage reads as No.</summary>
+    [Fact]
+    public void ADeniedUserDialogWithoutResultMessageReadsAsNo()
+    {
+        Assert.Equal(System.Windows.MessageBoxResult.No, ZenbeFen.DtmAdapter.FdtLayer.FdtUserDialogDocument.FromXml(
+            "<FDT xmlns=\"x-schema:FDTUserMessageSchema.xml\"><FDTUserMessage resultStatus=\"denied\"/></FDT>"));
+    }
+
     [Fact]
     public void GetInformationOfTheRunningDtmListsItsDeviceTypeWithTheDtmsIdentity()
     {

@@ -118,8 +118,8 @@ namespace ZenbeFen.DtmAdapter.FdtLayer
                     case "notSupported":
                         found = false; // Use the resultMessage attribute
                         break;
-                    // The No set here is discarded, because the fallthrough below always returns
-                    // from the resultMessage switch.
+                    // The No set here is returned when the fallthrough below finds no
+                    // resultMessage.
                     case "denied":
                         result = MessageBoxResult.No;
                         found = false;
@@ -141,12 +141,12 @@ namespace ZenbeFen.DtmAdapter.FdtLayer
                 return result;
 
             // Reached when resultStatus is missing, notSupported, denied or systemResponse; a
-            // missing resultMessage counts as OK.
+            // missing resultMessage counts as OK, or as No after denied.
             att = "resultMessage";
             attVal = reader.GetAttribute(att);
             if (attVal == null)
             {
-                return MessageBoxResult.OK;
+                return result == MessageBoxResult.No ? result : MessageBoxResult.OK;
             }
             switch (attVal)
             {
