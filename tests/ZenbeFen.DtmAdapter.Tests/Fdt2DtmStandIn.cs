@@ -140,13 +140,16 @@ internal sealed class Fdt2DtmStandIn : Fdt.Dtm.IDtm, INetworkData, IProcessData,
     public void EndStopCommunication(IAsyncResult asyncResult) => throw new NotSupportedException();
     public void SetIOSignalInfo(Guid protocolId, string id, string frameApplicationTag, bool isLocked) => throw new NotSupportedException();
 
-    /// <summary>Report 1 as the FDT 2 DTM writes it: an XHTML file in the given folder, one menu with one variable.</summary>
+    /// <summary>
+    /// Report 1 as the FDT 2 DTM writes it: an XHTML file in the given folder, one menu with one variable and two items
+    /// without a type (no comment, a comment without separator).
+    /// </summary>
     public IAsyncResult BeginGenerateReport(int reportId, Uri directoryPath, ProgressCallback progress, AsyncCallback callback, object asyncState)
     {
         System.IO.File.WriteAllText(System.IO.Path.Combine(directoryPath.LocalPath, "report" + reportId + ".html"),
             "<html xmlns=\"http://www.w3.org/1999/xhtml\"><body><h1>Transmitter</h1><ul><li><!--MENU:process--><span title=\"label\">Process</span><ul>" +
             "<li><!--VARIABLE:pv:EDD_VT_FLOAT--><span title=\"label\">Primary value</span><table><tr><td>12.5</td><td>mbar</td></tr></table>" +
-            "<table><tr><td>Pressure</td></tr></table></li></ul></li></ul></body></html>");
+            "<table><tr><td>Pressure</td></tr></table></li><li><span title=\"label\">Note</span></li><li><!--NOTE--><span title=\"label\">Hint</span></li></ul></li></ul></body></html>");
         return Done(callback, reportId);
     }
 

@@ -134,6 +134,10 @@ namespace ZenbeFen.DtmAdapter.Managers
         // Only the first comment node of the li carries the type information; items with an
         // unknown or missing type are skipped.
         var reportCommentElement = li.Nodes().FirstOrDefault(n => n is XComment) as XComment;
+        if (reportCommentElement?.Value.Contains(":") != true)
+        {
+          continue;
+        }
         var commentCollection = new ReportCommentEntity(reportCommentElement?.Value);
         switch (commentCollection.Type)
         {
