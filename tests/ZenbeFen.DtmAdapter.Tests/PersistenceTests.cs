@@ -74,6 +74,20 @@ public sealed class PersistenceTests : IDisposable
         Assert.False(((Jigfdt.Fdt100.IDtm)dtm).InitNew("<FDT><DtmDeviceType/></FDT>"));
     }
 
+    /// <summary>A dropped transaction gives back a data subset that held no data at its start without the data written since.</summary>
+    [Fact]
+    public void RollbackEmptiesASubsetThatHeldNoDataAtTheRollbackPoint()
+    {
+        var subsets = new ZenbeFen.DtmAdapter.Managers.DatasetManagement.DtmDataSubsetDictionary();
+        subsets.Add("unset", null);
+        subsets.SetRollbackPoint();
+        subsets["unset"].WriteData(new byte[] { 1 });
+
+        subsets.Rollback();
+
+        Assert.Null(subsets["unset"].ReadData());
+    }
+
     private DtmMainAdapter NewDtm(out IDtmAdapterEnvironment environment)
     {
         var dtm = new DtmMainAdapter();

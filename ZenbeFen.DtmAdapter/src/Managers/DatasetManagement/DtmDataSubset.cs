@@ -70,7 +70,8 @@ namespace ZenbeFen.DtmAdapter.Managers.DatasetManagement
         /// <param name="data">The data.</param>
         public void WriteData([CanBeNull] byte[] data)
         {
-            // A null write is ignored and keeps the old data, so WriteData cannot clear a subset.
+            // A null write clears the subset, so a rollback can give back a subset that held no data.
+            _Data = null;
             if (data != null)
             {
                 _Data = new byte[data.Length];

@@ -206,8 +206,7 @@ namespace ZenbeFen.DtmAdapter.Managers.DatasetManagement
 
                 foreach (var subsetInfo in _RollbackPoint)
                 {
-                    // If the snapshot held null data, this write is skipped and the newer data
-                    // stays in place.
+                    // A snapshot that held null data clears the newer data.
                     subsetInfo.OriginalSubsetReference.WriteData(subsetInfo.OriginalSubsetData.ReadData());
                     subsetInfo.OriginalSubsetReference.Descriptor = subsetInfo.OriginalSubsetData.Descriptor;
 
