@@ -129,6 +129,20 @@ EndSlotDefinition
         }
 
         [Fact]
+        public void GsdParser_KeepsTheAllowedValuesOfAParameterDefinedWithASet()
+        {
+            var path = System.IO.Path.GetTempFileName();
+            System.IO.File.WriteAllText(path, Gsd.Replace("Unsigned8 1 0-1", "BitArea(2-4) 1 1,3,5")
+                .Replace("PrmText = 1", "ExtUserPrmData = 2 \"Level\"\nUnsigned8 2 0,2,4\nEndExtUserPrmData\nPrmText = 1"));
+
+            var infos = ZenbeFen.FdiDtm.ProtocolProfibus.Gsd.Parser.Parser.Parse(path).ExtUserPrmDataInfos;
+            System.IO.File.Delete(path);
+
+            Assert.Equal(new byte[] { 1, 3, 5 }, ((ZenbeFen.FdiDtm.ProtocolProfibus.Gsd.Parser.BitAreaExtParam)infos.Single(i => i.ReferenceNumber == 1).Value).AllowedValues);
+            Assert.Equal(new byte[] { 0, 2, 4 }, ((ZenbeFen.FdiDtm.ProtocolProfibus.Gsd.Parser.GsdExtParam<byte>)infos.Single(i => i.ReferenceNumber == 2).Value).AllowedValues);
+        }
+
+        [Fact]
         public void ProcessData_OfAnInstance_HasOneSignalPerModuleElement_WithItsSlotAndBitPosition()
         {
             var (deviceModel, _) = NewInstance(_DeviceType, new FieldbusDevice(0x26));

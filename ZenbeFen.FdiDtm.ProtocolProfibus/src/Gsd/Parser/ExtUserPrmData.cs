@@ -190,14 +190,13 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus.Gsd.Parser
             System.Collections.Generic.List<byte> allowedRanges;
             ParseRange(lineSplit[1], out range, out allowedRanges);
 
-            // Allowed values parsed from a set are not copied here, so a BitArea keeps only its
-            // range.
             var bitAreaExtParm = new BitAreaExtParam()
             {
                 StartBit = byte.Parse(lineSplitPart1[0].Trim()), 
                 EndBit = byte.Parse(lineSplitPart1[1].Trim()), 
                 DefaultValue = byte.Parse(lineSplit[0]), 
                 Range = range,
+                AllowedValues = allowedRanges
             };
 
             return bitAreaExtParm;
@@ -217,7 +216,8 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus.Gsd.Parser
             {
                 ParamType = gsdTypeEnum,
                 DefaultValue = (T)Parser.ParsePropertyValue<T>(lineSplit[1]),
-                Range = range
+                Range = range,
+                AllowedValues = allowedRanges
             };
 
             return extParam;
