@@ -178,6 +178,28 @@ namespace ZenbeFen.FdiDtm.Tests
         }
 
         [Fact]
+        public void Subscription_registered_during_a_lookup_waits_for_the_lookup_to_end()
+        {
+            var mapper = new FdiLayer.DeviceModelServices.DmsHostIdMapping.SubscriptionIdMapper();
+            FdiLayer.DeviceModelServices.DmsHostIdMapping.DmsHostSubscriptionId NewId(string instanceId) => new FdiLayer.DeviceModelServices.DmsHostIdMapping.DmsHostSubscriptionId(
+                instanceId, new SubscriptionId(500), new Fdi.DeviceModelServices.Managed.CreateSubscriptionResult(new Fdi.DeviceModelServices.Managed.SubscriptionId(1), 500));
+            var first = NewId("a");
+            var second = NewId("b");
+            mapper.Register(first);
+            mapper.Register(second);
+
+            // While the lookup is at the first entry, another thread registers a subscription.
+            var hostId = mapper.GetHostId(1, item =>
+            {
+                if (item == first)
+                    System.Threading.Tasks.Task.Run(() => mapper.Register(NewId("c"))).Wait(500);
+                return item != first;
+            });
+
+            Assert.Same(second.HostId, hostId);
+        }
+
+        [Fact]
         public void Device_method_runs_on_the_device()
         {
             using (var dtm = new Dtm())

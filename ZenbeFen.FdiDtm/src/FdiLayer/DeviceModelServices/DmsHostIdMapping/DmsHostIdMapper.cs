@@ -10,7 +10,7 @@ namespace ZenbeFen.FdiDtm.FdiLayer.DeviceModelServices.DmsHostIdMapping
   /// </summary>
   internal abstract class DmsHostIdMapper<T> where T : BaseId<T>
   {
-    private readonly Object _SyncObject;
+    protected readonly Object _SyncObject;
 
     internal List<DmsHostIdMapItem<T>> DmsHostIdMap { get; private set; }
 

@@ -21,9 +21,8 @@ namespace ZenbeFen.FdiDtm.FdiLayer.DeviceModelServices.DmsHostIdMapping
       var subscriptionId = mapItem as DmsHostSubscriptionId;
       if ( subscriptionId != null )
       {
-        // Uses its own lock, not the base lock, so base lookups can run at the same time as this
-        // add.
-        lock ( SyncObject )
+        // Takes the base lock, so no lookup or Unregister runs at the same time as this add.
+        lock ( _SyncObject )
         {
           if ( !DmsHostIdMap.Any( item =>
                               item.HostId == subscriptionId.HostId &&
