@@ -532,6 +532,10 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
           BeginSignal<DtmFunctionInfo>(rawOperationName + ".GetDtmFunction", ExG.Ui.Exec, message,
             handleGetDynamicFunctionId =>
             {
+              // A failure of the signal, the push or the open request ends the operation with it,
+              // so End on the caller side does not wait forever.
+              try
+              {
               var dtmFunctionInfo = EndSignal<DtmFunctionInfo>(handleGetDynamicFunctionId);
               // Each window gets a new id, so repeated requests for the same node register
               // separate entries.
@@ -554,6 +558,11 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
                   context.SetException(e);
                 }
               }, null);
+              }
+              catch (Exception e)
+              {
+                context.SetException(e);
+              }
             }, null);
         },
         asyncCallback: null,
