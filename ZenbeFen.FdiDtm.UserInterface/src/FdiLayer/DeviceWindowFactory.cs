@@ -421,7 +421,17 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
         group: ExG.Ui.Exec,
         beginAction: context => _FdiDefaultDeviceWindowFactory.BeginCreateImportFileDialog(
             owner, suggestedFileName, filter, suggestedFilterIndex, 
-            ar => context.SetResult(_FdiDefaultDeviceWindowFactory.EndCreateImportFileDialog(ar)), null),
+            ar =>
+            {
+              try
+              {
+                context.SetResult(_FdiDefaultDeviceWindowFactory.EndCreateImportFileDialog(ar));
+              }
+              catch (Exception e)
+              {
+                context.SetException(e);
+              }
+            }, null),
         asyncCallback: null,
         asyncState: asyncState,
         preSchedule: operation =>
@@ -445,7 +455,17 @@ namespace ZenbeFen.FdiDtm.UserInterface.FdiLayer
         group: ExG.Ui.Exec,
         beginAction: context => _FdiDefaultDeviceWindowFactory.BeginCreateExportFileDialog(
             owner, suggestedFileName, filter, suggestedFilterIndex, 
-            ar => context.SetResult(_FdiDefaultDeviceWindowFactory.EndCreateExportFileDialog(ar)), null),
+            ar =>
+            {
+              try
+              {
+                context.SetResult(_FdiDefaultDeviceWindowFactory.EndCreateExportFileDialog(ar));
+              }
+              catch (Exception e)
+              {
+                context.SetException(e);
+              }
+            }, null),
         asyncCallback: null,
         asyncState: asyncState,
         preSchedule: operation =>
