@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace ZenbeFen.FdiDtm.ProtocolProfibus.Gsd
 {
@@ -41,7 +42,8 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus.Gsd
         public string Name { get; private set; }
         public string Info_Text { get; private set; }
         public byte Ext_Module_Prm_Data_Len { get; private set; }
-        public UserPrmData[] Ext_User_Prm_Data { get; private set; }
+        // One list per byte offset, as several bit-field parameters can share a byte.
+        public List<UserPrmData>[] Ext_User_Prm_Data { get; private set; }
         public byte X_Ext_Module_Prm_Data_Len { get; private set; }
         public int ID { get; private set; }
         public int Type { get; private set; }
@@ -116,7 +118,7 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus.Gsd
                     // The parameter array is sized here, so this line has to come before any
                     // Ext_User_Prm_Data_Ref or Const line, and every offset must be below this
                     // length.
-                    this.Ext_User_Prm_Data = new UserPrmData[dataLen];
+                    this.Ext_User_Prm_Data = Enumerable.Range(0, dataLen).Select(i => new List<UserPrmData>()).ToArray();
                     continue;
                 }
 
@@ -133,7 +135,7 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus.Gsd
                     string value;
                     string comment;
                     Parser.ParseLine(Keywords.Ext_User_Prm_Data_Ref, gsdLine, out offset, out value, out comment);
-                    this.Ext_User_Prm_Data[offset] = new UserPrmData(value, comment, false);
+                    this.Ext_User_Prm_Data[offset].Add(new UserPrmData(value, comment, false));
                     continue;
                 }
 
@@ -144,7 +146,7 @@ namespace ZenbeFen.FdiDtm.ProtocolProfibus.Gsd
                     string comment;
                     Parser.ParseLine(Keywords.Ext_User_Prm_Data_Const, gsdLine, out offset, out value, out comment);
                     // Constant entries keep no comment, even when the line has one.
-                    this.Ext_User_Prm_Data[offset] = new UserPrmData(value, null, true);
+                    this.Ext_User_Prm_Data[offset].Add(new UserPrmData(value, null, true));
                     continue;
                 }
 
